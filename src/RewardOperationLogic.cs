@@ -25,7 +25,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using SPOS.Common.WebService.YYSMS;
 
-namespace VIPCoreLibrary
+namespace VIPCoreLibrary.FactoryManage
 {
     public class RewardOperationLogic
     {
@@ -316,7 +316,7 @@ namespace VIPCoreLibrary
                 if (_Old_XF_TRANSSALESTOTAL == null)
             {
                 // 直接补录销售
-                    Validation.CheckExp((SourceId == "S1" && !Public.IsOpenFunction(IsOpenFunctionEnum.VIPConusme_NoHaveSalesData)), "暂不开放进行会员没有任何该销售的数据的情况下的销售补录功能", "4011");
+                    Validation.CheckExp((SourceId == "S1" && !Public.IsOpenFunction(IsOpenFunctionEnum.Function_VIPConusme_NoHaveSalesData)), "暂不开放进行会员没有任何该销售的数据的情况下的销售补录功能", "4011");
                     _Transparams.AddRange(OfferTransCtl.GetSalesTrans(SalesData, VipData2, Result.BonusEarn, SourceId, PhotoPath));
             }
             else

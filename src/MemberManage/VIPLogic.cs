@@ -1339,7 +1339,7 @@ namespace VIPCoreLibrary.MemberManage
         }
         public static List<Vip_ServiceData> GetVipDis(string MallId,string CardNo, string VipCode, string SurName, string Telphone, string VipId)
         {
-            List<Vip_ServiceData> vipdis = new List<CRM3_0.Model.Vip_ServiceData>();
+            List<Vip_ServiceData> vipdis = new List<Vip_ServiceData>();
 
             DataAccess dataaccess=DBHelper.dataaccess;
             Validation.CheckExp(string.IsNullOrEmpty(MallId),"项目号不能为空","10002");
@@ -1479,7 +1479,7 @@ namespace VIPCoreLibrary.MemberManage
         /// <returns></returns>
         public static List<Vip_ServiceData> GetVipInfoByMobileOpenID_OldWebService(string VipCode, string Mobile, string OpenId)
         {
-            List<Vip_ServiceData> vipdis = new List<CRM3_0.Model.Vip_ServiceData>();
+            List<Vip_ServiceData> vipdis = new List<Vip_ServiceData>();
 
             DataAccess dataaccess=DBHelper.dataaccess;
             var mall=Public.GetDefaultMall();

@@ -43,11 +43,11 @@ namespace VIPCoreLibrary.SalesManage
         /// <param name="Ds">需要的条件数据，例如vip卡信息</param>
         /// <param name="PD">一条促销规则</param>
         /// <param name="KeyField">促销表的json的主键字段</param>
-        public static void PromoProxy(DataTable detail_dt, DataAccess Ds, PromoDetail PD, string KeyField, Action<List<EB_CORE.PromoResult>> ac)
+        public static void PromoProxy(DataTable detail_dt, DataAccess Ds, PromoDetail PD, string KeyField, Action<List<PromoResult>> ac)
         {
             if (detail_dt != null)
             {
-                List<EB_CORE.PromoResult> li = new List<EB_CORE.PromoResult>();
+                List<PromoResult> li = new List<PromoResult>();
                 // The condition is a DataTable filter expression, not SQL, so it may only use this
                 // table's column names and Select syntax. An empty or null expression returns
                 // every row.
@@ -57,7 +57,7 @@ namespace VIPCoreLibrary.SalesManage
                     //替换算法中的参数，如果算法中有、明细表中有的字段，则替换，有就是明细表中的way
                     var r_a_e = ReplaceParam(PD.EB_ALGORITHM_EXP, drarr[j]);
 
-                    li.Add(new EB_CORE.PromoResult
+                    li.Add(new PromoResult
                     {
                         ID = drarr[j][KeyField].ToString(),
                         EB_ALGORITHM_EXP = PD.EB_ALGORITHM_EXP,

@@ -11,7 +11,7 @@ using VIPCoreLibrary.ComboModel;
 
 namespace VIPCoreLibrary.TicketManage
 {
-    public static class TicketLogic
+    public static partial class TicketLogic
     {
         /// <summary>
         /// Sets or clears the review flag of one voucher. Review fills the reviewer columns and

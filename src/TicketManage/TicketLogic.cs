@@ -15,7 +15,7 @@ namespace VIPCoreLibrary.TicketManage
     /// Static entry point for maintaining electronic tickets together with their issuing and
     /// redemption rules.
     /// </summary>
-    public static class TicketLogic
+    public static partial class TicketLogic
     {
         /// <summary>
         /// 券信息的新增 修改 删除
