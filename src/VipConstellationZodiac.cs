@@ -1,5 +1,7 @@
 using System.Runtime.Serialization;
 
+namespace CRM3_0.Model
+{
 /// <summary>
 /// 会员星座生肖
 /// </summary>
@@ -16,4 +18,5 @@ public enum VipConstellationZodiac
     /// </summary>
     [EnumMember]
     Zodiac = 1
+}
 }
