@@ -185,6 +185,9 @@ CREATE TABLE eb_item_library (
   xf_mallid varchar(200),
   xf_status varchar(200),
   xf_suppcode varchar(200),
+  xf_photopath varchar(200),
+  xf_effectdate datetime,
+  xf_cutoffdate datetime,
   PRIMARY KEY (xf_itemno)
 );
 
