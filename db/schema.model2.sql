@@ -383,6 +383,7 @@ CREATE TABLE xf_salesofgift (
   xf_count_month decimal(18,4),
   xf_count_year decimal(18,4),
   xf_salesofgifttypeid varchar(200),
+  eb_isdelete varchar(200),
   PRIMARY KEY (xf_salesofgiftid)
 );
 

@@ -22,6 +22,11 @@ namespace CRM3_0.Model
         public decimal XF_COUNT_YEAR { get; set; }
         [DataMember]
         public string XF_SALESOFGIFTTYPEID { get; set; }
+        /// <summary>
+        /// 软删除标志 ("0" 有效); Public.Query 据此过滤已删除行.
+        /// </summary>
+        [DataMember]
+        public string EB_ISDELETE { get; set; }
     }
 
     /// <summary>
