@@ -92,7 +92,7 @@ namespace VIPCoreLibrary.GiftManage
                     }
 
                     //检查门店是否属于该满赠活动的参与门店
-                    if (m.XF_SALESOFGIFTSTORE_List.Where(a => a.XF_STOREID == salesdata.StoreId).Count() < 1)
+                    if (m.XF_SALESOFGIFTSTORE_List.Where(a => a.EB_STOREID == salesdata.StoreId).Count() < 1)
                     {
                         salessumamountlist.Add(salesdata);
                         continue;

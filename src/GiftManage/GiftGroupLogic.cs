@@ -1,0 +1,20 @@
+using CRM3_0.Model;
+using System;
+using VIPCoreLibrary.ComboModel;
+
+namespace VIPCoreLibrary.GiftManage
+{
+    /// <summary>
+    /// 物品分组
+    /// </summary>
+    public static class GiftGroupLogic
+    {
+        /// <summary>
+        /// 检查物品分组的兑换数量限制（当日、当月、本年度、总共），超出时报 11026
+        /// </summary>
+        public static void CheckItemGroup(Vip_BaseData Vip, EB_ITEM_LIBRARY Item, DateTime TxDate, decimal Qty)
+        {
+            Public.CheckItemGroupQTY(Item.EB_GROUP);
+        }
+    }
+}
