@@ -221,7 +221,7 @@ namespace VIPCoreLibrary.GiftManage
                     // Past redemptions are ledger rows with action '1' that have no child row.
                     // Rows that have a child are left out of every limit.
                     var SalesOfGiftLedgerlist = dataaccess.GetTable(@"select s.EB_ID,s.XF_SALESOFGIFTID,s.XF_VIPCODE,s.XF_EXCHANGE_DATETIME,s.XF_SALESOFGIFTTYPEID,s.EB_COUNT from XF_SALESOFGIFTLEDGER s where s.XF_VIPCODE=?  and s.XF_ACTION='1' and (select count(1) as num from XF_SALESOFGIFTLEDGER s1 where s.eb_id=s1.xf_parent_id) = 0", new List<dsParams>() { new dsParams("XF_VIPCODE", vipcode) }, null, CommandType.Text).ToList<XF_SALESOFGIFTLEDGER>();
-                    var salesofgifttype = XF_SALESOFGIFTTYPE.GetByPK(m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID, (Enum)null);
+                    var salesofgifttype = XF_SALESOFGIFTTYPE.GetByPK(m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID, (System.Enum)null);
 
                     var lifetime = GetVip_SalesOfGift_CountData(vipcode, salesofgiftid);
                     if (SalesOfGiftLedgerlist != null && SalesOfGiftLedgerlist.Count() > 0)
