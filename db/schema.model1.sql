@@ -584,6 +584,9 @@ CREATE TABLE eb_active (
 CREATE TABLE eb_activeapply (
   eb_activeid varchar(200),
   eb_mobile varchar(200),
+  xf_vipcode varchar(200),
+  eb_createby varchar(200),
+  eb_create_datetime datetime,
   PRIMARY KEY (eb_activeid, eb_mobile)
 );
 

@@ -611,6 +611,9 @@ CREATE TABLE xf_transsalestender (
 );
 
 CREATE TABLE xf_transsalestotal (
+  xf_bonus decimal(18,4),
+  xf_source_id varchar(200),
+  xf_photopath varchar(200),
   xf_txdate datetime NOT NULL,
   eb_storeid varchar(200) NOT NULL,
   xf_tillid varchar(200) NOT NULL,

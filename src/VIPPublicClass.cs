@@ -21,7 +21,6 @@ using System.Runtime.Remoting.Messaging;
 using System.Text;
 using System.Threading;
 using System.Web;
-using VIPCoreLibrary.Block;
 using VIPCoreLibrary.ComboModel;
 using VIPCoreLibrary.Enum;
 using VIPCoreLibrary.GiftManage;
@@ -560,7 +559,7 @@ ON s.eb_storeid =ebext1.xf_storecode",
         /// <param name="DocTypePrefix">是否在单据号添加单据类型前缀</param>
         /// <param name="StoreCodePrefix">是否在单据号添加门店号前缀</param>
         /// <returns></returns>
-        public static string GetDocno(string StoreCode, string DocType, int SerLength, bool DocTypePrefix, bool StoreCodePrefix)
+        public static string GetDocno(string StoreCode, string DocType, int SerLength = 18, bool DocTypePrefix = true, bool StoreCodePrefix = false)
         {
             // Produces an optional DocType prefix, optional first two characters of StoreCode,
             // then the sequence value zero-padded to SerLength digits. With SerLength 6, both
@@ -873,7 +872,7 @@ desc");
         /// <param name="yyyymmdd"></param>
         /// <param name="hhmmss"></param>
         /// <returns></returns>
-        public static DateTime CheckTimeFormat(string yyyymmdd, string hhmmss)
+        public static DateTime CheckTimeFormat(string yyyymmdd, string hhmmss = "")
         {
             // Combines an 8-character yyyyMMdd date with an optional 6-character HHmmss time. Any
             // other length, an empty date, or a combination that does not parse raises "日期格式错误".

@@ -5,9 +5,7 @@ using EBLibrary;
 using System;
 using System.Collections.Generic;
 using System.Web;
-using VIPCoreLibrary.ComboControl.Member;
 using VIPCoreLibrary.GiftManage;
-using VIPCoreLibrary.VIPLibrary.Reg;
 
 namespace VIPCoreLibrary.ComboModel
 {

@@ -4,9 +4,7 @@ using EB_ApiClient.ApiActionLibrary;
 using EBLibrary;
 using System;
 using System.Web;
-using VIPCoreLibrary.ComboControl.Member;
 using VIPCoreLibrary.GiftManage;
-using VIPCoreLibrary.VIPLibrary.Reg;
 
 namespace VIPCoreLibrary.ComboModel
 {

@@ -96,6 +96,12 @@ namespace VIPCoreLibrary.ComboModel
             set { this._XF_INVOICEID = value; }
         }
 
+        /// <summary>
+        /// 已参与满赠的关联单号（未参与为 null）
+        /// </summary>
+        [DataMember]
+        public string RefTicketCode { get; set; }
+
 
 
     }

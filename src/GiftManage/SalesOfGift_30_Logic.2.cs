@@ -13,7 +13,6 @@ using System.Reflection;
 using System.Web;
 using VIPCoreLibrary.ComboModel;
 using VIPCoreLibrary.MemberManage;
-using VIPCoreLibrary.SVIP.StoredProcedure;
 
 namespace VIPCoreLibrary.GiftManage
 {

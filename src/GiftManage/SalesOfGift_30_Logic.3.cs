@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using EBSharp;
 using Newtonsoft.Json;
 using VIPCoreLibrary.ComboModel;
-using VIPCoreLibrary.VipBonusManage;
 
 
 namespace VIPCoreLibrary.GiftManage

@@ -866,7 +866,7 @@ namespace VIPCoreLibrary.MemberManage
                 switch (VipDataModify)
                 {
                     //修改手机号
-                    case VipDataModifyEnum.Modify_MOBILE:
+                    case VipDataModifyEnum.Modify_Mobile:
                         Validation.CheckExp(string.IsNullOrEmpty(Request.newmobile), "手机号不能为空", "2008");
                         var CheckcardData = SysbaseModel<XF_VIPMOBILELIST>.Get("EB_MOBILE=?", NH.getParam(Request.oldmobile), XF_VIPMOBILELIST.PropertiesEnum.EB_MOBILE | XF_VIPMOBILELIST.PropertiesEnum.EB_LASTMODIFY_DATETIME);
                         Validation.CheckExp(CheckcardData == null || Request.oldmobile != CheckcardData.EB_MOBILE, "不是有效会员手机号", "2005");

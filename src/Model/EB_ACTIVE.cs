@@ -28,6 +28,12 @@ namespace CRM3_0.Model
         [PK]
         [DataMember]
         public string EB_MOBILE { get; set; }
+        [DataMember]
+        public string XF_VIPCODE { get; set; }
+        [DataMember]
+        public string EB_CREATEBY { get; set; }
+        [DataMember]
+        public DateTime EB_CREATE_DATETIME { get; set; }
     }
 
     /// <summary>

@@ -58,9 +58,9 @@ namespace CRM3_0.Model
         [DataMember]
         public decimal EB_QTY { get; set; }
         [DataMember]
-        public DateTime EB_SALES_EFFECTDATE { get; set; }
+        public string EB_SALES_EFFECTDATE { get; set; }
         [DataMember]
-        public DateTime EB_SALES_EXPIRATIONDATE { get; set; }
+        public string EB_SALES_EXPIRATIONDATE { get; set; }
         [DataMember]
         public string EB_WEEK { get; set; }
         [DataMember]

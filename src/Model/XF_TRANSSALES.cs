@@ -10,6 +10,21 @@ namespace CRM3_0.Model
     [DataContract]
     public class XF_TRANSSALESTOTAL : SysbaseModel<XF_TRANSSALESTOTAL>
     {
+        /// <summary>
+        /// 本单积分
+        /// </summary>
+        [DataMember]
+        public decimal XF_BONUS { get; set; }
+        /// <summary>
+        /// 来源
+        /// </summary>
+        [DataMember]
+        public string XF_SOURCE_ID { get; set; }
+        /// <summary>
+        /// 小票照片路径
+        /// </summary>
+        [DataMember]
+        public string XF_PHOTOPATH { get; set; }
         [DataMember]
         [PK]
         public DateTime XF_TXDATE { get; set; }

@@ -11,9 +11,6 @@ using System.Linq;
 using System.Reflection;
 using System.Data;
 using VIPCoreLibrary.FactoryManage;
-using VIPCoreLibrary.SalesGiftManage;
-using VIPCoreLibrary.LargessManage;
-using VIPCoreLibrary.GameManage;
 using VIPCoreLibrary.IntegralManage;
 using VIPCoreLibrary.MemberManage;
 

@@ -120,7 +120,7 @@ namespace VIPCoreLibrary.TicketManage
                 TicketLedger.XF_BATCHID = ticketserial.XF_BATCHID;  //流水表中对应的批次
                 // Each code gets its own document number even though the codes share one
                 // transaction id.
-                TicketLedger.XF_DOCNO = Public.GetDocno("", "KB", Length: 18);
+                TicketLedger.XF_DOCNO = Public.GetDocno("", "KB", SerLength: 18);
                 TicketLedger.XF_REMARK = "核销电子券打包码";
                 TicketLedger.XF_TICKETID = item.XF_TICKETID;  //流水表中对应的券ticketid
                 //流水入池表

@@ -10,7 +10,6 @@ using VIPCoreLibrary.ComboModel;
 using System.Reflection;
 using VIPCoreLibrary.FactoryManage;
 using VIPCoreLibrary.MemberManage;
-using VIPCoreLibrary.TenderManage;
 
 namespace VIPCoreLibrary.TicketManage
 {

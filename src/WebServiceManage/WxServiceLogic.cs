@@ -112,7 +112,7 @@ namespace VIPCoreLibrary.WebServiceManage
             string where1 = "EB_ACTIVEID = ? AND ? < EB_STARTTIME ";
             EB_ACTIVE active = Validation.ObjCheckNull<EB_ACTIVE>(SysbaseModel<EB_ACTIVE>.Get(where1, NH.getParam(Activecode, System.DateTime.Now)), "该活动已结束", "2046", null);
 
-            string where2 = "EB_ACTIVEID = ? AND　EB_MOBILE = ? ";
+            string where2 = "EB_ACTIVEID = ? AND EB_MOBILE = ? ";
             // Duplicate sign-up is judged by event and mobile number, not by member code, so two
             // members cannot register the same number for one event.
             Validation.CheckExp(SysbaseModel<EB_ACTIVEAPPLY>.GetCount(where2, NH.getParam(active.EB_ACTIVEID, Mobile)) > 0, "您已报名", "2049", null);
