@@ -1,6 +1,5 @@
   using CRM3_0.Model;
 using EBLibrary;
-using EBLibrary.sysbase;
 using EBLibrary.Validation;
 using VIPCoreLibrary.CatalogManage;
 using VIPCoreLibrary.FactoryManage;
@@ -20,10 +19,8 @@ using System.Data.SqlClient;
 using Newtonsoft.Json.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
-using SPOS.Common;
 using System.IO;
 using System.Text.RegularExpressions;
-using SPOS.Common.WebService.YYSMS;
 
 namespace VIPCoreLibrary.FactoryManage
 {

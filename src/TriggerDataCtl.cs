@@ -1,4 +1,3 @@
-using Model;
 using VIPCoreLibrary.ComboModel;
 using VIPCoreLibrary.MemberManage;
 

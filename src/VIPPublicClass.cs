@@ -1,7 +1,5 @@
 using CRM3_0.Model;
 using EB_CORE;
-using EB_CORE.NLog;
-using EB_CORE.Service;
 using EB_CORE.Transform;
 using EBLibrary;
 using EBLibrary.SqlParse;

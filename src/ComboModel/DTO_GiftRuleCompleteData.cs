@@ -1,13 +1,9 @@
 using CRM3_0.Model;
-using EB_ApiClient;
-using EB_ApiClient.ApiActionLibrary;
 using EBLibrary;
 using System;
 using System.Collections.Generic;
 using System.Web;
-using VIPCoreLibrary.ComboControl.Member;
 using VIPCoreLibrary.GiftManage;
-using VIPCoreLibrary.VIPLibrary.Reg;
 
 namespace VIPCoreLibrary.ComboModel
 {

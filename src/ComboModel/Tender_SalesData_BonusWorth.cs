@@ -1,4 +1,3 @@
-using Model;
 using System.Runtime.Serialization;
 using EBLibrary;
 

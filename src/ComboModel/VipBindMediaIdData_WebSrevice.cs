@@ -1,12 +1,8 @@
 using CRM3_0.Model;
-using EB_ApiClient;
-using EB_ApiClient.ApiActionLibrary;
 using EBLibrary;
 using System;
 using System.Web;
-using VIPCoreLibrary.ComboControl.Member;
 using VIPCoreLibrary.GiftManage;
-using VIPCoreLibrary.VIPLibrary.Reg;
 
 namespace VIPCoreLibrary.ComboModel
 {

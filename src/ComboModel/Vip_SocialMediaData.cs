@@ -1,6 +1,5 @@
 using CRM3_0.Model;
 using System.Runtime.Serialization;
-using Model;
 using EBLibrary;
 using System.Collections.Generic;
 

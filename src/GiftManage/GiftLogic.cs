@@ -2,7 +2,6 @@ using CRM3_0.Model;
 using EBLibrary;
 using EBLibrary.SqlParse;
 using EBLibrary.Validation;
-using EBLibrary.WebSocketHandler;
 using EB_CORE.Transform;
 using System;
 using System.Collections.Generic;

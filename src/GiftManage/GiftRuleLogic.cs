@@ -1,12 +1,10 @@
 using CRM3_0.Model;
 using EBLibrary;
 using EBLibrary.Validation;
-using EBVIPLibrary.Attribute;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using EBLibrary.Cache;
 using EB_CORE.Transform;
 using System.Web;
 using System.Data;

@@ -1,8 +1,6 @@
 using CRM3_0.Model;
 using EB_CORE;
 using EB_CORE.Transform;
-using EBLibrary.Helper;
-using EBLibrary.Log;
 using EBLibrary.Validation;
 using Newtonsoft.Json.Linq;
 using System;

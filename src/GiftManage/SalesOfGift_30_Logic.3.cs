@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using EBSharp;
 using Newtonsoft.Json;
 using VIPCoreLibrary.ComboModel;
 using VIPCoreLibrary.VipBonusManage;

@@ -4,7 +4,6 @@ using System.Linq;
 using CRM3_0.Model;
 using System.Data;
 using EBLibrary;
-using EBLibrary.Comment;
 using VIPCoreLibrary.ComboModel;
 using VIPCoreLibrary.MemberManage;
 using System.Reflection;

@@ -13,7 +13,6 @@ using VIPCoreLibrary.IntegralManage;
 using EBLibrary.Validation;
 using System.Reflection;
 using System.Data;
-using EBLibrary.Auditing;
 
 namespace VIPCoreLibrary.GiftManage
 {

@@ -54,7 +54,7 @@ namespace VIPCoreLibrary.IntegralManage
         {
 
             // The shared data access instance is used when none is passed in.
-            if (Ds == null) Ds = Welrarex.DBHelper.dataaccess;
+            if (Ds == null) Ds = DBHelper.dataaccess;
             List<TransParams> Result = new List<TransParams>();
             Validation.CheckExp(BonusLedger == null, "积分流水记录不能为空", "3001");
             Validation.CheckExp(string.IsNullOrEmpty(BonusLedger.XF_ACTION), "该积分流水记录操作类型不能为空", "3003");
@@ -386,7 +386,7 @@ namespace VIPCoreLibrary.IntegralManage
 
         static void UseBonus(ref List<TransParams> _Transparams, XF_BONUSLEDGER Ledger, Vip_BaseData Vip, DateTime? Start, DateTime? End, DateTime? Parent_BonueRuleExDateTime = null)
         {
-            DataAccess Ds = Welrarex.DBHelper.dataaccess;
+            DataAccess Ds = DBHelper.dataaccess;
             decimal _NeedTransBonus = 0;
             decimal _NeedTransBonusNeg = 0;
             List<XF_BONUSPOOL> bs = new List<XF_BONUSPOOL>();
@@ -628,7 +628,7 @@ namespace VIPCoreLibrary.IntegralManage
         /// <returns></returns>
         public static bool BonusClear(BonusClearRequest Request)
         {
-            DataAccess Ds = Welrarex.DBHelper.dataaccess;
+            DataAccess Ds = DBHelper.dataaccess;
             List<TransParams> _Transparams = new List<TransParams>();
             Validation.CheckExp(string.IsNullOrEmpty(Request.vipcode), string.Format("【{0}】传入参数：{1} 不能为空", MethodBase.GetCurrentMethod().Name, "request.vipcode"), "1009");
             Validation.CheckExp(string.IsNullOrEmpty(Request.mallid), string.Format("【{0}】传入参数：{1} 不能为空", MethodBase.GetCurrentMethod().Name, "request.mallid"), "1009");
@@ -818,7 +818,7 @@ namespace VIPCoreLibrary.IntegralManage
         public static bool System_AdjustmentBonus(string VipCode, string MallId, Decimal Bonus, string User = "admin", string Remark = "", string Action = "", string ReasonCode = "", DateTime? ExpiryDate = null, DataAccess Ds = null)
         {
             var _Transparams = new List<TransParams>();
-            if (Ds == null) Ds = Welrarex.DBHelper.dataaccess;
+            if (Ds == null) Ds = DBHelper.dataaccess;
             Validation.CheckExp(string.IsNullOrEmpty(VipCode), string.Format("【{0}】传入参数：{1} 不能为空", MethodBase.GetCurrentMethod().Name, "VipCode"), "1009");
             Validation.CheckExp(string.IsNullOrEmpty(MallId), string.Format("【{0}】传入参数：{1} 不能为空", MethodBase.GetCurrentMethod().Name, "MallId"), "1009");
             // Zero is rejected. Positive values add points and negative values deduct them through

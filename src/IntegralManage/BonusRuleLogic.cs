@@ -9,7 +9,6 @@ using System.Data.SqlClient;
 using EBLibrary;
 using EBLibrary.Validation;
 using EB_CORE;
-using EB_CORE.DBUtility;
 using Newtonsoft.Json;
 using CRM3_0.Model;
 

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EB_CORE.Transform;
-using EBLibrary.DBUtility;
 using EBLibrary.Validation;
 using EBLibrary;
 using CRM3_0.Model;
-using CRM_Library.Common;
 using VIPCoreLibrary.ComboModel;
 
 namespace VIPCoreLibrary.TicketManage

@@ -13,7 +13,6 @@ using VIPCoreLibrary.MemberManage;
 using VIPCoreLibrary.TicketManage;
 using VIPCoreLibrary.GiftManage;
 using VIPCoreLibrary.IntegralManage;
-using CRM_Library;
 
 namespace VIPCoreLibrary.WebServiceManage
 {
