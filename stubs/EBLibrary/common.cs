@@ -109,6 +109,14 @@ namespace EBLibrary
         }
 
         /// <summary>
+        /// 深复制成 T：经 JSON 转换，同名属性（含下级对象、列表）复制到新对象
+        /// </summary>
+        public static T ObjDeepClone<T>(this object source)
+        {
+            return JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(source));
+        }
+
+        /// <summary>
         /// 比较两个同类对象，返回值不同的属性（值为 JSON 文本，字符串带引号）
         /// </summary>
         public static List<DifferenceData> GetDifference<T>(T oldObj, T newObj)

@@ -40,7 +40,7 @@ namespace EBLibrary.Validation
         /// 检查标记了 PropertyConfig(false) 的属性：null、空串、DateTime.MinValue 都算空，
         /// 抛出 EX（1009）。
         /// </summary>
-        public static void CheckClassEmpty(object obj)
+        public static void CheckClassEmpty(this object obj)
         {
             EX.Error(obj == null, "传入参数不能为空", "1009");
             foreach (PropertyInfo p in obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))

@@ -18,7 +18,7 @@ namespace EB_CORE.Transform
         /// <summary>
         /// 对象转 JSON 文本
         /// </summary>
-        public static string ObjectToJsonString(object obj)
+        public static string ObjectToJsonString(this object obj)
         {
             return JsonConvert.SerializeObject(obj);
         }
@@ -34,7 +34,7 @@ namespace EB_CORE.Transform
         /// <summary>
         /// JSON 文本转对象
         /// </summary>
-        public static T JsonToObject<T>(string json)
+        public static T JsonToObject<T>(this string json)
         {
             return JsonConvert.DeserializeObject<T>(json);
         }
