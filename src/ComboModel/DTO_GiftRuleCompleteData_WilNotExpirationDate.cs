@@ -1,6 +1,4 @@
 using CRM3_0.Model;
-using EB_ApiClient;
-using EB_ApiClient.ApiActionLibrary;
 using EBLibrary;
 using System;
 using System.Collections.Generic;
