@@ -236,6 +236,7 @@ CREATE TABLE xf_vipgrade_upgrade (
   xf_upgradebonus decimal(18,4),
   xf_upgrade_type varchar(200),
   xf_upgrade_order varchar(200),
+  xf_seq decimal(18,4),
   PRIMARY KEY (xf_upgrade_id)
 );
 
@@ -467,8 +468,8 @@ CREATE TABLE xf_rulecollection (
   xf_discount decimal(18,4),
   eb_sendcode varchar(200),
   eb_sendnum decimal(18,4),
-  xf_frmvalue decimal(18,4),
-  xf_tovalue decimal(18,4),
+  xf_frmvalue varchar(200),
+  xf_tovalue varchar(200),
   xf_count decimal(18,4),
   xf_lessbonus decimal(18,4),
   PRIMARY KEY (xf_rulecollectionid)

@@ -326,7 +326,10 @@ CREATE TABLE xf_giftbag (
 );
 
 CREATE TABLE xf_giftbag_ext (
-  xf_giftbagid varchar(200)
+  xf_giftbagid varchar(200),
+  xf_type varchar(200),
+  xf_value decimal(18,4),
+  xf_ticketid varchar(200)
 );
 
 CREATE TABLE xf_reason (
@@ -374,6 +377,20 @@ CREATE TABLE xf_salesgiftledger_salesdata (
   xf_tillid varchar(200),
   xf_txdate datetime,
   xf_vipcode varchar(200)
+);
+
+CREATE TABLE xf_salesgiftledger_ticketcost (
+  xf_salesgift_ledgerid varchar(200),
+  xf_txdate datetime,
+  eb_storeid varchar(200),
+  xf_tillid varchar(200),
+  xf_docno varchar(200),
+  xf_sales_amount decimal(18,4),
+  xf_vipcode varchar(200),
+  xf_ticketid varchar(200),
+  xf_ticket_amount decimal(18,4),
+  eb_serialid varchar(200),
+  xf_cost_amount decimal(18,4)
 );
 
 CREATE TABLE xf_salesofgift (

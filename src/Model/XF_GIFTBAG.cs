@@ -26,5 +26,17 @@ namespace CRM3_0.Model
     {
         [DataMember]
         public string XF_GIFTBAGID { get; set; }
+        /// <summary>
+        /// 类型 0:券 1:积分
+        /// </summary>
+        [DataMember]
+        public string XF_TYPE { get; set; }
+        /// <summary>
+        /// 数量（券张数或积分）
+        /// </summary>
+        [DataMember]
+        public decimal XF_VALUE { get; set; }
+        [DataMember]
+        public string XF_TICKETID { get; set; }
     }
 }

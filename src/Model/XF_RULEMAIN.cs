@@ -193,9 +193,9 @@ namespace CRM3_0.Model
         [DataMember]
         public decimal EB_SENDNUM { get; set; }
         [DataMember]
-        public decimal XF_FRMVALUE { get; set; }
+        public string XF_FRMVALUE { get; set; }
         [DataMember]
-        public decimal XF_TOVALUE { get; set; }
+        public string XF_TOVALUE { get; set; }
         [DataMember]
         public decimal XF_COUNT { get; set; }
         [DataMember]

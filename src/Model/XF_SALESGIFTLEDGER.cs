@@ -117,4 +117,34 @@ namespace CRM3_0.Model
         [DataMember]
         public string XF_VIPCODE { get; set; }
     }
+
+    /// <summary>
+    /// 满赠券成本分摊 (XF_SALESGIFTLEDGER_TICKETCOST).
+    /// </summary>
+    [DataContract]
+    public class XF_SALESGIFTLEDGER_TICKETCOST : SysbaseModel<XF_SALESGIFTLEDGER_TICKETCOST>
+    {
+        [DataMember]
+        public string XF_SALESGIFT_LEDGERID { get; set; }
+        [DataMember]
+        public DateTime XF_TXDATE { get; set; }
+        [DataMember]
+        public string EB_STOREID { get; set; }
+        [DataMember]
+        public string XF_TILLID { get; set; }
+        [DataMember]
+        public string XF_DOCNO { get; set; }
+        [DataMember]
+        public decimal XF_SALES_AMOUNT { get; set; }
+        [DataMember]
+        public string XF_VIPCODE { get; set; }
+        [DataMember]
+        public string XF_TICKETID { get; set; }
+        [DataMember]
+        public decimal XF_TICKET_AMOUNT { get; set; }
+        [DataMember]
+        public string EB_SERIALID { get; set; }
+        [DataMember]
+        public decimal XF_COST_AMOUNT { get; set; }
+    }
 }

@@ -194,5 +194,10 @@ namespace CRM3_0.Model
         public string XF_UPGRADE_TYPE { get; set; }
         [DataMember]
         public string XF_UPGRADE_ORDER { get; set; }
+        /// <summary>
+        /// 优先级
+        /// </summary>
+        [DataMember]
+        public decimal XF_SEQ { get; set; }
     }
 }
