@@ -20,6 +20,6 @@ ROOT=(mariadb -S "$SOCK" -uroot)
 "${ROOT[@]}" -e "DROP DATABASE IF EXISTS $DB; CREATE DATABASE $DB CHARACTER SET utf8mb4;
   CREATE USER IF NOT EXISTS 'vipcore'@'127.0.0.1' IDENTIFIED BY 'vipcore';
   CREATE USER IF NOT EXISTS 'vipcore'@'localhost' IDENTIFIED BY 'vipcore';
-  GRANT ALL ON $DB.* TO 'vipcore'@'127.0.0.1'; GRANT ALL ON $DB.* TO 'vipcore'@'localhost';
+  GRANT ALL ON $DB.* TO 'vipcore'@'127.0.0.1'; GRANT ALL ON $DB.* TO 'vipcore'@'localhost';"
 "${ROOT[@]}" "$DB" < schema.sql
 echo "MariaDB ready: database $DB on 127.0.0.1:3306"

@@ -40,7 +40,7 @@ namespace EBLibrary
 
         private static Aes Create()
         {
-            string key = ConfigurationManager.AppSettings["AESKey"];
+            string key = DataAccess.CallerConfig.AppSettings.Settings["AESKey"]?.Value;
             EX.Error(string.IsNullOrEmpty(key), "没有配置 AESKey");
             byte[] keyBytes = Encoding.UTF8.GetBytes(key);
             Aes aes = Aes.Create();

@@ -20,10 +20,17 @@ public class DataAccess : IDisposable
     /// <param name="transcationOn">调用方只传 false：每次调用各自提交（事务只在 TransRunQuery 中）</param>
     public DataAccess(bool transcationOn = false)
     {
-        ConnectionStringSettings setting = ConfigurationManager.ConnectionStrings["DBConnection"];
+        ConnectionStringSettings setting = CallerConfig.ConnectionStrings.ConnectionStrings["DBConnection"];
         connectionString = setting == null ? null : setting.ConnectionString;
-        DBType = ConfigurationManager.AppSettings["DbType"];
+        DBType = CallerConfig.AppSettings.Settings["DbType"]?.Value;
     }
+
+    /// <summary>
+    /// The caller's own .config file, read directly: under Mono, once a web request is current,
+    /// ConfigurationManager asks the web configuration instead, which has none of these settings.
+    /// </summary>
+    internal static readonly Configuration CallerConfig = ConfigurationManager.OpenMappedExeConfiguration(
+        new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile }, ConfigurationUserLevel.None);
 
     /// <summary>
     /// 数据库类型（MYSQL）
