@@ -801,7 +801,8 @@ CREATE TABLE eb_item_gritem (
   xf_grstorecode varchar(200),
   xf_intrqty decimal(18,4),
   xf_itemttlcost decimal(18,4),
-  xf_plu varchar(200)
+  xf_plu varchar(200),
+  xf_suppqty decimal(18,4)
 );
 
 CREATE TABLE eb_item_group (
@@ -987,8 +988,14 @@ CREATE TABLE eb_item_stkimgh (
 );
 
 CREATE TABLE eb_item_stocklock (
+  eb_id varchar(200),
   eb_isunlock varchar(200),
-  xf_txdate datetime
+  xf_txdate datetime,
+  eb_create_datetime datetime,
+  eb_createby varchar(200),
+  eb_lastmodify_datetime datetime,
+  eb_lastmodifyby varchar(200),
+  eb_isdelete varchar(200)
 );
 
 CREATE TABLE eb_item_supptaskrate (
@@ -1000,7 +1007,9 @@ CREATE TABLE eb_item_supptaskrate (
 CREATE TABLE eb_item_trfind (
   xf_orginqty decimal(18,4),
   xf_plu varchar(200),
-  xf_trfinno varchar(200)
+  xf_trfinno varchar(200),
+  xf_trfinstore varchar(200),
+  xf_trfoutstore varchar(200)
 );
 
 CREATE TABLE eb_item_trfinh (

@@ -5,6 +5,7 @@ using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
 using EBLibrary;
+using MySqlConnector;
 
 namespace EB_CORE
 {
@@ -99,7 +100,19 @@ namespace EB_CORE
                 {
                     where += (where.Length == 0 ? " where " : " and ") + "EB_ISDELETE='0'";
                 }
-                return Run("select * from (" + sql + ") querysql" + where, ps, size, pagesize, pageno, isPager, sp, showtotal);
+                try
+                {
+                    return Run("select * from (" + sql + ") querysql" + where, ps, size, pagesize, pageno, isPager, sp, showtotal);
+                }
+                catch (MySqlException ex) when (ex.ErrorCode == MySqlErrorCode.DuplicateFieldName)
+                {
+                    // Oracle takes a derived table whose select list repeats a name (ts.*, t.col);
+                    // MariaDB does not. The columns are then named as the data adapter names them
+                    // (col, col1) through a WITH list.
+                    DataTable columns = DBHelper.dataaccess.GetTable(sql + " limit 0");
+                    string names = string.Join(",", columns.Columns.Cast<DataColumn>().Select(c => "`" + c.ColumnName.Replace("`", "``") + "`"));
+                    return Run("with querysql (" + names + ") as (" + sql + ") select * from querysql" + where, ps, size, pagesize, pageno, isPager, sp, showtotal);
+                }
             }
             catch (Exception ex)
             {
