@@ -75,6 +75,107 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(2, Rows("select * from eb_activeapply").Count);
         }
 
+        private static List<MemoryCondition> Where(string field, string value)
+        {
+            return new List<MemoryCondition> { new MemoryCondition { Field = field, Logic = MLogic.and, Operator = MOperator.equal, Type = MType.Nvarchar, value = value } };
+        }
+
+        [Fact]
+        public void Query_J41()
+        {
+            Db.Clear("xf_bonusledger", "eb_store", "xf_reason", "xf_ticket", "xf_ticketserial", "eb_item");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_name) values (?, ?, ?)", "S01", "M01", "Store one");
+            Db.Exec("insert into xf_reason (xf_reasoncode, xf_desci) values (?, ?)", "R1", "Reason one");
+            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, eb_storeid, xf_reasoncode, xf_bonus) values (?, ?, ?, ?, ?)", "L1", "V001", "S01", "R1", 10);
+            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, eb_storeid, xf_reasoncode, xf_bonus) values (?, ?, ?, ?, ?)", "L2", "V001", "S09", "R1", 30);
+            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, eb_storeid, xf_reasoncode, xf_bonus) values (?, ?, ?, ?, ?)", "L3", "V002", "S01", "R1", 20);
+
+            // fixed SQL: condition, sorting and the second page of one row each
+            QueryResult r = Public.Query(QueryModel.XF_BONUSLEDGER, Where("XF_VIPCODE", "V001"), pagesize: 1, pageno: 2, isPager: true, sp: new SortParam { Field = "XF_BONUS", Desc = true });
+            Assert.Equal(2, r.recordcount);
+            Assert.Equal(2, r.pagecount);
+            Assert.Single(r.result.Rows.Cast<DataRow>());
+            Assert.Equal("L1", r.result.Rows[0]["xf_bonusledgerid"]);
+            Assert.Equal("Store one", r.result.Rows[0]["xf_storename"]);
+            Assert.Equal("Reason one", r.result.Rows[0]["xf_reasondesci"]);
+            r = Public.Query(QueryModel.XF_BONUSLEDGER, null, size: 2, sp: new SortParam { Field = "XF_BONUS" });
+            Assert.Equal(new[] { "L1", "L3" }, r.result.Rows.Cast<DataRow>().Select(d => (string)d["xf_bonusledgerid"]));
+            Assert.Equal(3, r.recordcount);
+
+            // per table: a table with EB_ISDELETE lists only the rows not deleted
+            Db.Exec("insert into xf_ticket (xf_ticketid, xf_type, eb_isdelete, eb_use_effectdate, xf_itemno) values (?, ?, ?, ?, ?)", "T1", "A", "0", new DateTime(2024, 1, 1), "I1");
+            Db.Exec("insert into xf_ticket (xf_ticketid, xf_type, eb_isdelete) values (?, ?, ?)", "T2", "A", "1");
+            Db.Exec("insert into xf_ticket (xf_ticketid, xf_type, eb_isdelete) values (?, ?, ?)", "T3", "B", "0");
+            r = Public.Query(QueryModel.XF_TICKET, Where("XF_TYPE", "A"));
+            Assert.Equal(1, r.recordcount);
+            Assert.Equal("T1", r.result.Rows[0]["xf_ticketid"]);
+
+            // a select list naming a column twice (ts.* and t.eb_use_effectdate)
+            Db.Exec("insert into eb_item (xf_itemno, xf_itemdesci) values (?, ?)", "I1", "Item one");
+            Db.Exec("insert into xf_ticketserial (eb_serialid, xf_ticketid, xf_vipcode, eb_use_effectdate) values (?, ?, ?, ?)", "SN1", "T1", "V001", new DateTime(2024, 2, 1));
+            r = Public.Query(QueryModel.XF_TICKETSERIAL, Where("XF_VIPCODE", "V001"));
+            Assert.Equal(new DateTime(2024, 2, 1), r.result.Rows[0]["eb_use_effectdate"]);
+            Assert.Equal(new DateTime(2024, 1, 1), r.result.Rows[0]["eb_use_effectdate1"]);
+            Assert.Equal("Item one", r.result.Rows[0]["xf_itemdesci"]);
+
+            // every model the switch handles runs against the schema
+            foreach (QueryModel m in System.Enum.GetValues(typeof(QueryModel)))
+                Assert.NotNull(Public.Query(m, null, pagesize: 5, isPager: true));
+
+            // the database's error comes back as the query's error
+            var ex = Assert.ThrowsAny<Exception>(() => Public.Query(QueryModel.XF_BONUSLEDGER, Where("NO_SUCH", "1")));
+            Assert.Contains("NO_SUCH", ex.Message);
+        }
+
+        [Fact]
+        public void Numbers_J42()
+        {
+            string first = Public.GetDocno("", "KI", 18);
+            string next = Public.GetDocno("", "KI", 18, true, false);
+            Assert.Matches("^KI[0-9]{18}$", first);
+            Assert.Equal(long.Parse(first.Substring(2)) + 1, long.Parse(next.Substring(2)));
+            Assert.Matches("^SA[0-9]{6}$", Public.GetDocno("SA01", "SA", 6, false, true));
+            Assert.Equal("1009", Code(Assert.ThrowsAny<Exception>(() => Public.GetDocno("", "K I", 18))));
+
+            string id1 = WebServiceLogic.GetTransactionId_WebService(), id2 = WebServiceLogic.GetTransactionId_WebService();
+            Assert.Matches("^[0-9a-f]{32}$", id1);
+            Assert.NotEqual(id1, id2);
+
+            Db.Clear("xf_vipprefix", "xf_vip", "eb_params");
+            Db.Exec("insert into xf_vipprefix (eb_prefix, eb_serialno) values (?, ?)", "A", "5");
+            Db.Exec("insert into xf_vipprefix (eb_prefix, eb_serialno) values (?, ?)", "B", "13");
+            // the stored serial is free: it is the code, and the queued update moves it on by one
+            var tp = new List<TransParams>();
+            Assert.Equal("A000005", Public.GetNextVipCode("A", 6, ref tp));
+            DBHelper.dataaccess.TransRunQuery(tp);
+            Assert.Equal("6", Db.Value("select eb_serialno from xf_vipprefix where eb_prefix = 'A'"));
+            // the stored serial is taken: the highest code of the prefix plus one, the serial that plus two
+            Db.Exec("insert into xf_vip (xf_vipcode) values (?)", "A000006");
+            Db.Exec("insert into xf_vip (xf_vipcode) values (?)", "A000011");
+            tp = new List<TransParams>();
+            Assert.Equal("A000012", Public.GetNextVipCode("A", 6, ref tp));
+            DBHelper.dataaccess.TransRunQuery(tp);
+            Assert.Equal("14", Db.Value("select eb_serialno from xf_vipprefix where eb_prefix = 'A'"));
+            // avoiding fours and with year and month in the code
+            Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "CreateVIP_VipCodeRule_AvoidFour", "1");
+            Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "CreateVIP_VipCodeRule", "1");
+            tp = new List<TransParams>();
+            Assert.Equal("B" + DateTime.Now.ToString("yyMM") + "000013", Public.GetNextVipCode("B", 6, ref tp));
+            DBHelper.dataaccess.TransRunQuery(tp);
+            Assert.Equal("15", Db.Value("select eb_serialno from xf_vipprefix where eb_prefix = 'B'"));
+            Db.Exec("insert into xf_vip (xf_vipcode) values (?)", "B000015");
+            tp = new List<TransParams>();
+            Assert.Equal("B" + DateTime.Now.ToString("yyMM") + "000016", Public.GetNextVipCode("B", 6, ref tp));
+            Db.Exec("update xf_vip set xf_vipcode = 'B000013' where xf_vipcode = 'B000015'");
+            Db.Exec("update xf_vipprefix set eb_serialno = '13' where eb_prefix = 'B'");
+            tp = new List<TransParams>();
+            Assert.Equal("B" + DateTime.Now.ToString("yyMM") + "000015", Public.GetNextVipCode("B", 6, ref tp));
+            DBHelper.dataaccess.TransRunQuery(tp);
+            Assert.Equal("17", Db.Value("select eb_serialno from xf_vipprefix where eb_prefix = 'B'"));
+
+            Assert.Equal("2019", Code(Assert.ThrowsAny<Exception>(() => Public.GetNextVipCode("Z", 6, ref tp))));
+        }
+
         private static List<DataRow> Rows(string sql, params object[] values)
         {
             return Db.Rows(sql, values).Rows.Cast<DataRow>().ToList();
