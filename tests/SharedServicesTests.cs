@@ -184,13 +184,120 @@ namespace VIPCoreLibrary.Tests
         [Fact]
         public void SystemSettings_J43()
         {
-            Db.Clear("eb_store", "eb_dmtable_number");
-            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_name) values (?, ?, ?)", "S01", "M01", "Store one");
+            Db.Clear("eb_store", "eb_mall", "eb_catalog", "eb_category", "eb_dmtable_number", "eb_params", "eb_endofmonth", "eb_daylist");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid) values (?, ?, ?, ?)", "S01", "M01", "C1", "G1");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid) values (?, ?)", "S02", "M09");
+            Db.Exec("insert into eb_store (eb_storeid) values (?)", "S03");
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "M01", "CI1", "Mall one");
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "000001", "CI0", "Default mall");
+            Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values (?, ?)", "C1", "Catalog one");
+            Db.Exec("insert into eb_category (eb_categoryid, eb_desc) values (?, ?)", "G1", "Category one");
             Db.Exec("insert into eb_dmtable_number (eb_group, eb_from, eb_to, eb_desci) values (?, ?, ?, ?)", "AGE", 20, 29, "twenties");
+            Db.Exec("insert into eb_dmtable_number (eb_group, eb_from, eb_to, eb_desci) values (?, ?, ?, ?)", "AGE", 30, 39, "thirties");
+            Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "Function_ChangeOpenCardMallId", "1");
+            Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "Function_VIPConusme_NoHaveSalesData", "0");
+            Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "VIP_Expirydate", "LastDay");
             Db.InRequest(Public.ClearCompleteData);
+
+            Assert.Equal("LastDay", Public.Query_SysparamBySql(Where("STR_KEY", "VIP_Expirydate")).Single().STR_VALUE);
+            Assert.Equal(3, Public.Query_SysparamBySql(null).Count);
+            Assert.True(Public.IsOpenFunction(IsOpenFunctionEnum.Function_ChangeOpenCardMallId));
+            Assert.False(Public.IsOpenFunction(IsOpenFunctionEnum.Function_VIPConusme_NoHaveSalesData));
+
+            Assert.Equal("twenties", Public.GetDmtable("AGE", 29));
+            Assert.Equal("thirties", Public.GetDmtable("AGE", 30));
+            Assert.Null(Public.GetDmtable("AGE", 40));
+            Assert.Null(Public.GetDmtable("", 25));
+
             Assert.Equal("M01", Public.GetMallID("S01"));
-            Assert.Equal("twenties", Public.GetDmtable("AGE", 25));
-            Assert.Null(Public.GetDmtable("AGE", 30));
+            Assert.Equal("", Public.GetMallID(""));
+            Assert.Equal("9001", Code(Assert.ThrowsAny<Exception>(() => Public.GetMallID("S99"))));
+
+            var mcs = Public.GetRule_MCS("S01");
+            Assert.Equal("Mall one", mcs.Mall.EB_NAME);
+            Assert.Equal("Catalog one", mcs.Catalog.EB_DESC);
+            Assert.Equal("Category one", mcs.Category.EB_DESC);
+            mcs = Public.GetRule_MCS("S03");
+            Assert.Null(mcs.Mall);
+            Assert.Null(mcs.Catalog);
+            Assert.Equal("10001", Code(Assert.ThrowsAny<Exception>(() => Public.GetRule_MCS("S02"))));
+            Assert.Equal("1009", Code(Assert.ThrowsAny<Exception>(() => Public.GetRule_MCS(""))));
+
+            Assert.Equal("CI0", Public.GetDefaultMall().CircleId);
+            Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "DefaultMallId", "M01");
+            var mall = Public.GetDefaultMall();
+            Assert.Equal(new[] { "M01", "CI1", "Mall one" }, new[] { mall.MallId, mall.CircleId, mall.MallDesci });
+            Db.Exec("update eb_params set str_value = 'M09' where str_key = 'DefaultMallId'");
+            Assert.Equal("10001", Code(Assert.ThrowsAny<Exception>(() => Public.GetDefaultMall())));
+
+            Assert.Null(Public.GetMonthendstatusObj());
+            Db.Exec("insert into eb_endofmonth (eb_year, eb_month) values ('2024', '01')");
+            foreach (var day in new[] { new DateTime(2024, 1, 30), new DateTime(2024, 1, 31), new DateTime(2024, 2, 1) })
+                Db.Exec("insert into eb_daylist (eb_year, eb_month, eb_datetime) values (?, ?, ?)", day.ToString("yyyy"), day.ToString("MM"), day);
+            Assert.Equal(new DateTime(2024, 1, 31), Public.GetMonthendstatusObj());
+
+            Assert.Equal(new DateTime(2026, 3, 31), Public.GetExpirydate(new DateTime(2024, 3, 15, 10, 0, 0), 2));
+            Db.Exec("update eb_params set str_value = 'SameDay' where str_key = 'VIP_Expirydate'");
+            Assert.Equal(new DateTime(2026, 3, 15), Public.GetExpirydate(new DateTime(2024, 3, 15, 10, 0, 0), 2.5m));
+
+            Assert.Equal(new DateTime(2024, 3, 15, 10, 15, 30), Public.CheckTimeFormat("20240315", "101530"));
+            Assert.Equal(new DateTime(2024, 3, 15), Public.CheckTimeFormat("20240315"));
+            foreach (var bad in new[] { new[] { "2024315", "" }, new[] { "20241315", "" }, new[] { "20240315", "1015" }, new[] { "", "101530" } })
+                Assert.Equal("日期格式错误", Assert.ThrowsAny<Exception>(() => Public.CheckTimeFormat(bad[0], bad[1])).Message);
+        }
+
+        [Fact]
+        public void CompleteData_J43()
+        {
+            Db.Clear("eb_store", "eb_mall", "eb_catalog", "eb_category", "xf_vipgrade", "xf_vipgradestore", "xf_vipgrade_upgrade", "xf_ticket", "xf_giftbag", "xf_giftbag_ext");
+            Db.InRequest(Public.ClearCompleteData);
+            Assert.Equal("9001", Code(Assert.ThrowsAny<Exception>(() => Public.GetStoreCompleteData())));
+            Assert.Equal("5006", Code(Assert.ThrowsAny<Exception>(() => Public.GetVipGradeCompleteData())));
+            Assert.Equal("7001", Code(Assert.ThrowsAny<Exception>(() => Public.GetTicketCompleteData())));
+
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid) values (?, ?)", "S01", "M01");
+            Db.Exec("insert into eb_mall (eb_mallid) values (?)", "M01");
+            Db.Exec("insert into eb_catalog (eb_catalogid) values (?)", "C1");
+            Db.Exec("insert into eb_category (eb_categoryid) values (?)", "G1");
+            Db.Exec("insert into eb_category (eb_categoryid) values (?)", "G2");
+            Db.Exec("insert into xf_vipgrade (xf_grade, xf_seq, xf_effective_date) values (?, ?, ?)", "G1", 1, DateTime.Today);
+            Db.Exec("insert into xf_vipgrade (xf_grade, xf_seq, xf_effective_date) values (?, ?, ?)", "G2", 2, DateTime.Today.AddDays(-10));
+            Db.Exec("insert into xf_vipgrade (xf_grade, xf_seq, xf_effective_date) values (?, ?, ?)", "G3", 3, DateTime.Today.AddDays(1));
+            Db.Exec("insert into xf_vipgradestore (xf_grade, eb_storeid) values (?, ?)", "G2", "S01");
+            Db.Exec("insert into xf_vipgrade_upgrade (xf_upgrade_id, xf_grade, xf_seq) values (?, ?, ?)", "U1", "G1", 2);
+            Db.Exec("insert into xf_vipgrade_upgrade (xf_upgrade_id, xf_grade, xf_seq) values (?, ?, ?)", "U2", "G2", 1);
+            Db.Exec("insert into xf_vipgrade_upgrade (xf_upgrade_id, xf_grade, xf_seq) values (?, ?, ?)", "U3", "G2", 5);
+            Db.Exec("insert into xf_ticket (xf_ticketid, eb_isdelete, xf_isreview) values (?, ?, ?)", "T2", "0", "1");
+            Db.Exec("insert into xf_ticket (xf_ticketid, eb_isdelete, xf_isreview) values (?, ?, ?)", "T1", "0", "1");
+            Db.Exec("insert into xf_ticket (xf_ticketid, eb_isdelete, xf_isreview) values (?, ?, ?)", "T3", "0", "0");
+            Db.Exec("insert into xf_ticket (xf_ticketid, eb_isdelete, xf_isreview) values (?, ?, ?)", "T4", "1", "1");
+            Db.Exec("insert into xf_giftbag (xf_giftbagid, eb_isdelete) values (?, ?)", "B1", "0");
+            Db.Exec("insert into xf_giftbag (xf_giftbagid, eb_isdelete) values (?, ?)", "B2", "1");
+            Db.Exec("insert into xf_giftbag_ext (xf_giftbagid, xf_type, xf_ticketid) values (?, ?, ?)", "B1", "T", "T1");
+            Db.Exec("insert into xf_giftbag_ext (xf_giftbagid, xf_type, xf_ticketid) values (?, ?, ?)", "B1", "T", "T2");
+
+            // the empty lists were not cached: they load now
+            var grades = Public.GetVipGradeCompleteData().VipGradeInfo;
+            Assert.Equal(new[] { "G2", "G1" }, grades.Select(g => g.XF_VIPGRADE.XF_GRADE));
+            Assert.Equal("S01", grades[0].XF_VIPGRADESTORE_List.Single().EB_STOREID);
+            Assert.Equal("M01", Public.GetMallCompleteData().Single().EB_MALLID);
+            Assert.Equal("C1", Public.GetCatalogCompleteData().Single().EB_CATALOGID);
+            Assert.Equal(2, Public.GetCategoryCompleteData().Count);
+            Assert.Equal(new[] { "U3", "U2", "U1" }, Public.GetUpGradeCompleteData().Select(u => u.XF_UPGRADE_ID));
+            Assert.Equal(new[] { "T1", "T2" }, Public.GetTicketCompleteData().TicketInfo.Select(t => t.XF_TICKET.XF_TICKETID));
+            var bag = Public.GetGiftBagCompleteData().GiftBag_Info.Single();
+            Assert.Equal("B1", bag.XF_GIFTBAG.XF_GIFTBAGID);
+            Assert.Equal(2, bag.XF_GIFTBAG_EXT_List.Count);
+
+            // cached until cleared
+            Assert.Equal("M01", Public.GetMallID("S01"));
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid) values (?, ?)", "S02", "M02");
+            Db.Exec("delete from xf_ticket where xf_ticketid = 'T1'");
+            Assert.Equal("9001", Code(Assert.ThrowsAny<Exception>(() => Public.GetMallID("S02"))));
+            Assert.Equal(2, Public.GetTicketCompleteData().TicketInfo.Count);
+            Db.InRequest(Public.ClearCompleteData);
+            Assert.Equal("M02", Public.GetMallID("S02"));
+            Assert.Equal("T2", Public.GetTicketCompleteData().TicketInfo.Single().XF_TICKET.XF_TICKETID);
         }
     }
 }
