@@ -176,6 +176,109 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("2019", Code(Assert.ThrowsAny<Exception>(() => Public.GetNextVipCode("Z", 6, ref tp))));
         }
 
+        [Fact]
+        public void Customdate_J44()
+        {
+            Db.Clear("eb_customdate");
+            Assert.True(CustomdateLogic.CustomdateCreate(new EB_CUSTOMDATE { EB_DATE = "20240101", EB_CALENDARTYPE = "G" }));
+            Assert.True(CustomdateLogic.CustomdateCreate(new EB_CUSTOMDATE { EB_DATE = "20240210", EB_CALENDARTYPE = "L" }));
+            var list = CustomdateLogic.GetCustomdateList();
+            Assert.Equal(new[] { "20240101", "20240210" }, list.Select(t => (string)t["eb_date"]).OrderBy(d => d));
+
+            Assert.Equal("L", CustomdateLogic.GetCustomdate("20240210", "L").EB_CALENDARTYPE);
+            Assert.Null(CustomdateLogic.GetCustomdate("20240210", "G"));
+
+            Assert.True(CustomdateLogic.CustomdateModify(new EB_CUSTOMDATE { EB_DATE = "20240210", EB_CALENDARTYPE = "L" }));
+            Assert.True(CustomdateLogic.CustomdateDetele(new EB_CUSTOMDATE { EB_DATE = "20240101", EB_CALENDARTYPE = "G" }));
+            Assert.Equal("20240210", Db.Value("select eb_date from eb_customdate"));
+            Assert.Equal("1", Db.Value("select count(*) from eb_customdate"));
+
+            Assert.Equal("【CustomdateCreate】传入参数：obj 不能为空", Assert.ThrowsAny<Exception>(() => CustomdateLogic.CustomdateCreate(null)).Message);
+            Assert.Equal("【CustomdateDetele】传入参数：obj 不能为空", Assert.ThrowsAny<Exception>(() => CustomdateLogic.CustomdateDetele(null)).Message);
+            Assert.Contains("Duplicate", Assert.ThrowsAny<Exception>(() => CustomdateLogic.CustomdateCreate(new EB_CUSTOMDATE { EB_DATE = "20240210", EB_CALENDARTYPE = "L" })).Message);
+        }
+
+        [Fact]
+        public void LunarDate_J45()
+        {
+            Assert.Equal("2024-01-01", Public.GetChineseDate(new DateTime(2024, 2, 10)));
+            Assert.Equal("甲辰", Public.GetStemBranch(new DateTime(2024, 2, 10)));
+            // the eve of the new year still belongs to the old lunar year
+            Assert.Equal("2023", Public.GetYear(new DateTime(2024, 2, 9)));
+            Assert.Equal("12", Public.GetMonth(new DateTime(2024, 2, 9)));
+            Assert.Equal("30", Public.GetDay(new DateTime(2024, 2, 9)));
+            Assert.Equal("癸卯", Public.GetStemBranch(new DateTime(2024, 2, 9)));
+            Assert.Equal("甲子", Public.GetStemBranch(new DateTime(1984, 2, 2)));
+            // 2023 has a leap second month: it and the months after it take the numbers they repeat
+            Assert.Equal("2023-02-01", Public.GetChineseDate(new DateTime(2023, 2, 20)));
+            Assert.Equal("2023-02-01", Public.GetChineseDate(new DateTime(2023, 3, 22)));
+            Assert.Equal("2023-03-01", Public.GetChineseDate(new DateTime(2023, 4, 20)));
+        }
+
+        private class CsvRow
+        {
+            public string Code { get; set; }
+            public string Name { get; set; }
+            public decimal Qty { get; set; }
+        }
+
+        [Fact]
+        public void ResponseCsv_J46()
+        {
+            var list = new List<CsvRow> { new CsvRow { Code = "A1", Name = "One", Qty = 2 }, new CsvRow { Code = "A2", Name = "Two", Qty = 3.5m } };
+            object download = null;
+            string type = null;
+            string csv = Db.InRequest(() =>
+            {
+                Public.ResponseCsv(list, FileName: "items");
+                download = System.Web.HttpContext.Current.Items["IsDownload"];
+                type = System.Web.HttpContext.Current.Response.ContentType;
+            });
+            Assert.Equal(true, download);
+            Assert.Equal("application/ms-excel", type);
+            Assert.Equal("Code\t,Name\t,Qty\r\nA1\t,One\t,2\r\nA2\t,Two\t,3.5\r\n".Replace("\r\n", Environment.NewLine), csv);
+
+            // chosen columns under display names, no header line
+            var names = new Dictionary<string, string> { { "Name", "名称" }, { "Code", "代码" } };
+            Assert.Equal("名称\t,代码" + Environment.NewLine + "One\t,A1" + Environment.NewLine + "Two\t,A2" + Environment.NewLine, Db.InRequest(() => Public.ResponseCsv(list, names)));
+            Assert.Equal("One\t,A1" + Environment.NewLine + "Two\t,A2" + Environment.NewLine, Db.InRequest(() => Public.ResponseCsv(list, names, ShowColumnName: false)));
+
+            Exception ex = null;
+            Db.InRequest(() => ex = Record.Exception(() => Public.ResponseCsv(new List<CsvRow>())));
+            Assert.Equal("集合不能为空！", ex.Message);
+        }
+
+        private class Node
+        {
+            public string Id { get; set; }
+            public string Parent { get; set; }
+        }
+
+        [Fact]
+        public void ToTree_J47()
+        {
+            var nodes = new List<Node> { new Node { Id = "1" }, new Node { Id = "2" }, new Node { Id = "11", Parent = "1" }, new Node { Id = "12", Parent = "1" }, new Node { Id = "111", Parent = "11" } };
+            var tree = Public.ToTree(nodes, n => n.Id, n => n.Parent, n => "T" + n.Id, n => "/" + n.Id, "R", "All", true, new List<string> { "12", "R" },
+                new Dictionary<string, Func<Node, string>> { { "iconCls", n => n.Id == null ? "root-icon" : "icon" + n.Id } });
+            Assert.Equal(new[] { "R", "All", "root-icon" }, new[] { tree.id, tree.text, tree.iconCls });
+            Assert.False(tree.leaf);
+            Assert.True(tree.@checked);
+            Assert.Equal(new[] { "1", "2" }, tree.children.Select(c => c.id));
+            var one = tree.children[0];
+            Assert.Equal(new[] { "T1", "/1", "icon1" }, new[] { one.text, one.url, one.iconCls });
+            Assert.Equal(new[] { "11", "12" }, one.children.Select(c => c.id));
+            Assert.Equal(new bool?[] { false, true }, one.children.Select(c => c.@checked));
+            Assert.Equal("111", one.children[0].children.Single().id);
+            Assert.True(one.children[0].children[0].leaf);
+            Assert.True(tree.children[1].leaf);
+
+            tree = Public.ToTree(new List<Node>(), n => n.Id, n => n.Parent, n => n.Id, n => n.Id);
+            Assert.Equal("root", tree.id);
+            Assert.True(tree.leaf);
+            Assert.Null(tree.@checked);
+            Assert.Empty(tree.children);
+        }
+
         private static List<DataRow> Rows(string sql, params object[] values)
         {
             return Db.Rows(sql, values).Rows.Cast<DataRow>().ToList();
