@@ -234,7 +234,7 @@ ON ebext5.eb_storeid=ebext1.xf_trfinstore",
             " FROM EB_ITEM_LIBRARY ebext1" +
             " LEFT JOIN EB_SUPPLIER ebext2" +
             " ON ebext2.EB_SUPPLIER_ID=ebext1.XF_SUPPCODE" +
-            " LEFT JOIN " + (DBHelper.dataaccess.DBType == "MYSQL" ? "(select * from eb_item_itemtaskrate eii where xf_plu=(select xf_plu from eb_item_itemtaskrate where xf_plu=eii.xf_plu order by xf_effectdate desc limit 0,1))" : "(select * from (   select  row_number()over(partition by i.xf_plu order by i.xf_effectdate desc) as row_index , i.* from eb_item_itemtaskrate i    ) itemk where row_index=1)") + @" t
+            " LEFT JOIN " + (DBHelper.dataaccess.DBType == "MYSQL" ? "(select * from eb_item_itemtaskrate eii where xf_effectdate=(select xf_effectdate from eb_item_itemtaskrate where xf_plu=eii.xf_plu order by xf_effectdate desc limit 0,1))" : "(select * from (   select  row_number()over(partition by i.xf_plu order by i.xf_effectdate desc) as row_index , i.* from eb_item_itemtaskrate i    ) itemk where row_index=1)") + @" t
 " + " ON t.xf_plu=ebext1.xf_itemno",
                             Condition, size, pagesize, pageno, isPager, sp, showtotal: true);
                     case QueryModel.GetSUP://供应商查询

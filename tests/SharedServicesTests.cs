@@ -118,6 +118,16 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(new DateTime(2024, 1, 1), r.result.Rows[0]["eb_use_effectdate1"]);
             Assert.Equal("Item one", r.result.Rows[0]["xf_itemdesci"]);
 
+            // each item with its latest tax rate
+            Db.Clear("eb_item_library", "eb_item_itemtaskrate", "eb_supplier");
+            Db.Exec("insert into eb_item_library (xf_itemno) values (?)", "I1");
+            Db.Exec("insert into eb_item_library (xf_itemno) values (?)", "I2");
+            Db.Exec("insert into eb_item_itemtaskrate (xf_plu, xf_effectdate, xf_inputvat) values (?, ?, ?)", "I1", new DateTime(2024, 1, 1), 6);
+            Db.Exec("insert into eb_item_itemtaskrate (xf_plu, xf_effectdate, xf_inputvat) values (?, ?, ?)", "I1", new DateTime(2024, 6, 1), 9);
+            Db.Exec("insert into eb_item_itemtaskrate (xf_plu, xf_effectdate, xf_inputvat) values (?, ?, ?)", "I2", new DateTime(2023, 1, 1), 13);
+            r = Public.Query(QueryModel.GetItemInfo, null, sp: new SortParam { Field = "XF_ITEMNO" });
+            Assert.Equal(new[] { "I1:9.0000", "I2:13.0000" }, r.result.Rows.Cast<DataRow>().Select(d => d["xf_itemno"] + ":" + d["xf_inputvat"]));
+
             // every model the switch handles runs against the schema
             foreach (QueryModel m in System.Enum.GetValues(typeof(QueryModel)))
                 Assert.NotNull(Public.Query(m, null, pagesize: 5, isPager: true));
