@@ -562,7 +562,7 @@ CREATE TABLE eb_exception (
 CREATE TABLE eb_userinfo (
   str_user_code varchar(200),
   eb_datapermit varchar(200),
-  int_level int,
+  int_level decimal(18,5),
   str_login_name varchar(200),
   PRIMARY KEY (str_user_code)
 );
@@ -934,42 +934,12 @@ CREATE TABLE eb_item_qtyadjh (
   PRIMARY KEY (xf_qtyadjno)
 );
 
-CREATE TABLE eb_item_rule (
-  eb_itemruleid varchar(200) NOT NULL,
-  eb_birthflag varchar(200),
-  eb_birthmmflag varchar(200),
-  eb_circleid varchar(200),
-  eb_daynum varchar(200),
-  eb_isdelete varchar(200),
-  eb_logic varchar(200),
-  eb_type varchar(200),
-  eb_week varchar(200),
-  xf_fromdate datetime,
-  xf_fromvipcardno varchar(200),
-  xf_grade varchar(200),
-  xf_sex varchar(200),
-  xf_shippingtime varchar(200),
-  xf_todate datetime,
-  xf_tovipcardno varchar(200),
-  xf_seq decimal(18,4),
-  eb_create_datetime datetime,
-  PRIMARY KEY (eb_itemruleid)
-);
+-- 礼品兑换规则：GiftRuleLogic.GiftRuleModify 存为 xf_rulemain（EB_PERFORMTYPE 'IT'）及其 xf_rulecollection
+CREATE VIEW eb_item_rule AS SELECT xf_ruleid eb_itemruleid, eb_birthflag, eb_birthmmflag, eb_circleid, eb_daynum, eb_isdelete, eb_logic, eb_type, eb_week, xf_fromdate, xf_fromvipcardno, xf_grade, xf_sex, xf_shippingtime, xf_todate, xf_tovipcardno, xf_seq, eb_create_datetime FROM xf_rulemain WHERE eb_performtype = 'IT';
 
-CREATE TABLE eb_item_rule_involveditem (
-  eb_itemruleid varchar(200) NOT NULL,
-  xf_itemno varchar(200) NOT NULL,
-  xf_amount decimal(18,4),
-  xf_bonus decimal(18,4),
-  xf_discount decimal(18,4),
-  PRIMARY KEY (eb_itemruleid, xf_itemno)
-);
+CREATE VIEW eb_item_rule_involveditem AS SELECT xf_ruleid eb_itemruleid, xf_ncode xf_itemno, xf_amount, xf_bonus, xf_discount FROM xf_rulecollection WHERE xf_collecttype = 'Item';
 
-CREATE TABLE eb_item_rule_mall (
-  eb_itemruleid varchar(200) NOT NULL,
-  eb_mallid varchar(200) NOT NULL,
-  PRIMARY KEY (eb_itemruleid, eb_mallid)
-);
+CREATE VIEW eb_item_rule_mall AS SELECT xf_ruleid eb_itemruleid, xf_ncode eb_mallid FROM xf_rulecollection WHERE xf_collecttype = 'Mall';
 
 CREATE TABLE eb_item_stkcnt (
   xf_cntqty decimal(18,4),

@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using CRM3_0.Model;
+using EBLibrary;
+using EBLibrary.Validation;
+using VIPCoreLibrary.ComboModel;
+using VIPCoreLibrary.GiftManage;
+using VIPCoreLibrary.WebServiceManage;
+using Xunit;
+
+namespace VIPCoreLibrary.Tests
+{
+    public class GiftsGamesTests
+    {
+        /// <summary>Mall M01 (circle C01), store S01, member V01 with card and 1000 points.</summary>
+        private static void Member()
+        {
+            Db.Clear("eb_mall", "eb_store", "xf_vip", "xf_vipcardlist", "xf_vipgroup", "xf_vipmergelist", "xf_vipgrade",
+                "xf_bonuspool", "xf_bonuspool_detail", "xf_bonusledger", "xf_bonusledger_bonusrule");
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "M01", "C01", "Mall");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_name) values (?, ?, ?)", "S01", "M01", "Store");
+            Db.Exec("insert into xf_vip (xf_vipcode, xf_active, xf_sex, eb_isdelete) values (?, '1', 'M', '0')", "V01");
+            Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate, xf_jointdate) values (?, ?, ?, ?, ?, '0', ?, ?)",
+                "CARD01", "V01", "C01", "M01", "G1", DateTime.Now.AddYears(1), DateTime.Now.AddYears(-1));
+            Db.Exec("insert into xf_bonuspool (eb_id, eb_circleid, eb_mallid, eb_effectdate, eb_expirydate, xf_bonus, xf_bonus_ori, xf_vipcode) values (?, ?, ?, ?, ?, ?, ?, ?)",
+                "P01", "C01", "M01", DateTime.Now.AddYears(-1), DateTime.Now.AddYears(1), 1000, 1000, "V01");
+            foreach (string key in new[] { "StoreCompleteData", "MallCompleteData", "VipGradeCompleteData", "GetGiftBagCompleteData" }) common.ClearCache(key);
+        }
+
+        /// <summary>Gifts G01 (100 points) and G02 (50 points), 5 of each in store S01.</summary>
+        private static void Gifts()
+        {
+            Db.Clear("eb_item_library", "eb_item_itemext", "eb_item_itemextstat", "eb_item_itemdm", "eb_item_giftuseh", "eb_item_giftuseitem",
+                "eb_item_stkimgh", "eb_item_stocklock", "eb_item_movstatloc");
+            foreach (var g in new[] { new object[] { "G01", 100m }, new object[] { "G02", 50m } })
+            {
+                Db.Exec("insert into eb_item_library (xf_itemno, xf_itemdesci, xf_bonus, eb_amount, eb_bonus, xf_maxexchange, eb_barcode, xf_status) values (?, ?, ?, 0, 0, 10, ?, '1')",
+                    g[0], "Gift " + g[0], g[1], "B" + g[0]);
+                Db.Exec("insert into eb_item_itemext (xf_storecode, xf_plu, xf_qoh, xf_aucost, xf_style) values ('S01', ?, 5, 10, ?)", g[0], g[0]);
+            }
+            Db.Exec("delete from xf_rulecollection where xf_ruleid in (select xf_ruleid from xf_rulemain where eb_performtype = 'IT')");
+            Db.Exec("delete from xf_rulemain where eb_performtype = 'IT'");
+            ReloadRules();
+        }
+
+        private static decimal Dec(string sql, params object[] values)
+        {
+            return decimal.Parse(Db.Value(sql, values));
+        }
+
+        [Fact]
+        public void RedeemGifts_J31()
+        {
+            Member();
+            Gifts();
+            var list = WebServiceLogic.GetGiftList_WebService("S01", "");
+            Assert.Equal(new[] { "G01", "G02" }, list.Select(g => g.ItemNo).OrderBy(s => s).ToArray());
+            Assert.Equal(5m, list.First().QOH);
+
+            var result = WebServiceLogic.GiftUseh_WebService(new VipGiftUsehData_WebService
+            {
+                VipCode = "V01", StoreId = "S01", TxDateTime = DateTime.Now.ToString("yyyyMMddHHmmss"), User = "u1",
+                VipGiftUsehItem = new List<VipGiftUsehItemData_WebService>
+                {
+                    new VipGiftUsehItemData_WebService { ItemNo = "G01", QTY = 2, Bonus = 100 },
+                    new VipGiftUsehItemData_WebService { ItemNo = "BG02", QTY = 1, Bonus = 50 },
+                }
+            });
+            Assert.Equal(250m, result.GiftUseh_Bonus);
+            Assert.Equal("V01", Db.Value("select xf_vipcode from eb_item_giftuseh where xf_docno = ? and xf_txtype = 'SA'", result.GiftUseh_DocNo));
+            Assert.Equal(3m, Dec("select sum(xf_qty) from eb_item_giftuseitem where xf_docno = ?", result.GiftUseh_DocNo));
+            Assert.Equal(3m, Dec("select xf_qoh from eb_item_itemext where xf_plu = 'G01'"));
+            Assert.Equal(750m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal(-250m, Dec("select xf_bonus from xf_bonusledger where xf_docno = ? and xf_action = 'G'", result.GiftUseh_DocNo));
+        }
+    
+        /// <summary>Saves gift rule R1 for mall M01 pricing G01 at 40 points (type I0), as the back office does.</summary>
+        private static bool SaveRule(string id, string type, OperationEnum op, decimal bonus, decimal discount)
+        {
+            bool ok = false;
+            Db.InRequest(() => ok = GiftRuleLogic.GiftRuleModify(new EB_ITEM_RULE_HASPERMIT
+            {
+                EB_ITEMRULEID = id, EB_ITEMRULEDESCI = "Rule " + id, EB_TYPE = type, EB_MALLID = "M01", EB_LOGIC = "No", XF_SEQ = 1,
+                EB_CIRCLEID = "C01", EB_CREATEBY = "admin", XF_FROMDATE = DateTime.Today.AddDays(-1), XF_TODATE = DateTime.Today.AddDays(1)
+            }, op,
+                new List<EB_ITEM_RULE_MALL_HASPERMIT> { new EB_ITEM_RULE_MALL_HASPERMIT { EB_ITEMRULEID = id, EB_MALLID = "M01" }, new EB_ITEM_RULE_MALL_HASPERMIT { EB_ITEMRULEID = id, EB_MALLID = "M02" } },
+                new List<EB_ITEM_RULE_INVOLVEDITEM_HASPERMIT>
+                {
+                    new EB_ITEM_RULE_INVOLVEDITEM_HASPERMIT { EB_ITEMRULEID = id, XF_ITEMNO = "G01", XF_BONUS = bonus, XF_DISCOUNT = discount },
+                    new EB_ITEM_RULE_INVOLVEDITEM_HASPERMIT { EB_ITEMRULEID = id, XF_ITEMNO = "G02", XF_BONUS = bonus, XF_DISCOUNT = discount },
+                }));
+            ReloadRules();
+            return ok;
+        }
+
+        /// <summary>
+        /// A full reload of the rule cache, as Public.ClearRuleData does on its background thread; repeated
+        /// until no reload of an earlier call (from any test) has put other rules back.
+        /// </summary>
+        private static void ReloadRules()
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                using (var ds = new DataAccess()) RuleFlowManage.RuleLogic.InitRuleCache(ds, null);
+                System.Threading.Thread.Sleep(100);
+                var cached = RuleFlowManage.RuleLogic.RuleCache.OfType<RuleFlowManage.RuleFlow>().Select(r => r.ruleData.XF_RULEID + r.ruleData.EB_TYPE).OrderBy(x => x);
+                var stored = Db.Rows("select xf_ruleid, eb_type from xf_rulemain").Rows.Cast<DataRow>().Select(r => r[0] + "" + r[1]).OrderBy(x => x);
+                if (cached.SequenceEqual(stored)) return;
+            }
+        }
+
+        private static void Users()
+        {
+            Db.Clear("eb_userinfo", "eb_data_role_detail");
+            Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('admin', 1, 'R0')");
+            Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('clerk', 2, 'R1')");
+            Db.Exec("insert into eb_data_role_detail (eb_role_code, eb_circleid, eb_mallid) values ('R1', 'C01', 'M01')");
+        }
+
+        [Fact]
+        public void GiftRules_J32()
+        {
+            Member();
+            Gifts();
+            Users();
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('M02', 'C01', 'Mall two')");
+            Assert.True(SaveRule("R1", "I0", OperationEnum.ADD, 40, 0));
+            Assert.Equal("IT", Db.Value("select eb_performtype from xf_rulemain where xf_ruleid = 'R1'"));
+            Assert.Equal(4m, Dec("select count(*) from xf_rulecollection where xf_ruleid = 'R1'"));
+
+            string level = "";
+            var list = GiftRuleLogic.GetGiftRuleList("admin", "C01", ref level);
+            Assert.Equal("R1", Assert.Single(list).EB_ITEMRULEID);
+            var info = GiftRuleLogic.GetGiftRuleInfo("R1", "admin", "C01");
+            Assert.Equal(new[] { "M01", "M02" }, info.EB_ITEM_RULE_MALL_List.Select(m => m.EB_MALLID).OrderBy(m => m).ToArray());
+            Assert.Equal(40m, info.EB_ITEM_RULE_INVOLVEDITEM_List.First(i => i.XF_ITEMNO == "G01").XF_BONUS);
+
+            // a clerk who sees only M01 gets the rule without full permission
+            var clerk = GiftRuleLogic.GetGiftRuleInfo("R1", "clerk", "C01");
+            Assert.Equal("0", clerk.EB_ITEM_RULE.XF_HASPERMIT);
+            Assert.All(clerk.EB_ITEM_RULE_MALL_List, m => Assert.Equal("0", m.XF_HASPERMIT));
+
+            var dup = Assert.ThrowsAny<EX>(() => SaveRule("R1", "I0", OperationEnum.ADD, 40, 0));
+            Assert.Equal("18001", dup.Code);
+            var missing = Assert.ThrowsAny<EX>(() => GiftRuleLogic.GetGiftRuleInfo("R9", "admin", "C01"));
+            Assert.Equal("18006", missing.Code);
+        }
+
+        [Fact]
+        public void GiftRulePricesRedemption()
+        {
+            Member();
+            Gifts();
+            Users();
+            SaveRule("R1", "I1", OperationEnum.ADD, 0, 25);
+            var check = GiftRuleLogic.CheckGiftRule("V01", "G01", "S01", DateTime.Now);
+            Assert.Equal("R1", check.EB_ITEMRULEID);
+            Assert.Equal(25m, check.XF_DISCOUNT);
+
+            // the rule's 25% off 100 points is what the member pays
+            var head = new EB_ITEM_GIFTUSEH { XF_VIPCODE = "V01", XF_MALLID = "M01", XF_STORECODE = "S01", XF_TXDATE = DateTime.Now, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" };
+            Assert.True(head.Item_Exchange(new List<EB_ITEM_GIFTUSEITEM>
+            {
+                new EB_ITEM_GIFTUSEITEM { EB_ID = "I1", XF_ITEMNO = "G01", XF_QTY = 1, XF_BONUS = 100, XF_TYPE = "0" },
+                new EB_ITEM_GIFTUSEITEM { EB_ID = "I2", XF_ITEMNO = "G01", XF_QTY = 1, XF_BONUS = 100, XF_TYPE = "0" },
+            }));
+            Assert.Equal(850m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal("R1", Db.Value("select eb_itemruleid from eb_item_giftuseitem where xf_itemno = 'G01'"));
+            Assert.Equal(-2m, Dec("select xf_qty from eb_item_itemdm where xf_plu = 'G01'"));
+
+            // not enough points offered, an unknown gift, more than in stock
+            var low = Assert.ThrowsAny<EX>(() => Redeem("G02", 1, 10));
+            Assert.Equal("11020", low.Code);
+            var unknown = Assert.ThrowsAny<EX>(() => Redeem("G99", 1, 10));
+            Assert.Equal("11022", unknown.Code);
+            var stock = Assert.ThrowsAny<EX>(() => Redeem("G02", 6, 50));
+            Assert.Equal("11007", stock.Code);
+        }
+
+        private static void Redeem(string item, decimal qty, decimal bonus)
+        {
+            WebServiceLogic.GiftUseh_WebService(new VipGiftUsehData_WebService
+            {
+                VipCode = "V01", StoreId = "S01", TxDateTime = DateTime.Now.ToString("yyyyMMddHHmmss"), User = "u1",
+                VipGiftUsehItem = new List<VipGiftUsehItemData_WebService> { new VipGiftUsehItemData_WebService { ItemNo = item, QTY = qty, Bonus = bonus } }
+            });
+        }
+    }
+}
