@@ -727,7 +727,7 @@ CREATE TABLE eb_item (
 
 CREATE TABLE eb_item_costadjd (
   xf_adjvalue decimal(18,4),
-  xf_costadjno decimal(18,4),
+  xf_costadjno varchar(200),
   xf_plu varchar(200)
 );
 
@@ -920,7 +920,7 @@ CREATE TABLE eb_item_movstatloc (
 
 CREATE TABLE eb_item_qtyadjd (
   xf_plu varchar(200),
-  xf_qtyadjno decimal(18,4),
+  xf_qtyadjno varchar(200),
   xf_storecode varchar(200),
   xf_adjqty decimal(18,4),
   xf_aucost decimal(18,4)

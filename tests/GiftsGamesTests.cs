@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using CRM3_0.Model;
+using EB_CORE;
 using EBLibrary;
 using EBLibrary.Validation;
 using VIPCoreLibrary.ComboModel;
@@ -186,6 +187,96 @@ namespace VIPCoreLibrary.Tests
                 VipCode = "V01", StoreId = "S01", TxDateTime = DateTime.Now.ToString("yyyyMMddHHmmss"), User = "u1",
                 VipGiftUsehItem = new List<VipGiftUsehItemData_WebService> { new VipGiftUsehItemData_WebService { ItemNo = item, QTY = qty, Bonus = bonus } }
             });
+        }
+    
+        [Fact]
+        public void GiftStock_J33()
+        {
+            Member();
+            Gifts();
+            Db.Clear("eb_item_qtyadjh", "eb_item_qtyadjd", "eb_item_costadjh", "eb_item_costadjd", "eb_item_gth", "eb_item_gtitem", "eb_item_supptaskrate",
+                "eb_supplier", "eb_item_trfouth", "eb_item_trfoutd", "eb_item_trfind", "eb_item_grh", "eb_item_gritem", "eb_item_stkcnt", "eb_item_group");
+            Db.Exec("update eb_item_library set xf_suppcode = 'SUP', xf_aucost = 10");
+            Db.Exec("insert into eb_supplier (eb_supplier_id, eb_name) values ('SUP', 'Supplier')");
+            Db.Exec("insert into eb_item_supptaskrate (xf_suppcode, xf_effectdate, xf_inputvat) values ('SUP', ?, 13)", DateTime.Today.AddDays(-10));
+            Db.Exec("insert into eb_item_qtyadjh (xf_qtyadjno, xf_storecode, xf_status) values ('QA1', 'S01', '10')");
+            Db.Exec("insert into eb_item_costadjh (xf_costadjno, xf_localstorecode, xf_status) values ('CA1', 'S01', '10')");
+            Db.Exec("insert into eb_item_gth (xf_gtno, xf_gtstorecode, xf_suppcode, xf_gtdate, xf_version) values ('GT1', 'S01', 'SUP', ?, '1')", DateTime.Today);
+            Db.Exec("insert into eb_item_trfouth (xf_trfoutno, xf_trfoutstore, xf_trfinstore, xf_status) values ('TO1', 'S01', 'S02', '10')");
+            Db.Exec("insert into eb_item_grh (xf_grno, xf_grstorecode, xf_suppcode, xf_status) values ('GR1', 'S01', 'SUP', '10')");
+            Db.Exec("insert into eb_item_stkimgh (xf_stkno, xf_storecode, xf_status, xf_stkdate) values ('ST1', 'S01', '10', ?)", DateTime.Today);
+            foreach (string g in new[] { "G01", "G02" })
+            {
+                Db.Exec("insert into eb_item_qtyadjd (xf_qtyadjno, xf_plu, xf_storecode, xf_adjqty) values ('QA1', ?, 'S01', 2)", g);
+                Db.Exec("insert into eb_item_costadjd (xf_costadjno, xf_plu, xf_adjvalue) values ('CA1', ?, 12)", g);
+                Db.Exec("insert into eb_item_gtitem (xf_gtno, xf_gtstorecode, xf_plu, xf_qty, xf_suppttlcost, xf_notaxsuppucost, xf_gtdate) values ('GT1', 'S01', ?, 4, 40, 35, ?)", g, DateTime.Today.AddDays(-10));
+                Db.Exec("insert into eb_item_trfoutd (xf_trfoutno, xf_trfoutstore, xf_plu, xf_orgoutqty) values ('TO1', 'S01', ?, 3)", g);
+                Db.Exec("insert into eb_item_trfind (xf_trfinno, xf_plu, xf_orginqty) values ('TI1', ?, 3)", g);
+                Db.Exec("insert into eb_item_gritem (xf_grno, xf_grstorecode, xf_plu, xf_intrqty, xf_itemttlcost) values ('GR1', 'S01', ?, 2, 100)", g);
+                Db.Exec("insert into eb_item_stkcnt (xf_stkno, xf_storecode, xf_plu, xf_cntqty) values ('ST1', 'S01', ?, 7)", g);
+            }
+
+            Assert.Equal(2, ((List<VIEW_ITEM_QTYADJD>)GiftLogic.GetAdjInfo("QA1").EtailedList).Count(d => d.XF_ITEMDESCI.StartsWith("Gift")));
+            Assert.Equal(5m, ((DataTable)GiftLogic.GetCostAdjInfo("CA1").EtailedList).Rows[0]["XF_ADJQTY"]);
+            var gt = GiftLogic.GetGTHInfo("GT1");
+            Assert.NotNull(gt.MianInfo);
+            Assert.Equal(13m, ((DataTable)gt.EtailedList).Rows[0]["XF_INPUTVAT"]);
+            Assert.Equal(30m, ((DataTable)GiftLogic.GetTOHInfo("TO1").EtailedList).Rows[1]["TOTAL"]);
+            Assert.Equal(2, ((DataTable)GiftLogic.GetTINInfo("TI1").EtailedList).Rows.Count);
+            var gr = GiftLogic.GetGRinfo("GR1");
+            Assert.NotNull(gr.MianInfo);
+            Assert.Equal(26m, ((DataTable)gr.EtailedList).Rows[0]["TAX"]);
+            var stk = (DataTable)GiftLogic.GetStkInfo("ST1").EtailedList;
+            Assert.Equal(20m, stk.Rows[0]["GAPAMOUNT"]);
+            Assert.Null(GiftLogic.GetStkInfo("ST9").MianInfo);
+
+            Assert.Equal(2, GiftLogic.GetItemList("S01").Rows.Count);
+            Assert.Equal("11014", Assert.ThrowsAny<EX>(() => GiftLogic.GetItemList("S09")).Code);
+            Assert.Equal("9003", Assert.ThrowsAny<EX>(() => GiftLogic.GetItemList("")).Code);
+
+            Db.Exec("insert into eb_item_group (xf_group, xf_desc, xf_seq) values ('A', 'Toys', '1')");
+            Db.Exec("insert into eb_item_group (xf_group, xf_desc, xf_seq, xf_parent_code) values ('A1', 'Small toys', '1', 'A')");
+            var tree = GiftLogic.GetItemGroup();
+            Assert.Equal("A1", tree.children.Single().children.Single().id);
+
+            // lending a gift out and taking it back moves the stock and writes the movements
+            Assert.True(DBHelper.dataaccess.TransRunQuery(GiftLogic.Item_Loan("L1", "G01", "S01", "u1", true), CommandType.Text));
+            Assert.Equal(4m, Dec("select xf_qoh from eb_item_itemext where xf_plu = 'G01'"));
+            Assert.True(DBHelper.dataaccess.TransRunQuery(GiftLogic.Item_Loan("L1", "G01", "S01", "u1", false), CommandType.Text));
+            Assert.Equal(5m, Dec("select xf_qoh from eb_item_itemext where xf_plu = 'G01'"));
+            Assert.Equal("SA,SR", Db.Value("select group_concat(xf_txtype order by xf_txtype) from eb_item_itemdm where xf_docno = 'L1'"));
+            // a gift new to a store gets its stock rows; taking out more than there is fails
+            GiftLogic.GPool(new EB_ITEM_ITEMDM { XF_DOCNO = "D1", XF_TXTYPE = "GR", XF_PLU = "G02", XF_STYLE = "G02", XF_STORECODE = "S02", XF_QTY = 3, XF_COST = 30, XF_COSTCENTER = "C01", XF_TXDATE = DateTime.Now });
+            Assert.Equal("11007", Assert.ThrowsAny<EX>(() => GiftLogic.GPool(new EB_ITEM_ITEMDM { XF_TXTYPE = "SA", XF_PLU = "G02", XF_STORECODE = "S01", XF_QTY = -6, XF_TXDATE = DateTime.Now })).Code);
+            Assert.Equal("11018", Assert.ThrowsAny<EX>(() => GiftLogic.GPool(new EB_ITEM_ITEMDM { XF_TXTYPE = "SA", XF_PLU = "G02", XF_STORECODE = "S01", XF_QTY = 0, XF_TXDATE = DateTime.Now })).Code);
+
+            // a counted store and a locked stock refuse changes dated before them
+            GiftLogic.CheckPC("S01", DateTime.Today.AddDays(1));
+            Db.Exec("update eb_item_stkimgh set xf_status = '30'");
+            Assert.Contains("不可操作", Assert.ThrowsAny<Exception>(() => GiftLogic.CheckPC("S01", DateTime.Today)).Message);
+            Db.Exec("insert into eb_item_stocklock (xf_txdate, eb_isunlock) values (?, '1')", DateTime.Today);
+            GiftLogic.CheckLock(DateTime.Today);
+            Assert.Equal("库存已锁定，不可更改", Assert.ThrowsAny<Exception>(() => GiftLogic.CheckLock(DateTime.Now)).Message);
+
+            GiftLogic.CheckVIP(DBHelper.dataaccess, "V01", "M01");
+            Db.Exec("update xf_vip set xf_active = '0'");
+            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => GiftLogic.CheckVIP(DBHelper.dataaccess, "V01", "M01")).Code);
+        }
+
+        [Fact]
+        public void ItemGroupLimits_J33()
+        {
+            Gifts();
+            Db.Clear("eb_item_group");
+            Db.Exec("insert into eb_item_group (xf_group, xf_desc, xf_day_exchange, xf_month_exchange, xf_year_exchange, xf_total_exchange) values ('A', 'Toys', 3, 10, 10, 10)");
+            Db.Exec("update eb_item_library set eb_group = 'A'");
+            Db.Exec("insert into eb_item_itemdm (xf_docno, xf_txtype, xf_plu, xf_qty, xf_txdate) values ('D1', 'SA', 'G01', -1, ?)", DateTime.Today);
+            Db.Exec("insert into eb_item_itemdm (xf_docno, xf_txtype, xf_plu, xf_qty, xf_txdate) values ('D2', 'SA', 'G02', -1, ?)", DateTime.Today);
+            Public.CheckItemGroupQTY("A");
+            Db.Exec("insert into eb_item_itemdm (xf_docno, xf_txtype, xf_plu, xf_qty, xf_txdate) values ('D3', 'SA', 'G02', -1, ?)", DateTime.Today);
+            var ex = Assert.ThrowsAny<EX>(() => Public.CheckItemGroupQTY("A"));
+            Assert.Equal("11026", ex.Code);
+            Assert.Contains("当日", ex.Message);
         }
     }
 }
