@@ -8,6 +8,7 @@ using EBLibrary;
 using EBLibrary.Validation;
 using VIPCoreLibrary.ComboModel;
 using VIPCoreLibrary.GiftManage;
+using VIPCoreLibrary.MemberManage;
 using VIPCoreLibrary.WebServiceManage;
 using Xunit;
 
@@ -277,6 +278,54 @@ namespace VIPCoreLibrary.Tests
             var ex = Assert.ThrowsAny<EX>(() => Public.CheckItemGroupQTY("A"));
             Assert.Equal("11026", ex.Code);
             Assert.Contains("当日", ex.Message);
+        }
+    
+        /// <summary>Coupon T01 (not member-bound, worth 20) with a reviewed batch of 10.</summary>
+        private static void Ticket()
+        {
+            Db.Clear("xf_ticket", "xf_ticket_batch", "xf_ticketledger", "xf_ticketserial", "xf_ticketserial_log", "xf_ticket_batch_ledger");
+            Db.Exec("insert into xf_ticket (xf_ticketid, xf_desci, xf_amount, xf_vipown, xf_isreview, eb_isdelete, eb_circleid, eb_mallid) values ('T01', 'Coupon', 20, '0', '1', '0', 'C01', 'M01')");
+            Db.Exec("insert into xf_ticket_batch (xf_batchid, xf_ticketid, xf_isreview, eb_isdelete, eb_qoh, eb_qty, eb_length, eb_effectmode, eb_effectperiod, eb_create_datetime) values ('TB1', 'T01', '1', '0', 10, 10, 12, '1', 30, ?)", DateTime.Now.AddDays(-1));
+            common.ClearCache("TicketCompleteData");
+        }
+
+        private static void SaveBag(string id, OperationEnum op)
+        {
+            Assert.True(GiftBagLogic.GiftBagModify(new List<XF_GIFTBAG> { new XF_GIFTBAG { XF_GIFTBAGID = id, XF_DESCI = "Bag " + id } }, op, new List<XF_GIFTBAG_EXT>
+            {
+                new XF_GIFTBAG_EXT { XF_GIFTBAGID = id, XF_TYPE = "0", XF_TICKETID = "T01", XF_VALUE = 2 },
+                new XF_GIFTBAG_EXT { XF_GIFTBAGID = id, XF_TYPE = "1", XF_VALUE = 30 },
+            }));
+        }
+
+        [Fact]
+        public void GiftBags_J34()
+        {
+            Member();
+            Ticket();
+            Db.Clear("xf_giftbag", "xf_giftbag_ext");
+            SaveBag("GB1", OperationEnum.Create);
+            SaveBag("GB2", OperationEnum.Create);
+            Assert.Equal(2, GiftBagLogic.GetGiftBagData("GB1").XF_GIFTBAG_EXT_List.Count);
+
+            var vip = VIPLogic.GetVipBaseInfo("V01", "M01");
+            var sql = new List<TransParams>();
+            var sent = GiftBagLogic.SendGiftBag(new SendGiftBagData { GiftBagId = "GB1", Vip = vip, MallId = "M01", User = "u1", Action = "B", Action_T_Id = "SG1", Remark = "bag" }, sql);
+            Assert.True(DBHelper.dataaccess.TransRunQuery(sql, CommandType.Text));
+            Assert.Equal(2, sent.XF_SERIAL_LIST.Count);
+            Assert.Equal(30m, Assert.Single(sent.XF_BONUS_LIST).XF_BONUS);
+            Assert.Equal(2m, Dec("select count(*) from xf_ticketledger where xf_vipcode = 'V01' and xf_ticketid = 'T01' and xf_salesgiftid = 'SG1'"));
+            Assert.Equal(1030m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal("A1", Db.Value("select xf_source_id from xf_bonusledger where xf_action = 'B' and xf_salesgiftid = 'SG1'"));
+
+            // a deleted bag is no longer handed out; an empty description is refused
+            SaveBag("GB1", OperationEnum.Delete);
+            Assert.Equal("1", Db.Value("select eb_isdelete from xf_giftbag where xf_giftbagid = 'GB1'"));
+            Assert.Null(GiftBagLogic.GetGiftBagData("GB1"));
+            var gone = Assert.ThrowsAny<EX>(() => GiftBagLogic.SendGiftBag(new SendGiftBagData { GiftBagId = "GB1", Vip = vip, MallId = "M01", User = "u1", Action = "B" }, new List<TransParams>()));
+            Assert.Equal("21001", gone.Code);
+            var empty = Assert.ThrowsAny<EX>(() => GiftBagLogic.GiftBagModify(new List<XF_GIFTBAG> { new XF_GIFTBAG { XF_GIFTBAGID = "GB3" } }, OperationEnum.Create, null));
+            Assert.Equal("1009", empty.Code);
         }
     }
 }

@@ -19,11 +19,11 @@ namespace EBLibrary.Validation
         }
 
         /// <summary>
-        /// 对象为 null 时抛出 EX，否则返回该对象
+        /// 对象为 null（或为没有元素的序列，如 list.Where(...) 的结果）时抛出 EX，否则返回该对象
         /// </summary>
         public static T ObjCheckNull<T>(this T obj, string message, string ErrCode = null, string solution = null)
         {
-            EX.Error(obj == null, message, ErrCode, solution);
+            EX.Error(obj == null || (!(obj is string) && obj is System.Collections.IEnumerable && !((System.Collections.IEnumerable)obj).Cast<object>().Any()), message, ErrCode, solution);
             return obj;
         }
 
