@@ -327,5 +327,42 @@ namespace VIPCoreLibrary.Tests
             var empty = Assert.ThrowsAny<EX>(() => GiftBagLogic.GiftBagModify(new List<XF_GIFTBAG> { new XF_GIFTBAG { XF_GIFTBAGID = "GB3" } }, OperationEnum.Create, null));
             Assert.Equal("1009", empty.Code);
         }
+    
+        private static XF_VIPLARGESS Largess(string id, string type, decimal bonus)
+        {
+            return new XF_VIPLARGESS
+            {
+                XF_LARGESSID = id, XF_DESCI = "Largess " + id, XF_LARGESSTYPE = type, EB_CIRCLEID = "C01", XF_ACTIVE = "1", EB_COUNT = 1, XF_BONUS = bonus,
+                EB_EFFECTDATE = DateTime.Today.AddDays(-1), EB_EXPIRATIONDATE = DateTime.Today, EB_LASTMODIFYBY = "admin"
+            };
+        }
+
+        [Fact]
+        public void WelcomeBirthdayGifts_J35()
+        {
+            Users();
+            Db.Clear("xf_viplargess", "xf_viplargess_mall");
+            var malls = new List<XF_VIPLARGESS_MALL> { new XF_VIPLARGESS_MALL { XF_LARGESSID = "L1", EB_MALLID = "M01" }, new XF_VIPLARGESS_MALL { XF_LARGESSID = "L1", EB_MALLID = "M02" } };
+            Assert.True(LargessLogic.LargessModify(Largess("L1", "Birthday", 50), malls, OperationEnum.Create));
+            Assert.True(LargessLogic.LargessModify(Largess("L2", "Welcome", 20), null, OperationEnum.Create));
+            Assert.Equal(2m, Dec("select count(*) from xf_viplargess_mall where xf_largessid = 'L1'"));
+            // the expiry runs to the end of its day
+            Assert.Equal(new[] { "L1", "L2" }, LargessLogic.GetVIPLargess("C01", "M01").Select(l => l.XF_LARGESSID).OrderBy(x => x).ToArray());
+
+            // a new birthday campaign switches the earlier one off
+            Assert.True(LargessLogic.LargessModify(Largess("L3", "Birthday", 80), null, OperationEnum.Create));
+            Assert.Equal("0", Db.Value("select xf_active from xf_viplargess where xf_largessid = 'L1'"));
+            Assert.Equal(new[] { "L2", "L3" }, LargessLogic.GetVIPLargess("C01", "M01", DateTime.Now).Select(l => l.XF_LARGESSID).OrderBy(x => x).ToArray());
+            Assert.Empty(LargessLogic.GetVIPLargess("C01", "M01", DateTime.Today.AddDays(1)));
+            Assert.True(LargessLogic.LargessModify(Largess("L3", "Birthday", 80), null, OperationEnum.Delete));
+            Assert.Equal("1", Db.Value("select eb_isdelete from xf_viplargess where xf_largessid = 'L3'"));
+
+            Assert.Equal(3, LargessLogic.GetVIPLargessList("admin").Count);
+            Assert.Equal(3, LargessLogic.GetVIPLargessList("clerk").Count);
+
+            Assert.Equal("8002", Assert.ThrowsAny<EX>(() => LargessLogic.LargessModify(Largess("L1", "Birthday", 50), null, OperationEnum.Create)).Code);
+            Assert.Equal("8003", Assert.ThrowsAny<EX>(() => LargessLogic.LargessModify(Largess("L4", "Birthday", 0), null, OperationEnum.Create)).Code);
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => LargessLogic.GetVIPLargess("C01", "")).Code);
+        }
     }
 }
