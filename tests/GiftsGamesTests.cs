@@ -364,5 +364,78 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("8003", Assert.ThrowsAny<EX>(() => LargessLogic.LargessModify(Largess("L4", "Birthday", 0), null, OperationEnum.Create)).Code);
             Assert.Equal("1009", Assert.ThrowsAny<EX>(() => LargessLogic.GetVIPLargess("C01", "")).Code);
         }
+    
+        private static bool SaveSalesGift(string id, OperationEnum op, decimal countDay = 1)
+        {
+            bool ok = false;
+            Db.InRequest(() => ok = SalesGiftLogic.SalesGiftModify(new XF_SALESGIFT_HASPERMIT
+            {
+                XF_SALESGIFTID = id, XF_DESCI = "Spend 100", XF_ISMULTIPLESHEETS = "0", EB_MALLID = "M01", EB_LOGIC = "No", EB_QOH = 10, EB_QTY = 10,
+                EB_SALES_EFFECTDATE = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"), EB_SALES_EXPIRATIONDATE = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"),
+                XF_FROMDATE = DateTime.Today.AddDays(-1), XF_TODATE = DateTime.Today.AddDays(1), EB_CREATEBY = "admin", EB_CREATE_DATETIME = DateTime.Now,
+                XF_COUNT_DAY = countDay, XF_COUNT_MONTH = 5, XF_COUNT_YEAR = 10, XF_COUNT_MAX = 20
+            }, op,
+                new List<XF_SALESGIFTMALL_HASPERMIT> { new XF_SALESGIFTMALL_HASPERMIT { XF_SALESGIFTID = id, EB_MALLID = "M01" }, new XF_SALESGIFTMALL_HASPERMIT { XF_SALESGIFTID = id, EB_MALLID = "M02" } },
+                new List<XF_SALESGIFTSTORE_HASPERMIT> { new XF_SALESGIFTSTORE_HASPERMIT { XF_SALESGIFTID = id, EB_STOREID = "S01" } },
+                new List<XF_SALESGIFTLEVEL_HASPERMIT> { new XF_SALESGIFTLEVEL_HASPERMIT { XF_SALESGIFTID = id, XF_GIFTBAGID = "GB1", EB_QTY = 1, XF_FRMVALUE = 100, XF_TOVALUE = 1000 } }));
+            ReloadRules();
+            return ok;
+        }
+
+        [Fact]
+        public void SpendGifts_J36()
+        {
+            Member();
+            Ticket();
+            Users();
+            Db.Clear("xf_giftbag", "xf_giftbag_ext", "xf_salesgiftledger", "xf_salesgiftledger_gift", "xf_salesgiftledger_salesdata", "xf_salesgiftledger_ticketcost");
+            Db.Exec("delete from xf_rulecollection where xf_ruleid in (select xf_ruleid from xf_rulemain where eb_performtype = 'SG')");
+            Db.Exec("delete from xf_rulemain where eb_performtype = 'SG'");
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('M02', 'C01', 'Mall two')");
+            SaveBag("GB1", OperationEnum.Create);
+            Assert.True(SaveSalesGift("SG1", OperationEnum.ADD));
+            Assert.Equal(4m, Dec("select count(*) from xf_rulecollection where xf_ruleid = 'SG1'"));
+
+            string level = "";
+            Assert.Equal("SG1", Assert.Single(SalesGiftLogic.GetSalesGiftList("admin", ref level)).XF_SALESGIFTID);
+            var info = SalesGiftLogic.SelectSalesGift("SG1", "admin");
+            Assert.Equal(2, info.XF_SALESGIFTMALL_List.Count);
+            Assert.Equal("GB1", Assert.Single(info.XF_SALESGIFTLEVEL_List).XF_GIFTBAGID);
+            Assert.True(SalesGiftLogic.ReviewBySalesGift("SG1", false, "admin"));
+            Assert.Equal("0", Db.Value("select xf_isreview from xf_rulemain where xf_ruleid = 'SG1'"));
+            Assert.True(SalesGiftLogic.ReviewBySalesGift("SG1", true, "admin"));
+
+            // a sale of 300 in S01 hands out the gift bag: two coupons and 30 points
+            var rule = RuleFlowManage.RuleLogic.RuleCache.OfType<RuleFlowManage.RuleFlow>().Single(r => r.ruleData.XF_RULEID == "SG1");
+            var sale = new Vip_SalesData { TransactionId = "TX1", VipCode = "V01", MallId = "M01", StoreId = "S01", TillId = "01", DocNo = "D100", TxDateTime = DateTime.Now, TotalAmount = 300, User = "u1" };
+            var pd = new RuleFlowManage.ParamData
+            {
+                RangeAmount = 300, RangeDate = DateTime.Now, Vip = VIPLogic.GetVipBaseInfo("V01", "M01"), SalesData = sale,
+                Mall = Public.GetMallCompleteData().Single(m => m.EB_MALLID == "M01"), Store = Public.GetStoreCompleteData().Single(m => m.EB_STOREID == "S01")
+            };
+            var sql = new List<TransParams>();
+            SalesGiftLogic.GetSalesGift(rule.ruleData, rule.ruleCollection.Single(c => c.XF_COLLECTTYPE == "Range"), pd, sql, "S1");
+            Assert.True(DBHelper.dataaccess.TransRunQuery(sql, CommandType.Text));
+            Assert.Equal(9m, Dec("select eb_qoh from xf_rulemain where xf_ruleid = 'SG1'"));
+            Assert.Equal(3m, Dec("select count(*) from xf_salesgiftledger_gift"));
+            Assert.Equal(1030m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, xf_action, xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_bonus) values ('BL1', 'V01', 'S', ?, 'S01', '01', 'D100', 300)", DateTime.Today);
+
+            var key = new SalesData_PK { TxDateTime = sale.TxDateTime, StoreId = "S01", TillId = "01", DocNo = "D100" };
+            var have = SalesGiftLogic.CheckHaveSalesGift(key);
+            Assert.Equal("SG1", have.SalesGiftId);
+            Assert.Equal(30m, have.HaveSalesGift.Bonus);
+            Assert.Equal(2, have.HaveSalesGift.SalesGift_Ticket.Count);
+
+            // returning the sale takes the points and the coupons back, once
+            Assert.True(SalesGiftLogic.ReutnSalesGift(key, "u1", have.CheckHaveSalesGift_Id, "return"));
+            Assert.Equal(1000m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal(2m, Dec("select count(*) from xf_ticketserial where xf_active = '0'"));
+            Assert.Equal("-1", Db.Value("select xf_action from xf_salesgiftledger where xf_parent_id = ?", have.SalesGiftLedgerId));
+            Assert.Equal("0", SalesGiftLogic.CheckHaveSalesGift(key).IsHaveSalesGift_Status);
+
+            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => SalesGiftLogic.SelectSalesGift("SG9", "admin")).Code);
+            Assert.Equal("14001", Assert.ThrowsAny<EX>(() => SaveSalesGift("SG2", OperationEnum.ADD, 6)).Code);
+        }
     }
 }
