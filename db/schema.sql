@@ -1088,7 +1088,46 @@ CREATE TABLE xf_salesofgift (
   xf_count_year decimal(18,4),
   xf_salesofgifttypeid varchar(200),
   eb_isdelete varchar(200),
+  xf_desci varchar(1000),
+  xf_gifttype varchar(200),
+  eb_create_datetime datetime,
+  eb_createby varchar(200),
+  eb_lastmodify_datetime datetime,
+  eb_lastmodifyby varchar(200),
+  eb_effectdate datetime,
+  eb_expirationdate datetime,
+  xf_vipown varchar(200),
+  eb_logic varchar(200),
+  eb_birthflag varchar(200),
+  eb_week varchar(200),
+  eb_daynum varchar(200),
+  eb_birthmmflag varchar(200),
+  xf_shippingtime varchar(200),
+  xf_vipcondition varchar(200),
+  xf_grade varchar(200),
+  xf_fromvipcardno varchar(200),
+  xf_tovipcardno varchar(200),
+  xf_sex varchar(200),
+  eb_circleid varchar(200),
+  eb_mallid varchar(200),
+  xf_isreview varchar(200),
+  xf_reviewby varchar(200),
+  xf_reviewby_datetime datetime,
+  xf_antireviewby varchar(200),
+  xf_antireviewby_datetime datetime,
+  eb_sales_effectdate datetime,
+  eb_sales_expirationdate datetime,
+  eb_qty decimal(18,4),
+  eb_qoh decimal(18,4),
+  xf_ismultiplesheets varchar(200),
   PRIMARY KEY (xf_salesofgiftid)
+);
+
+-- 满赠（按小票）参与门店
+CREATE TABLE xf_salesofgiftstore (
+  xf_salesofgiftid varchar(200) NOT NULL,
+  eb_storeid varchar(200) NOT NULL,
+  PRIMARY KEY (xf_salesofgiftid, eb_storeid)
 );
 
 CREATE TABLE xf_salesofgift_gifttype (
@@ -1116,6 +1155,7 @@ CREATE TABLE xf_salesofgiftledger (
 
 CREATE TABLE xf_salesofgiftledger_salesdata (
   eb_id varchar(200),
+  xf_salesofgiftledgerid varchar(200),
   eb_storeid varchar(200),
   xf_tillid varchar(200),
   xf_docno varchar(200),
@@ -1126,6 +1166,8 @@ CREATE TABLE xf_salesofgiftledger_salesdata (
 CREATE TABLE xf_salesofgiftlevel (
   xf_salesofgiftid varchar(200) NOT NULL,
   xf_amount decimal(18,4) NOT NULL,
+  eb_qoh decimal(18,4),
+  xf_salesofgift_gifttypeid varchar(200),
   PRIMARY KEY (xf_salesofgiftid, xf_amount)
 );
 

@@ -437,5 +437,52 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("1003", Assert.ThrowsAny<EX>(() => SalesGiftLogic.SelectSalesGift("SG9", "admin")).Code);
             Assert.Equal("14001", Assert.ThrowsAny<EX>(() => SaveSalesGift("SG2", OperationEnum.ADD, 6)).Code);
         }
+    
+        [Fact]
+        public void ReceiptGifts_J37()
+        {
+            Member();
+            Db.Clear("xf_salesofgift", "xf_salesofgiftstore", "xf_salesofgiftlevel", "xf_salesofgifttype", "xf_salesofgift_gifttype", "xf_salesofgiftledger", "xf_salesofgiftledger_salesdata", "xf_transsalestotal");
+            Db.Exec("insert into xf_salesofgifttype (xf_salesofgifttypeid, xf_count_day, xf_count_month, xf_count_year, xf_count_max) values ('TY', 3, 5, 10, 20)");
+            Db.Exec(@"insert into xf_salesofgift (xf_salesofgiftid, xf_desci, xf_salesofgifttypeid, xf_gifttype, xf_isreview, xf_vipown, eb_logic, xf_ismultiplesheets, eb_isdelete,
+                eb_effectdate, eb_expirationdate, eb_sales_effectdate, eb_sales_expirationdate, xf_count_day, xf_count_month, xf_count_year, xf_count_max)
+                values ('SO1', 'Spend 300', 'TY', '0', '1', '1', 'No', '1', '0', ?, ?, ?, ?, 2, 5, 10, 20)",
+                DateTime.Today.AddDays(-1), DateTime.Today.AddDays(2), DateTime.Today.AddDays(-1), DateTime.Today.AddDays(2));
+            Db.Exec("insert into xf_salesofgiftstore (xf_salesofgiftid, eb_storeid) values ('SO1', 'S01')");
+            Db.Exec("insert into xf_salesofgiftlevel (xf_salesofgiftid, xf_amount, eb_qoh) values ('SO1', 100, 5)");
+            Db.Exec("insert into xf_salesofgiftlevel (xf_salesofgiftid, xf_amount, eb_qoh) values ('SO1', 300, 5)");
+            foreach (var sale in new[] { new object[] { "D1", 150m }, new object[] { "D2", 200m }, new object[] { "D3", 90m } })
+            {
+                Db.Exec("insert into xf_transsalestotal (xf_txdate, eb_storeid, xf_tillid, xf_docno, eb_mallid, xf_vipcode, xf_netamount, xf_txdatetime) values (?, 'S01', '01', ?, 'M01', 'V01', ?, ?)",
+                    DateTime.Today, sale[0], sale[1], DateTime.Now.AddMinutes(-5));
+                Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, xf_action, xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_amount, xf_bonus) values (?, 'V01', 'S', ?, 'S01', '01', ?, ?, 0)",
+                    "BL" + sale[0], DateTime.Today, sale[0], sale[1]);
+            }
+            // D3 already went into a gift
+            Db.Exec("insert into xf_salesofgiftledger_salesdata (eb_id, xf_txdate, eb_storeid, xf_tillid, xf_docno) values ('X1', ?, 'S01', '01', 'D3')", DateTime.Today);
+
+            var receipts = SalesOfGift_30_Logic.GetSalesDataBySalesOfGiftId("SO1", "V01", "M01", "u1");
+            Assert.Equal(new[] { "D1", "D2" }, receipts.Select(r => r.XF_DOCNO).OrderBy(d => d).ToArray());
+
+            // 150 + 200 reaches the 300 level once
+            var list = receipts.Select(r => new VIP_SalesOfGift_SalesData { TxDateTime = r.XF_TXDATETIME, StoreId = r.EB_STOREID, TillId = r.XF_TILLID, DocNo = r.XF_DOCNO }).ToList();
+            var levels = new List<XF_SALESOFGIFTLEVEL_Info>();
+            decimal sum = 0;
+            Assert.Equal(1m, SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V01", "M01", "u1", DateTime.Now, ref list, ref levels, ref sum, 0, false));
+            Assert.Equal(350m, sum);
+            Assert.Equal(300m, Assert.Single(levels).XF_AMOUNT);
+
+            Db.Exec("insert into xf_salesofgiftledger (eb_id, xf_salesofgiftid, xf_salesofgifttypeid, xf_vipcode, xf_exchange_datetime, eb_count, xf_action) values ('L1', 'SO1', 'TY', 'V01', ?, 1, '1')", DateTime.Now);
+            var count = SalesOfGift_30_Logic.GetVip_SalesOfGift_CountData("V01", "SO1");
+            Assert.Equal(1m, count.Vip_Day_Over_Count);
+            Assert.Equal(1m, count.Vip_Day_HasBeen_Count);
+
+            // two more today pass the rule's daily limit of 2; a receipt already used; an unknown rule
+            var again = receipts.Select(r => new VIP_SalesOfGift_SalesData { TxDateTime = r.XF_TXDATETIME, StoreId = r.EB_STOREID, TillId = r.XF_TILLID, DocNo = r.XF_DOCNO }).ToList();
+            Assert.Equal("14022", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V01", "M01", "u1", DateTime.Now, ref again, ref levels, ref sum, 2, false)).Code);
+            var used = new List<VIP_SalesOfGift_SalesData> { new VIP_SalesOfGift_SalesData { TxDateTime = DateTime.Now, StoreId = "S01", TillId = "01", DocNo = "D3" } };
+            Assert.Equal("14006", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V01", "M01", "u1", DateTime.Now, ref used, ref levels, ref sum)).Code);
+            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.GetVip_SalesOfGift_CountData("V01", "SO9")).Code);
+        }
     }
 }
