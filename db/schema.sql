@@ -1408,7 +1408,9 @@ CREATE TABLE xf_vipgamegift (
 
 CREATE TABLE xf_vipgamegift_ext (
   xf_ticketid varchar(200),
-  xf_gamegiftid varchar(200)
+  xf_gamegiftid varchar(200),
+  xf_type varchar(200),
+  xf_value decimal(18,4)
 );
 
 CREATE TABLE xf_vipgamegrade (
@@ -1529,6 +1531,7 @@ CREATE SEQUENCE KG_SEQUENCE;
 CREATE SEQUENCE KN_SEQUENCE;
 CREATE SEQUENCE KV_SEQUENCE;
 CREATE SEQUENCE KW_SEQUENCE;
+CREATE SEQUENCE BK_SEQUENCE;
 
 -- to_number, the one function of the given SQL that MariaDB lacks
 SET sql_mode = '';

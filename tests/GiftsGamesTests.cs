@@ -484,5 +484,48 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("14006", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V01", "M01", "u1", DateTime.Now, ref used, ref levels, ref sum)).Code);
             Assert.Equal("1003", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.GetVip_SalesOfGift_CountData("V01", "SO9")).Code);
         }
+    
+        [Fact]
+        public void MemberGames_J38()
+        {
+            Member();
+            Ticket();
+            Db.Clear("xf_vipgame", "xf_vipgamegift", "xf_vipgamegift_ext", "xf_vipgamegrade", "xf_vipgametype", "xf_vipgameledger", "xf_vipgameledger_gift");
+            Assert.True(VIPGameLogic.VIPGameGiftModify(new List<XF_VIPGAMEGIFT> { new XF_VIPGAMEGIFT { XF_GAMEGIFTID = "GG1", XF_DESCI = "Coupon and 20 points" } }, OperationEnum.Add,
+                new List<XF_VIPGAMEGIFT_EXT> { new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG1", XF_TYPE = "0", XF_TICKETID = "T01", XF_VALUE = 1 }, new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG1", XF_TYPE = "1", XF_VALUE = 20 } }));
+            Assert.True(VIPGameLogic.VIPGameGiftModify(new List<XF_VIPGAMEGIFT> { new XF_VIPGAMEGIFT { XF_GAMEGIFTID = "GG2", XF_DESCI = "80 points" } }, OperationEnum.Add,
+                new List<XF_VIPGAMEGIFT_EXT> { new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG2", XF_TYPE = "1", XF_VALUE = 80 } }));
+            // a guess-the-number game: 50 or more wins GG1, 100 or more wins GG2; a play costs grade G1 10 points
+            Assert.True(VIPGameLogic.VIPGameModify(new XF_VIPGAME
+            {
+                XF_GAMEID = "GAME1", XF_GAMENAME = "Guess", EB_MALLID = "M01", XF_TYPE = "1", XF_COUNT_DAY = 2, XF_COUNT_MONTH = 5, XF_COUNT_YEAR = 10, XF_COUNT_MAX = 20,
+                EB_EFFECT_DATETIME = DateTime.Today.AddDays(-1), EB_EXPIRY_DATETIME = DateTime.Today
+            }, OperationEnum.Add,
+                new List<XF_VIPGAMEGRADE> { new XF_VIPGAMEGRADE { XF_GAMEID = "GAME1", XF_GRADE = "G1", XF_BONUS = 10 }, new XF_VIPGAMEGRADE { XF_GAMEID = "GAME1", XF_GRADE = "G2", XF_BONUS = 5 } },
+                new List<XF_VIPGAMETYPE> { new XF_VIPGAMETYPE { XF_GAMEID = "GAME1", XF_GAMEGIFTID = "GG1", XF_VALUE = 50 }, new XF_VIPGAMETYPE { XF_GAMEID = "GAME1", XF_GAMEGIFTID = "GG2", XF_VALUE = 100 } }));
+            Assert.Equal("C01", VIPGameLogic.GetVIPGame("GAME1").XF_VIPGAME.EB_CIRCLEID);
+            var query = VIPGameLogic.VIPGame_Query("V01", "M01", "");
+            Assert.Equal(10m, Assert.Single(query.VipGameInfo).XF_VIPGAMEGRADE.XF_BONUS);
+            Assert.Equal(2, query.VipGameInfo[0].XF_VIPGAMETYPE_List.Count);
+
+            var won = WebServiceLogic.VipGame_Play("V01", "GAME1", 60, "first", "M01");
+            Assert.Equal("GG1", won.VipGame_Gift.GameGiftId);
+            Assert.Single(won.VipGame_Gift.Serial_List);
+            Assert.Equal(20m, Assert.Single(won.VipGame_Gift.Bonus_List).Bonus);
+            Assert.Equal(1010m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal("GG1", Db.Value("select xf_gamegiftid from xf_vipgameledger where eb_ledgerid = ?", won.LedgerId));
+            Assert.Equal("GAME1", Db.Value("select xf_gameid from xf_ticketledger where xf_game_ledgerid = ?", won.LedgerId));
+
+            var second = VIPGameLogic.VIPGame_Play("V01", "M01", "GAME1", 120);
+            Assert.Equal("GG2", second.XF_VIPGAME_GIFT.XF_GAMEGIFTID);
+            Assert.Equal(1080m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+
+            // a third play today, an unknown game, a gift in use, a wheel whose chances pass 100%
+            Assert.Equal("16009", Assert.ThrowsAny<EX>(() => VIPGameLogic.VIPGame_Play("V01", "M01", "GAME1", 60)).Code);
+            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => VIPGameLogic.VIPGame_Play("V01", "M01", "GAME9", 60)).Code);
+            Assert.Equal("16001", Assert.ThrowsAny<EX>(() => VIPGameLogic.VIPGameGiftModify(new List<XF_VIPGAMEGIFT> { new XF_VIPGAMEGIFT { XF_GAMEGIFTID = "GG1", XF_DESCI = "x" } }, OperationEnum.Delete, null)).Code);
+            Assert.Equal("16002", Assert.ThrowsAny<EX>(() => VIPGameLogic.VIPGameModify(new XF_VIPGAME { XF_GAMEID = "GAME2", XF_GAMENAME = "Wheel", EB_MALLID = "M01", XF_TYPE = "0", XF_COUNT_DAY = 1, XF_COUNT_MONTH = 1, XF_COUNT_YEAR = 1, XF_COUNT_MAX = 1 },
+                OperationEnum.Add, null, new List<XF_VIPGAMETYPE> { new XF_VIPGAMETYPE { XF_GAMEID = "GAME2", XF_VALUE = 0.6m }, new XF_VIPGAMETYPE { XF_GAMEID = "GAME2", XF_VALUE = 0.5m } })).Code);
+        }
     }
 }

@@ -98,6 +98,11 @@ namespace CRM3_0.Model
         public string XF_TICKETID { get; set; }
         [DataMember]
         public string XF_GAMEGIFTID { get; set; }
+        /// <summary>类型：0 券（XF_VALUE 为张数），1 积分（XF_VALUE 为积分）</summary>
+        [DataMember]
+        public string XF_TYPE { get; set; }
+        [DataMember]
+        public decimal XF_VALUE { get; set; }
     }
 
     /// <summary>
