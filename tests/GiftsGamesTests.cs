@@ -78,7 +78,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(-250m, Dec("select xf_bonus from xf_bonusledger where xf_docno = ? and xf_action = 'G'", result.GiftUseh_DocNo));
         }
     
-        /// <summary>Saves gift rule R1 for mall M01 pricing G01 at 40 points (type I0), as the back office does.</summary>
+        /// <summary>Saves a gift rule of the given type for malls M01 and M02 on gifts G01 and G02, as the back office does.</summary>
         private static bool SaveRule(string id, string type, OperationEnum op, decimal bonus, decimal discount)
         {
             bool ok = false;
