@@ -562,7 +562,7 @@ CREATE TABLE eb_exception (
 CREATE TABLE eb_userinfo (
   str_user_code varchar(200),
   eb_datapermit varchar(200),
-  int_level int,
+  int_level decimal(18,5),
   str_login_name varchar(200),
   PRIMARY KEY (str_user_code)
 );
@@ -727,7 +727,7 @@ CREATE TABLE eb_item (
 
 CREATE TABLE eb_item_costadjd (
   xf_adjvalue decimal(18,4),
-  xf_costadjno decimal(18,4),
+  xf_costadjno varchar(200),
   xf_plu varchar(200)
 );
 
@@ -921,7 +921,7 @@ CREATE TABLE eb_item_movstatloc (
 
 CREATE TABLE eb_item_qtyadjd (
   xf_plu varchar(200),
-  xf_qtyadjno decimal(18,4),
+  xf_qtyadjno varchar(200),
   xf_storecode varchar(200),
   xf_adjqty decimal(18,4),
   xf_aucost decimal(18,4)
@@ -935,42 +935,12 @@ CREATE TABLE eb_item_qtyadjh (
   PRIMARY KEY (xf_qtyadjno)
 );
 
-CREATE TABLE eb_item_rule (
-  eb_itemruleid varchar(200) NOT NULL,
-  eb_birthflag varchar(200),
-  eb_birthmmflag varchar(200),
-  eb_circleid varchar(200),
-  eb_daynum varchar(200),
-  eb_isdelete varchar(200),
-  eb_logic varchar(200),
-  eb_type varchar(200),
-  eb_week varchar(200),
-  xf_fromdate datetime,
-  xf_fromvipcardno varchar(200),
-  xf_grade varchar(200),
-  xf_sex varchar(200),
-  xf_shippingtime varchar(200),
-  xf_todate datetime,
-  xf_tovipcardno varchar(200),
-  xf_seq decimal(18,4),
-  eb_create_datetime datetime,
-  PRIMARY KEY (eb_itemruleid)
-);
+-- 礼品兑换规则：GiftRuleLogic.GiftRuleModify 存为 xf_rulemain（EB_PERFORMTYPE 'IT'）及其 xf_rulecollection
+CREATE VIEW eb_item_rule AS SELECT xf_ruleid eb_itemruleid, eb_birthflag, eb_birthmmflag, eb_circleid, eb_daynum, eb_isdelete, eb_logic, eb_type, eb_week, xf_fromdate, xf_fromvipcardno, xf_grade, xf_sex, xf_shippingtime, xf_todate, xf_tovipcardno, xf_seq, eb_create_datetime FROM xf_rulemain WHERE eb_performtype = 'IT';
 
-CREATE TABLE eb_item_rule_involveditem (
-  eb_itemruleid varchar(200) NOT NULL,
-  xf_itemno varchar(200) NOT NULL,
-  xf_amount decimal(18,4),
-  xf_bonus decimal(18,4),
-  xf_discount decimal(18,4),
-  PRIMARY KEY (eb_itemruleid, xf_itemno)
-);
+CREATE VIEW eb_item_rule_involveditem AS SELECT xf_ruleid eb_itemruleid, xf_ncode xf_itemno, xf_amount, xf_bonus, xf_discount FROM xf_rulecollection WHERE xf_collecttype = 'Item';
 
-CREATE TABLE eb_item_rule_mall (
-  eb_itemruleid varchar(200) NOT NULL,
-  eb_mallid varchar(200) NOT NULL,
-  PRIMARY KEY (eb_itemruleid, eb_mallid)
-);
+CREATE VIEW eb_item_rule_mall AS SELECT xf_ruleid eb_itemruleid, xf_ncode eb_mallid FROM xf_rulecollection WHERE xf_collecttype = 'Mall';
 
 CREATE TABLE eb_item_stkcnt (
   xf_cntqty decimal(18,4),
@@ -1127,7 +1097,46 @@ CREATE TABLE xf_salesofgift (
   xf_count_year decimal(18,4),
   xf_salesofgifttypeid varchar(200),
   eb_isdelete varchar(200),
+  xf_desci varchar(1000),
+  xf_gifttype varchar(200),
+  eb_create_datetime datetime,
+  eb_createby varchar(200),
+  eb_lastmodify_datetime datetime,
+  eb_lastmodifyby varchar(200),
+  eb_effectdate datetime,
+  eb_expirationdate datetime,
+  xf_vipown varchar(200),
+  eb_logic varchar(200),
+  eb_birthflag varchar(200),
+  eb_week varchar(200),
+  eb_daynum varchar(200),
+  eb_birthmmflag varchar(200),
+  xf_shippingtime varchar(200),
+  xf_vipcondition varchar(200),
+  xf_grade varchar(200),
+  xf_fromvipcardno varchar(200),
+  xf_tovipcardno varchar(200),
+  xf_sex varchar(200),
+  eb_circleid varchar(200),
+  eb_mallid varchar(200),
+  xf_isreview varchar(200),
+  xf_reviewby varchar(200),
+  xf_reviewby_datetime datetime,
+  xf_antireviewby varchar(200),
+  xf_antireviewby_datetime datetime,
+  eb_sales_effectdate datetime,
+  eb_sales_expirationdate datetime,
+  eb_qty decimal(18,4),
+  eb_qoh decimal(18,4),
+  xf_ismultiplesheets varchar(200),
   PRIMARY KEY (xf_salesofgiftid)
+);
+
+-- 满赠（按小票）参与门店
+CREATE TABLE xf_salesofgiftstore (
+  xf_salesofgiftid varchar(200) NOT NULL,
+  eb_storeid varchar(200) NOT NULL,
+  PRIMARY KEY (xf_salesofgiftid, eb_storeid)
 );
 
 CREATE TABLE xf_salesofgift_gifttype (
@@ -1155,6 +1164,7 @@ CREATE TABLE xf_salesofgiftledger (
 
 CREATE TABLE xf_salesofgiftledger_salesdata (
   eb_id varchar(200),
+  xf_salesofgiftledgerid varchar(200),
   eb_storeid varchar(200),
   xf_tillid varchar(200),
   xf_docno varchar(200),
@@ -1165,6 +1175,8 @@ CREATE TABLE xf_salesofgiftledger_salesdata (
 CREATE TABLE xf_salesofgiftlevel (
   xf_salesofgiftid varchar(200) NOT NULL,
   xf_amount decimal(18,4) NOT NULL,
+  eb_qoh decimal(18,4),
+  xf_salesofgift_gifttypeid varchar(200),
   PRIMARY KEY (xf_salesofgiftid, xf_amount)
 );
 
@@ -1405,7 +1417,9 @@ CREATE TABLE xf_vipgamegift (
 
 CREATE TABLE xf_vipgamegift_ext (
   xf_ticketid varchar(200),
-  xf_gamegiftid varchar(200)
+  xf_gamegiftid varchar(200),
+  xf_type varchar(200),
+  xf_value decimal(18,4)
 );
 
 CREATE TABLE xf_vipgamegrade (
@@ -1526,6 +1540,7 @@ CREATE SEQUENCE KG_SEQUENCE;
 CREATE SEQUENCE KN_SEQUENCE;
 CREATE SEQUENCE KV_SEQUENCE;
 CREATE SEQUENCE KW_SEQUENCE;
+CREATE SEQUENCE BK_SEQUENCE;
 
 -- to_number, the one function of the given SQL that MariaDB lacks
 SET sql_mode = '';
