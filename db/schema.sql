@@ -36,6 +36,10 @@ CREATE TABLE xf_vip (
   xf_vipemail varchar(200),
   xf_vipid varchar(200),
   xf_zodiac varchar(200),
+  xf_carnumber varchar(200),
+  eb_group10 varchar(200),
+  eb_group11 varchar(200),
+  eb_group12 varchar(200),
   eb_isdelete varchar(200) DEFAULT '0',
   PRIMARY KEY (xf_vipcode)
 );
@@ -59,7 +63,7 @@ CREATE TABLE xf_vipcardlist (
   xf_password varchar(200),
   xf_vipcardtype varchar(200),
   xf_vipcode varchar(200),
-  xf_vipcardid varchar(200),
+  xf_vipcardid varchar(200) DEFAULT (uuid()),
   eb_amount decimal(18,4),
   eb_count decimal(18,4),
   eb_lastconsume_datetime datetime,

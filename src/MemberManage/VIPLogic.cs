@@ -970,7 +970,7 @@ namespace VIPCoreLibrary.MemberManage
                     default:
                         return false;
                 }
-                if (VipDataModify != VipDataModifyEnum.Modify_VIPCardNo || VipDataModify != VipDataModifyEnum.Modify_OpenCardMallId)
+                if (VipDataModify != VipDataModifyEnum.Modify_VIPCardNo && VipDataModify != VipDataModifyEnum.Modify_OpenCardMallId)
                 {
                     vipcard = SysbaseModel<XF_VIPCARDLIST>.Get("XF_VIPCODE=? and EB_CIRCLEID=?", NH.getParam(Request.vipcode, CheckMall.EB_CIRCLEID));
                     vipledger.XF_ORIGINAL_CARDNO = vipcard.XF_VIPCARDNO;

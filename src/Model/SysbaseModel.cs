@@ -135,6 +135,15 @@ namespace CRM3_0.Model
         {
             return Columns.Where(p => HasValue(p.GetValue(this, null), p.PropertyType)).ToList();
         }
+        /// <summary>
+        /// 读出本实体时所读的列（按 PropertiesEnum 只读部分列时）；为 null 时为全部列
+        /// </summary>
+        private List<PropertyInfo> loadedColumns;
+
+        /// <summary>
+        /// 读出本实体时的主键值（更新时以它为条件，主键列本身也可更新）
+        /// </summary>
+        private object[] loadedKeys;
         #endregion
 
         #region 查询
@@ -150,7 +159,16 @@ namespace CRM3_0.Model
             string select = cols == null || cols.Count == 0 ? "*" : string.Join(",", cols.Select(p => p.Name));
             string sql = "select " + select + " from " + TableName + (string.IsNullOrWhiteSpace(where) ? "" : " where " + where);
             DataTable dt = DBHelper.dataaccess.GetTable(sql, ps ?? new List<dsParams>());
-            return dt.ToList<T>();
+            List<T> list = dt.ToList<T>();
+            List<PropertyInfo> read = cols == null || cols.Count == 0 ? null : cols;
+            List<PropertyInfo> pk = PKColumns;
+            foreach (T item in list)
+            {
+                item.loadedColumns = read;
+                if (pk.Count > 0 && pk.All(p => read == null || read.Contains(p)))
+                    item.loadedKeys = pk.Select(p => p.GetValue(item, null)).ToArray();
+            }
+            return list;
         }
 
         /// <summary>
@@ -274,18 +292,19 @@ namespace CRM3_0.Model
         /// <summary>
         /// 更新语句
         /// </summary>
-        /// <param name="fields">要更新的列（PropertiesEnum），为 null 时更新条件列以外的全部列</param>
-        /// <param name="whereFields">条件列（PropertiesEnum），为 null 时以主键为条件</param>
+        /// <param name="fields">要更新的列（PropertiesEnum），为 null 时更新条件列以外的全部列（实体只读了部分列时，只更新读出的列）</param>
+        /// <param name="whereFields">条件列（PropertiesEnum），为 null 时以主键为条件（实体从库中读出时，取读出时的主键值，主键列也一并更新）</param>
         /// <param name="onlyAssigned">为 true 时只更新已赋值的列（非 null、非默认值），未赋值的列保留库中原值</param>
         public TransParams GetUpdateTransParam(Enum fields = null, Enum whereFields = null, bool onlyAssigned = false)
         {
             List<PropertyInfo> where = ColumnsOf(whereFields) ?? PKColumns;
-            List<PropertyInfo> set = ColumnsOf(fields) ?? Columns.Where(p => !where.Contains(p)).ToList();
+            bool byLoadedKeys = whereFields == null && loadedKeys != null;
+            List<PropertyInfo> set = ColumnsOf(fields) ?? (loadedColumns ?? Columns).Where(p => byLoadedKeys || !where.Contains(p)).ToList();
             if (onlyAssigned)
                 set = set.Where(p => HasValue(p.GetValue(this, null), p.PropertyType)).ToList();
             List<dsParams> ps = set.Select(p => new dsParams(p.Name, p.GetValue(this, null))).ToList();
             string sql = "update " + TableName + " set " + string.Join(",", set.Select(p => p.Name + "=?"))
-                + " where " + WhereOf(where, ps);
+                + " where " + (byLoadedKeys ? PKWhere(loadedKeys, ps) : WhereOf(where, ps));
             return new TransParams(sql, ps);
         }
 

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CRM3_0.Model;
+using EBLibrary;
+using VIPCoreLibrary.ComboModel;
+using VIPCoreLibrary.MemberManage;
+using VIPCoreLibrary.WebServiceManage;
+using Xunit;
+
+namespace VIPCoreLibrary.Tests
+{
+    public class MembersTests
+    {
+        /// <summary>
+        /// Mall M01 in circle C01, grades G1 (seq 1) and G2 (seq 2), member-code prefix P with serial 1.
+        /// </summary>
+        private static void Setup()
+        {
+            Db.Clear("eb_mall", "xf_vipgrade", "xf_vipgradestore", "xf_vipgradecatalog", "xf_vipgradecategory", "xf_vipgrade_upgrade",
+                "xf_vipprefix", "eb_params", "xf_vip", "xf_vipcardlist", "xf_vipmobilelist", "xf_vipmedialist", "xf_vipgroup",
+                "xf_vipledger", "xf_vip_updataledger", "xf_vipmergelist", "xf_viplargess", "xf_bonusledger", "xf_bonuspool", "eb_dmtable_number", "eb_dmtable_date");
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "M01", "C01", "Mall one");
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "M02", "C02", "Mall two");
+            Grade("G1", 1, "C01", 0);
+            Grade("G2", 2, "C01", 1000);
+            Db.Exec("insert into xf_vipprefix (eb_prefix, eb_serialno) values (?, ?)", "P", "1");
+            Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "VIP_Expirydate", "");
+            Db.InRequest(Public.ClearCompleteData);
+        }
+
+        private static void Grade(string grade, int seq, string circle, decimal continuedAmt)
+        {
+            Db.Exec("insert into xf_vipgrade (xf_grade, xf_desci, xf_seq, xf_period, eb_circleid, xf_effective_date, xf_continuedamt, xf_defaultamt, xf_defaultbonus, xf_discount) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
+                grade, "Grade " + grade, seq, 1, circle, DateTime.Today.AddYears(-1), continuedAmt, 1, 1, 1);
+        }
+
+        private static string Create(string mobile, string surname = "Li")
+        {
+            return new XF_VIP { XF_SURNAME = surname, EB_CREATEBY = "u1" }.VipCreate(new Vip_SocialMediaData
+            {
+                XF_VIPCARDLIST = new XF_VIPCARDLIST { EB_MALLID = "M01", EB_EXTEND_VIPCODE = "P" },
+                XF_VIPMOBILELIST = new List<XF_VIPMOBILELIST> { new XF_VIPMOBILELIST { EB_MOBILE = mobile, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" } }
+            });
+        }
+
+        private static void Largess(string id, string type, decimal bonus)
+        {
+            Db.Exec("insert into xf_viplargess (xf_largessid, eb_circleid, eb_isdelete, xf_active, xf_largesstype, xf_bonus, eb_effectdate, eb_expirationdate, eb_count) values (?, ?, '0', '1', ?, ?, ?, ?, ?)",
+                id, "C01", type, bonus, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(10), 5);
+        }
+
+        [Fact]
+        public void RegisterMember_WebService_WelcomeGifts_J1()
+        {
+            Setup();
+            Largess("L0", "0", 100);
+            Largess("L1", "1", 50);
+            var vip = new XF_VIP { XF_SURNAME = "Wang", XF_SEX = "F", EB_BIRTHDAY = new DateTime(1990, 5, 6), XF_EDUCATIONLEVEL = "B", XF_JOB = "J", XF_INCOMERANGE = "I",
+                XF_ADDRESS1 = "Road 1", XF_VIPEMAIL = "w@x.com", EB_CREATEBY = "u1" };
+            string code = vip.VipCreate(new Vip_SocialMediaData
+            {
+                XF_VIPCARDLIST = new XF_VIPCARDLIST { EB_MALLID = "M01", EB_EXTEND_VIPCODE = "P", XF_GRADE = "G2" },
+                XF_VIPMOBILELIST = new List<XF_VIPMOBILELIST> { new XF_VIPMOBILELIST { EB_MOBILE = "13800000011" }, new XF_VIPMOBILELIST { EB_MOBILE = "13800000012" } },
+                XF_VIPIDLIST = new XF_VIPMEDIALIST { EB_MEDIAID = "open-1", XF_TYPE = "WX", XF_MEDIABUSINESSID = "WX" }
+            });
+            Assert.Equal("G2", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("2", Db.Value("select count(*) from xf_vipmobilelist where xf_vipcode = ?", code));
+            Assert.Equal("13800000012", Db.Value("select eb_defaultmobile from xf_vip where xf_vipcode = ?", code));
+            Assert.Equal("150", Db.Value("select cast(sum(xf_bonus) as int) from xf_bonusledger where xf_vipcode = ?", code));
+
+            string wcode = WebServiceLogic.VipCreate_WebService(new VipCreateData_WebSrevice { SurName = "Zhao", Mobile = "13800000021", Birthday = "19900506",
+                MallId = "M01", Extend_Vipcode = "P", User = "ws", MediaId = "open-2" });
+            Assert.Equal("P000002", wcode);
+            Assert.Equal("open-2", Db.Value("select eb_mediaid from xf_vipmedialist where xf_vipcode = ?", wcode));
+            Assert.Equal("100", Db.Value("select cast(sum(xf_bonus) as int) from xf_bonusledger where xf_vipcode = ?", wcode));
+        }
+
+        [Fact]
+        public void UpdateMember_J2()
+        {
+            Setup();
+            string code = Create("13800000101");
+            var info = VIPLogic.GetVipCompleteInfo(code, "M01");
+            var vip = info.XF_VIP;
+            vip.XF_SURNAME = "Chen";
+            vip.XF_VIPEMAIL = "c@x.com";
+            vip.EB_LASTMODIFYBY = "u2";
+            info.XF_VIPCARD.XF_PASSWORD = "999";
+            Assert.True(vip.VipUpdate(info.XF_VIPCARD));
+            Assert.Equal("Chen", Db.Value("select xf_surname from xf_vip where xf_vipcode = ?", code));
+            Assert.Equal("13800000101", Db.Value("select eb_defaultmobile from xf_vip where xf_vipcode = ?", code));
+            Assert.Equal("999", Db.Value("select xf_password from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("Li", Db.Value("select xf_original from xf_vip_updataledger where xf_txtype = 'XF_SURNAME'"));
+
+            Assert.True(VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> {
+                new XF_VIPMOBILELIST { XF_VIPCODE = code, EB_MOBILE = "13800000102", EB_CREATEBY = "u2", EB_LASTMODIFYBY = "u2" },
+                new XF_VIPMOBILELIST { XF_VIPCODE = code, EB_MOBILE = "13800000103", EB_CREATEBY = "u2", EB_LASTMODIFYBY = "u2" } }));
+            Assert.Equal("3", Db.Value("select count(*) from xf_vipmobilelist where xf_vipcode = ?", code));
+            Assert.Equal("13800000103", Db.Value("select eb_defaultmobile from xf_vip where xf_vipcode = ?", code));
+            Assert.Contains("EB_DEFAULTMOBILE", VIPLogic.UpdateDefaultMobile(code, "13800000102").Sql);
+
+            Db.Exec("insert into eb_dmtable_date (eb_from, eb_zodiac) values (?, ?)", new DateTime(1988, 1, 2), "Rabbit");
+            Db.Exec("insert into eb_dmtable_number (eb_group, eb_from, eb_to, eb_desci) values (?, ?, ?, ?)", "xingzuo", 1222, 2000, "Capricorn");
+            Assert.True(WebServiceLogic.VipUpdate_WebService(new VipUpdateData_WebSrevice { VipCode = code, MallId = "M01", User = "ws", SurName = "Sun", Birthday = "19880102", CarNumber = "A123" }));
+            Assert.Equal("Sun", Db.Value("select xf_surname from xf_vip where xf_vipcode = ?", code));
+            Assert.Equal("Rabbit", Db.Value("select xf_zodiac from xf_vip where xf_vipcode = ?", code));
+            Assert.Equal("Capricorn", Db.Value("select xf_constellation from xf_vip where xf_vipcode = ?", code));
+            Assert.Equal("Chen", Db.Value("select xf_original from xf_vip_updataledger where xf_txtype = 'XF_SURNAME' and xf_target = 'Sun'"));
+        }
+
+        [Fact]
+        public void UpdateMember_Errors_J2()
+        {
+            Setup();
+            string code = Create("13800000111");
+            var ex = Assert.ThrowsAny<EX>(() => VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> {
+                new XF_VIPMOBILELIST { XF_VIPCODE = code, EB_MOBILE = "13800000112", EB_CREATEBY = "u", EB_LASTMODIFYBY = "u" },
+                new XF_VIPMOBILELIST { XF_VIPCODE = code, EB_MOBILE = "13800000112", EB_CREATEBY = "u", EB_LASTMODIFYBY = "u" } }));
+            Assert.Equal("1003", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> { new XF_VIPMOBILELIST { XF_VIPCODE = code, EB_MOBILE = "13800000111", EB_CREATEBY = "u", EB_LASTMODIFYBY = "u" } }));
+            Assert.Equal("2013", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => VIPLogic.UpdateDefaultMobile(code, ""));
+            Assert.Equal("1009", ex.Code);
+            var info = VIPLogic.GetVipCompleteInfo(code, "M01");
+            info.XF_VIPCARD.XF_GRADE = "G2";
+            ex = Assert.ThrowsAny<EX>(() => info.XF_VIP.VipUpdate(info.XF_VIPCARD));
+            Assert.Equal("2022", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.VipUpdate_WebService(new VipUpdateData_WebSrevice { VipCode = code, MallId = "M01" }));
+            Assert.Equal("1009", ex.Code);
+        }
+
+        private static VipDataModifyRequest Request(string code, string stamp)
+        {
+            return new VipDataModifyRequest { vipcode = code, user = "u3", mallid = "M01", LastModify_Datetime = stamp, remarks = "r" };
+        }
+
+        [Fact]
+        public void ChangeStatusOrKeyData_J3()
+        {
+            Setup();
+            string code = Create("13800000201");
+            string card = Db.Value("select xf_vipcardno from xf_vipcardlist where xf_vipcode = ?", code);
+            string stamp = "2024-01-02 03:04:05";
+            Db.Exec("update xf_vipmobilelist set eb_lastmodify_datetime = ?", DateTime.Parse(stamp));
+
+            var r = Request(code, stamp); r.oldmobile = "13800000201"; r.newmobile = "13800000202";
+            Assert.True(VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Mobile));
+            Assert.Equal("13800000202", Db.Value("select eb_mobile from xf_vipmobilelist where xf_vipcode = ?", code));
+            Assert.Equal("13800000202", Db.Value("select eb_defaultmobile from xf_vip where xf_vipcode = ?", code));
+
+            Assert.True(VIPLogic.VipDataModify(Request(code, stamp), VipDataModifyEnum.Modify_Action_ON));
+            Assert.Equal("0", Db.Value("select xf_active from xf_vip where xf_vipcode = ?", code));
+            Assert.True(VIPLogic.VipDataModify(Request(code, stamp), VipDataModifyEnum.Modify_Action_OFF));
+            Assert.Equal("1", Db.Value("select xf_active from xf_vip where xf_vipcode = ?", code));
+
+            r = Request(code, stamp); r.cardno = card;
+            Assert.True(VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_FREEZE_ON));
+            Assert.Equal("1", Db.Value("select eb_isfreeze from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.True(VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_FREEZE_OFF));
+            Assert.Equal("0", Db.Value("select eb_isfreeze from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("G1", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode = ?", code));
+
+            r.newcardno = "CARD-NEW";
+            Assert.True(VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_VIPCardNo));
+            Assert.Equal("CARD-NEW", Db.Value("select xf_vipcardno from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("CARD-NEW", Db.Value("select xf_target_cardno from xf_vipledger where xf_txtype = '11'"));
+
+            r = Request(code, stamp); r.cardno = "CARD-NEW"; r.newmallid = "M02";
+            Assert.True(VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_OpenCardMallId));
+            Assert.Equal("M02", Db.Value("select eb_mallid from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("M01", Db.Value("select xf_original from xf_vipledger where xf_txtype = '12'"));
+            Assert.Equal("8", Db.Value("select count(*) from xf_vipledger where xf_vipcode = ?", code));
+        }
+
+        [Fact]
+        public void ChangeStatusOrKeyData_Errors_J3()
+        {
+            Setup();
+            string code = Create("13800000211");
+            var ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(Request("NOSUCH", "2024-01-01"), VipDataModifyEnum.Modify_Action_ON));
+            Assert.Equal("2001", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(Request(code, "2024-01-01"), VipDataModifyEnum.Modify_Action_OFF));
+            Assert.Equal("2028", ex.Code);
+            var r = Request(code, "2024-01-01"); r.oldmobile = "13800000211"; r.newmobile = "13800000212";
+            ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Mobile));
+            Assert.Equal("1007", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(Request(code, "2024-01-01"), VipDataModifyEnum.Modify_FREEZE_ON));
+            Assert.Equal("2016", ex.Code);
+            r = Request(code, "2024-01-01"); r.cardno = "NOSUCH";
+            ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_OpenCardMallId));
+            Assert.Equal("1009", ex.Code);
+            r.mallid = "M99";
+            ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Action_ON));
+            Assert.Equal("10001", ex.Code);
+            r.user = "";
+            ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Action_ON));
+            Assert.Equal("1003", ex.Code);
+        }
+
+        [Fact]
+        public void RegisterMember_J1()
+        {
+            Setup();
+            string code = Create("13800000001");
+            Assert.Equal("P000001", code);
+            Assert.Equal("2", Db.Value("select eb_serialno from xf_vipprefix where eb_prefix = ?", "P"));
+            Assert.Equal("13800000001", Db.Value("select eb_defaultmobile from xf_vip where xf_vipcode = ?", code));
+            Assert.Equal("G1", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("7", Db.Value("select xf_txtype from xf_vipledger where xf_vipcode = ?", code));
+        }
+    }
+}
