@@ -199,6 +199,84 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
+        public void RegisterMember_Checks_J1()
+        {
+            Setup();
+            Assert.Equal("2011", Assert.ThrowsAny<EX>(() => new XF_VIP { EB_CARDTYPE = "0", XF_VIPID = "12345" }.CheckVIPFormat()).Code);
+            Assert.Equal("2012", Assert.ThrowsAny<EX>(() => new XF_VIP { XF_VIPEMAIL = "no-at-sign" }.CheckVIPFormat()).Code);
+            new XF_VIP { EB_CARDTYPE = "0", XF_VIPID = "110101199003071234", XF_VIPEMAIL = "a@b.cn" }.CheckVIPFormat();
+            Assert.Equal("2010", Assert.ThrowsAny<EX>(() => new XF_VIPMOBILELIST { EB_MOBILE = "12345678901" }.CheckVIPMobileFormat()).Code);
+            new XF_VIPMOBILELIST { EB_MOBILE = "0912345678" }.CheckVIPMobileFormat();
+
+            string code = new XF_VIP { XF_VIPID = "110101199003071234", EB_CARDTYPE = "0" }.VipCreate(new Vip_SocialMediaData
+            {
+                XF_VIPCARDLIST = new XF_VIPCARDLIST { EB_MALLID = "M01", EB_EXTEND_VIPCODE = "P", XF_VIPCARDNO = "CARD-1" },
+                XF_VIPMOBILELIST = new List<XF_VIPMOBILELIST> { new XF_VIPMOBILELIST { EB_MOBILE = "13800000301" } },
+                XF_VIPIDLIST = new XF_VIPMEDIALIST { EB_MEDIAID = "open-3", XF_TYPE = "WX", XF_MEDIABUSINESSID = "WX" }
+            });
+            Assert.Equal("1", Db.Value("select xf_vipcardtype from xf_vipcardlist where xf_vipcardno = 'CARD-1'"));
+            Assert.True(new XF_VIP { XF_VIPID = "110101199003071234" }.CheckVIPExists(VipFiltersEnum.Check_VIPID));
+            Assert.False(new XF_VIP { XF_VIPCODE = code, XF_VIPID = "110101199003071234" }.CheckVIPExists(VipFiltersEnum.Check_NotEqualVIPCode, VipFiltersEnum.Check_VIPID));
+            Assert.True(new XF_VIP { XF_VIPCODE = code }.CheckVIPExists());
+            Assert.True(new XF_VIPMOBILELIST { EB_MOBILE = "13800000301" }.CheckVIPMobileExists());
+            Assert.True(new XF_VIPMEDIALIST { EB_MEDIAID = "open-3", XF_TYPE = "WX" }.CheckVIPMediaExists());
+            Assert.True(new XF_VIPCARDLIST { XF_VIPCARDNO = "CARD-1", XF_VIPCODE = code }.CheckVIPCardListExists(VipCardListFiltersEnum.Check_VIPCardno, VipCardListFiltersEnum.Check_VIPCode));
+            Assert.False(new XF_VIPCARDLIST { XF_VIPCARDNO = "CARD-2" }.CheckVIPCardListExists());
+            Assert.Equal("2013", Assert.ThrowsAny<EX>(() => VIPLogic.CheckVIPMobileListFormat(new List<string> { "13800000399", "13800000301" })).Code);
+
+            Func<XF_VIP, XF_VIPCARDLIST, string, string, string> fail = (vip, card, mobile, media) => Assert.ThrowsAny<EX>(() => vip.VipCreate(new Vip_SocialMediaData
+            {
+                XF_VIPCARDLIST = card,
+                XF_VIPMOBILELIST = new List<XF_VIPMOBILELIST> { new XF_VIPMOBILELIST { EB_MOBILE = mobile } },
+                XF_VIPIDLIST = media == null ? null : new XF_VIPMEDIALIST { EB_MEDIAID = media, XF_TYPE = "WX" }
+            })).Code;
+            Assert.Equal("2014", fail(new XF_VIP { XF_VIPID = "110101199003071234" }, new XF_VIPCARDLIST { EB_MALLID = "M01", EB_EXTEND_VIPCODE = "P" }, "13800000302", null));
+            Assert.Equal("2017", fail(new XF_VIP(), new XF_VIPCARDLIST { EB_MALLID = "M01", EB_EXTEND_VIPCODE = "P", XF_VIPCARDNO = "CARD-1" }, "13800000302", null));
+            Assert.Equal("2018", fail(new XF_VIP(), new XF_VIPCARDLIST { EB_MALLID = "M01", EB_EXTEND_VIPCODE = "P" }, "13800000302", "open-3"));
+            Assert.Equal("2019", fail(new XF_VIP(), new XF_VIPCARDLIST { EB_MALLID = "M01", EB_EXTEND_VIPCODE = "Q" }, "13800000302", null));
+            Assert.Equal("2013", fail(new XF_VIP(), new XF_VIPCARDLIST { EB_MALLID = "M01", EB_EXTEND_VIPCODE = "P" }, "13800000301", null));
+            Assert.Equal("10001", fail(new XF_VIP(), new XF_VIPCARDLIST { EB_MALLID = "M99", EB_EXTEND_VIPCODE = "P" }, "13800000302", null));
+            Assert.Equal("1003", fail(new XF_VIP(), new XF_VIPCARDLIST { EB_MALLID = "M01", EB_EXTEND_VIPCODE = "P", XF_GRADE = "G9" }, "13800000302", null));
+            Assert.Equal("2039", fail(new XF_VIP { XF_VIPCODE = code }, new XF_VIPCARDLIST { EB_MALLID = "M01" }, "13800000302", null));
+            Assert.Equal("2001", fail(new XF_VIP { XF_VIPCODE = "NOSUCH" }, new XF_VIPCARDLIST { EB_MALLID = "M01" }, "13800000302", null));
+            Assert.Equal("2", Db.Value("select eb_serialno from xf_vipprefix where eb_prefix = 'P'"));
+        }
+
+        [Fact]
+        public void MemberCode_PrefixAndCollision_J1()
+        {
+            Setup();
+            Db.Exec("insert into xf_vipprefix (eb_prefix, eb_serialno) values (?, ?)", "A", "7");
+            Assert.Equal(new[] { "A", "P" }, Public.GetVipPrefix("A").Select(p => p.EB_PREFIX).ToArray());
+            Assert.Equal(new[] { "P", "A" }, Public.GetVipPrefix("P").Select(p => p.EB_PREFIX).ToArray());
+            // The stored serial is taken: the next code follows the highest one in use, and the serial moves past it.
+            Db.Exec("insert into xf_vip (xf_vipcode, xf_active) values (?, '1')", "P000001");
+            Db.Exec("insert into xf_vip (xf_vipcode, xf_active) values (?, '1')", "P000005");
+            Assert.Equal("P000006", Create("13800000401"));
+            Assert.Equal("8", Db.Value("select eb_serialno from xf_vipprefix where eb_prefix = 'P'"));
+            Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "CreateVIP_VipCodeRule", "1");
+            Assert.Equal("P" + DateTime.Now.ToString("yyMM") + "000008", Create("13800000402"));
+            Db.Clear("xf_vipprefix");
+            Assert.Equal("2042", Assert.ThrowsAny<EX>(() => Public.GetVipPrefix("P")).Code);
+        }
+
+        [Fact]
+        public void RegisterMember_WebService_KnownMobileOpensCard_J1()
+        {
+            Setup();
+            Grade("H1", 1, "C02", 0);
+            Db.InRequest(Public.ClearCompleteData);
+            string code = WebServiceLogic.VipCreate_WebService(new VipCreateData_WebSrevice { SurName = "Qian", Mobile = "13800000501", MallId = "M01", Extend_Vipcode = "P", User = "ws" });
+            // The same mobile in another circle's mall opens a second card for the same member.
+            Assert.Equal(code, WebServiceLogic.VipCreate_WebService(new VipCreateData_WebSrevice { SurName = "Qian", Mobile = "13800000501", MallId = "M02", Extend_Vipcode = "P", User = "ws" }));
+            Assert.Equal("H1", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode = ? and eb_circleid = 'C02'", code));
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.VipCreate_WebService(new VipCreateData_WebSrevice { Mobile = "13800000502", MallId = "M01", Birthday = DateTime.Today.ToString("yyyyMMdd"), User = "ws" }));
+            Assert.Equal("2041", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.VipCreate_WebService(new VipCreateData_WebSrevice { Mobile = "13800000502", MallId = "M01" }));
+            Assert.Equal("1009", ex.Code);
+        }
+
+        [Fact]
         public void RegisterMember_J1()
         {
             Setup();

@@ -1157,7 +1157,7 @@ where 1=1 ";
 
             }
 
-            XF_VIPMOBILELIST mobiles = SysbaseModel<XF_VIPMOBILELIST>.Get("XF_VIPCODE=?", NH.getParam(new object[] { VipCreateData.Mobile }));
+            XF_VIPMOBILELIST mobiles = SysbaseModel<XF_VIPMOBILELIST>.Get("EB_MOBILE=?", NH.getParam(new object[] { VipCreateData.Mobile }));
             string vip_code = "";
 
             if (mobiles != null)
