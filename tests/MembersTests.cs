@@ -44,6 +44,11 @@ namespace VIPCoreLibrary.Tests
             });
         }
 
+        private static string Prop(object o, string name)
+        {
+            return Convert.ToString(o.GetType().GetProperty(name).GetValue(o, null));
+        }
+
         private static void Largess(string id, string type, decimal bonus)
         {
             Db.Exec("insert into xf_viplargess (xf_largessid, eb_circleid, eb_isdelete, xf_active, xf_largesstype, xf_bonus, eb_effectdate, eb_expirationdate, eb_count) values (?, ?, '0', '1', ?, ?, ?, ?, ?)",
@@ -274,6 +279,114 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("2041", ex.Code);
             ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.VipCreate_WebService(new VipCreateData_WebSrevice { Mobile = "13800000502", MallId = "M01" }));
             Assert.Equal("1009", ex.Code);
+        }
+
+        [Fact]
+        public void BindMediaId_J4()
+        {
+            Setup();
+            string code = Create("13800000601");
+            Assert.True(WebServiceLogic.VipBindMediaId_WebService(new VipBindMediaIdData_WebSrevice { VipCode = code, MediaId = "m-1", User = "pms", Group1 = "g1" }));
+            Assert.Equal("m-1|WX|g1", Db.Value("select eb_mediaid || '|' || xf_mediabusinessid || '|' || eb_group1 from xf_vipmedialist where xf_vipcode = ? and xf_type = 'WX'", code));
+            Assert.True(WebServiceLogic.VipBindMediaId_WebService(new VipBindMediaIdData_WebSrevice { VipCode = code, MediaId = "m-2", User = "pms", Remark = "again" }));
+            Assert.Equal("m-2|again", Db.Value("select eb_mediaid || '|' || xf_remark from xf_vipmedialist where xf_vipcode = ? and xf_type = 'WX'", code));
+            Assert.True(WebServiceLogic.VipBindMediaId_WebService(new VipBindMediaIdData_WebSrevice { VipCode = code, MediaId = "a-1", Type = "ALI", User = "pms" }));
+            Assert.Equal("2", Db.Value("select count(*) from xf_vipmedialist where xf_vipcode = ?", code));
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => WebServiceLogic.VipBindMediaId_WebService(new VipBindMediaIdData_WebSrevice { VipCode = code, User = "pms" })).Code);
+
+            Assert.True(VIPLogic.BindOpenID_OldWebService("", "13800000601", "o-1"));
+            Assert.Equal(code, Db.Value("select xf_vipcode from xf_vipmedialist where eb_mediaid = 'o-1'"));
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.BindOpenID_OldWebService(code, "", "")).Code);
+            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => VIPLogic.BindOpenID_OldWebService("", "13999999999", "o-2")).Code);
+        }
+
+        [Fact]
+        public void LookUpMember_J5()
+        {
+            Setup();
+            string code = Create("13800000701", "Zhou");
+            string other = Create("13800000702", "Zhou");
+            Db.Exec("insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, xf_bonus, eb_effectdate, eb_expirydate) values (?, ?, 'C01', ?, ?, ?)", "b1", code, 30, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
+            Db.Exec("insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, xf_bonus, eb_effectdate, eb_expirydate) values (?, ?, 'C01', ?, ?, ?)", "b2", code, 12, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
+            Db.Exec("insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, xf_bonus, eb_effectdate, eb_expirydate) values (?, ?, 'C01', ?, ?, ?)", "b3", code, 99, DateTime.Today.AddDays(-40), DateTime.Today.AddDays(-1));
+            Db.Exec("insert into xf_vipmedialist (xf_vipcode, xf_mediabusinessid, xf_type, eb_mediaid, eb_lastmodify_datetime) values (?, 'WX', 'WX', 'open-7', ?)", code, DateTime.Now);
+            Db.Exec("update xf_vip set eb_group10 = 'food' where xf_vipcode = ?", code);
+
+            var baseInfo = VIPLogic.GetVipBaseInfo(code, "M01");
+            Assert.Equal("G1", baseInfo.XF_VIPCARD.XF_GRADE);
+            Assert.Equal(code, TriggerDataCtl.GetVipBasicData(code, "M01").XF_VIP.XF_VIPCODE);
+            var complete = VIPLogic.GetVipCompleteInfo(code, "M01");
+            Assert.Equal(42m, complete.XF_VIPCARD.EB_EFFECTBONUS);
+            Assert.Single(complete.XF_VIPMOBILE_LIST);
+            Assert.Equal(42m, VIPLogic.GetVipBonus("M01", code));
+            Assert.Equal(42m, VIPLogic.GetVipBonus("", code, "C01"));
+            Assert.Equal(code, VIPLogic.CheckVip_IsEffective(code));
+
+            var dis = VIPLogic.GetVipDis("M01", "", "", "Zhou", "", "");
+            Assert.Equal(new[] { code, other }, dis.Select(d => d.XF_VIPCODE).OrderBy(c => c).ToArray());
+            Assert.Equal(42m, Convert.ToDecimal(dis.First(d => d.XF_VIPCODE == code).XF_BONUS));
+            Assert.Equal("open-7", VIPLogic.GetVipDis("M01", "", "", "", "13800000701", "").Single().XF_WEIXIN);
+
+            var ws = WebServiceLogic.GetVipDis_WebService("M01", "", "", "", "13800000701", "", true).Single();
+            Assert.Equal(code + "|42|open-7|1", ws.VipCode + "|" + Convert.ToDecimal(ws.Bonus).ToString("0") + "|" + ws.OpenId + "|" + ws.IsThisCircle);
+
+            Db.Exec("insert into eb_params (str_key, str_value) values ('DefaultMallId', 'M01')");
+            Assert.Equal(code, VIPLogic.GetVipInfoByMobileOpenID_OldWebService("", "", "open-7").Single().XF_VIPCODE);
+            Assert.Equal("food", WebServiceLogic.GetVIPTalentInfo_WebService("open-7").FOOD_TALENT);
+        }
+
+        [Fact]
+        public void LookUpMember_Errors_J5()
+        {
+            Setup();
+            string code = Create("13800000801");
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo("", "M01")).Code);
+            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo("NOSUCH", "M01")).Code);
+            Assert.Equal("10001", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo(code, "M99")).Code);
+            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo(code, "M02")).Code);
+            Db.Exec("update xf_vipcardlist set xf_expirydate = ? where xf_vipcode = ?", DateTime.Today.AddDays(-1), code);
+            Assert.Equal("2032", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo(code, "M01")).Code);
+            Assert.NotNull(VIPLogic.GetVipBaseInfo(code, "M01", "", false));
+            Db.Exec("update xf_vipcardlist set eb_isfreeze = '1' where xf_vipcode = ?", code);
+            Assert.Equal("2034", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo(code, "M01")).Code);
+            Assert.Null(VIPLogic.CheckVip_IsEffective(code));
+            Db.Exec("update xf_vip set xf_active = '0' where xf_vipcode = ?", code);
+            Assert.Equal("2002", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo(code, "M01")).Code);
+            Db.Exec("update xf_vip set xf_active = '2' where xf_vipcode = ?", code);
+            Assert.Equal("2003", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo(code, "M01", "", false)).Code);
+
+            Assert.Equal("10002", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipDis("", "", code, "", "", "")).Code);
+            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipDis("M01", "", "", "", "", "")).Code);
+            Assert.Equal("10002", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBonus("", code)).Code);
+            Assert.Equal("2007", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBonus("M01", "")).Code);
+            Assert.Equal("2040", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipDis_WebService("M01", "NOSUCH", "", "", "", "", false)).Code);
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipDis_WebService("M01", "", "", "Li", "", "", false)).Code);
+            Assert.Equal("10001", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService(code, "", "")).Code);
+            Db.Exec("insert into eb_params (str_key, str_value) values ('DefaultMallId', 'M01')");
+            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService("", "", "")).Code);
+            Assert.Equal("2040", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService("", "13999999999", "")).Code);
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVIPTalentInfo_WebService("")).Code);
+        }
+
+        [Fact]
+        public void LookUpByMobileAndMac_J5()
+        {
+            Setup();
+            Db.Clear("xf_vipmacaddress");
+            Db.Exec("insert into xf_vipprefix (eb_prefix, eb_serialno) values (?, ?)", "M01", "1");
+            string code = Create("13800000901", "Wu");
+            object known = WebServiceLogic.GetVipBaseInfoByMobile("13800000901", "AA:01", "M01");
+            Assert.Equal(code, Prop(known, "VIPCode"));
+            Assert.Equal("Grade G1", Prop(known, "GradeInfo"));
+            Assert.Equal(code, Db.Value("select xf_vipcode from xf_vipmacaddress where xf_macaddress = 'AA:01'"));
+            // An unknown mobile is registered on the spot under the mall's prefix.
+            object created = WebServiceLogic.GetVipBaseInfoByMobile("13800000902", "AA:02", "M01", "Zheng", "F");
+            Assert.Equal("M01000001", Prop(created, "VIPCode"));
+            Assert.Equal("Zheng", Db.Value("select xf_surname from xf_vip where xf_vipcode = 'M01000001'"));
+            Assert.Equal("M01000001", Db.Value("select xf_vipcode from xf_vipmacaddress where xf_macaddress = 'AA:02'"));
+            Assert.Equal("2010", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipBaseInfoByMobile("1380000", "AA:03", "M01")).Code);
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipBaseInfoByMobile("13800000903", "", "M01")).Code);
+            Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipBaseInfoByMobile("13800000903", "AA:01", "M01"));
         }
 
         [Fact]

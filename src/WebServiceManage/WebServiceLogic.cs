@@ -46,7 +46,7 @@ namespace VIPCoreLibrary.WebServiceManage
             string sql = DBHelper.dataaccess.DBType == "MYSQL" ?
                 @"select distinct c.XF_VIPCODE VipCode,c.XF_VIPCARDNO VipCardNo,v.XF_SURNAME SurName,v.XF_ADDRESS1 Address1,v.XF_ADDRESS2 Address2,v.EB_DEFAULTMOBILE Mobile,v.XF_TELEPHONE Telephone,v.XF_BIRTHDAYYYYY BirthdayYYYY,v.XF_BIRTHDAYMM BirthdayMM,v.XF_BIRTHDAYDD BirthdayDD,v.XF_SEX Sex,DATE_FORMAT(c.XF_JOINTDATE,'%Y/%m/%d %H:%i:%s') JoinDate,DATE_FORMAT(c.XF_EFFECTDATE,'%Y/%m/%d %H:%i:%s') EffectDate,DATE_FORMAT(c.XF_EXPIRYDATE,'%Y/%m/%d %H:%i:%s') ExpiryDate,c.XF_GRADE Grade,v.XF_ACTIVE Active,v.XF_POSTAL Postal,v.XF_VIPEMAIL VipEmail,v.XF_VIPID VipId,v.XF_REMARK Remark,v.EB_CARDTYPE IdCardType,c.EB_ISFREEZE IsFreeze,c.eb_mallid OpenCardMallId,c.eb_circleid CircleId,g.xf_discount Discount, 
 (select IFNULL(sum(xf_bonus),0) from xf_bonuspool b where b.xf_vipcode=v.xf_vipcode and b.eb_expirydate>=now()  and b.EB_EFFECTDATE<=now() and b.eb_circleid=c.eb_circleid) as Bonus,
-(select EB_MEDIAID from (select @rownum:=@rownum+1 AS rownum,XF_VIPCODE,EB_MEDIAID from (SELECT @rownum:=0) r,XF_VIPMEDIALIST vm where vm.XF_TYPE='WX' order by vm.EB_LASTMODIFY_DATETIME desc) a where a.XF_VIPCODE=v.XF_VIPCODE and rownum=1) as OpenId,
+(select EB_MEDIAID from (select @rownum:=@rownum+1 AS ""rownum"",XF_VIPCODE,EB_MEDIAID from (SELECT @rownum:=0) r,XF_VIPMEDIALIST vm where vm.XF_TYPE='WX' order by vm.EB_LASTMODIFY_DATETIME desc) a where a.XF_VIPCODE=v.XF_VIPCODE and rownum=1) as OpenId,
 (case when c.eb_circleid=? then 1 else 0 end) IsThisCircle  
 from XF_VIP v inner join XF_VIPCARDLIST c on c.XF_VIPCODE=v.XF_VIPCODE inner join XF_VIPMOBILELIST m on v.xf_vipcode=m.xf_vipcode 
 inner join XF_VIPGRADE g on g.XF_GRADE=c.XF_GRADE 

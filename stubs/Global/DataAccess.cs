@@ -21,7 +21,9 @@ public class DataAccess : IDisposable
     public DataAccess(bool transcationOn = false)
     {
         ConnectionStringSettings setting = CallerConfig.ConnectionStrings.ConnectionStrings["DBConnection"];
-        connectionString = setting == null ? null : setting.ConnectionString;
+        // The given SQL's MySQL branches use user variables (@rownum:=...), which MySqlConnector
+        // only passes through with AllowUserVariables.
+        connectionString = setting == null ? null : new MySqlConnectionStringBuilder(setting.ConnectionString) { AllowUserVariables = true }.ConnectionString;
         DBType = CallerConfig.AppSettings.Settings["DbType"]?.Value;
     }
 
