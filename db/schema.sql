@@ -649,7 +649,8 @@ CREATE TABLE eb_dmtable_number (
   eb_desci varchar(200),
   eb_from decimal(18,4),
   eb_group varchar(200),
-  eb_to decimal(18,4)
+  eb_to decimal(18,4),
+  eb_seq decimal(18,4)
 );
 
 -- named in the library's SQL

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CRM3_0.Model;
 using EBLibrary;
+using EB_CORE;
 using VIPCoreLibrary.ComboModel;
 using VIPCoreLibrary.MemberManage;
 using VIPCoreLibrary.WebServiceManage;
@@ -387,6 +388,108 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("2010", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipBaseInfoByMobile("1380000", "AA:03", "M01")).Code);
             Assert.Equal("1009", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipBaseInfoByMobile("13800000903", "", "M01")).Code);
             Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipBaseInfoByMobile("13800000903", "AA:01", "M01"));
+        }
+
+        private static void Sale(string id, string code, string store, decimal amount, decimal bonus, DateTime when, string action = "S")
+        {
+            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, eb_circleid, eb_storeid, xf_action, xf_amount, xf_bonus, xf_txdate, xf_txdatetime) values (?, ?, 'C01', ?, ?, ?, ?, ?, ?)",
+                id, code, store, action, amount, bonus, when.Date, when);
+        }
+
+        [Fact]
+        public void MemberPortrait_J6()
+        {
+            Setup();
+            Db.Clear("eb_store", "eb_catalog", "eb_brand");
+            Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('CA', 'Food'), ('CB', 'Fashion')");
+            Db.Exec("insert into eb_brand (eb_brandid, eb_name) values ('BA', 'Brand A'), ('BB', 'Brand B')");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_brandid) values ('S1', 'M01', 'CA', 'BA'), ('S2', 'M01', 'CB', 'BB')");
+            Db.Exec("insert into eb_dmtable_number (eb_group, eb_from, eb_to, eb_desci, eb_seq) values ('BusinessHours', 0, 115959, 'Morning', 1), ('BusinessHours', 120000, 235959, 'Afternoon', 2)");
+            Db.Exec("insert into eb_dmtable_number (eb_group, eb_from, eb_to, eb_desci) values ('xingzuo', 1222, 2000, 'Capricorn'), ('xingzuo', 321, 419, 'Aries')");
+            Db.Exec("insert into eb_dmtable_date (eb_from, eb_zodiac) values (?, 'Horse')", new DateTime(1990, 4, 1));
+            string code = Create("13800001001");
+            Db.Exec("update xf_vip set eb_birthday = ?, xf_job = 'Teacher' where xf_vipcode = ?", DateTime.Today.AddYears(-30), code);
+            Db.Exec("update xf_vipcardlist set eb_count = 4, eb_amount = 1000 where xf_vipcode = ?", code);
+            Sale("s1", code, "S1", 100, 10, DateTime.Today.AddHours(9));
+            Sale("s2", code, "S1", 200, 20, DateTime.Today.AddHours(10));
+            Sale("s3", code, "S2", 700, 70, DateTime.Today.AddHours(15));
+            Sale("s4", code, "S2", 999, 0, DateTime.Today.AddHours(15), "B");
+
+            var data = VIPLogic.GetVip_EcologicalPortraitData(code, "C01");
+            Assert.Equal(30, data.XF_AGE);
+            Assert.Equal("Teacher", data.XF_JOB);
+            Assert.Equal(250m, data.XF_PURCHASINGPOWER);
+            Assert.Equal("Food", data.XF_SHOPPINGCATALOGDESC);
+            Assert.Equal("Brand A", data.XF_SHOPPINGBRANDNAME);
+            Assert.Equal("Fashion:700|Food:300", string.Join("|", data.Vip_ShoppingCatalogAmount.Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + Convert.ToDecimal(r[1]).ToString("0"))));
+            Assert.Equal("Food:2|Fashion:1", string.Join("|", VIPLogic.GetVip_ShoppingCatalogCount(code, "C01").Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + r[1])));
+            Assert.Equal("Morning:2|Afternoon:1", string.Join("|", VIPLogic.GetVip_ShoppingTimeCount(code, "C01").Rows.Cast<System.Data.DataRow>().Select(r => r["eb_desci"] + ":" + r["xf_timecount"])));
+
+            Assert.Equal("Capricorn", VIPLogic.GetConstellationZodiac(new DateTime(1990, 1, 5), VipConstellationZodiac.Constellation));
+            Assert.Equal("Aries", VIPLogic.GetConstellationZodiac(new DateTime(1990, 4, 1), VipConstellationZodiac.Constellation));
+            Assert.Equal("Horse", VIPLogic.GetConstellationZodiac(new DateTime(1990, 4, 1), VipConstellationZodiac.Zodiac));
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.GetConstellationZodiac(DateTime.MinValue, VipConstellationZodiac.Zodiac)).Code);
+
+            string other = Create("13800001002");
+            var precision = VIPLogic.GetVipPrecisionData(new List<MemoryCondition> { new MemoryCondition { Field = "xf_vipcode", Logic = MLogic.and, Operator = MOperator.Equal, Type = MType.String, value = code } }, "C01");
+            Assert.Equal(code + "|G1", string.Join(",", precision.Select(p => p.XF_VIPCODE + "|" + p.XF_GRADE)));
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipPrecisionData(new List<MemoryCondition> { new MemoryCondition { Field = "xf_vipcode", value = "" } }, "C01")).Code);
+            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => VIPLogic.GetVip_EcologicalPortraitData(code, "C02")).Code);
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.GetVip_ShoppingTimeCount(code, "")).Code);
+        }
+
+        [Fact]
+        public void MergeMembers_J7()
+        {
+            Setup();
+            string keep = Create("13800001101");
+            string a = Create("13800001102");
+            string b = Create("13800001103");
+            Assert.True(VIPLogic.MergeVip(keep, new List<string> { a, b }, "u7", "M01", "same person"));
+            Assert.Equal(a + "," + b, Db.Value("select group_concat(xf_bemergevipcode order by xf_bemergevipcode separator ',') from xf_vipmergelist where xf_mergevipcode = ?", keep));
+            Assert.Equal("2", Db.Value("select count(*) from xf_vipledger where xf_txtype = '13' and xf_vipcode = ? and xf_grade = 'G1'", keep));
+            Assert.Equal(2, VIPLogic.GetVipBaseInfo(keep, "M01").XF_VIPMERGE_LIST.Count);
+
+            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => VIPLogic.MergeVip(keep, new List<string> { keep }, "u7", "M01", "")).Code);
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.MergeVip(keep, new List<string>(), "u7", "M01", "")).Code);
+            Assert.Equal("10001", Assert.ThrowsAny<EX>(() => VIPLogic.MergeVip(keep, new List<string> { a }, "u7", "M99", "")).Code);
+            Db.Exec("update xf_vip set xf_active = '0' where xf_vipcode = ?", b);
+            Assert.Equal("2037", Assert.ThrowsAny<EX>(() => VIPLogic.MergeVip(keep, new List<string> { b }, "u7", "M01", "")).Code);
+            Db.Exec("update xf_vipcardlist set eb_isfreeze = '1' where xf_vipcode = ?", keep);
+            Assert.Equal("2036", Assert.ThrowsAny<EX>(() => VIPLogic.MergeVip(keep, new List<string> { a }, "u7", "M01", "")).Code);
+        }
+
+        [Fact]
+        public void MemberBarCode_J8()
+        {
+            Setup();
+            Db.Clear("eb_weixin_verification");
+            string code = Create("13800001201");
+            string bar = WebServiceLogic.GetBarCodeVerification(code);
+            Assert.Equal(16, bar.Length);
+            Assert.Equal(code, VIPLogic.UseBarCodeVerification(bar));
+            // The bar code stands for the member's mobile in the member search.
+            Assert.Equal(code, VIPLogic.GetVipDis("M01", "", "", "", bar, "").Single().XF_VIPCODE);
+            Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_VipCode_Minute', '-1')");
+            string old = WebServiceLogic.GetBarCodeVerification(code);
+            Assert.Null(VIPLogic.UseBarCodeVerification(old));
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.UseBarCodeVerification("")).Code);
+            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetBarCodeVerification("NOSUCH")).Code);
+        }
+
+        [Fact]
+        public void WifiVisit_J9()
+        {
+            Setup();
+            Db.Clear("xf_vipmacaddress", "xf_vipmactimes");
+            string code = Create("13800001301");
+            Db.Exec("insert into xf_vipmacaddress (xf_macaddress, xf_mobile, xf_vipcode, xf_mallid) values ('BB:01', '13800001301', ?, 'M01')", code);
+            WebServiceLogic.VipMACRecord("BB:01", "P01", 3);
+            WebServiceLogic.VipMACRecord("BB:01", "P02", 2);
+            Assert.Equal(code + "|5|2", Db.Value("select max(xf_vipcode) || '|' || cast(sum(xf_times) as int) || '|' || count(distinct xf_mallid) from xf_vipmactimes where xf_macaddress = 'BB:01'"));
+            // An unknown address records nothing.
+            WebServiceLogic.VipMACRecord("BB:99", "P01", 1);
+            Assert.Equal("2", Db.Value("select count(*) from xf_vipmactimes"));
         }
 
         [Fact]
