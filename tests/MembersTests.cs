@@ -492,6 +492,84 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("2", Db.Value("select count(*) from xf_vipmactimes"));
         }
 
+        private static XF_VIPGRADE NewGrade(string grade, int seq)
+        {
+            return new XF_VIPGRADE { XF_GRADE = grade, XF_DESCI = "Grade " + grade, XF_SEQ = seq, XF_PERIOD = 2, EB_CIRCLEID = "C01", XF_EFFECTIVE_DATE = DateTime.Today, XF_CONTINUEDAMT = 500, XF_DEFAULTAMT = 10, XF_DEFAULTBONUS = 1 };
+        }
+
+        [Fact]
+        public void SetUpGrades_J10()
+        {
+            Setup();
+            Db.Clear("eb_store", "eb_floor", "eb_userinfo", "eb_data_role_detail", "eb_catalog");
+            Db.Exec("insert into eb_floor (eb_floorid, eb_buildingid) values ('F1', 'B1'), ('F2', 'B2')");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_name, eb_floorid) values ('S1', 'M01', 'Shop one', 'F1'), ('S2', 'M01', 'Shop two', 'F2')");
+            Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('CA', 'Food')");
+            Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('admin', 1, null), ('clerk', 2, 'R1')");
+            Db.Exec("insert into eb_data_role_detail (eb_role_code, eb_storeid, eb_floorid, eb_buildingid, eb_mallid, eb_circleid) values ('R1', 'S1', '-', '-', '-', '-')");
+
+            var stores = new List<XF_VIPGRADESTORE> { new XF_VIPGRADESTORE { XF_GRADE = "G3", EB_STOREID = "S1", XF_AMOUNT = 10, XF_BONUS = 2 }, new XF_VIPGRADESTORE { XF_GRADE = "G3", EB_STOREID = "S2", XF_AMOUNT = 20, XF_BONUS = 1 } };
+            var catalogs = new List<XF_VIPGRADECATALOG> { new XF_VIPGRADECATALOG { XF_GRADE = "G3", XF_CATALOGCODE = "CA", XF_AMOUNT = 5, XF_BONUS = 1 } };
+            var categories = new List<XF_VIPGRADECATEGORY> { new XF_VIPGRADECATEGORY { XF_GRADE = "G3", EB_CATEGORYID = "K1", XF_AMOUNT = 8, XF_BONUS = 1 } };
+            Assert.True(GradeLogic.VipGradeModify(NewGrade("G3", 3), OperationEnum.Add, stores, categories, catalogs));
+            Assert.Equal("2", Db.Value("select count(*) from xf_vipgradestore where xf_grade = 'G3'"));
+            // An edit writes only the fields it is given and replaces the ratio lists.
+            Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = "G3", XF_DESCI = "Gold", XF_EFFECTIVE_DATE = DateTime.Today }, OperationEnum.Edit, stores.Take(1).ToList(), new List<XF_VIPGRADECATEGORY>(), catalogs));
+            Assert.Equal("Gold|3|500", Db.Value("select xf_desci || '|' || cast(xf_seq as int) || '|' || cast(xf_continuedamt as int) from xf_vipgrade where xf_grade = 'G3'"));
+
+            var admin = GradeLogic.GetVipGradeInfo("G3", "admin");
+            Assert.Equal("Gold", admin.XF_VIPGRADE.XF_DESCI);
+            Assert.Equal("S1|Shop one|1", string.Join(",", admin.XF_VIPGRADESTORE_List.Select(x => x.EB_STOREID + "|" + x.XF_STORENAME + "|" + x.XF_HASPERMIT)));
+            Assert.Equal("Food", admin.XF_VIPGRADECATALOG_List.Single().EB_CATALOGDESCI);
+            Assert.Empty(admin.XF_VIPGRADECATEGORY_List);
+
+            Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = "G3", XF_DESCI = "Gold", XF_EFFECTIVE_DATE = DateTime.Today }, OperationEnum.Edit, stores, categories, catalogs));
+            var clerk = GradeLogic.GetVipGradeInfo("G3", "clerk");
+            Assert.Equal("S1|1,S2|0", string.Join(",", clerk.XF_VIPGRADESTORE_List.OrderBy(x => x.EB_STOREID).Select(x => x.EB_STOREID + "|" + x.XF_HASPERMIT)));
+
+            var up = new XF_VIPGRADE_UPGRADE { XF_UPGRADE_ID = "U1", XF_DESCI = "Range", XF_UPGRADE_TYPE = "1", EB_CIRCLEID = "C01", XF_GRADE = "G3", XF_UPGRADE_ORDER = "1",
+                EB_UPGRADE_EFFECTDATE = new DateTime(2024, 1, 1), EB_UPGRADE_EXPIRATIONDATE = new DateTime(2024, 3, 2), XF_UPGRADEAMT = 100 };
+            Assert.True(GradeLogic.VipGrade_UpGradeModify(up, OperationEnum.Add));
+            Assert.Equal("2024-03-02 23:59:59", Db.Value("select eb_upgrade_expirationdate from xf_vipgrade_upgrade where xf_upgrade_id = 'U1'"));
+            Assert.True(GradeLogic.VipGrade_UpGradeModify(new XF_VIPGRADE_UPGRADE { XF_UPGRADE_ID = "U2", XF_DESCI = "Months", XF_UPGRADE_TYPE = "0", EB_CIRCLEID = "C01", XF_GRADE = "G3", XF_UPGRADE_ORDER = "2", XF_QTY = 3, XF_DATA_FORMAT = "M" }, OperationEnum.Add));
+            up.XF_UPGRADEAMT = 200;
+            up.EB_UPGRADE_EXPIRATIONDATE = new DateTime(2024, 3, 2);
+            Assert.True(GradeLogic.VipGrade_UpGradeModify(up, OperationEnum.Edit));
+            Assert.Equal("U1:200,U2:0", string.Join(",", GradeLogic.GetVipGradeInfo("G3", "admin").XF_VIPGRADE_UPGRADE.OrderBy(u => u.XF_UPGRADE_ID).Select(u => u.XF_UPGRADE_ID + ":" + u.XF_UPGRADEAMT.ToString("0"))));
+            Assert.True(GradeLogic.VipGrade_UpGradeModify(new XF_VIPGRADE_UPGRADE { XF_UPGRADE_ID = "U2", XF_DESCI = "-", XF_UPGRADE_TYPE = "0", EB_CIRCLEID = "C01", XF_GRADE = "G3" }, OperationEnum.Delete));
+            Assert.Equal("1", Db.Value("select count(*) from xf_vipgrade_upgrade"));
+        }
+
+        [Fact]
+        public void SetUpGrades_Errors_J10()
+        {
+            Setup();
+            var none = new List<XF_VIPGRADESTORE>();
+            Func<XF_VIPGRADE, OperationEnum, List<XF_VIPGRADESTORE>, bool, string> fail = (g, op, stores, old) =>
+                Assert.ThrowsAny<EX>(() => GradeLogic.VipGradeModify(g, op, stores, new List<XF_VIPGRADECATEGORY>(), new List<XF_VIPGRADECATALOG>(), old)).Code;
+            Assert.Equal("1003", fail(new XF_VIPGRADE { XF_GRADE = "G5", XF_DESCI = "" }, OperationEnum.Add, none, false));
+            Assert.Equal("5008", fail(NewGrade("G1", 9), OperationEnum.Add, none, false));
+            Assert.Equal("5007", fail(NewGrade("G5", 2), OperationEnum.Add, none, false));
+            Assert.Equal("5009", fail(NewGrade("G1", 1), OperationEnum.Delete, none, false));
+            Assert.Equal("5004", fail(NewGrade("G5", 5), OperationEnum.Add, none, true));
+            Assert.Equal("5016", fail(NewGrade("G5", 5), OperationEnum.Add, new List<XF_VIPGRADESTORE> { new XF_VIPGRADESTORE { XF_GRADE = "G5", EB_STOREID = "S1" } }, false));
+            Assert.Equal("1", Db.Value("select count(*) from xf_vipgrade where xf_grade = 'G1'"));
+            Assert.Null(Db.Value("select xf_grade from xf_vipgrade where xf_grade = 'G5'"));
+
+            Func<XF_VIPGRADE_UPGRADE, string> upFail = u => Assert.ThrowsAny<EX>(() => GradeLogic.VipGrade_UpGradeModify(u, OperationEnum.Add)).Code;
+            Func<string, string, decimal, string, XF_VIPGRADE_UPGRADE> up = (id, type, qty, format) => new XF_VIPGRADE_UPGRADE { XF_UPGRADE_ID = id, XF_DESCI = "d", XF_UPGRADE_TYPE = type, EB_CIRCLEID = "C01", XF_GRADE = "G2", XF_UPGRADE_ORDER = "1", XF_QTY = qty, XF_DATA_FORMAT = format };
+            Assert.Equal("1009", upFail(up("", "0", 1, "D")));
+            Assert.Equal("5018", upFail(up("U9", "2", 1, "D")));
+            Assert.Equal("5019", upFail(up("U9", "0", 0, "D")));
+            Assert.Equal("5020", upFail(up("U9", "0", 1, "W")));
+            Assert.Equal("5021", upFail(up("U9", "1", 0, null)));
+            Assert.True(GradeLogic.VipGrade_UpGradeModify(up("U9", "0", 1, "D"), OperationEnum.Add));
+            Assert.Equal("5017", upFail(up("U9", "0", 1, "D")));
+            Assert.Equal("5022", upFail(up("U8", "0", 1, "D")));
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => GradeLogic.GetVipGradeInfo("G1", "")).Code);
+            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => GradeLogic.GetVipGradeInfo("G9", "admin")).Code);
+        }
+
         [Fact]
         public void RegisterMember_J1()
         {
