@@ -570,6 +570,137 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("1003", Assert.ThrowsAny<EX>(() => GradeLogic.GetVipGradeInfo("G9", "admin")).Code);
         }
 
+        /// <summary>
+        /// G1 &lt; G2 &lt; G3 with the old standards (day, N days, one year) by amount; bonus standards out of reach.
+        /// </summary>
+        private static void Standards()
+        {
+            Grade("G3", 3, "C01", 2000);
+            Db.Exec("update xf_vipgrade set xf_daystandardbonus = 99999, xf_monthstandardbonus = 99999, xf_standardbonus = 99999");
+            Db.Exec("update xf_vipgrade set xf_daystandardamt = 500, xf_monthstandardamt = 800, xf_standardamt = 1000 where xf_grade = 'G2'");
+            Db.Exec("update xf_vipgrade set xf_daystandardamt = 5000, xf_monthstandardamt = 3000, xf_standardamt = 4000 where xf_grade = 'G3'");
+            Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_UpGradeToDays', '30')");
+            Db.InRequest(Public.ClearCompleteData);
+        }
+
+        private static Vip_SalesData SaleOf(decimal amount)
+        {
+            return new Vip_SalesData { MallId = "M01", StoreId = "S1", TxDateTime = DateTime.Now, TotalAmount = amount };
+        }
+
+        [Fact]
+        public void UpgradeMember_Old_J11()
+        {
+            Setup();
+            Standards();
+            string code = Create("13800001401");
+            var vip = VIPLogic.GetVipBaseInfo(code, "M01");
+            var config = GradeLogic.GetUpgradeConfig(vip, SaleOf(0));
+            Assert.Equal("G3,G2", string.Join(",", config.VipUpGradeDataList.Select(g => g.GradeID)));
+            string reason = "";
+            Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(600), 0, config, ref reason));
+            Assert.Equal("0", reason);
+            Assert.Equal("", AlgorithmCtl.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
+            // Spend within the last 30 days counts toward the N-day standard.
+            Sale("o1", code, "S1", 750, 0, DateTime.Today.AddDays(-10));
+            Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
+            Assert.Equal("2", reason);
+            // Older spend counts only toward the one-year standard; a merged member's spend is added.
+            Db.Exec("delete from xf_bonusledger");
+            string merged = Create("13800001402");
+            Assert.True(VIPLogic.MergeVip(code, new List<string> { merged }, "u", "M01", ""));
+            vip = VIPLogic.GetVipBaseInfo(code, "M01");
+            Sale("o2", code, "S1", 2000, 0, DateTime.Today.AddDays(-100));
+            Sale("o3", merged, "S1", 2000, 0, DateTime.Today.AddDays(-200));
+            Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
+            Assert.Equal("4", reason);
+            Db.Exec("insert into eb_params (str_key, str_value) values ('VIPGrade_UpGradeSetting', 'JumpGrade')");
+            Assert.Equal("G3", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
+            Db.Exec("update eb_params set str_value = '1' where str_key = 'VIP_UpGradeToDays'");
+            Assert.Equal("1002", Assert.ThrowsAny<EX>(() => GradeLogic.GetUpGrade_Old(vip, SaleOf(1), 0, config, ref reason)).Code);
+            Assert.Equal("10001", Assert.ThrowsAny<EX>(() => GradeLogic.GetUpgradeConfig(vip, new Vip_SalesData { MallId = "M99" })).Code);
+        }
+
+        [Fact]
+        public void UpgradeMember_J11()
+        {
+            Setup();
+            Standards();
+            Func<string, string, string, decimal, string, DateTime, DateTime, XF_VIPGRADE_UPGRADE> rule = (id, grade, format, amount, jump, from, to) => new XF_VIPGRADE_UPGRADE
+            {
+                XF_UPGRADE_ID = id, XF_GRADE = grade, EB_CIRCLEID = "C01", XF_UPGRADE_TYPE = format == null ? "1" : "0", XF_DATA_FORMAT = format, XF_QTY = 3,
+                XF_UPGRADEAMT = amount, XF_UPGRADEBONUS = 99999, XF_ISJUMPGRADE = jump, EB_UPGRADE_EFFECTDATE = from, EB_UPGRADE_EXPIRATIONDATE = to
+            };
+            var year = new DateTime(DateTime.Today.Year, 1, 1);
+            Assert.True(DBHelper.dataaccess.TransRunQuery(new[] { rule("U2", "G2", "D", 500, "0", DateTime.MinValue, DateTime.MinValue), rule("U3", "G3", "M", 5000, "0", DateTime.MinValue, DateTime.MinValue),
+                rule("U4", "G3", null, 8000, "1", year, year.AddYears(1).AddSeconds(-1)) }.Select(r => r.GetAddTransParam()).ToList()));
+            Db.InRequest(Public.ClearCompleteData);
+
+            string code = Create("13800001501");
+            var vip = VIPLogic.GetVipBaseInfo(code, "M01");
+            string reason = "";
+            Assert.Equal("", GradeLogic.GetUpGrade(vip, SaleOf(400), 0, ref reason));
+            // G3's month rule is met but G2 lies between, and only jump rules may skip it.
+            Sale("n1", code, "S1", 4600, 0, DateTime.Today.AddDays(-1));
+            Assert.Equal("G2", AlgorithmCtl.GetUpGrade(vip, SaleOf(600), 0, ref reason));
+            Assert.Equal("U2", reason);
+            Sale("n2", code, "S1", 3000, 0, year.AddDays(1) < DateTime.Today ? year.AddDays(1) : DateTime.Today);
+            Assert.Equal("G3", GradeLogic.GetUpGrade(vip, SaleOf(600), 0, ref reason));
+            Assert.Equal("U4", reason);
+
+            Assert.True(DBHelper.dataaccess.TransRunQuery(GradeLogic.ChangeGradeTrans(vip, "G3", "u", "M01", "up", reason, VipGradeEnum.UpGrade)));
+            Assert.Equal("G3|" + DateTime.Today.AddYears(1).ToString("yyyy-MM-dd") + " 00:00:00", Db.Value("select xf_grade || '|' || xf_expirydate from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("G1|G3|U4", Db.Value("select xf_original || '|' || xf_target || '|' || xf_reason from xf_vipledger where xf_txtype = '1'"));
+            Assert.True(GradeLogic.ChangeGrade(code, "G2", "u", "M01", "down", VipGradeEnum.DownGrade));
+            Assert.Equal("G3|G2", Db.Value("select xf_original || '|' || xf_target from xf_vipledger where xf_txtype = '2'"));
+            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => GradeLogic.ChangeGrade(code, "G3", "u", "M01", "", VipGradeEnum.UpGrade)).Code);
+            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => GradeLogic.ChangeGrade(code, "G9", "u", "M01", "", VipGradeEnum.ChangeGrade)).Code);
+            vip.XF_VIPCARD.XF_GRADE = "G9";
+            Assert.Equal("5006", Assert.ThrowsAny<EX>(() => GradeLogic.GetUpGrade(vip, SaleOf(1), 0, ref reason)).Code);
+        }
+
+        private static string Expired(string mobile, string grade, decimal spend)
+        {
+            string code = Create(mobile);
+            Db.Exec("update xf_vipcardlist set xf_grade = ?, xf_effectdate = ?, xf_expirydate = ? where xf_vipcode = ?", grade, DateTime.Today.AddYears(-1), DateTime.Today.AddDays(-1), code);
+            Sale("e" + mobile, code, "S1", spend, 0, DateTime.Today.AddMonths(-6));
+            return code;
+        }
+
+        [Fact]
+        public void RenewDowngradeActivate_J12()
+        {
+            Setup();
+            Standards();
+            string low = Expired("13800001601", "G2", 300);
+            string kept = Expired("13800001602", "G2", 1500);
+            string jump = Expired("13800001603", "G3", 300);
+            string fresh = Create("13800001604");
+            Assert.Equal(new[] { jump, kept, low }, VIPLogic.GetExpiredVip().Select(v => v.XF_VIP.XF_VIPCODE).OrderByDescending(c => c).ToArray());
+            bool continued = false;
+            Assert.True(GradeLogic.ContinuedOrDownGrade(ref continued, "", "", ""));
+            Assert.Equal("G1|G2|G2|G1", string.Join("|", new[] { low, kept, jump, fresh }.Select(c => Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode = ?", c))));
+            Assert.Equal(DateTime.Today.AddYears(1), Convert.ToDateTime(Db.Value("select xf_expirydate from xf_vipcardlist where xf_vipcode = ?", kept)));
+            Assert.Equal("续卡|5|admin|M01", Db.Value("select eb_remark || '|' || xf_txtype || '|' || eb_createby || '|' || eb_mallid from xf_vipledger where xf_vipcode = ? and xf_txtype <> '7'", kept));
+            Assert.Equal("降级|2", Db.Value("select eb_remark || '|' || xf_txtype from xf_vipledger where xf_vipcode = ? and xf_txtype <> '7'", low));
+            Assert.Empty(VIPLogic.GetExpiredVip());
+
+            // With JumpGrade a card drops straight to the highest grade its spend renews.
+            Db.Exec("insert into eb_params (str_key, str_value) values ('VIPGrade_UpGradeSetting', 'JumpGrade')");
+            Db.Exec("update xf_vipcardlist set xf_grade = 'G3', xf_effectdate = ?, xf_expirydate = ? where xf_vipcode = ?", DateTime.Today.AddYears(-1), DateTime.Today.AddDays(-1), jump);
+            Assert.True(GradeLogic.ActivatingVipCard(ref continued, jump, "u", "M01", "back"));
+            Assert.False(continued);
+            Assert.Equal("G1", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode = ?", jump));
+            Db.Exec("update xf_vipcardlist set xf_effectdate = ?, xf_expirydate = ? where xf_vipcode = ?", DateTime.Today.AddYears(-1), DateTime.Today.AddDays(-1), kept);
+            Assert.True(GradeLogic.ActivatingVipCard(ref continued, kept, "u", "M01", "back"));
+            Assert.True(continued);
+
+            Assert.Equal("2033", Assert.ThrowsAny<EX>(() => GradeLogic.ActivatingVipCard(ref continued, fresh, "u", "M01", "")).Code);
+            Assert.Equal("10001", Assert.ThrowsAny<EX>(() => VIPLogic.GetExpiredVip(fresh, "M99")).Code);
+            Db.Exec("update xf_vipcardlist set eb_isfreeze = '1', xf_expirydate = ? where xf_vipcode = ?", DateTime.Today.AddDays(-1), fresh);
+            Assert.Equal("2034", Assert.ThrowsAny<EX>(() => VIPLogic.GetExpiredVip(fresh, "M01")).Code);
+        }
+
         [Fact]
         public void RegisterMember_J1()
         {
