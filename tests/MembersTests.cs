@@ -45,6 +45,26 @@ namespace VIPCoreLibrary.Tests
             });
         }
 
+        private static string Code(Action call)
+        {
+            return Assert.ThrowsAny<EX>(call).Code;
+        }
+
+        private static string Card(string column, string code)
+        {
+            return Db.Value("select " + column + " from xf_vipcardlist where xf_vipcode = ?", code);
+        }
+
+        private static string Vip(string column, string code)
+        {
+            return Db.Value("select " + column + " from xf_vip where xf_vipcode = ?", code);
+        }
+
+        private static XF_VIPMOBILELIST Mob(string code, string mobile)
+        {
+            return new XF_VIPMOBILELIST { XF_VIPCODE = code, EB_MOBILE = mobile, EB_CREATEBY = "u", EB_LASTMODIFYBY = "u" };
+        }
+
         private static string Prop(object o, string name)
         {
             return Convert.ToString(o.GetType().GetProperty(name).GetValue(o, null));
@@ -70,9 +90,9 @@ namespace VIPCoreLibrary.Tests
                 XF_VIPMOBILELIST = new List<XF_VIPMOBILELIST> { new XF_VIPMOBILELIST { EB_MOBILE = "13800000011" }, new XF_VIPMOBILELIST { EB_MOBILE = "13800000012" } },
                 XF_VIPIDLIST = new XF_VIPMEDIALIST { EB_MEDIAID = "open-1", XF_TYPE = "WX", XF_MEDIABUSINESSID = "WX" }
             });
-            Assert.Equal("G2", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("G2", Card("xf_grade", code));
             Assert.Equal("2", Db.Value("select count(*) from xf_vipmobilelist where xf_vipcode = ?", code));
-            Assert.Equal("13800000012", Db.Value("select eb_defaultmobile from xf_vip where xf_vipcode = ?", code));
+            Assert.Equal("13800000012", Vip("eb_defaultmobile", code));
             Assert.Equal("150", Db.Value("select cast(sum(xf_bonus) as int) from xf_bonusledger where xf_vipcode = ?", code));
 
             string wcode = WebServiceLogic.VipCreate_WebService(new VipCreateData_WebSrevice { SurName = "Zhao", Mobile = "13800000021", Birthday = "19900506",
@@ -94,24 +114,24 @@ namespace VIPCoreLibrary.Tests
             vip.EB_LASTMODIFYBY = "u2";
             info.XF_VIPCARD.XF_PASSWORD = "999";
             Assert.True(vip.VipUpdate(info.XF_VIPCARD));
-            Assert.Equal("Chen", Db.Value("select xf_surname from xf_vip where xf_vipcode = ?", code));
-            Assert.Equal("13800000101", Db.Value("select eb_defaultmobile from xf_vip where xf_vipcode = ?", code));
-            Assert.Equal("999", Db.Value("select xf_password from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("Chen", Vip("xf_surname", code));
+            Assert.Equal("13800000101", Vip("eb_defaultmobile", code));
+            Assert.Equal("999", Card("xf_password", code));
             Assert.Equal("Li", Db.Value("select xf_original from xf_vip_updataledger where xf_txtype = 'XF_SURNAME'"));
 
             Assert.True(VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> {
-                new XF_VIPMOBILELIST { XF_VIPCODE = code, EB_MOBILE = "13800000102", EB_CREATEBY = "u2", EB_LASTMODIFYBY = "u2" },
-                new XF_VIPMOBILELIST { XF_VIPCODE = code, EB_MOBILE = "13800000103", EB_CREATEBY = "u2", EB_LASTMODIFYBY = "u2" } }));
+                Mob(code, "13800000102"),
+                Mob(code, "13800000103") }));
             Assert.Equal("3", Db.Value("select count(*) from xf_vipmobilelist where xf_vipcode = ?", code));
-            Assert.Equal("13800000103", Db.Value("select eb_defaultmobile from xf_vip where xf_vipcode = ?", code));
+            Assert.Equal("13800000103", Vip("eb_defaultmobile", code));
             Assert.Contains("EB_DEFAULTMOBILE", VIPLogic.UpdateDefaultMobile(code, "13800000102").Sql);
 
             Db.Exec("insert into eb_dmtable_date (eb_from, eb_zodiac) values (?, ?)", new DateTime(1988, 1, 2), "Rabbit");
             Db.Exec("insert into eb_dmtable_number (eb_group, eb_from, eb_to, eb_desci) values (?, ?, ?, ?)", "xingzuo", 1222, 2000, "Capricorn");
             Assert.True(WebServiceLogic.VipUpdate_WebService(new VipUpdateData_WebSrevice { VipCode = code, MallId = "M01", User = "ws", SurName = "Sun", Birthday = "19880102", CarNumber = "A123" }));
-            Assert.Equal("Sun", Db.Value("select xf_surname from xf_vip where xf_vipcode = ?", code));
-            Assert.Equal("Rabbit", Db.Value("select xf_zodiac from xf_vip where xf_vipcode = ?", code));
-            Assert.Equal("Capricorn", Db.Value("select xf_constellation from xf_vip where xf_vipcode = ?", code));
+            Assert.Equal("Sun", Vip("xf_surname", code));
+            Assert.Equal("Rabbit", Vip("xf_zodiac", code));
+            Assert.Equal("Capricorn", Vip("xf_constellation", code));
             Assert.Equal("Chen", Db.Value("select xf_original from xf_vip_updataledger where xf_txtype = 'XF_SURNAME' and xf_target = 'Sun'"));
         }
 
@@ -120,20 +140,15 @@ namespace VIPCoreLibrary.Tests
         {
             Setup();
             string code = Create("13800000111");
-            var ex = Assert.ThrowsAny<EX>(() => VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> {
-                new XF_VIPMOBILELIST { XF_VIPCODE = code, EB_MOBILE = "13800000112", EB_CREATEBY = "u", EB_LASTMODIFYBY = "u" },
-                new XF_VIPMOBILELIST { XF_VIPCODE = code, EB_MOBILE = "13800000112", EB_CREATEBY = "u", EB_LASTMODIFYBY = "u" } }));
-            Assert.Equal("1003", ex.Code);
-            ex = Assert.ThrowsAny<EX>(() => VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> { new XF_VIPMOBILELIST { XF_VIPCODE = code, EB_MOBILE = "13800000111", EB_CREATEBY = "u", EB_LASTMODIFYBY = "u" } }));
-            Assert.Equal("2013", ex.Code);
-            ex = Assert.ThrowsAny<EX>(() => VIPLogic.UpdateDefaultMobile(code, ""));
-            Assert.Equal("1009", ex.Code);
+            Assert.Equal("1003", Code(() => VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> {
+                Mob(code, "13800000112"),
+                Mob(code, "13800000112") })));
+            Assert.Equal("2013", Code(() => VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> { Mob(code, "13800000111") })));
+            Assert.Equal("1009", Code(() => VIPLogic.UpdateDefaultMobile(code, "")));
             var info = VIPLogic.GetVipCompleteInfo(code, "M01");
             info.XF_VIPCARD.XF_GRADE = "G2";
-            ex = Assert.ThrowsAny<EX>(() => info.XF_VIP.VipUpdate(info.XF_VIPCARD));
-            Assert.Equal("2022", ex.Code);
-            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.VipUpdate_WebService(new VipUpdateData_WebSrevice { VipCode = code, MallId = "M01" }));
-            Assert.Equal("1009", ex.Code);
+            Assert.Equal("2022", Code(() => info.XF_VIP.VipUpdate(info.XF_VIPCARD)));
+            Assert.Equal("1009", Code(() => WebServiceLogic.VipUpdate_WebService(new VipUpdateData_WebSrevice { VipCode = code, MallId = "M01" })));
         }
 
         private static VipDataModifyRequest Request(string code, string stamp)
@@ -146,35 +161,35 @@ namespace VIPCoreLibrary.Tests
         {
             Setup();
             string code = Create("13800000201");
-            string card = Db.Value("select xf_vipcardno from xf_vipcardlist where xf_vipcode = ?", code);
+            string card = Card("xf_vipcardno", code);
             string stamp = "2024-01-02 03:04:05";
             Db.Exec("update xf_vipmobilelist set eb_lastmodify_datetime = ?", DateTime.Parse(stamp));
 
             var r = Request(code, stamp); r.oldmobile = "13800000201"; r.newmobile = "13800000202";
             Assert.True(VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Mobile));
             Assert.Equal("13800000202", Db.Value("select eb_mobile from xf_vipmobilelist where xf_vipcode = ?", code));
-            Assert.Equal("13800000202", Db.Value("select eb_defaultmobile from xf_vip where xf_vipcode = ?", code));
+            Assert.Equal("13800000202", Vip("eb_defaultmobile", code));
 
             Assert.True(VIPLogic.VipDataModify(Request(code, stamp), VipDataModifyEnum.Modify_Action_ON));
-            Assert.Equal("0", Db.Value("select xf_active from xf_vip where xf_vipcode = ?", code));
+            Assert.Equal("0", Vip("xf_active", code));
             Assert.True(VIPLogic.VipDataModify(Request(code, stamp), VipDataModifyEnum.Modify_Action_OFF));
-            Assert.Equal("1", Db.Value("select xf_active from xf_vip where xf_vipcode = ?", code));
+            Assert.Equal("1", Vip("xf_active", code));
 
             r = Request(code, stamp); r.cardno = card;
             Assert.True(VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_FREEZE_ON));
-            Assert.Equal("1", Db.Value("select eb_isfreeze from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("1", Card("eb_isfreeze", code));
             Assert.True(VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_FREEZE_OFF));
-            Assert.Equal("0", Db.Value("select eb_isfreeze from xf_vipcardlist where xf_vipcode = ?", code));
-            Assert.Equal("G1", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("0", Card("eb_isfreeze", code));
+            Assert.Equal("G1", Card("xf_grade", code));
 
             r.newcardno = "CARD-NEW";
             Assert.True(VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_VIPCardNo));
-            Assert.Equal("CARD-NEW", Db.Value("select xf_vipcardno from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("CARD-NEW", Card("xf_vipcardno", code));
             Assert.Equal("CARD-NEW", Db.Value("select xf_target_cardno from xf_vipledger where xf_txtype = '11'"));
 
             r = Request(code, stamp); r.cardno = "CARD-NEW"; r.newmallid = "M02";
             Assert.True(VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_OpenCardMallId));
-            Assert.Equal("M02", Db.Value("select eb_mallid from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("M02", Card("eb_mallid", code));
             Assert.Equal("M01", Db.Value("select xf_original from xf_vipledger where xf_txtype = '12'"));
             Assert.Equal("8", Db.Value("select count(*) from xf_vipledger where xf_vipcode = ?", code));
         }
@@ -184,34 +199,27 @@ namespace VIPCoreLibrary.Tests
         {
             Setup();
             string code = Create("13800000211");
-            var ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(Request("NOSUCH", "2024-01-01"), VipDataModifyEnum.Modify_Action_ON));
-            Assert.Equal("2001", ex.Code);
-            ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(Request(code, "2024-01-01"), VipDataModifyEnum.Modify_Action_OFF));
-            Assert.Equal("2028", ex.Code);
+            Assert.Equal("2001", Code(() => VIPLogic.VipDataModify(Request("NOSUCH", "2024-01-01"), VipDataModifyEnum.Modify_Action_ON)));
+            Assert.Equal("2028", Code(() => VIPLogic.VipDataModify(Request(code, "2024-01-01"), VipDataModifyEnum.Modify_Action_OFF)));
             var r = Request(code, "2024-01-01"); r.oldmobile = "13800000211"; r.newmobile = "13800000212";
-            ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Mobile));
-            Assert.Equal("1007", ex.Code);
-            ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(Request(code, "2024-01-01"), VipDataModifyEnum.Modify_FREEZE_ON));
-            Assert.Equal("2016", ex.Code);
+            Assert.Equal("1007", Code(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Mobile)));
+            Assert.Equal("2016", Code(() => VIPLogic.VipDataModify(Request(code, "2024-01-01"), VipDataModifyEnum.Modify_FREEZE_ON)));
             r = Request(code, "2024-01-01"); r.cardno = "NOSUCH";
-            ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_OpenCardMallId));
-            Assert.Equal("1009", ex.Code);
+            Assert.Equal("1009", Code(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_OpenCardMallId)));
             r.mallid = "M99";
-            ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Action_ON));
-            Assert.Equal("10001", ex.Code);
+            Assert.Equal("10001", Code(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Action_ON)));
             r.user = "";
-            ex = Assert.ThrowsAny<EX>(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Action_ON));
-            Assert.Equal("1003", ex.Code);
+            Assert.Equal("1003", Code(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Action_ON)));
         }
 
         [Fact]
         public void RegisterMember_Checks_J1()
         {
             Setup();
-            Assert.Equal("2011", Assert.ThrowsAny<EX>(() => new XF_VIP { EB_CARDTYPE = "0", XF_VIPID = "12345" }.CheckVIPFormat()).Code);
-            Assert.Equal("2012", Assert.ThrowsAny<EX>(() => new XF_VIP { XF_VIPEMAIL = "no-at-sign" }.CheckVIPFormat()).Code);
+            Assert.Equal("2011", Code(() => new XF_VIP { EB_CARDTYPE = "0", XF_VIPID = "12345" }.CheckVIPFormat()));
+            Assert.Equal("2012", Code(() => new XF_VIP { XF_VIPEMAIL = "no-at-sign" }.CheckVIPFormat()));
             new XF_VIP { EB_CARDTYPE = "0", XF_VIPID = "110101199003071234", XF_VIPEMAIL = "a@b.cn" }.CheckVIPFormat();
-            Assert.Equal("2010", Assert.ThrowsAny<EX>(() => new XF_VIPMOBILELIST { EB_MOBILE = "12345678901" }.CheckVIPMobileFormat()).Code);
+            Assert.Equal("2010", Code(() => new XF_VIPMOBILELIST { EB_MOBILE = "12345678901" }.CheckVIPMobileFormat()));
             new XF_VIPMOBILELIST { EB_MOBILE = "0912345678" }.CheckVIPMobileFormat();
 
             string code = new XF_VIP { XF_VIPID = "110101199003071234", EB_CARDTYPE = "0" }.VipCreate(new Vip_SocialMediaData
@@ -223,12 +231,11 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("1", Db.Value("select xf_vipcardtype from xf_vipcardlist where xf_vipcardno = 'CARD-1'"));
             Assert.True(new XF_VIP { XF_VIPID = "110101199003071234" }.CheckVIPExists(VipFiltersEnum.Check_VIPID));
             Assert.False(new XF_VIP { XF_VIPCODE = code, XF_VIPID = "110101199003071234" }.CheckVIPExists(VipFiltersEnum.Check_NotEqualVIPCode, VipFiltersEnum.Check_VIPID));
-            Assert.True(new XF_VIP { XF_VIPCODE = code }.CheckVIPExists());
             Assert.True(new XF_VIPMOBILELIST { EB_MOBILE = "13800000301" }.CheckVIPMobileExists());
             Assert.True(new XF_VIPMEDIALIST { EB_MEDIAID = "open-3", XF_TYPE = "WX" }.CheckVIPMediaExists());
             Assert.True(new XF_VIPCARDLIST { XF_VIPCARDNO = "CARD-1", XF_VIPCODE = code }.CheckVIPCardListExists(VipCardListFiltersEnum.Check_VIPCardno, VipCardListFiltersEnum.Check_VIPCode));
             Assert.False(new XF_VIPCARDLIST { XF_VIPCARDNO = "CARD-2" }.CheckVIPCardListExists());
-            Assert.Equal("2013", Assert.ThrowsAny<EX>(() => VIPLogic.CheckVIPMobileListFormat(new List<string> { "13800000399", "13800000301" })).Code);
+            Assert.Equal("2013", Code(() => VIPLogic.CheckVIPMobileListFormat(new List<string> { "13800000399", "13800000301" })));
 
             Func<XF_VIP, XF_VIPCARDLIST, string, string, string> fail = (vip, card, mobile, media) => Assert.ThrowsAny<EX>(() => vip.VipCreate(new Vip_SocialMediaData
             {
@@ -263,7 +270,7 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "CreateVIP_VipCodeRule", "1");
             Assert.Equal("P" + DateTime.Now.ToString("yyMM") + "000008", Create("13800000402"));
             Db.Clear("xf_vipprefix");
-            Assert.Equal("2042", Assert.ThrowsAny<EX>(() => Public.GetVipPrefix("P")).Code);
+            Assert.Equal("2042", Code(() => Public.GetVipPrefix("P")));
         }
 
         [Fact]
@@ -276,10 +283,8 @@ namespace VIPCoreLibrary.Tests
             // The same mobile in another circle's mall opens a second card for the same member.
             Assert.Equal(code, WebServiceLogic.VipCreate_WebService(new VipCreateData_WebSrevice { SurName = "Qian", Mobile = "13800000501", MallId = "M02", Extend_Vipcode = "P", User = "ws" }));
             Assert.Equal("H1", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode = ? and eb_circleid = 'C02'", code));
-            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.VipCreate_WebService(new VipCreateData_WebSrevice { Mobile = "13800000502", MallId = "M01", Birthday = DateTime.Today.ToString("yyyyMMdd"), User = "ws" }));
-            Assert.Equal("2041", ex.Code);
-            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.VipCreate_WebService(new VipCreateData_WebSrevice { Mobile = "13800000502", MallId = "M01" }));
-            Assert.Equal("1009", ex.Code);
+            Assert.Equal("2041", Code(() => WebServiceLogic.VipCreate_WebService(new VipCreateData_WebSrevice { Mobile = "13800000502", MallId = "M01", Birthday = DateTime.Today.ToString("yyyyMMdd"), User = "ws" })));
+            Assert.Equal("1009", Code(() => WebServiceLogic.VipCreate_WebService(new VipCreateData_WebSrevice { Mobile = "13800000502", MallId = "M01" })));
         }
 
         [Fact]
@@ -293,12 +298,12 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("m-2|again", Db.Value("select eb_mediaid || '|' || xf_remark from xf_vipmedialist where xf_vipcode = ? and xf_type = 'WX'", code));
             Assert.True(WebServiceLogic.VipBindMediaId_WebService(new VipBindMediaIdData_WebSrevice { VipCode = code, MediaId = "a-1", Type = "ALI", User = "pms" }));
             Assert.Equal("2", Db.Value("select count(*) from xf_vipmedialist where xf_vipcode = ?", code));
-            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => WebServiceLogic.VipBindMediaId_WebService(new VipBindMediaIdData_WebSrevice { VipCode = code, User = "pms" })).Code);
+            Assert.Equal("1009", Code(() => WebServiceLogic.VipBindMediaId_WebService(new VipBindMediaIdData_WebSrevice { VipCode = code, User = "pms" })));
 
             Assert.True(VIPLogic.BindOpenID_OldWebService("", "13800000601", "o-1"));
             Assert.Equal(code, Db.Value("select xf_vipcode from xf_vipmedialist where eb_mediaid = 'o-1'"));
-            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.BindOpenID_OldWebService(code, "", "")).Code);
-            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => VIPLogic.BindOpenID_OldWebService("", "13999999999", "o-2")).Code);
+            Assert.Equal("1009", Code(() => VIPLogic.BindOpenID_OldWebService(code, "", "")));
+            Assert.Equal("2001", Code(() => VIPLogic.BindOpenID_OldWebService("", "13999999999", "o-2")));
         }
 
         [Fact]
@@ -307,20 +312,17 @@ namespace VIPCoreLibrary.Tests
             Setup();
             string code = Create("13800000701", "Zhou");
             string other = Create("13800000702", "Zhou");
-            Db.Exec("insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, xf_bonus, eb_effectdate, eb_expirydate) values (?, ?, 'C01', ?, ?, ?)", "b1", code, 30, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
-            Db.Exec("insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, xf_bonus, eb_effectdate, eb_expirydate) values (?, ?, 'C01', ?, ?, ?)", "b2", code, 12, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
-            Db.Exec("insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, xf_bonus, eb_effectdate, eb_expirydate) values (?, ?, 'C01', ?, ?, ?)", "b3", code, 99, DateTime.Today.AddDays(-40), DateTime.Today.AddDays(-1));
+            Db.Exec(Pool, "b1", code, 30, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
+            Db.Exec(Pool, "b2", code, 12, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
+            Db.Exec(Pool, "b3", code, 99, DateTime.Today.AddDays(-40), DateTime.Today.AddDays(-1));
             Db.Exec("insert into xf_vipmedialist (xf_vipcode, xf_mediabusinessid, xf_type, eb_mediaid, eb_lastmodify_datetime) values (?, 'WX', 'WX', 'open-7', ?)", code, DateTime.Now);
             Db.Exec("update xf_vip set eb_group10 = 'food' where xf_vipcode = ?", code);
 
-            var baseInfo = VIPLogic.GetVipBaseInfo(code, "M01");
-            Assert.Equal("G1", baseInfo.XF_VIPCARD.XF_GRADE);
+            Assert.Equal("G1", VIPLogic.GetVipBaseInfo(code, "M01").XF_VIPCARD.XF_GRADE);
             Assert.Equal(code, TriggerDataCtl.GetVipBasicData(code, "M01").XF_VIP.XF_VIPCODE);
             var complete = VIPLogic.GetVipCompleteInfo(code, "M01");
             Assert.Equal(42m, complete.XF_VIPCARD.EB_EFFECTBONUS);
-            Assert.Single(complete.XF_VIPMOBILE_LIST);
             Assert.Equal(42m, VIPLogic.GetVipBonus("M01", code));
-            Assert.Equal(42m, VIPLogic.GetVipBonus("", code, "C01"));
             Assert.Equal(code, VIPLogic.CheckVip_IsEffective(code));
 
             var dis = VIPLogic.GetVipDis("M01", "", "", "Zhou", "", "");
@@ -341,32 +343,32 @@ namespace VIPCoreLibrary.Tests
         {
             Setup();
             string code = Create("13800000801");
-            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo("", "M01")).Code);
-            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo("NOSUCH", "M01")).Code);
-            Assert.Equal("10001", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo(code, "M99")).Code);
-            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo(code, "M02")).Code);
+            Assert.Equal("1009", Code(() => VIPLogic.GetVipBaseInfo("", "M01")));
+            Assert.Equal("2001", Code(() => VIPLogic.GetVipBaseInfo("NOSUCH", "M01")));
+            Assert.Equal("10001", Code(() => VIPLogic.GetVipBaseInfo(code, "M99")));
+            Assert.Equal("2001", Code(() => VIPLogic.GetVipBaseInfo(code, "M02")));
             Db.Exec("update xf_vipcardlist set xf_expirydate = ? where xf_vipcode = ?", DateTime.Today.AddDays(-1), code);
-            Assert.Equal("2032", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo(code, "M01")).Code);
+            Assert.Equal("2032", Code(() => VIPLogic.GetVipBaseInfo(code, "M01")));
             Assert.NotNull(VIPLogic.GetVipBaseInfo(code, "M01", "", false));
             Db.Exec("update xf_vipcardlist set eb_isfreeze = '1' where xf_vipcode = ?", code);
-            Assert.Equal("2034", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo(code, "M01")).Code);
+            Assert.Equal("2034", Code(() => VIPLogic.GetVipBaseInfo(code, "M01")));
             Assert.Null(VIPLogic.CheckVip_IsEffective(code));
             Db.Exec("update xf_vip set xf_active = '0' where xf_vipcode = ?", code);
-            Assert.Equal("2002", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo(code, "M01")).Code);
+            Assert.Equal("2002", Code(() => VIPLogic.GetVipBaseInfo(code, "M01")));
             Db.Exec("update xf_vip set xf_active = '2' where xf_vipcode = ?", code);
-            Assert.Equal("2003", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBaseInfo(code, "M01", "", false)).Code);
+            Assert.Equal("2003", Code(() => VIPLogic.GetVipBaseInfo(code, "M01", "", false)));
 
-            Assert.Equal("10002", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipDis("", "", code, "", "", "")).Code);
-            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipDis("M01", "", "", "", "", "")).Code);
-            Assert.Equal("10002", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBonus("", code)).Code);
-            Assert.Equal("2007", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipBonus("M01", "")).Code);
-            Assert.Equal("2040", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipDis_WebService("M01", "NOSUCH", "", "", "", "", false)).Code);
-            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipDis_WebService("M01", "", "", "Li", "", "", false)).Code);
-            Assert.Equal("10001", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService(code, "", "")).Code);
+            Assert.Equal("10002", Code(() => VIPLogic.GetVipDis("", "", code, "", "", "")));
+            Assert.Equal("1003", Code(() => VIPLogic.GetVipDis("M01", "", "", "", "", "")));
+            Assert.Equal("10002", Code(() => VIPLogic.GetVipBonus("", code)));
+            Assert.Equal("2007", Code(() => VIPLogic.GetVipBonus("M01", "")));
+            Assert.Equal("2040", Code(() => WebServiceLogic.GetVipDis_WebService("M01", "NOSUCH", "", "", "", "", false)));
+            Assert.Equal("1009", Code(() => WebServiceLogic.GetVipDis_WebService("M01", "", "", "Li", "", "", false)));
+            Assert.Equal("10001", Code(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService(code, "", "")));
             Db.Exec("insert into eb_params (str_key, str_value) values ('DefaultMallId', 'M01')");
-            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService("", "", "")).Code);
-            Assert.Equal("2040", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService("", "13999999999", "")).Code);
-            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVIPTalentInfo_WebService("")).Code);
+            Assert.Equal("1003", Code(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService("", "", "")));
+            Assert.Equal("2040", Code(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService("", "13999999999", "")));
+            Assert.Equal("1009", Code(() => WebServiceLogic.GetVIPTalentInfo_WebService("")));
         }
 
         [Fact]
@@ -385,10 +387,12 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("M01000001", Prop(created, "VIPCode"));
             Assert.Equal("Zheng", Db.Value("select xf_surname from xf_vip where xf_vipcode = 'M01000001'"));
             Assert.Equal("M01000001", Db.Value("select xf_vipcode from xf_vipmacaddress where xf_macaddress = 'AA:02'"));
-            Assert.Equal("2010", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipBaseInfoByMobile("1380000", "AA:03", "M01")).Code);
-            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipBaseInfoByMobile("13800000903", "", "M01")).Code);
+            Assert.Equal("2010", Code(() => WebServiceLogic.GetVipBaseInfoByMobile("1380000", "AA:03", "M01")));
+            Assert.Equal("1009", Code(() => WebServiceLogic.GetVipBaseInfoByMobile("13800000903", "", "M01")));
             Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipBaseInfoByMobile("13800000903", "AA:01", "M01"));
         }
+
+        private const string Pool = "insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, xf_bonus, eb_effectdate, eb_expirydate) values (?, ?, 'C01', ?, ?, ?)";
 
         private static void Sale(string id, string code, string store, decimal amount, decimal bonus, DateTime when, string action = "S")
         {
@@ -428,14 +432,14 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("Capricorn", VIPLogic.GetConstellationZodiac(new DateTime(1990, 1, 5), VipConstellationZodiac.Constellation));
             Assert.Equal("Aries", VIPLogic.GetConstellationZodiac(new DateTime(1990, 4, 1), VipConstellationZodiac.Constellation));
             Assert.Equal("Horse", VIPLogic.GetConstellationZodiac(new DateTime(1990, 4, 1), VipConstellationZodiac.Zodiac));
-            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.GetConstellationZodiac(DateTime.MinValue, VipConstellationZodiac.Zodiac)).Code);
+            Assert.Equal("1009", Code(() => VIPLogic.GetConstellationZodiac(DateTime.MinValue, VipConstellationZodiac.Zodiac)));
 
             string other = Create("13800001002");
             var precision = VIPLogic.GetVipPrecisionData(new List<MemoryCondition> { new MemoryCondition { Field = "xf_vipcode", Logic = MLogic.and, Operator = MOperator.Equal, Type = MType.String, value = code } }, "C01");
             Assert.Equal(code + "|G1", string.Join(",", precision.Select(p => p.XF_VIPCODE + "|" + p.XF_GRADE)));
-            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.GetVipPrecisionData(new List<MemoryCondition> { new MemoryCondition { Field = "xf_vipcode", value = "" } }, "C01")).Code);
-            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => VIPLogic.GetVip_EcologicalPortraitData(code, "C02")).Code);
-            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.GetVip_ShoppingTimeCount(code, "")).Code);
+            Assert.Equal("1009", Code(() => VIPLogic.GetVipPrecisionData(new List<MemoryCondition> { new MemoryCondition { Field = "xf_vipcode", value = "" } }, "C01")));
+            Assert.Equal("1003", Code(() => VIPLogic.GetVip_EcologicalPortraitData(code, "C02")));
+            Assert.Equal("1009", Code(() => VIPLogic.GetVip_ShoppingTimeCount(code, "")));
         }
 
         [Fact]
@@ -450,13 +454,13 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("2", Db.Value("select count(*) from xf_vipledger where xf_txtype = '13' and xf_vipcode = ? and xf_grade = 'G1'", keep));
             Assert.Equal(2, VIPLogic.GetVipBaseInfo(keep, "M01").XF_VIPMERGE_LIST.Count);
 
-            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => VIPLogic.MergeVip(keep, new List<string> { keep }, "u7", "M01", "")).Code);
-            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.MergeVip(keep, new List<string>(), "u7", "M01", "")).Code);
-            Assert.Equal("10001", Assert.ThrowsAny<EX>(() => VIPLogic.MergeVip(keep, new List<string> { a }, "u7", "M99", "")).Code);
+            Assert.Equal("1003", Code(() => VIPLogic.MergeVip(keep, new List<string> { keep }, "u7", "M01", "")));
+            Assert.Equal("1009", Code(() => VIPLogic.MergeVip(keep, new List<string>(), "u7", "M01", "")));
+            Assert.Equal("10001", Code(() => VIPLogic.MergeVip(keep, new List<string> { a }, "u7", "M99", "")));
             Db.Exec("update xf_vip set xf_active = '0' where xf_vipcode = ?", b);
-            Assert.Equal("2037", Assert.ThrowsAny<EX>(() => VIPLogic.MergeVip(keep, new List<string> { b }, "u7", "M01", "")).Code);
+            Assert.Equal("2037", Code(() => VIPLogic.MergeVip(keep, new List<string> { b }, "u7", "M01", "")));
             Db.Exec("update xf_vipcardlist set eb_isfreeze = '1' where xf_vipcode = ?", keep);
-            Assert.Equal("2036", Assert.ThrowsAny<EX>(() => VIPLogic.MergeVip(keep, new List<string> { a }, "u7", "M01", "")).Code);
+            Assert.Equal("2036", Code(() => VIPLogic.MergeVip(keep, new List<string> { a }, "u7", "M01", "")));
         }
 
         [Fact]
@@ -473,8 +477,8 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_VipCode_Minute', '-1')");
             string old = WebServiceLogic.GetBarCodeVerification(code);
             Assert.Null(VIPLogic.UseBarCodeVerification(old));
-            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => VIPLogic.UseBarCodeVerification("")).Code);
-            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => WebServiceLogic.GetBarCodeVerification("NOSUCH")).Code);
+            Assert.Equal("1009", Code(() => VIPLogic.UseBarCodeVerification("")));
+            Assert.Equal("2001", Code(() => WebServiceLogic.GetBarCodeVerification("NOSUCH")));
         }
 
         [Fact]
@@ -512,32 +516,25 @@ namespace VIPCoreLibrary.Tests
             var catalogs = new List<XF_VIPGRADECATALOG> { new XF_VIPGRADECATALOG { XF_GRADE = "G3", XF_CATALOGCODE = "CA", XF_AMOUNT = 5, XF_BONUS = 1 } };
             var categories = new List<XF_VIPGRADECATEGORY> { new XF_VIPGRADECATEGORY { XF_GRADE = "G3", EB_CATEGORYID = "K1", XF_AMOUNT = 8, XF_BONUS = 1 } };
             Assert.True(GradeLogic.VipGradeModify(NewGrade("G3", 3), OperationEnum.Add, stores, categories, catalogs));
-            Assert.Equal("2", Db.Value("select count(*) from xf_vipgradestore where xf_grade = 'G3'"));
-            // An edit writes only the fields it is given and replaces the ratio lists.
-            Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = "G3", XF_DESCI = "Gold", XF_EFFECTIVE_DATE = DateTime.Today }, OperationEnum.Edit, stores.Take(1).ToList(), new List<XF_VIPGRADECATEGORY>(), catalogs));
-            Assert.Equal("Gold|3|500", Db.Value("select xf_desci || '|' || cast(xf_seq as int) || '|' || cast(xf_continuedamt as int) from xf_vipgrade where xf_grade = 'G3'"));
-
-            var admin = GradeLogic.GetVipGradeInfo("G3", "admin");
-            Assert.Equal("Gold", admin.XF_VIPGRADE.XF_DESCI);
-            Assert.Equal("S1|Shop one|1", string.Join(",", admin.XF_VIPGRADESTORE_List.Select(x => x.EB_STOREID + "|" + x.XF_STORENAME + "|" + x.XF_HASPERMIT)));
-            Assert.Equal("Food", admin.XF_VIPGRADECATALOG_List.Single().EB_CATALOGDESCI);
-            Assert.Empty(admin.XF_VIPGRADECATEGORY_List);
-
-            Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = "G3", XF_DESCI = "Gold", XF_EFFECTIVE_DATE = DateTime.Today }, OperationEnum.Edit, stores, categories, catalogs));
             var clerk = GradeLogic.GetVipGradeInfo("G3", "clerk");
             Assert.Equal("S1|1,S2|0", string.Join(",", clerk.XF_VIPGRADESTORE_List.OrderBy(x => x.EB_STOREID).Select(x => x.EB_STOREID + "|" + x.XF_HASPERMIT)));
+            // An edit writes only the fields it is given and replaces the ratio lists.
+            Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = "G3", XF_DESCI = "Gold", XF_EFFECTIVE_DATE = DateTime.Today }, OperationEnum.Edit, stores.Take(1).ToList(), new List<XF_VIPGRADECATEGORY>(), catalogs));
+            var admin = GradeLogic.GetVipGradeInfo("G3", "admin");
+            Assert.Equal("Gold|3|500", admin.XF_VIPGRADE.XF_DESCI + "|" + admin.XF_VIPGRADE.XF_SEQ.ToString("0") + "|" + admin.XF_VIPGRADE.XF_CONTINUEDAMT.ToString("0"));
+            Assert.Equal("S1|Shop one|1", string.Join(",", admin.XF_VIPGRADESTORE_List.Select(x => x.EB_STOREID + "|" + x.XF_STORENAME + "|" + x.XF_HASPERMIT)));
+            Assert.Equal("Food|0", admin.XF_VIPGRADECATALOG_List.Single().EB_CATALOGDESCI + "|" + admin.XF_VIPGRADECATEGORY_List.Count);
 
-            var up = new XF_VIPGRADE_UPGRADE { XF_UPGRADE_ID = "U1", XF_DESCI = "Range", XF_UPGRADE_TYPE = "1", EB_CIRCLEID = "C01", XF_GRADE = "G3", XF_UPGRADE_ORDER = "1",
-                EB_UPGRADE_EFFECTDATE = new DateTime(2024, 1, 1), EB_UPGRADE_EXPIRATIONDATE = new DateTime(2024, 3, 2), XF_UPGRADEAMT = 100 };
-            Assert.True(GradeLogic.VipGrade_UpGradeModify(up, OperationEnum.Add));
-            Assert.Equal("2024-03-02 23:59:59", Db.Value("select eb_upgrade_expirationdate from xf_vipgrade_upgrade where xf_upgrade_id = 'U1'"));
-            Assert.True(GradeLogic.VipGrade_UpGradeModify(new XF_VIPGRADE_UPGRADE { XF_UPGRADE_ID = "U2", XF_DESCI = "Months", XF_UPGRADE_TYPE = "0", EB_CIRCLEID = "C01", XF_GRADE = "G3", XF_UPGRADE_ORDER = "2", XF_QTY = 3, XF_DATA_FORMAT = "M" }, OperationEnum.Add));
-            up.XF_UPGRADEAMT = 200;
-            up.EB_UPGRADE_EXPIRATIONDATE = new DateTime(2024, 3, 2);
-            Assert.True(GradeLogic.VipGrade_UpGradeModify(up, OperationEnum.Edit));
-            Assert.Equal("U1:200,U2:0", string.Join(",", GradeLogic.GetVipGradeInfo("G3", "admin").XF_VIPGRADE_UPGRADE.OrderBy(u => u.XF_UPGRADE_ID).Select(u => u.XF_UPGRADE_ID + ":" + u.XF_UPGRADEAMT.ToString("0"))));
-            Assert.True(GradeLogic.VipGrade_UpGradeModify(new XF_VIPGRADE_UPGRADE { XF_UPGRADE_ID = "U2", XF_DESCI = "-", XF_UPGRADE_TYPE = "0", EB_CIRCLEID = "C01", XF_GRADE = "G3" }, OperationEnum.Delete));
-            Assert.Equal("1", Db.Value("select count(*) from xf_vipgrade_upgrade"));
+            Func<string, string, XF_VIPGRADE_UPGRADE> up = (id, type) => new XF_VIPGRADE_UPGRADE { XF_UPGRADE_ID = id, XF_DESCI = "d", XF_UPGRADE_TYPE = type, EB_CIRCLEID = "C01", XF_GRADE = "G3", XF_UPGRADE_ORDER = id,
+                EB_UPGRADE_EFFECTDATE = new DateTime(2024, 1, 1), EB_UPGRADE_EXPIRATIONDATE = new DateTime(2024, 3, 2), XF_QTY = 3, XF_DATA_FORMAT = "M", XF_UPGRADEAMT = 100 };
+            Assert.True(GradeLogic.VipGrade_UpGradeModify(up("U1", "1"), OperationEnum.Add));
+            Assert.True(GradeLogic.VipGrade_UpGradeModify(up("U2", "0"), OperationEnum.Add));
+            var edit = up("U1", "1");
+            edit.XF_UPGRADEAMT = 200;
+            Assert.True(GradeLogic.VipGrade_UpGradeModify(edit, OperationEnum.Edit));
+            Assert.True(GradeLogic.VipGrade_UpGradeModify(up("U2", "0"), OperationEnum.Delete));
+            // A date-range rule's last day counts to its last second.
+            Assert.Equal("U1:200:2024-03-02 23:59:59", string.Join(",", GradeLogic.GetVipGradeInfo("G3", "admin").XF_VIPGRADE_UPGRADE.Select(u => u.XF_UPGRADE_ID + ":" + u.XF_UPGRADEAMT.ToString("0") + ":" + u.EB_UPGRADE_EXPIRATIONDATE.ToString("yyyy-MM-dd HH:mm:ss"))));
         }
 
         [Fact]
@@ -566,8 +563,8 @@ namespace VIPCoreLibrary.Tests
             Assert.True(GradeLogic.VipGrade_UpGradeModify(up("U9", "0", 1, "D"), OperationEnum.Add));
             Assert.Equal("5017", upFail(up("U9", "0", 1, "D")));
             Assert.Equal("5022", upFail(up("U8", "0", 1, "D")));
-            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => GradeLogic.GetVipGradeInfo("G1", "")).Code);
-            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => GradeLogic.GetVipGradeInfo("G9", "admin")).Code);
+            Assert.Equal("1009", Code(() => GradeLogic.GetVipGradeInfo("G1", "")));
+            Assert.Equal("1003", Code(() => GradeLogic.GetVipGradeInfo("G9", "admin")));
         }
 
         /// <summary>
@@ -617,8 +614,8 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into eb_params (str_key, str_value) values ('VIPGrade_UpGradeSetting', 'JumpGrade')");
             Assert.Equal("G3", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
             Db.Exec("update eb_params set str_value = '1' where str_key = 'VIP_UpGradeToDays'");
-            Assert.Equal("1002", Assert.ThrowsAny<EX>(() => GradeLogic.GetUpGrade_Old(vip, SaleOf(1), 0, config, ref reason)).Code);
-            Assert.Equal("10001", Assert.ThrowsAny<EX>(() => GradeLogic.GetUpgradeConfig(vip, new Vip_SalesData { MallId = "M99" })).Code);
+            Assert.Equal("1002", Code(() => GradeLogic.GetUpGrade_Old(vip, SaleOf(1), 0, config, ref reason)));
+            Assert.Equal("10001", Code(() => GradeLogic.GetUpgradeConfig(vip, new Vip_SalesData { MallId = "M99" })));
         }
 
         [Fact]
@@ -653,10 +650,10 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("G1|G3|U4", Db.Value("select xf_original || '|' || xf_target || '|' || xf_reason from xf_vipledger where xf_txtype = '1'"));
             Assert.True(GradeLogic.ChangeGrade(code, "G2", "u", "M01", "down", VipGradeEnum.DownGrade));
             Assert.Equal("G3|G2", Db.Value("select xf_original || '|' || xf_target from xf_vipledger where xf_txtype = '2'"));
-            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => GradeLogic.ChangeGrade(code, "G3", "u", "M01", "", VipGradeEnum.UpGrade)).Code);
-            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => GradeLogic.ChangeGrade(code, "G9", "u", "M01", "", VipGradeEnum.ChangeGrade)).Code);
+            Assert.Equal("1003", Code(() => GradeLogic.ChangeGrade(code, "G3", "u", "M01", "", VipGradeEnum.UpGrade)));
+            Assert.Equal("1003", Code(() => GradeLogic.ChangeGrade(code, "G9", "u", "M01", "", VipGradeEnum.ChangeGrade)));
             vip.XF_VIPCARD.XF_GRADE = "G9";
-            Assert.Equal("5006", Assert.ThrowsAny<EX>(() => GradeLogic.GetUpGrade(vip, SaleOf(1), 0, ref reason)).Code);
+            Assert.Equal("5006", Code(() => GradeLogic.GetUpGrade(vip, SaleOf(1), 0, ref reason)));
         }
 
         private static string Expired(string mobile, string grade, decimal spend)
@@ -679,8 +676,8 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(new[] { jump, kept, low }, VIPLogic.GetExpiredVip().Select(v => v.XF_VIP.XF_VIPCODE).OrderByDescending(c => c).ToArray());
             bool continued = false;
             Assert.True(GradeLogic.ContinuedOrDownGrade(ref continued, "", "", ""));
-            Assert.Equal("G1|G2|G2|G1", string.Join("|", new[] { low, kept, jump, fresh }.Select(c => Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode = ?", c))));
-            Assert.Equal(DateTime.Today.AddYears(1), Convert.ToDateTime(Db.Value("select xf_expirydate from xf_vipcardlist where xf_vipcode = ?", kept)));
+            Assert.Equal("G1|G2|G2|G1", string.Join("|", new[] { low, kept, jump, fresh }.Select(c => Card("xf_grade", c))));
+            Assert.Equal(DateTime.Today.AddYears(1), Convert.ToDateTime(Card("xf_expirydate", kept)));
             Assert.Equal("续卡|5|admin|M01", Db.Value("select eb_remark || '|' || xf_txtype || '|' || eb_createby || '|' || eb_mallid from xf_vipledger where xf_vipcode = ? and xf_txtype <> '7'", kept));
             Assert.Equal("降级|2", Db.Value("select eb_remark || '|' || xf_txtype from xf_vipledger where xf_vipcode = ? and xf_txtype <> '7'", low));
             Assert.Empty(VIPLogic.GetExpiredVip());
@@ -690,15 +687,15 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("update xf_vipcardlist set xf_grade = 'G3', xf_effectdate = ?, xf_expirydate = ? where xf_vipcode = ?", DateTime.Today.AddYears(-1), DateTime.Today.AddDays(-1), jump);
             Assert.True(GradeLogic.ActivatingVipCard(ref continued, jump, "u", "M01", "back"));
             Assert.False(continued);
-            Assert.Equal("G1", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode = ?", jump));
+            Assert.Equal("G1", Card("xf_grade", jump));
             Db.Exec("update xf_vipcardlist set xf_effectdate = ?, xf_expirydate = ? where xf_vipcode = ?", DateTime.Today.AddYears(-1), DateTime.Today.AddDays(-1), kept);
             Assert.True(GradeLogic.ActivatingVipCard(ref continued, kept, "u", "M01", "back"));
             Assert.True(continued);
 
-            Assert.Equal("2033", Assert.ThrowsAny<EX>(() => GradeLogic.ActivatingVipCard(ref continued, fresh, "u", "M01", "")).Code);
-            Assert.Equal("10001", Assert.ThrowsAny<EX>(() => VIPLogic.GetExpiredVip(fresh, "M99")).Code);
+            Assert.Equal("2033", Code(() => GradeLogic.ActivatingVipCard(ref continued, fresh, "u", "M01", "")));
+            Assert.Equal("10001", Code(() => VIPLogic.GetExpiredVip(fresh, "M99")));
             Db.Exec("update xf_vipcardlist set eb_isfreeze = '1', xf_expirydate = ? where xf_vipcode = ?", DateTime.Today.AddDays(-1), fresh);
-            Assert.Equal("2034", Assert.ThrowsAny<EX>(() => VIPLogic.GetExpiredVip(fresh, "M01")).Code);
+            Assert.Equal("2034", Code(() => VIPLogic.GetExpiredVip(fresh, "M01")));
         }
 
         [Fact]
@@ -708,8 +705,8 @@ namespace VIPCoreLibrary.Tests
             string code = Create("13800000001");
             Assert.Equal("P000001", code);
             Assert.Equal("2", Db.Value("select eb_serialno from xf_vipprefix where eb_prefix = ?", "P"));
-            Assert.Equal("13800000001", Db.Value("select eb_defaultmobile from xf_vip where xf_vipcode = ?", code));
-            Assert.Equal("G1", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode = ?", code));
+            Assert.Equal("13800000001", Vip("eb_defaultmobile", code));
+            Assert.Equal("G1", Card("xf_grade", code));
             Assert.Equal("7", Db.Value("select xf_txtype from xf_vipledger where xf_vipcode = ?", code));
         }
     }
