@@ -36,6 +36,10 @@ CREATE TABLE xf_vip (
   xf_vipemail varchar(200),
   xf_vipid varchar(200),
   xf_zodiac varchar(200),
+  xf_carnumber varchar(200),
+  eb_group10 varchar(200),
+  eb_group11 varchar(200),
+  eb_group12 varchar(200),
   eb_isdelete varchar(200) DEFAULT '0',
   PRIMARY KEY (xf_vipcode)
 );
@@ -59,7 +63,7 @@ CREATE TABLE xf_vipcardlist (
   xf_password varchar(200),
   xf_vipcardtype varchar(200),
   xf_vipcode varchar(200),
-  xf_vipcardid varchar(200),
+  xf_vipcardid varchar(200) DEFAULT (uuid()),
   eb_amount decimal(18,4),
   eb_count decimal(18,4),
   eb_lastconsume_datetime datetime,
@@ -571,7 +575,10 @@ CREATE TABLE eb_userinfo (
 CREATE TABLE eb_data_role_detail (
   eb_circleid varchar(200),
   eb_mallid varchar(200),
-  eb_role_code varchar(200)
+  eb_role_code varchar(200),
+  eb_storeid varchar(200),
+  eb_floorid varchar(200),
+  eb_buildingid varchar(200)
 );
 
 -- 活动
@@ -645,7 +652,8 @@ CREATE TABLE eb_dmtable_number (
   eb_desci varchar(200),
   eb_from decimal(18,4),
   eb_group varchar(200),
-  eb_to decimal(18,4)
+  eb_to decimal(18,4),
+  eb_seq decimal(18,4)
 );
 
 -- named in the library's SQL
