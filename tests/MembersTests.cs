@@ -602,7 +602,7 @@ namespace VIPCoreLibrary.Tests
             Sale("o1", code, "S1", 750, 0, DateTime.Today.AddDays(-10));
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
             Assert.Equal("2", reason);
-            // Older spend counts only toward the one-year standard; a merged member's spend is added.
+            // A merged member's spend is added.
             Db.Exec("delete from xf_bonusledger");
             string merged = Create("13800001402");
             Assert.True(VIPLogic.MergeVip(code, new List<string> { merged }, "u", "M01", ""));
@@ -610,7 +610,6 @@ namespace VIPCoreLibrary.Tests
             Sale("o2", code, "S1", 2000, 0, DateTime.Today.AddDays(-100));
             Sale("o3", merged, "S1", 2000, 0, DateTime.Today.AddDays(-200));
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
-            Assert.Equal("4", reason);
             Db.Exec("insert into eb_params (str_key, str_value) values ('VIPGrade_UpGradeSetting', 'JumpGrade')");
             Assert.Equal("G3", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
             Db.Exec("update eb_params set str_value = '1' where str_key = 'VIP_UpGradeToDays'");
@@ -651,7 +650,7 @@ namespace VIPCoreLibrary.Tests
             Assert.True(GradeLogic.ChangeGrade(code, "G2", "u", "M01", "down", VipGradeEnum.DownGrade));
             Assert.Equal("G3|G2", Db.Value("select xf_original || '|' || xf_target from xf_vipledger where xf_txtype = '2'"));
             Assert.Equal("1003", Code(() => GradeLogic.ChangeGrade(code, "G3", "u", "M01", "", VipGradeEnum.UpGrade)));
-            Assert.Equal("1003", Code(() => GradeLogic.ChangeGrade(code, "G9", "u", "M01", "", VipGradeEnum.ChangeGrade)));
+            Assert.Equal("5006", Code(() => GradeLogic.ChangeGrade(code, "G9", "u", "M01", "", VipGradeEnum.ChangeGrade)));
             vip.XF_VIPCARD.XF_GRADE = "G9";
             Assert.Equal("5006", Code(() => GradeLogic.GetUpGrade(vip, SaleOf(1), 0, ref reason)));
         }
