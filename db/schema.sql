@@ -1181,7 +1181,7 @@ CREATE TABLE xf_ticket (
   eb_createby varchar(200),
   eb_create_datetime datetime,
   eb_iscommon varchar(200),
-  eb_isdelete varchar(200),
+  eb_isdelete varchar(200) DEFAULT '0',
   eb_lastmodifyby varchar(200),
   eb_lastmodify_datetime datetime,
   eb_mallid varchar(200),
@@ -1229,7 +1229,7 @@ CREATE TABLE xf_ticket_batch (
   xf_reviewby_datetime datetime,
   xf_ticketid varchar(200),
   eb_length decimal(18,4),
-  eb_isdelete varchar(200),
+  eb_isdelete varchar(200) DEFAULT '0',
   xf_antireviewby varchar(200),
   xf_antireviewby_datetime datetime,
   PRIMARY KEY (xf_batchid)

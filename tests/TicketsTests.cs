@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CRM3_0.Model;
+using EB_CORE;
+using EBLibrary;
+using VIPCoreLibrary.ComboModel;
+using VIPCoreLibrary.RuleFlowManage;
+using VIPCoreLibrary.TicketManage;
+using Xunit;
+
+namespace VIPCoreLibrary.Tests
+{
+    public class TicketsTests
+    {
+        /// <summary>
+        /// Mall M01 (circle C01), stores S01/S02 (catalog CAT1), warehouse W01, member V001 (grade G1).
+        /// </summary>
+        private static void Base()
+        {
+            Db.Clear("eb_mall", "eb_store", "eb_catalog", "xf_vip", "xf_vipcardlist", "xf_vipmobilelist", "xf_vipmergelist", "xf_vipgroup",
+                "xf_ticket", "xf_ticket_batch", "xf_ticket_batch_ledger", "xf_ticketgroup", "xf_ticketledger", "xf_ticketserial", "xf_ticketserial_log",
+                "xf_rulemain", "xf_rulemain_ticket", "xf_rulecollection", "eb_params", "eb_userinfo", "xf_transsalestotal", "xf_bonusledger", "xf_bonuspool");
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "M01", "C01", "Mall one");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, is_warehouse, eb_name) values (?, ?, ?, ?, ?)", "S01", "M01", "CAT1", "0", "Store one");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, is_warehouse, eb_name) values (?, ?, ?, ?, ?)", "S02", "M01", "CAT2", "0", "Store two");
+            Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values (?, ?)", "CAT1", "Food");
+            Db.Exec("insert into xf_vip (xf_vipcode, xf_active, eb_defaultmobile) values (?, ?, ?)", "V001", "1", "13800000001");
+            Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate) values (?, ?, ?, ?, ?, ?, ?)",
+                "CARD1", "V001", "C01", "M01", "G1", "0", DateTime.Now.AddYears(1));
+            Db.Exec("insert into xf_vipmobilelist (eb_mobile, xf_vipcode) values (?, ?)", "13800000001", "V001");
+        }
+
+        /// <summary>
+        /// The caches the ticket code reads, reloaded the way Public does (rules synchronously).
+        /// </summary>
+        private static void Reload()
+        {
+            foreach (string key in new[] { "StoreCompleteData", "MallCompleteData", "CatalogCompleteData", "CategoryCompleteData", "TicketCompleteData" })
+                common.ClearCache(key);
+            using (DataAccess ds = new DataAccess()) RuleLogic.InitRuleCache(ds, null);
+            // Loaded outside a request: under Mono the runtime cache cannot store while one is current.
+            Public.GetStoreCompleteData();
+            Public.GetMallCompleteData();
+            Public.GetCatalogCompleteData();
+            if (Db.Value("select count(*) from xf_ticket where eb_isdelete = '0' and xf_isreview = '1'") != "0") Public.GetTicketCompleteData();
+        }
+
+        /// <summary>
+        /// A call that reaches Public.ClearRuleData (which needs a current request), with its result.
+        /// </summary>
+        private static T InReq<T>(Func<T> call)
+        {
+            T result = default(T);
+            Db.InRequest(() => result = call());
+            return result;
+        }
+
+        private static XF_TICKET NewTicket(string id, string type)
+        {
+            DateTime now = DateTime.Now;
+            return new XF_TICKET
+            {
+                XF_TICKETID = id, EB_MALLID = "M01", XF_VIPOWN = "1", XF_TYPE = type, XF_DESCI = "Ticket " + id, XF_ISONSHELVES = "1",
+                XF_AMOUNT = type == "0" ? 50 : 0, XF_DISCOUNT = type == "1" ? 10 : 0, EB_ISCOMMON = "0", EB_ISDELETE = "0",
+                EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1", EB_CREATE_DATETIME = now, EB_LASTMODIFY_DATETIME = now
+            };
+        }
+
+        private static XF_RULEMAIN NewRule(string id)
+        {
+            DateTime now = DateTime.Now;
+            return new XF_RULEMAIN
+            {
+                XF_RULEID = id, EB_LOGIC = "No", XF_COUNT_DAY = 2, XF_COUNT_MONTH = 999999999999, XF_COUNT_YEAR = 999999999999, XF_COUNT_MAX = 10,
+                EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1", EB_CREATE_DATETIME = now, EB_LASTMODIFY_DATETIME = now
+            };
+        }
+
+        [Fact]
+        public void SetUpTickets_J25()
+        {
+            Base();
+            Reload();
+            // A member cash ticket: used at S01 (active) but not S02, or in catalog CAT1; grade G1 pays 5 points; 2 per sale above 100.
+            var stores = new List<XF_TICKETSTORE_HASPERMIT> {
+                new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TU1", EB_STOREID = "S01", XF_ACTIVE = "1" },
+                new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TU1", EB_STOREID = "S02", XF_ACTIVE = "0" } };
+            var catalogs = new List<XF_TICKETCATALOG_HASPERMIT> { new XF_TICKETCATALOG_HASPERMIT { XF_RULEID = "TU1", XF_CATALOGCODE = "CAT1" } };
+            var grades = new List<XF_TICKETVIPGRADE_HASPERMIT> {
+                new XF_TICKETVIPGRADE_HASPERMIT { XF_RULEID = "TS1", XF_GRADE = "G1", XF_BONUS = 5 },
+                new XF_TICKETVIPGRADE_HASPERMIT { XF_RULEID = "TS1", XF_GRADE = "G2", XF_BONUS = 8 } };
+            var amounts = new List<XF_TICKETAMOUNT_HASPERMIT> { new XF_TICKETAMOUNT_HASPERMIT { XF_RULEID = "TU1", XF_START_AMOUNT = 100, XF_END_AMOUNT = 1000, XF_COUNT = 2 } };
+            Assert.True(InReq(() => TicketLogic.TicketModify(NewTicket("T1", "0"), NewRule("TS1"), NewRule("TU1"), OperationEnum.Add, stores, catalogs, grades, amounts)));
+
+            var t = Db.Rows("select eb_circleid, xf_isreview, xf_reviewby, eb_qty from xf_ticket where xf_ticketid = ?", "T1").Rows[0];
+            Assert.Equal("C01", t[0]);
+            Assert.Equal("1", t[1]);
+            Assert.Equal("u1", t[2]);
+            var rules = Db.Rows("select r.xf_ruleid, r.eb_performtype, r.xf_count_month, r.xf_count_year from xf_rulemain r join xf_rulemain_ticket rt on rt.xf_ruleid = r.xf_ruleid where rt.xf_ticketid = ? order by r.xf_ruleid", "T1");
+            Assert.Equal(2, rules.Rows.Count);
+            Assert.Equal("TS", rules.Rows[0][1]);
+            Assert.Equal(10m, rules.Rows[0][2]);
+            Assert.Equal("TU", rules.Rows[1][1]);
+            Assert.Equal("6", Db.Value("select count(*) from xf_rulecollection where xf_ruleid in ('TS1', 'TU1')"));
+
+            // Batches: added (reviewed, stock = quantity), stock lowered 100 -> 80 with a ledger row of -20.
+            var batch = new XF_TICKET_BATCH { XF_BATCHID = "B1", XF_TICKETID = "T1", XF_BATCHNAME = "First", EB_EFFECTMODE = "1", EB_EFFECTPERIOD = 30, EB_QTY = 100,
+                EB_FROMDATE = DateTime.Now.AddDays(-1), EB_TODATE = DateTime.Now.AddDays(30), EB_LENGTH = 12, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" };
+            Assert.True(TicketLogic.TicketBatchModify(batch, OperationEnum.Add));
+            batch.EB_QOH = 80;
+            Assert.True(TicketLogic.TicketBatchModify(batch, OperationEnum.Modify));
+            Assert.Equal("80.0000", Db.Value("select eb_qoh from xf_ticket_batch where xf_batchid = 'B1'"));
+            Assert.Equal("-20.0000", Db.Value("select eb_qoh from xf_ticket_batch_ledger where xf_batchid = 'B1'"));
+            Assert.True(TicketLogic.ReviewByTicketBatch("B1", false, "u2"));
+            Assert.Equal("0u2", Db.Value("select concat(xf_isreview, xf_antireviewby) from xf_ticket_batch where xf_batchid = 'B1'"));
+            Assert.True(TicketLogic.ReviewByTicketBatch("B1", true, "u3"));
+            Assert.True(TicketLogic.ReviewByTicket("T1", false, "u2"));
+            Assert.Equal("0u2", Db.Value("select concat(xf_isreview, eb_lastmodifyby) from xf_ticket where xf_ticketid = 'T1'"));
+            Assert.True(TicketLogic.ReviewByTicket("T1", true, "u3"));
+
+            // Groups: two added, then soft-deleted together.
+            var groups = new List<XF_TICKETGROUP> {
+                new XF_TICKETGROUP { XF_TICKETGROUPID = "G01", XF_DESCI = "Food", EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" },
+                new XF_TICKETGROUP { XF_TICKETGROUPID = "G02", XF_DESCI = "Fashion", EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" } };
+            Assert.True(TicketLogic.TicketGroupModify(groups, OperationEnum.Add));
+            Assert.True(TicketLogic.TicketGroupModify(groups, OperationEnum.Delete));
+            Assert.Equal("2", Db.Value("select count(*) from xf_ticketgroup where eb_isdelete = '1'"));
+
+            // Reading it back: the list by circle, the full set-up, and the stock.
+            Db.Exec("insert into eb_userinfo (str_user_code, int_level) values (?, ?)", "u1", "3");
+            string level = "";
+            var list = TicketLogic.GetTicketList("u1", "C01", ref level);
+            Assert.Equal("3", level);
+            Assert.Equal("T1", Assert.Single(list).XF_TICKETID);
+            var info = TicketLogic.GetTicketInfo("T1", "C01", "u1");
+            Assert.Equal("TS1", info.SendTicketRule.XF_RULEID);
+            Assert.Equal("TU1", info.UseTicketRule.XF_RULEID);
+            Assert.Equal(new[] { "S01", "S02" }, info.XF_TICKETSTORE_List.Select(a => a.EB_STOREID).OrderBy(a => a));
+            Assert.Equal("Store one", info.XF_TICKETSTORE_List.First(a => a.EB_STOREID == "S01").XF_STORENAME);
+            Assert.Equal("Food", Assert.Single(info.XF_TICKETCATALOG_List).EB_CATALOGDESCI);
+            Assert.Equal(2, info.XF_TICKETVIPGRADE_List.Count);
+            Assert.Equal(2m, Assert.Single(info.XF_TICKETAMOUNT_List).XF_COUNT);
+            var qoh = TicketLogic.GetTicket_Batch_Qoh("T1");
+            Assert.Equal(100m, qoh.TOTAL_QTY);
+            Assert.Equal(80m, qoh.TOTAL_QOH);
+            Assert.Equal(80m, qoh.CANRECEIVE_QOH);
+        }
+    }
+}
