@@ -1145,7 +1145,10 @@ desc");
                             IRule newRule = RuleLogic.FillRule(row, rulecollection);
 
                             // Cached rules are matched by the XF_RULEID of their ruleData, reached
-                            // through dynamic.
+                            // through dynamic. Lookup and add hold the cache lock: reloads of two
+                            // rules (TicketModify) run on two threads at once.
+                            lock (RuleLogic.RuleCache)
+                            {
                             var r = RuleLogic.RuleCache.Where(o => ((RuleData)((dynamic)o).ruleData).XF_RULEID == XF_RULEID).FirstOrDefault();
 
                             if (r == null)
@@ -1155,14 +1158,14 @@ desc");
                             else
                             {
                                 // Remove and Add run under one lock on the cache list, so other
-                                // threads that lock on it never see the rule missing. The add-only
-                                // branch above is not taken under this lock.
+                                // threads that lock on it never see the rule missing.
                                 lock (RuleLogic.RuleCache)
                                 {
                                     RuleLogic.RuleCache.Remove(r);
                                     RuleLogic.RuleCache.Add(newRule);
                                 }
 
+                            }
                             }
                         }
                     }

@@ -20,7 +20,7 @@ namespace VIPCoreLibrary.Tests
         {
             Db.Clear("eb_mall", "eb_store", "eb_catalog", "xf_vip", "xf_vipcardlist", "xf_vipmobilelist", "xf_vipmergelist", "xf_vipgroup",
                 "xf_ticket", "xf_ticket_batch", "xf_ticket_batch_ledger", "xf_ticketgroup", "xf_ticketledger", "xf_ticketserial", "xf_ticketserial_log",
-                "xf_rulemain", "xf_rulemain_ticket", "xf_rulecollection", "eb_params", "eb_userinfo", "xf_transsalestotal", "xf_bonusledger", "xf_bonuspool");
+                "xf_rulemain", "xf_rulemain_ticket", "xf_rulecollection", "eb_params", "eb_userinfo", "xf_transsalestotal", "xf_bonusledger", "xf_bonuspool", "xf_bonuspool_detail");
             Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "M01", "C01", "Mall one");
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, is_warehouse, eb_name) values (?, ?, ?, ?, ?)", "S01", "M01", "CAT1", "0", "Store one");
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, is_warehouse, eb_name) values (?, ?, ?, ?, ?)", "S02", "M01", "CAT2", "0", "Store two");
@@ -29,6 +29,8 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate) values (?, ?, ?, ?, ?, ?, ?)",
                 "CARD1", "V001", "C01", "M01", "G1", "0", DateTime.Now.AddYears(1));
             Db.Exec("insert into xf_vipmobilelist (eb_mobile, xf_vipcode) values (?, ?)", "13800000001", "V001");
+            Db.Exec("insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, eb_mallid, xf_bonus, xf_bonus_ori, eb_effectdate, eb_expirydate, eb_create_datetime) values (?, ?, ?, ?, ?, ?, ?, ?, ?)",
+                "P1", "V001", "C01", "M01", 100, 100, DateTime.Today.AddYears(-1), DateTime.Today.AddYears(1), DateTime.Now.AddDays(-1));
         }
 
         /// <summary>
@@ -44,6 +46,39 @@ namespace VIPCoreLibrary.Tests
             Public.GetMallCompleteData();
             Public.GetCatalogCompleteData();
             if (Db.Value("select count(*) from xf_ticket where eb_isdelete = '0' and xf_isreview = '1'") != "0") Public.GetTicketCompleteData();
+        }
+
+        /// <summary>
+        /// A reviewed ticket with its send rule TS_id (grade G1 pays bonus points, 3 a member), its use rule TU_id
+        /// (store S01, or catalog CAT1; sales 100 to 1000 may use 2) and a reviewed batch B_id of 10 valid now.
+        /// </summary>
+        private static void AddTicket(string id, string type, decimal amount, string vipown = "1", decimal discount = 0, decimal bonus = 0, string itemno = null, string password = null)
+        {
+            Db.Exec("insert into xf_ticket (xf_ticketid, eb_mallid, eb_circleid, eb_iscommon, eb_isdelete, xf_isreview, xf_type, xf_amount, xf_discount, xf_vipown, xf_desci, eb_qty, eb_qoh, xf_itemno, xf_serialpassword) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
+                id, "M01", "C01", "0", "0", "1", type, amount, discount, vipown, "Ticket " + id, 10, 10, itemno, password);
+            foreach (string kind in new[] { "TS", "TU" })
+            {
+                Db.Exec("insert into xf_rulemain (xf_ruleid, eb_performtype, eb_logic, eb_isdelete, xf_isreview, xf_seq, xf_fromdate, xf_todate, xf_count_day, xf_count_month, xf_count_year, xf_count_max) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
+                    kind + "_" + id, kind, "No", "0", "1", 1, new DateTime(2000, 1, 1), new DateTime(2099, 1, 1), 3, 3, 3, 3);
+                Db.Exec("insert into xf_rulemain_ticket (xf_ruleid, xf_ticketid) values (?, ?)", kind + "_" + id, id);
+            }
+            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_ncode, xf_lessbonus) values (?, ?, ?, ?, ?)", "RG_" + id, "TS_" + id, "VipGrade", "G1", bonus);
+            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_ncode, xf_active) values (?, ?, ?, ?, ?)", "RS_" + id, "TU_" + id, "Store", "S01", "1");
+            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_ncode, xf_active) values (?, ?, ?, ?, ?)", "RC_" + id, "TU_" + id, "Catalog", "CAT1", "1");
+            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_frmvalue, xf_tovalue, xf_count) values (?, ?, ?, ?, ?, ?)", "RR_" + id, "TU_" + id, "Range", "100", "1000", 2);
+            Db.Exec("insert into xf_ticket_batch (xf_batchid, xf_ticketid, xf_isreview, eb_isdelete, eb_qty, eb_qoh, eb_length, eb_effectmode, eb_use_effectdate, eb_use_expirationdate, eb_fromdate, eb_todate, eb_create_datetime) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
+                "B_" + id, id, "1", "0", 10, 10, 12, "0", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30), DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30), DateTime.Now.AddHours(-1));
+        }
+
+        /// <summary>
+        /// A serial held by a member (or by nobody), with the ledger row that issued it.
+        /// </summary>
+        private static void AddSerial(string serial, string ticket, string vip, string active = "1")
+        {
+            Db.Exec("insert into xf_ticketserial (eb_serialid, xf_ticketid, xf_batchid, xf_vipcode, xf_active, eb_use_effectdate, eb_use_expirationdate) values (?, ?, ?, ?, ?, ?, ?)",
+                serial, ticket, "B_" + ticket, vip, active, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
+            Db.Exec("insert into xf_ticketledger (eb_ledgerid, eb_serialid, xf_ticketid, xf_batchid, xf_vipcode, xf_action, xf_qty, xf_amount, xf_docno, xf_txdatetime, eb_mallid, eb_circleid) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
+                "L_" + serial, serial, ticket, "B_" + ticket, vip, "I", 1, 50, "KI_" + serial, DateTime.Now.AddMinutes(-10), "M01", "C01");
         }
 
         /// <summary>
@@ -84,40 +119,43 @@ namespace VIPCoreLibrary.Tests
             Reload();
             // A member cash ticket: used at S01 (active) but not S02, or in catalog CAT1; grade G1 pays 5 points; 2 per sale above 100.
             var stores = new List<XF_TICKETSTORE_HASPERMIT> {
-                new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TU1", EB_STOREID = "S01", XF_ACTIVE = "1" },
-                new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TU1", EB_STOREID = "S02", XF_ACTIVE = "0" } };
-            var catalogs = new List<XF_TICKETCATALOG_HASPERMIT> { new XF_TICKETCATALOG_HASPERMIT { XF_RULEID = "TU1", XF_CATALOGCODE = "CAT1" } };
+                new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TUM1", EB_STOREID = "S01", XF_ACTIVE = "1" },
+                new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TUM1", EB_STOREID = "S02", XF_ACTIVE = "0" } };
+            var catalogs = new List<XF_TICKETCATALOG_HASPERMIT> { new XF_TICKETCATALOG_HASPERMIT { XF_RULEID = "TUM1", XF_CATALOGCODE = "CAT1" } };
             var grades = new List<XF_TICKETVIPGRADE_HASPERMIT> {
-                new XF_TICKETVIPGRADE_HASPERMIT { XF_RULEID = "TS1", XF_GRADE = "G1", XF_BONUS = 5 },
-                new XF_TICKETVIPGRADE_HASPERMIT { XF_RULEID = "TS1", XF_GRADE = "G2", XF_BONUS = 8 } };
-            var amounts = new List<XF_TICKETAMOUNT_HASPERMIT> { new XF_TICKETAMOUNT_HASPERMIT { XF_RULEID = "TU1", XF_START_AMOUNT = 100, XF_END_AMOUNT = 1000, XF_COUNT = 2 } };
-            Assert.True(InReq(() => TicketLogic.TicketModify(NewTicket("T1", "0"), NewRule("TS1"), NewRule("TU1"), OperationEnum.Add, stores, catalogs, grades, amounts)));
+                new XF_TICKETVIPGRADE_HASPERMIT { XF_RULEID = "TSM1", XF_GRADE = "G1", XF_BONUS = 5 },
+                new XF_TICKETVIPGRADE_HASPERMIT { XF_RULEID = "TSM1", XF_GRADE = "G2", XF_BONUS = 8 } };
+            var amounts = new List<XF_TICKETAMOUNT_HASPERMIT> { new XF_TICKETAMOUNT_HASPERMIT { XF_RULEID = "TUM1", XF_START_AMOUNT = 100, XF_END_AMOUNT = 1000, XF_COUNT = 2 } };
+            Assert.True(InReq(() => TicketLogic.TicketModify(NewTicket("TM1", "0"), NewRule("TSM1"), NewRule("TUM1"), OperationEnum.Add, stores, catalogs, grades, amounts)));
 
-            var t = Db.Rows("select eb_circleid, xf_isreview, xf_reviewby, eb_qty from xf_ticket where xf_ticketid = ?", "T1").Rows[0];
+            var t = Db.Rows("select eb_circleid, xf_isreview, xf_reviewby, eb_qty from xf_ticket where xf_ticketid = ?", "TM1").Rows[0];
             Assert.Equal("C01", t[0]);
             Assert.Equal("1", t[1]);
             Assert.Equal("u1", t[2]);
-            var rules = Db.Rows("select r.xf_ruleid, r.eb_performtype, r.xf_count_month, r.xf_count_year from xf_rulemain r join xf_rulemain_ticket rt on rt.xf_ruleid = r.xf_ruleid where rt.xf_ticketid = ? order by r.xf_ruleid", "T1");
+            var rules = Db.Rows("select r.xf_ruleid, r.eb_performtype, r.xf_count_month, r.xf_count_year from xf_rulemain r join xf_rulemain_ticket rt on rt.xf_ruleid = r.xf_ruleid where rt.xf_ticketid = ? order by r.xf_ruleid", "TM1");
             Assert.Equal(2, rules.Rows.Count);
             Assert.Equal("TS", rules.Rows[0][1]);
             Assert.Equal(10m, rules.Rows[0][2]);
             Assert.Equal("TU", rules.Rows[1][1]);
-            Assert.Equal("6", Db.Value("select count(*) from xf_rulecollection where xf_ruleid in ('TS1', 'TU1')"));
+            Assert.Equal("6", Db.Value("select count(*) from xf_rulecollection where xf_ruleid in ('TSM1', 'TUM1')"));
+            // Both rules reach the rule cache (reloaded on background threads).
+            for (int i = 0; i < 50 && RuleLogic.RuleCache.OfType<RuleFlow>().Count(r => r.ruleData.XF_TICKETID == "TM1") < 2; i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal(new[] { "TS", "TU" }, RuleLogic.RuleCache.OfType<RuleFlow>().Where(r => r.ruleData.XF_TICKETID == "TM1").Select(r => r.ruleData.EB_PERFORMTYPE).OrderBy(x => x));
 
             // Batches: added (reviewed, stock = quantity), stock lowered 100 -> 80 with a ledger row of -20.
-            var batch = new XF_TICKET_BATCH { XF_BATCHID = "B1", XF_TICKETID = "T1", XF_BATCHNAME = "First", EB_EFFECTMODE = "1", EB_EFFECTPERIOD = 30, EB_QTY = 100,
+            var batch = new XF_TICKET_BATCH { XF_BATCHID = "BM1", XF_TICKETID = "TM1", XF_BATCHNAME = "First", EB_EFFECTMODE = "1", EB_EFFECTPERIOD = 30, EB_QTY = 100,
                 EB_FROMDATE = DateTime.Now.AddDays(-1), EB_TODATE = DateTime.Now.AddDays(30), EB_LENGTH = 12, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" };
             Assert.True(TicketLogic.TicketBatchModify(batch, OperationEnum.Add));
             batch.EB_QOH = 80;
             Assert.True(TicketLogic.TicketBatchModify(batch, OperationEnum.Modify));
-            Assert.Equal("80.0000", Db.Value("select eb_qoh from xf_ticket_batch where xf_batchid = 'B1'"));
-            Assert.Equal("-20.0000", Db.Value("select eb_qoh from xf_ticket_batch_ledger where xf_batchid = 'B1'"));
-            Assert.True(TicketLogic.ReviewByTicketBatch("B1", false, "u2"));
-            Assert.Equal("0u2", Db.Value("select concat(xf_isreview, xf_antireviewby) from xf_ticket_batch where xf_batchid = 'B1'"));
-            Assert.True(TicketLogic.ReviewByTicketBatch("B1", true, "u3"));
-            Assert.True(TicketLogic.ReviewByTicket("T1", false, "u2"));
-            Assert.Equal("0u2", Db.Value("select concat(xf_isreview, eb_lastmodifyby) from xf_ticket where xf_ticketid = 'T1'"));
-            Assert.True(TicketLogic.ReviewByTicket("T1", true, "u3"));
+            Assert.Equal("80.0000", Db.Value("select eb_qoh from xf_ticket_batch where xf_batchid = 'BM1'"));
+            Assert.Equal("-20.0000", Db.Value("select eb_qoh from xf_ticket_batch_ledger where xf_batchid = 'BM1'"));
+            Assert.True(TicketLogic.ReviewByTicketBatch("BM1", false, "u2"));
+            Assert.Equal("0u2", Db.Value("select concat(xf_isreview, xf_antireviewby) from xf_ticket_batch where xf_batchid = 'BM1'"));
+            Assert.True(TicketLogic.ReviewByTicketBatch("BM1", true, "u3"));
+            Assert.True(TicketLogic.ReviewByTicket("TM1", false, "u2"));
+            Assert.Equal("0u2", Db.Value("select concat(xf_isreview, eb_lastmodifyby) from xf_ticket where xf_ticketid = 'TM1'"));
+            Assert.True(TicketLogic.ReviewByTicket("TM1", true, "u3"));
 
             // Groups: two added, then soft-deleted together.
             var groups = new List<XF_TICKETGROUP> {
@@ -132,19 +170,54 @@ namespace VIPCoreLibrary.Tests
             string level = "";
             var list = TicketLogic.GetTicketList("u1", "C01", ref level);
             Assert.Equal("3", level);
-            Assert.Equal("T1", Assert.Single(list).XF_TICKETID);
-            var info = TicketLogic.GetTicketInfo("T1", "C01", "u1");
-            Assert.Equal("TS1", info.SendTicketRule.XF_RULEID);
-            Assert.Equal("TU1", info.UseTicketRule.XF_RULEID);
+            Assert.Equal("TM1", Assert.Single(list).XF_TICKETID);
+            var info = TicketLogic.GetTicketInfo("TM1", "C01", "u1");
+            Assert.Equal("TSM1", info.SendTicketRule.XF_RULEID);
+            Assert.Equal("TUM1", info.UseTicketRule.XF_RULEID);
             Assert.Equal(new[] { "S01", "S02" }, info.XF_TICKETSTORE_List.Select(a => a.EB_STOREID).OrderBy(a => a));
             Assert.Equal("Store one", info.XF_TICKETSTORE_List.First(a => a.EB_STOREID == "S01").XF_STORENAME);
             Assert.Equal("Food", Assert.Single(info.XF_TICKETCATALOG_List).EB_CATALOGDESCI);
             Assert.Equal(2, info.XF_TICKETVIPGRADE_List.Count);
             Assert.Equal(2m, Assert.Single(info.XF_TICKETAMOUNT_List).XF_COUNT);
-            var qoh = TicketLogic.GetTicket_Batch_Qoh("T1");
+            var qoh = TicketLogic.GetTicket_Batch_Qoh("TM1");
             Assert.Equal(100m, qoh.TOTAL_QTY);
             Assert.Equal(80m, qoh.TOTAL_QOH);
             Assert.Equal(80m, qoh.CANRECEIVE_QOH);
+        }
+
+        [Fact]
+        public void GiveTickets_J26()
+        {
+            Base();
+            AddTicket("T1", "0", 50, bonus: 5);
+            AddTicket("T2", "0", 20, vipown: "0");
+            Reload();
+            // Two member tickets from the back office: two serials, two issue rows, batch stock 10 -> 8, 2 x 5 points paid.
+            Assert.True(TicketLogic.System_GiveTicket("V001", "M01", "T1", "u1", Qty: 2));
+            var serials = Db.Rows("select s.eb_serialid, s.xf_vipcode, l.xf_action, l.xf_bonus, l.xf_batchid from xf_ticketserial s join xf_ticketledger l on l.eb_serialid = s.eb_serialid where s.xf_ticketid = 'T1'");
+            Assert.Equal(2, serials.Rows.Count);
+            Assert.All(serials.Rows.Cast<System.Data.DataRow>(), r => { Assert.Equal("V001", r[1]); Assert.Equal("I", r[2]); Assert.Equal(5m, r[3]); Assert.Equal("B_T1", r[4]); });
+            Assert.Equal("8.0000", Db.Value("select eb_qoh from xf_ticket_batch where xf_batchid = 'B_T1'"));
+            Assert.Equal("-10.0000", Db.Value("select sum(xf_bonus) from xf_bonusledger where xf_vipcode = 'V001'"));
+            // One more through the web service.
+            Assert.True(WebServiceManage.WebServiceLogic.VipGetTicket("V001", "T1", "M01", "ws"));
+            Assert.Equal("7.0000", Db.Value("select eb_qoh from xf_ticket_batch where xf_batchid = 'B_T1'"));
+            var ex = Assert.ThrowsAny<EX>(() => TicketLogic.System_GiveTicket("V001", "M01", "T1", "u1"));
+            Assert.Equal("7073", ex.Code);
+
+            // Non-member tickets: two for the back office's export, two for a media business.
+            string csv = Db.InRequest(() => TicketLogic.GetTicketByNoVip("T2", "u1", 2));
+            Assert.Equal(2, Db.Rows("select 1 from xf_ticketledger where xf_ticketid = 'T2' and xf_action = 'J'").Rows.Count);
+            foreach (string serial in Db.Rows("select eb_serialid from xf_ticketserial where xf_ticketid = 'T2'").Rows.Cast<System.Data.DataRow>().Select(r => (string)r[0]))
+                Assert.Contains("[" + serial + "]", csv);
+            var media = WebServiceManage.WebServiceLogic.GetTicketByNoVip_WebService("T2", "MB1", 2);
+            Assert.Equal(2, media.SerialId_List.Count);
+            Assert.Equal("6.0000", Db.Value("select eb_qoh from xf_ticket_batch where xf_batchid = 'B_T2'"));
+            // The media business hands one out: an E row, once only.
+            string given = media.SerialId_List[0].SerialId;
+            Assert.True(WebServiceManage.WebServiceLogic.TicketLedgerByMediaBusiness(given, "MB1"));
+            Assert.True(WebServiceManage.WebServiceLogic.TicketLedgerByMediaBusiness(given, "MB1"));
+            Assert.Equal("1", Db.Value("select count(*) from xf_ticketledger where eb_serialid = ? and xf_action = 'E' and xf_mediabusinessid = 'MB1'", given));
         }
     }
 }

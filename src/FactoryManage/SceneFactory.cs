@@ -192,7 +192,7 @@ namespace VIPCoreLibrary.FactoryManage
 
         #region 电子券
         /// <summary>
-        /// 领券规则（TS）：检查会员条件、会员等级和每人领取张数，返回领取 Qty 张所扣的积分
+        /// 领券规则（TS）：检查会员条件、会员等级和每人领取 Qty 张后的张数，返回每张所扣的积分（每条发券流水记一张）
         /// </summary>
         public static decimal GetSendTicketRuleTrans(ParamData PD, XF_TICKET Ticket, decimal Qty)
         {
@@ -210,7 +210,7 @@ namespace VIPCoreLibrary.FactoryManage
             Validation.CheckExp(IsOver(PD.Count_Year, Ticket.XF_TICKETID, Qty, data.XF_COUNT_YEAR), "已超出每人每年电子券领取的张数", "7075");
             Validation.CheckExp(IsOver(PD.Count_Max, Ticket.XF_TICKETID, Qty, data.XF_COUNT_MAX), "已超出每人电子券领取的张数", "7076");
 
-            return sets.First().ruleCollection.XF_LESSBONUS * Qty;
+            return sets.First().ruleCollection.XF_LESSBONUS;
         }
 
         /// <summary>

@@ -135,7 +135,7 @@ namespace VIPCoreLibrary.TicketManage
 					// single transaction below runs, so a failure leaves no codes issued.
 					TempParams.AddRange(SendTicket_ReturnTransParams(TempTicket, ref TicketSerialList, null, false, true, 1, true));
 					// The code is wrapped in brackets in the export, one row per coupon.
-					XF_TICKETSERIAL_Info.EB_SERIALID = "[" + TicketSerialList.FirstOrDefault() + "]";
+					XF_TICKETSERIAL_Info.EB_SERIALID = "[" + TicketSerialList.FirstOrDefault().SerialId + "]";
 					XFTIList.Add(XF_TICKETSERIAL_Info);
 				}
                 // The CSV is written to the response only when the whole transaction succeeds.

@@ -231,8 +231,8 @@ namespace VIPCoreLibrary.TicketManage
             else
             {
                 TicketLedger.XF_BONUS = 0;
-                TicketLedger.XF_VIPCARDNO = Vip.XF_VIPCARD.XF_VIPCARDNO;
-                TicketLedger.XF_GRADE = Vip.XF_VIPCARD.XF_GRADE;
+                TicketLedger.XF_VIPCARDNO = Vip?.XF_VIPCARD.XF_VIPCARDNO;
+                TicketLedger.XF_GRADE = Vip?.XF_VIPCARD.XF_GRADE;
             }
 
 
