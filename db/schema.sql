@@ -1518,7 +1518,8 @@ CREATE SEQUENCE KN_SEQUENCE;
 CREATE SEQUENCE KV_SEQUENCE;
 CREATE SEQUENCE KW_SEQUENCE;
 
--- to_number, the one function of the given SQL that MariaDB lacks
+-- to_number and trunc (of a date), the functions of the given SQL that MariaDB lacks
 SET sql_mode = '';
 CREATE FUNCTION to_number(s VARCHAR(200)) RETURNS DECIMAL(38,10) DETERMINISTIC RETURN CAST(s AS DECIMAL(38,10));
+CREATE FUNCTION trunc(d DATETIME) RETURNS DATETIME DETERMINISTIC RETURN CAST(DATE(d) AS DATETIME);
 SET sql_mode = 'ORACLE';

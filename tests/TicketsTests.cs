@@ -219,5 +219,48 @@ namespace VIPCoreLibrary.Tests
             Assert.True(WebServiceManage.WebServiceLogic.TicketLedgerByMediaBusiness(given, "MB1"));
             Assert.Equal("1", Db.Value("select count(*) from xf_ticketledger where eb_serialid = ? and xf_action = 'E' and xf_mediabusinessid = 'MB1'", given));
         }
+
+        [Fact]
+        public void FindTickets_J27()
+        {
+            Base();
+            Db.Clear("eb_item_library");
+            Db.Exec("insert into eb_item_library (xf_itemno, xf_itemdesci, xf_remarks) values (?, ?, ?)", "I1", "Umbrella", "Blue");
+            AddTicket("T1", "0", 50);
+            AddTicket("T2", "2", 0, itemno: "I1");
+            AddSerial("A1", "T1", "V001");
+            AddSerial("A2", "T1", "V001");
+            AddSerial("G1", "T2", "V001");
+            Db.Exec("update xf_ticketserial set eb_use_expirationdate = ? where eb_serialid = 'A2'", DateTime.Today.AddDays(-1));
+            Reload();
+            var sale = new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200 };
+
+            // The web service: usable at S01 for a sale of 200 (A2 has expired), all of the member's, one by serial.
+            Assert.Equal(new[] { "A1", "G1" }, WebServiceManage.WebServiceLogic.SelectTicketInfo_Store("V001", "", sale).Select(a => a.SerialId).OrderBy(a => a));
+            Assert.Equal(new[] { "A1", "G1" }, WebServiceManage.WebServiceLogic.SelectTicketInfo_Vip("V001", "M01").Select(a => a.SerialId).OrderBy(a => a));
+            Assert.Equal(3, WebServiceManage.WebServiceLogic.SelectTicketInfo_Vip("V001", "M01", true).Count);
+            var one = WebServiceManage.WebServiceLogic.SelectTicketInfo("A1");
+            Assert.Equal("0", one.TicketStatus);
+            Assert.Equal(50m, one.CanUseAmount);
+
+            // The back office and the till.
+            var gift = TicketLogic.CheckTicketInfo("V001", "G1", "S01");
+            Assert.Equal("Umbrella", gift.XF_ITEMDESCI);
+            var mine = TicketLogic.GetVipTicketList("", "13800000001", "");
+            Assert.Equal(3, mine.Rows.Count);
+            Assert.Equal("已过期", mine.Select("serialno = 'A2'")[0]["status"]);
+            Assert.Equal("可使用", mine.Select("serialno = 'A1'")[0]["status"]);
+            Assert.Equal(3, TicketLogic.GetVipTicketLedger("V001", "", "", DateTime.Today.ToString("yyyy-MM-dd"), DateTime.Today.ToString("yyyy-MM-dd"), "I").Rows.Count);
+            Assert.Equal("A1", Assert.Single(TicketLogic.GetCRMTicker("V001", "S01", 200, "0")).TenderID);
+            var tender = TicketLogic.CheckTenderID("A1");
+            Assert.Equal("T1", tender.Tender_TicketId);
+            Assert.Equal(50m, tender.MaxAmt);
+
+            // Mistakes: a sale below the use range, a cash ticket at the gift check, an expired serial.
+            sale.TotalAmount = 50;
+            Assert.Equal("7029", Assert.ThrowsAny<EX>(() => WebServiceManage.WebServiceLogic.SelectTicketInfo_Store("V001", "", sale)).Code);
+            Assert.Equal("7040", Assert.ThrowsAny<EX>(() => TicketLogic.CheckTicketInfo("V001", "A1", "S01")).Code);
+            Assert.Equal("7013", Assert.ThrowsAny<EX>(() => TicketLogic.CheckTenderID("A2")).Code);
+        }
     }
 }
