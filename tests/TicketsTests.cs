@@ -262,5 +262,47 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("7040", Assert.ThrowsAny<EX>(() => TicketLogic.CheckTicketInfo("V001", "A1", "S01")).Code);
             Assert.Equal("7013", Assert.ThrowsAny<EX>(() => TicketLogic.CheckTenderID("A2")).Code);
         }
+
+        [Fact]
+        public void PayWithTickets_J28()
+        {
+            Base();
+            AddTicket("T1", "0", 50);
+            AddTicket("T3", "1", 0, discount: 10, password: "123");
+            foreach (string serial in new[] { "A1", "A2", "A3", "A4" }) AddSerial(serial, "T1", "V001");
+            AddSerial("D1", "T3", "V001");
+            Reload();
+            var sale = new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200, TransactionId = "TX1" };
+
+            // The till pays 80 of a sale of 200 with two 50 tickets: 50 + 30, both serials used.
+            var paid = WebServiceManage.WebServiceLogic.TicketPay("V001", new List<string> { "A1", "A2" }, 80, sale);
+            Assert.Equal(80m, paid.CanUseAmount);
+            Assert.Equal("TX1", paid.TransactionId);
+            var used = Db.Rows("select l.eb_serialid, l.xf_amount, l.xf_action, l.xf_qty, s.xf_active from xf_ticketledger l join xf_ticketserial s on s.eb_serialid = l.eb_serialid where l.xf_transactionid = 'TX1' order by l.xf_amount desc");
+            Assert.Equal(2, used.Rows.Count);
+            Assert.Equal(50m, used.Rows[0][1]);
+            Assert.Equal(30m, used.Rows[1][1]);
+            Assert.All(used.Rows.Cast<System.Data.DataRow>(), r => { Assert.Equal("U", r[2]); Assert.Equal(-1m, r[3]); Assert.Equal("2", r[4]); });
+
+            // A discount ticket with its password: 10% of 200.
+            var disc = WebServiceManage.WebServiceLogic.TicketPay_BySerialPassword("V001", new List<string> { "D1" }, 0, new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200 }, "123");
+            Assert.Equal(20m, disc.CanUseAmount);
+            Assert.Equal(10m, disc.CanUseDiscount);
+            Assert.Equal("2", Db.Value("select xf_active from xf_ticketserial where eb_serialid = 'D1'"));
+
+            // The back office: a check without writing off, then a use of its own.
+            var check = TicketLogic.CRMTicketPay("V001", "S01", new List<string> { "A3" }, 200, "01", DateTime.Now, "", "", false, 50);
+            Assert.Equal(50m, check.CanUseAmount);
+            Assert.Equal("1", Db.Value("select xf_active from xf_ticketserial where eb_serialid = 'A3'"));
+            Assert.True(TicketLogic.TicketByUse(new XF_TICKETLEDGER { EB_SERIALID = "A3", XF_QTY = -1, XF_VIPCODE = "V001", EB_MALLID = "M01", EB_STOREID = "S01", XF_TILLID = "01", XF_AMOUNT = 50, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }));
+            Assert.Equal("2", Db.Value("select xf_active from xf_ticketserial where eb_serialid = 'A3'"));
+            Assert.Equal("CARD1", Db.Value("select xf_vipcardno from xf_ticketledger where eb_serialid = 'A3' and xf_action = 'U'"));
+
+            // Mistakes: paying more than the ticket holds, a used serial, a sale where the use rule does not hold.
+            Assert.Equal("7030", Assert.ThrowsAny<EX>(() => WebServiceManage.WebServiceLogic.TicketPay("V001", new List<string> { "A4" }, 60, new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200 })).Code);
+            Assert.Equal("7067", Assert.ThrowsAny<EX>(() => WebServiceManage.WebServiceLogic.TicketPay("V001", new List<string> { "A1" }, 10, new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200 })).Code);
+            Assert.Equal("7064", Assert.ThrowsAny<EX>(() => WebServiceManage.WebServiceLogic.TicketPay("V001", new List<string> { "A4" }, 10, new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 50 })).Code);
+            Assert.Equal("1", Db.Value("select xf_active from xf_ticketserial where eb_serialid = 'A4'"));
+        }
     }
 }

@@ -380,6 +380,7 @@ namespace VIPCoreLibrary.TicketManage
                             XF_VIPCODE = AccessVIPCondition,
                             XF_QTY = -1,
                             EB_SERIALID = serial.EB_SERIALID,
+                            XF_TICKETID = serial.XF_TICKETID,
                             EB_STOREID = StoreId,
                             XF_TILLID = TillId,
                             XF_TRANSACTIONID = Data.TransactionId,
