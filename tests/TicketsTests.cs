@@ -304,5 +304,57 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("7064", Assert.ThrowsAny<EX>(() => WebServiceManage.WebServiceLogic.TicketPay("V001", new List<string> { "A4" }, 10, new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 50 })).Code);
             Assert.Equal("1", Db.Value("select xf_active from xf_ticketserial where eb_serialid = 'A4'"));
         }
+
+        [Fact]
+        public void GiveTicketsBack_J29()
+        {
+            Base();
+            AddTicket("T1", "0", 50);
+            AddTicket("T5", "0", 20, bonus: 5);
+            foreach (string serial in new[] { "A1", "A2", "A3", "A4" }) AddSerial(serial, "T1", "V001");
+            Reload();
+            Func<string, SalesData_Ticket_WebService> sale = tx => new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200, TransactionId = tx };
+            WebServiceManage.WebServiceLogic.TicketPay("V001", new List<string> { "A1", "A2" }, 100, sale("TX1"));
+            WebServiceManage.WebServiceLogic.TicketPay("V001", new List<string> { "A3" }, 50, sale("TX2"));
+            WebServiceManage.WebServiceLogic.TicketPay("V001", new List<string> { "A4" }, 50, sale("TX3"));
+
+            // The sale TX1 is refunded at the till: both serials come back once.
+            var back = WebServiceManage.WebServiceLogic.TicketReturn("TX1", "S01", "01", "RT1");
+            Assert.Equal("RT1", back.TransactionId);
+            Assert.Equal(new[] { "A1", "A2" }, back.TicketInfo_List.Select(a => a.SerialId).OrderBy(a => a));
+            Assert.Equal("2", Db.Value("select count(*) from xf_ticketledger where xf_transactionid = 'RT1' and xf_action = 'R' and xf_parent_docno is not null"));
+            Assert.Equal("11", Db.Value("select group_concat(xf_active separator '') from xf_ticketserial where eb_serialid in ('A1', 'A2')"));
+            Assert.Null(WebServiceManage.WebServiceLogic.TicketReturn("TX1", "S01", "01", "RT2").TicketInfo_List);
+
+            // The sale TX2 is refunded by its receipt.
+            foreach (string n in new[] { "1", "2" })
+                Db.Exec("insert into xf_transsalestotal (xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_transactionid) values (?, ?, ?, ?, ?)", DateTime.Today, "S01", "01", "D" + n, "TX" + n);
+            var byReceipt = TicketLogic.SendBackTicket_BySalesData(new ParentSalesData { Parent_TxDate = DateTime.Today.ToString("yyyyMMdd"), Parent_StoreId = "S01", Parent_TillId = "01", Parent_DocNo = "D2" }, "S01", "01", "RT3");
+            Assert.Equal("A3", Assert.Single(byReceipt.CRMTender_List).TenderID);
+            Assert.Equal("1", Db.Value("select xf_active from xf_ticketserial where eb_serialid = 'A3'"));
+
+            // TX3 has no sale behind it: a use in error, which the back office finds and reverses.
+            var wrong = Assert.Single(TicketLogic.QueryTicketUsedError("V001"));
+            Assert.Equal("A4", wrong.EB_SERIALID);
+            Assert.True(TicketLogic.TicketReturn("V001", wrong.EB_LEDGERID, "u1"));
+            Assert.Equal("1", Db.Value("select xf_active from xf_ticketserial where eb_serialid = 'A4'"));
+            Assert.Equal("-50.0000", Db.Value("select xf_amount from xf_ticketledger where eb_serialid = 'A4' and xf_action = 'R'"));
+            Assert.Empty(TicketLogic.QueryTicketUsedError("V001"));
+
+            // A ticket given for points is taken back: serial gone, stock and points restored.
+            TicketLogic.System_GiveTicket("V001", "M01", "T5", "u1");
+            var given = Db.Rows("select eb_serialid, xf_docno from xf_ticketledger where xf_action = 'I' and xf_docno like 'KI%'").Rows[0];
+            var vip = MemberManage.VIPLogic.GetVipBaseInfo("V001", "M01");
+            var steps = TicketLogic.RetuenTicket(new XF_TICKETLEDGER { XF_PARENT_DOCNO = (string)given[1], XF_VIPCODE = "V001", XF_ACTION = "R", XF_QTY = 1, EB_MALLID = "M01", XF_TXDATETIME = DateTime.Now, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }, vip);
+            Assert.True(DBHelper.dataaccess.TransRunQuery(steps, System.Data.CommandType.Text));
+            Assert.Equal("0", Db.Value("select count(*) from xf_ticketserial where eb_serialid = ?", given[0]));
+            Assert.Equal("10.0000", Db.Value("select eb_qoh from xf_ticket_batch where xf_batchid = 'B_T5'"));
+            Assert.Equal("0.0000", Db.Value("select sum(xf_bonus) from xf_bonusledger where xf_vipcode = 'V001'"));
+
+            // Mistakes: no original document, an unknown one, an unknown use record.
+            Assert.Equal("7022", Assert.ThrowsAny<EX>(() => TicketLogic.RetuenTicket(new XF_TICKETLEDGER(), vip)).Code);
+            Assert.Equal("7023", Assert.ThrowsAny<EX>(() => TicketLogic.RetuenTicket(new XF_TICKETLEDGER { XF_PARENT_DOCNO = "KI0", XF_VIPCODE = "V001" }, vip)).Code);
+            Assert.Equal("无效的核销记录", Assert.ThrowsAny<Exception>(() => TicketLogic.TicketReturn("V001", "NOPE", "u1")).Message);
+        }
     }
 }

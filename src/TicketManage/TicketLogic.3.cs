@@ -258,6 +258,8 @@ namespace VIPCoreLibrary.TicketManage
 
 				//新增券流水
 				TempParams.AddRange(TransFactory.XF_TICKETLEDGER_Create(TicketLedger));
+				// The points entry below carries the document number of the ticket ledger.
+				BONUSLEDGER_DOCNO = TicketLedger.XF_DOCNO;
 			}
 			#region 积分兑换电子券时扣减积分
             // Qty is the signed sum of XF_QTY over all ledgers, so the points entry below is

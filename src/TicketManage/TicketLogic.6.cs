@@ -102,10 +102,11 @@ namespace VIPCoreLibrary.TicketManage
                 ledger = Validation.ObjCheckNull(XF_TICKETLEDGER.Get("XF_DOCNO=?", NH.getParam(TicketLedger.XF_PARENT_DOCNO)), "无效原交易流水号", "7023");
             }
 
-            // The refund row takes its ticket and code from the original ledger row, not from the
-            // caller, so the refund always matches the original use.
+            // The refund row takes its ticket, code and batch from the original ledger row, not from
+            // the caller, so the refund always matches the original use and restocks its batch.
             TicketLedger.XF_TICKETID = ledger.XF_TICKETID;
             TicketLedger.EB_SERIALID = ledger.EB_SERIALID;
+            TicketLedger.XF_BATCHID = ledger.XF_BATCHID;
 
             // Bonus is read only when a member is given. Any positive bonus from the original row
             // becomes its negative (for example 3 becomes -3), so the refund reverses it. A zero
