@@ -356,5 +356,38 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("7023", Assert.ThrowsAny<EX>(() => TicketLogic.RetuenTicket(new XF_TICKETLEDGER { XF_PARENT_DOCNO = "KI0", XF_VIPCODE = "V001" }, vip)).Code);
             Assert.Equal("无效的核销记录", Assert.ThrowsAny<Exception>(() => TicketLogic.TicketReturn("V001", "NOPE", "u1")).Message);
         }
+
+        [Fact]
+        public void LookAfterSerials_J30()
+        {
+            Base();
+            AddTicket("T1", "0", 50);
+            foreach (string serial in new[] { "A1", "A2", "A3", "A4", "A5" }) AddSerial(serial, "T1", "V001");
+            AddSerial("N1", "T1", null);
+            Reload();
+
+            // The member bundles two serials; the till pays 100 with the bundle alone.
+            string bale = WebServiceManage.WebServiceLogic.VipTicketBale_Serial_WebService("V001", new List<string> { "A1", "A2" }, "pack");
+            Assert.False(string.IsNullOrEmpty(bale));
+            var paid = WebServiceManage.WebServiceLogic.TicketPay("V001", new List<string> { bale }, 100, new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200, TransactionId = "TXB" });
+            Assert.Equal(100m, paid.CanUseAmount);
+            Assert.Equal("22", Db.Value("select group_concat(xf_active separator '') from xf_ticketserial where eb_serialid in ('A1', 'A2')"));
+            Assert.Equal("2", Db.Value("select count(*) from xf_ticketledger where xf_transactionid = 'TXB' and xf_action = 'U' and xf_remark = '核销电子券打包码'"));
+
+            // The back office voids one serial and moves the dates of another.
+            Assert.True(TicketLogic.InvalidTicketSerialId("V001", "A3", "u1", "M01"));
+            Assert.Equal("0", Db.Value("select xf_active from xf_ticketserial where eb_serialid = 'A3'"));
+            Assert.Equal("CARD1", Db.Value("select xf_vipcardno from xf_ticketledger where eb_serialid = 'A3' and xf_action = 'D'"));
+            DateTime start = DateTime.Today.AddDays(5), end = DateTime.Today.AddDays(60);
+            Assert.True(TicketLogic.UpdateTicketSerail_UseDate("A4", start, end, "u1"));
+            Assert.Equal(end, DateTime.Parse(Db.Value("select eb_use_expirationdate from xf_ticketserial where eb_serialid = 'A4'")));
+            Assert.Equal(end, DateTime.Parse(Db.Value("select eb_use_expirationdate from xf_ticketledger where eb_serialid = 'A4'")));
+            Assert.Equal(DateTime.Today.AddDays(30), DateTime.Parse(Db.Value("select eb_use_expirationdate_old from xf_ticketserial_log where eb_serialid = 'A4'")));
+
+            // Mistakes: bundling someone else's serial, voiding twice, moving the dates of a used serial.
+            Assert.Equal("7014", Assert.ThrowsAny<EX>(() => TicketLogic.VipBale_Serial("V001", new List<string> { "A5", "N1" })).Code);
+            Assert.Equal("7013", Assert.ThrowsAny<EX>(() => TicketLogic.InvalidTicketSerialId("V001", "A3", "u1", "M01")).Code);
+            Assert.Equal("7069", Assert.ThrowsAny<EX>(() => TicketLogic.UpdateTicketSerail_UseDate("A1", start, end, "u1")).Code);
+        }
     }
 }

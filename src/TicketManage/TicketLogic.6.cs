@@ -45,7 +45,7 @@ namespace VIPCoreLibrary.TicketManage
 
             var ticketcomplatedata = Public.GetTicketCompleteData();
 
-            Vip_BaleSerialData baleserialdata = new Vip_BaleSerialData();
+            Vip_BaleSerialData baleserialdata = new Vip_BaleSerialData() { XF_VIPCODE = VipCode };
             baleserialdata.EB_SERIALID_List = new List<TicketSerialData>();
 
             foreach (var EB_SERIALID in Serial_List)
