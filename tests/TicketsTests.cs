@@ -389,5 +389,112 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("7013", Assert.ThrowsAny<EX>(() => TicketLogic.InvalidTicketSerialId("V001", "A3", "u1", "M01")).Code);
             Assert.Equal("7069", Assert.ThrowsAny<EX>(() => TicketLogic.UpdateTicketSerail_UseDate("A1", start, end, "u1")).Code);
         }
+
+        [Fact]
+        public void SetUpChecks_J25()
+        {
+            Base();
+            AddTicket("T1", "0", 50);
+            AddTicket("T2", "2", 0, itemno: "I1");
+            AddSerial("A1", "T1", "V001");
+            Db.Clear("eb_item_library");
+            Db.Exec("insert into eb_item_library (xf_itemno, xf_itemdesci, xf_remarks) values (?, ?, ?)", "I1", "Umbrella", "Blue");
+            Reload();
+            var none = new List<XF_TICKETSTORE_HASPERMIT>();
+            var stores = new List<XF_TICKETSTORE_HASPERMIT> { new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TUX", EB_STOREID = "S01", XF_ACTIVE = "1" } };
+            Func<XF_TICKET, XF_RULEMAIN, OperationEnum, List<XF_TICKETVIPGRADE_HASPERMIT>, string> modify = (t, send, type, grades) => Assert.ThrowsAny<EX>(() =>
+                TicketLogic.TicketModify(t, send, NewRule("TUX"), type, stores, new List<XF_TICKETCATALOG_HASPERMIT>(), grades, new List<XF_TICKETAMOUNT_HASPERMIT> { new XF_TICKETAMOUNT_HASPERMIT { XF_RULEID = "TUX", XF_COUNT = 1 } })).Code;
+            var g1 = new List<XF_TICKETVIPGRADE_HASPERMIT> { new XF_TICKETVIPGRADE_HASPERMIT { XF_RULEID = "TSX", XF_GRADE = "G1" } };
+
+            var noName = NewTicket("TX", "0");
+            noName.XF_DESCI = "";
+            Assert.Equal("1009", modify(noName, NewRule("TSX"), OperationEnum.Add, g1));
+            var moreADay = NewRule("TSX");
+            moreADay.XF_COUNT_DAY = 5;
+            moreADay.XF_COUNT_MONTH = 3;
+            Assert.Equal("7070", modify(NewTicket("TX", "0"), moreADay, OperationEnum.Add, g1));
+            Assert.Equal("7003", modify(NewTicket("T1", "0"), NewRule("TSX"), OperationEnum.Add, g1));
+            Assert.Equal("7004", modify(NewTicket("TX", "0"), NewRule("TSX"), OperationEnum.Add, new List<XF_TICKETVIPGRADE_HASPERMIT>()));
+            Assert.Equal("7086", Assert.ThrowsAny<EX>(() => TicketLogic.TicketModify(NewTicket("TX", "0"), NewRule("TSX"), NewRule("TUX"), OperationEnum.Add, none, new List<XF_TICKETCATALOG_HASPERMIT>(), g1, null)).Code);
+            var used = NewTicket("T1", "0");
+            used.XF_ISREVIEW = "0";
+            Assert.Equal("7002", modify(used, NewRule("TS_T1"), OperationEnum.Delete, g1));
+            Assert.Equal("0", Db.Value("select count(*) from xf_ticket where xf_ticketid = 'TX'"));
+
+            // A ticket nobody has used is deleted softly, with both its rules.
+            var unused = NewTicket("T2", "2");
+            unused.XF_ISREVIEW = "0";
+            unused.XF_ITEMNO = "I1";
+            Assert.True(InReq(() => TicketLogic.TicketModify(unused, NewRule("TS_T2"), NewRule("TU_T2"), OperationEnum.Delete, null, null, null, null)));
+            Assert.Equal("111", Db.Value("select concat(t.eb_isdelete, s.eb_isdelete, u.eb_isdelete) from xf_ticket t, xf_rulemain s, xf_rulemain u where t.xf_ticketid = 'T2' and s.xf_ruleid = 'TS_T2' and u.xf_ruleid = 'TU_T2'"));
+            // The rule cache takes the delete too (reloaded on background threads).
+            Func<int> deleted = () => RuleLogic.RuleCache.OfType<RuleFlow>().Count(r => r.ruleData.XF_TICKETID == "T2" && r.ruleData.EB_ISDELETE == "1");
+            for (int i = 0; i < 50 && deleted() < 2; i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal(2, deleted());
+
+            // A batch's stock only goes down; a group in use stays.
+            var batch = new XF_TICKET_BATCH { XF_BATCHID = "B_T1", XF_TICKETID = "T1", XF_BATCHNAME = "b", EB_EFFECTMODE = "0", EB_QOH = 11, EB_FROMDATE = DateTime.Today, EB_TODATE = DateTime.Today,
+                EB_USE_EFFECTDATE = DateTime.Today, EB_USE_EXPIRATIONDATE = DateTime.Today, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" };
+            Assert.Equal("7066", Assert.ThrowsAny<EX>(() => TicketLogic.TicketBatchModify(batch, OperationEnum.Modify)).Code);
+            Db.Exec("update xf_ticket set xf_ticketgroupid = 'G01' where xf_ticketid = 'T1'");
+            var group = new List<XF_TICKETGROUP> { new XF_TICKETGROUP { XF_TICKETGROUPID = "G01", XF_DESCI = "Food", EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" } };
+            Assert.Equal("7036", Assert.ThrowsAny<EX>(() => TicketLogic.TicketGroupModify(group, OperationEnum.Delete)).Code);
+
+            // Only a gift (or other non-cash) ticket can be checked off.
+            common.ClearCache("TicketCompleteData");
+            Db.Exec("update xf_ticket set eb_isdelete = '0', xf_isreview = '1' where xf_ticketid = 'T2'");
+            var gift = TicketLogic.CheckTicketInfo_ByGiftOrCancelAfterVerificationOrTime("T2");
+            Assert.Equal("Umbrella", gift.XF_ITEMDESCI);
+            Assert.Equal("Blue", gift.XF_ITEM_REMARK);
+            Assert.Equal("7040", Assert.ThrowsAny<EX>(() => TicketLogic.CheckTicketInfo_ByGiftOrCancelAfterVerificationOrTime("T1")).Code);
+            string level = "";
+            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => TicketLogic.GetTicketInfo("NOPE", "C01", "u1")).Code);
+            Assert.Equal("10001", Assert.ThrowsAny<EX>(() => TicketLogic.GetTicketList("u1", "C99", ref level)).Code);
+        }
+
+        [Fact]
+        public void IssueTakesOldestBatchFirst_J26()
+        {
+            Base();
+            AddTicket("T1", "0", 50);
+            // An older batch with one left, its codes valid for 3 days from the issue (mode 1).
+            Db.Exec("insert into xf_ticket_batch (xf_batchid, xf_ticketid, xf_isreview, eb_isdelete, eb_qty, eb_qoh, eb_length, eb_effectmode, eb_effectperiod, eb_create_datetime) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
+                "B_OLD", "T1", "1", "0", 5, 1, 8, "1", 3, DateTime.Now.AddDays(-2));
+            Reload();
+            Assert.True(TicketLogic.System_GiveTicket("V001", "M01", "T1", "u1", Qty: 2));
+            var rows = Db.Rows("select xf_batchid, eb_serialid, eb_use_expirationdate from xf_ticketserial order by xf_batchid");
+            Assert.Equal("B_OLD", rows.Rows[0][0]);
+            Assert.Equal(8, ((string)rows.Rows[0][1]).Length);
+            Assert.Equal(DateTime.Today.AddDays(2).AddHours(23).AddMinutes(59).AddSeconds(59), rows.Rows[0][2]);
+            Assert.Equal("B_T1", rows.Rows[1][0]);
+            Assert.Equal(DateTime.Today.AddDays(30), rows.Rows[1][2]);
+            Assert.Equal("0.0000 9.0000", Db.Value("select group_concat(eb_qoh order by xf_batchid separator ' ') from xf_ticket_batch"));
+
+            // Stock runs out, non-member tickets are not given by the system, member tickets not without a member.
+            Db.Exec("update xf_ticket_batch set eb_qoh = 0");
+            Assert.Equal("7058", Assert.ThrowsAny<EX>(() => TicketLogic.System_GiveTicket("V001", "M01", "T1", "u1")).Code);
+            AddTicket("T2", "0", 20, vipown: "0");
+            Reload();
+            Assert.Equal("7028", Assert.ThrowsAny<EX>(() => TicketLogic.System_GiveTicket("V001", "M01", "T2", "u1")).Code);
+            Assert.Equal("7038", Assert.ThrowsAny<EX>(() => Db.InRequest(() => TicketLogic.GetTicketByNoVip("T1", "u1", 1))).Code);
+            Assert.Equal("7001", Assert.ThrowsAny<EX>(() => WebServiceManage.WebServiceLogic.GetTicketByNoVip_WebService("NOPE", "MB1", 1)).Code);
+        }
+
+        [Fact]
+        public void UseRules_J28()
+        {
+            Base();
+            AddTicket("T1", "0", 50, password: "123");
+            foreach (string serial in new[] { "A1", "A2", "A3" }) AddSerial(serial, "T1", "V001");
+            AddSerial("N1", "T1", null);
+            Reload();
+            // A sale of 100 to 1000 may use two of T1; a password is asked; one sale, one member.
+            Assert.Equal("7020", Assert.ThrowsAny<EX>(() => WebServiceManage.WebServiceLogic.TicketPay_BySerialPassword("V001", new List<string> { "A1", "A2", "A3" }, 0, new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200 }, "123")).Code);
+            Assert.Equal("7044", Assert.ThrowsAny<EX>(() => WebServiceManage.WebServiceLogic.TicketPay_BySerialPassword("V001", new List<string> { "A1" }, 0, new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200 }, "999")).Code);
+            Assert.Equal("7062", Assert.ThrowsAny<EX>(() => TicketLogic.CRMTicketPay("", "S01", new List<string> { "A1", "N1" }, 200, "01", DateTime.Now, "", "123")).Code);
+            Assert.Equal("111", Db.Value("select group_concat(xf_active separator '') from xf_ticketserial where eb_serialid like 'A%'"));
+            // At S02 (not a store of the rule, catalog CAT2) the ticket is not offered.
+            Assert.Equal("7029", Assert.ThrowsAny<EX>(() => TicketLogic.GetCRMTicker("V001", "S02", 200, "0")).Code);
+        }
     }
 }
