@@ -1210,7 +1210,7 @@ CREATE TABLE xf_ticket (
   eb_createby varchar(200),
   eb_create_datetime datetime,
   eb_iscommon varchar(200),
-  eb_isdelete varchar(200),
+  eb_isdelete varchar(200) DEFAULT '0',
   eb_lastmodifyby varchar(200),
   eb_lastmodify_datetime datetime,
   eb_mallid varchar(200),
@@ -1258,7 +1258,7 @@ CREATE TABLE xf_ticket_batch (
   xf_reviewby_datetime datetime,
   xf_ticketid varchar(200),
   eb_length decimal(18,4),
-  eb_isdelete varchar(200),
+  eb_isdelete varchar(200) DEFAULT '0',
   xf_antireviewby varchar(200),
   xf_antireviewby_datetime datetime,
   PRIMARY KEY (xf_batchid)
@@ -1550,7 +1550,8 @@ CREATE SEQUENCE KV_SEQUENCE;
 CREATE SEQUENCE KW_SEQUENCE;
 CREATE SEQUENCE BK_SEQUENCE;
 
--- to_number, the one function of the given SQL that MariaDB lacks
+-- to_number and trunc (of a date), the functions of the given SQL that MariaDB lacks
 SET sql_mode = '';
 CREATE FUNCTION to_number(s VARCHAR(200)) RETURNS DOUBLE DETERMINISTIC RETURN CAST(s AS DOUBLE);
+CREATE FUNCTION trunc(d DATETIME) RETURNS DATETIME DETERMINISTIC RETURN CAST(DATE(d) AS DATETIME);
 SET sql_mode = 'ORACLE';

@@ -135,7 +135,7 @@ namespace VIPCoreLibrary.TicketManage
 					// single transaction below runs, so a failure leaves no codes issued.
 					TempParams.AddRange(SendTicket_ReturnTransParams(TempTicket, ref TicketSerialList, null, false, true, 1, true));
 					// The code is wrapped in brackets in the export, one row per coupon.
-					XF_TICKETSERIAL_Info.EB_SERIALID = "[" + TicketSerialList.FirstOrDefault() + "]";
+					XF_TICKETSERIAL_Info.EB_SERIALID = "[" + TicketSerialList.FirstOrDefault().SerialId + "]";
 					XFTIList.Add(XF_TICKETSERIAL_Info);
 				}
                 // The CSV is written to the response only when the whole transaction succeeds.
@@ -258,6 +258,8 @@ namespace VIPCoreLibrary.TicketManage
 
 				//新增券流水
 				TempParams.AddRange(TransFactory.XF_TICKETLEDGER_Create(TicketLedger));
+				// The points entry below carries the document number of the ticket ledger.
+				BONUSLEDGER_DOCNO = TicketLedger.XF_DOCNO;
 			}
 			#region 积分兑换电子券时扣减积分
             // Qty is the signed sum of XF_QTY over all ledgers, so the points entry below is

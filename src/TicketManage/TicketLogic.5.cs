@@ -113,6 +113,7 @@ namespace VIPCoreLibrary.TicketManage
 
                 // These are set only after all checks for this code have passed, so a rejected
                 // code never reaches the pool list.
+                TicketLedger.EB_LEDGERID = Helper.GetSingleUniqueKey(false);  //each code its own ledger row
                 TicketLedger.EB_SERIALID = item.EB_SERIALID;  //流水表中兑换码
                 TicketLedger.EB_USE_EFFECTDATE = ticketserial.EB_USE_EFFECTDATE;  //流水表中效期开始时间
                 TicketLedger.EB_USE_EXPIRATIONDATE = ticketserial.EB_USE_EXPIRATIONDATE;
@@ -231,8 +232,8 @@ namespace VIPCoreLibrary.TicketManage
             else
             {
                 TicketLedger.XF_BONUS = 0;
-                TicketLedger.XF_VIPCARDNO = Vip.XF_VIPCARD.XF_VIPCARDNO;
-                TicketLedger.XF_GRADE = Vip.XF_VIPCARD.XF_GRADE;
+                TicketLedger.XF_VIPCARDNO = Vip?.XF_VIPCARD.XF_VIPCARDNO;
+                TicketLedger.XF_GRADE = Vip?.XF_VIPCARD.XF_GRADE;
             }
 
 
