@@ -17,8 +17,11 @@ namespace CRM3_0.Model
         /// </summary>
         [DataMember]
         public string EB_CIRCLEID { get; set; }
+        /// <summary>
+        /// 创建时间（如库表默认 sysdate：新建时不赋值即为当前时间）
+        /// </summary>
         [DataMember]
-        public DateTime EB_CREATE_DATETIME { get; set; }
+        public DateTime EB_CREATE_DATETIME { get; set; } = DateTime.Now;
         [DataMember]
         public DateTime EB_EFFECTDATE { get; set; }
         [DataMember]

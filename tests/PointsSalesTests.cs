@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CRM3_0.Model;
+using EBLibrary;
+using VIPCoreLibrary.ComboModel;
+using VIPCoreLibrary.IntegralManage;
+using VIPCoreLibrary.WebServiceManage;
+using VIPCoreLibrary.FactoryManage;
+using Xunit;
+
+namespace VIPCoreLibrary.Tests
+{
+    public class PointsSalesTests
+    {
+        // Mall PM1 in circle PC1, store PS1 (catalog PCA), grade PG1 earning 1 point a 10 spent,
+        // member PV1 with card PV1C; cash tender CASH earns points.
+        private static void Setup()
+        {
+            Db.Clear("eb_mall", "eb_store", "xf_vip", "xf_vipcardlist", "xf_vipgrade", "xf_vipgradestore", "xf_vipgradecatalog", "xf_vipgradecategory",
+                "xf_vipgrade_upgrade", "xf_vipmergelist", "xf_vipgroup", "xf_tender", "eb_params", "xf_bonusledger", "xf_bonusledger_bonusrule",
+                "xf_bonuspool", "xf_bonuspool_detail", "xf_bonuspool_negativeledger", "xf_rulemain", "xf_rulecollection", "xf_rulemain_ticket",
+                "xf_transsalestotal", "xf_transsalesitem", "xf_transsalestender");
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('PM1', 'PC1', 'Mall one')");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid, eb_name) values ('PS1', 'PM1', 'PCA', 'PCT', 'Store one')");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid, eb_name) values ('PS2', 'PM1', 'PCA', 'PCT', 'Store two')");
+            Db.Exec("insert into xf_vipgrade (xf_grade, xf_desci, xf_seq, eb_circleid, xf_defaultamt, xf_defaultbonus) values ('PG1', 'Base', 1, 'PC1', 10, 1)");
+            Db.Exec("insert into xf_vip (xf_vipcode, xf_surname, xf_sex, xf_active, eb_birthday, eb_birthmmdd, xf_birthdaymm) values ('PV1', 'Li', 'F', '1', ?, '0101', 1)", new DateTime(1990, 1, 1));
+            Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate) values ('PV1C', 'PV1', 'PC1', 'PM1', 'PG1', '0', ?)", DateTime.Today.AddYears(1));
+            Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus, xf_issalesgift_ticket) values ('CASH', '1', '1')");
+            Db.InRequest(Public.ClearCompleteData);
+        }
+
+        private static decimal Pool(string vip = "PV1")
+        {
+            string v = Db.Value("select sum(xf_bonus) from xf_bonuspool where xf_vipcode=?", vip);
+            return string.IsNullOrEmpty(v) ? 0 : Convert.ToDecimal(v);
+        }
+
+        [Fact]
+        public void ChangePoints_J15()
+        {
+            Setup();
+            Assert.True(BonusLogic.System_AdjustmentBonus("PV1", "PM1", 50, "u1", "gift", "I"));
+            var ws = WebServiceLogic.BonusChange_WebService("PV1", "PM1", -20, "A", "u1", "fix", "", "R1");
+            Assert.Equal(30, ws.CurrentBonus);
+            Assert.Equal(-20, ws.BonusEarn);
+            Assert.StartsWith("BA", ws.DocNo);
+            Assert.Equal(30, Pool());
+            Assert.Equal("2", Db.Value("select count(*) from xf_bonusledger where xf_vipcode='PV1' and xf_vipcardno='PV1C' and eb_circleid='PC1'"));
+            Assert.Equal("-20", Db.Value("select cast(sum(xf_bonus) as signed) from xf_bonuspool_detail where xf_vipcode='PV1'"));
+
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.BonusChange_WebService("PV1", "PM1", 5, "A", "u1", "no reason"));
+            Assert.Equal("1009", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.BonusChange_WebService("PV1", "PM1", 5, "X", "u1", ""));
+            Assert.Equal("3015", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => BonusLogic.System_AdjustmentBonus("PV1", "PM1", 0));
+            Assert.Equal("1011", ex.Code);
+            // not enough points when negative points are not allowed
+            ex = Assert.ThrowsAny<EX>(() => BonusLogic.System_AdjustmentBonus("PV1", "PM1", -31));
+            Assert.Equal("3007", ex.Code);
+        }
+            [Fact]
+        public void ClearPoints_J16()
+        {
+            Setup();
+            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 40, "u1");
+            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 25, "u1");
+            Assert.Equal(65, Public.GetRangeBonus("PV1", DateTime.Today, DateTime.Today));
+            Assert.True(BonusLogic.BonusClear(new BonusClearRequest { vipcode = "PV1", mallid = "PM1", start = DateTime.Today.AddDays(-1), end = DateTime.Today, user = "u1", remark = "year end" }));
+            Assert.Equal(0, Pool());
+            Assert.Equal("-65", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='R' and xf_vipcode='PV1'"));
+            Assert.StartsWith("VR", Db.Value("select xf_docno from xf_bonusledger where xf_action='R'"));
+            // nothing left to clear
+            var ex = Assert.ThrowsAny<EX>(() => BonusLogic.BonusClear(new BonusClearRequest { vipcode = "PV1", mallid = "PM1", start = DateTime.Today, end = DateTime.Today }));
+            Assert.Equal("3009", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => BonusLogic.BonusClear(new BonusClearRequest { vipcode = "", mallid = "PM1" }));
+            Assert.Equal("1009", ex.Code);
+        }
+
+        [Fact]
+        public void BuyPoints_J17()
+        {
+            Setup();
+            Db.Clear("eb_bonuspurchase_mode");
+            var modes = new List<EB_BONUSPURCHASE_MODE>
+            {
+                new EB_BONUSPURCHASE_MODE { EB_ID = "BP1", EB_GRADE = "PG1", EB_EFFECT_DATETIME = DateTime.Today.AddDays(-1), EB_EXPIRY_DATETIME = DateTime.Today.AddDays(10), EB_ISDELETE = "0", EB_STATUS = "0" },
+                new EB_BONUSPURCHASE_MODE { EB_ID = "BP2", EB_GRADE = "PG1", EB_EFFECT_DATETIME = DateTime.Today.AddDays(-1), EB_EXPIRY_DATETIME = DateTime.Today.AddDays(10), EB_ISDELETE = "0", EB_STATUS = "0" }
+            };
+            Assert.True(BonusRuleLogic.BonusPurchaseMode_Modify(modes, OperationEnum.Add));
+            Assert.Null(BonusRuleLogic.GetPurchaseBonusInfo("PG1"));
+            Assert.True(BonusRuleLogic.ReviewByBonusPurchase("BP2", true, "boss"));
+            var mode = BonusRuleLogic.GetPurchaseBonusInfo("PG1");
+            Assert.Equal("BP2", mode.EB_ID);
+            Assert.Equal("boss", mode.EB_CONFIRMBY);
+            Assert.True(BonusRuleLogic.ReviewByBonusPurchase("BP2", false, "boss"));
+            Assert.Equal("0", Db.Value("select eb_status from eb_bonuspurchase_mode where eb_id='BP2'"));
+
+            // 200 bought at 10 points a 100
+            Assert.Equal(20, BonusRuleLogic.PurchaseBonus("PV1", "200", "10", "100", "u1", "PM1"));
+            Assert.Equal("M", Db.Value("select xf_action from xf_bonusledger where xf_vipcode='PV1'"));
+            var ex = Assert.ThrowsAny<Exception>(() => BonusRuleLogic.PurchaseBonus("PV1", "", "10", "100", "u1", "PM1"));
+            Assert.Contains("PurchasePointValue", ex.Message);
+            ex = Assert.ThrowsAny<Exception>(() => BonusRuleLogic.BonusPurchaseMode_Modify(new List<EB_BONUSPURCHASE_MODE>(), OperationEnum.Add));
+            Assert.Equal("数据有误，请检查操作", ex.Message);
+        }
+
+        [Fact]
+        public void PointsLedger_J18()
+        {
+            Setup();
+            Db.Clear("xf_bonusaction", "xf_reason");
+            Db.Exec("insert into xf_bonusaction (xf_action, xf_action_desci) values ('I', 'Adjust')");
+            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 40, "u1", "first", "I");
+            BonusLogic.System_AdjustmentBonus("PV1", "PM1", -15, "u1", "second", "A", "R1");
+            var all = WebServiceLogic.SelectBonusLedger_WebService("PV1", "PM1", "PC1", DateTime.Today.ToString("yyyyMMdd"), DateTime.Today.ToString("yyyyMMdd"));
+            Assert.Equal(2, all.Count);
+            Assert.Equal(25, all.Sum(a => a.Bonus));
+            var adjust = WebServiceLogic.SelectBonusLedger_WebService("PV1", "", "", "", "", new List<string> { "I" });
+            Assert.Equal("Adjust", adjust.Single().ActionDesci);
+            Assert.Equal(2, WebServiceLogic.SelectBonusLedger_WebService("PV1", "", "", "", "", new List<string> { "I", "A" }, "1", "10").Count);
+            Assert.Single(WebServiceLogic.SelectBonusLedger_WebService("PV1", "", "", "", "", null, "2", "1"));
+            Assert.Equal(25, Public.GetRangeBonus("PV1", DateTime.Today, DateTime.Today));
+            Assert.Equal(0, Public.GetRangeBonus("PV1", DateTime.Today.AddDays(-5), DateTime.Today.AddDays(-1)));
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.SelectBonusLedger_WebService("", "PM1", "", "", ""));
+            Assert.Equal("1009", ex.Code);
+        }
+    }
+}
