@@ -562,7 +562,7 @@ CREATE TABLE eb_exception (
 CREATE TABLE eb_userinfo (
   str_user_code varchar(200),
   eb_datapermit varchar(200),
-  int_level int,
+  int_level decimal(18,5),
   str_login_name varchar(200),
   PRIMARY KEY (str_user_code)
 );
@@ -571,6 +571,9 @@ CREATE TABLE eb_userinfo (
 CREATE TABLE eb_data_role_detail (
   eb_circleid varchar(200),
   eb_mallid varchar(200),
+  eb_buildingid varchar(200),
+  eb_floorid varchar(200),
+  eb_storeid varchar(200),
   eb_role_code varchar(200)
 );
 

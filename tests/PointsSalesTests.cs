@@ -126,5 +126,83 @@ namespace VIPCoreLibrary.Tests
             var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.SelectBonusLedger_WebService("", "PM1", "", "", ""));
             Assert.Equal("1009", ex.Code);
         }
+            private static XF_VIPBONUSRULE_HASPERMIT BonusRule(string id, decimal seq, string type)
+        {
+            return new XF_VIPBONUSRULE_HASPERMIT
+            {
+                XF_RULEID = id, XF_RULEDESCI = "Rule " + id, EB_TYPE = type, EB_MALLID = "PM1", EB_CIRCLEID = "PC1", XF_SEQ = seq, EB_LOGIC = "No",
+                XF_FROMDATE = DateTime.Today.AddDays(-1), XF_TODATE = DateTime.Today.AddDays(5), EB_EXPIRYDATE = DateTime.Today.AddYears(1), EB_CREATEBY = "u1"
+            };
+        }
+
+        // Waits for the reload that Public.ClearRuleData starts on a background thread.
+        private static RuleFlowManage.RuleFlow CachedRule(string id, Func<RuleFlowManage.RuleFlow, bool> ready)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                var rule = RuleFlowManage.RuleLogic.RuleCache.ToList().OfType<RuleFlowManage.RuleFlow>().FirstOrDefault(a => a.ruleData.XF_RULEID == id);
+                if (rule != null && ready(rule)) return rule;
+                System.Threading.Thread.Sleep(50);
+            }
+            return null;
+        }
+
+        [Fact]
+        public void SetUpPointRules_J13()
+        {
+            Setup();
+            Db.Clear("eb_userinfo", "eb_data_role_detail", "eb_catalog", "eb_category");
+            Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('admin', 1, 'R0')");
+            Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('PCA', 'Fashion')");
+            Public.GetMallCompleteData();
+            var stores = new List<XF_VIPBONUSRULESTORE_HASPERMIT>
+            {
+                new XF_VIPBONUSRULESTORE_HASPERMIT { XF_RULEID = "BR1", EB_STOREID = "PS1", EB_BONUSRATE = 2 },
+                new XF_VIPBONUSRULESTORE_HASPERMIT { XF_RULEID = "BR1", EB_STOREID = "PS2", EB_BONUSRATE = 3 }
+            };
+            var catalogs = new List<XF_VIPBONUSRULECATALOG_HASPERMIT> { new XF_VIPBONUSRULECATALOG_HASPERMIT { XF_RULEID = "BR1", XF_CATALOGCODE = "PCA", EB_BONUSRATE = 1.5m } };
+            Db.InRequest(() => Assert.True(BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 1, "B0"), OperationEnum.Add, stores, null, catalogs)));
+            Assert.Equal("3", Db.Value("select count(*) from xf_rulecollection where xf_ruleid='BR1'"));
+            Assert.Equal("BR", Db.Value("select eb_performtype from xf_rulemain where xf_ruleid='BR1'"));
+            Assert.Equal(3, CachedRule("BR1", r => r.ruleSet.Count == 3).ruleSet.Count);
+
+            string level = "";
+            var list = BonusRuleLogic.GetBonusRuleList("admin", ref level);
+            Assert.Equal("Rule BR1", list.Single().XF_RULEDESCI);
+            var info = BonusRuleLogic.GetBonusRuleInfo("BR1", "admin");
+            Assert.Equal(new[] { "PS1", "PS2" }, info.XF_VIPBONUSRULESTORE_List.Select(a => a.EB_STOREID).OrderBy(a => a).ToArray());
+            Assert.Equal("Store one", info.XF_VIPBONUSRULESTORE_List.First(a => a.EB_STOREID == "PS1").XF_STORENAME);
+            Assert.Equal("Fashion", info.XF_VIPBONUSRULECATALOG_List.Single().EB_CATALOGDESCI);
+
+            // modify: one store left
+            var rule = BonusRule("BR1", 1, "B0");
+            rule.XF_RULEDESCI = "Changed";
+            Db.InRequest(() => BonusRuleLogic.BonusRuleModify(rule, OperationEnum.Modify, stores.Take(1).ToList(), null, null));
+            Assert.Equal("Changed", Db.Value("select xf_ruledesci from xf_rulemain where xf_ruleid='BR1'"));
+            Assert.NotNull(CachedRule("BR1", r => r.ruleSet.Count == 1));
+
+            // a user below level 1 sees the rule only with the rights to its stores
+            Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('clerk', 0, 'R1')");
+            Assert.Equal("0", BonusRuleLogic.GetBonusRuleList("clerk", ref level).Single().XF_HASPERMIT);
+
+            var ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 2, "B0"), OperationEnum.Add, stores, null, null)));
+            Assert.Equal("6002", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR2", 1, "B0"), OperationEnum.Add, stores, null, null)));
+            Assert.Equal("6001", ex.Code);
+            var bad = BonusRule("BR3", 3, "B0");
+            bad.EB_MALLID = "NOPE";
+            ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(bad, OperationEnum.Add, stores, null, null)));
+            Assert.Equal("10001", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => BonusRuleLogic.GetBonusRuleInfo("BR9", "admin"));
+            Assert.Equal("1003", ex.Code);
+
+            // deleting a rule that points were given under is refused; an unused one is marked deleted
+            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, eb_rulecode) values ('L1', 'BR1')");
+            ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 1, "B0"), OperationEnum.Delete, null, null, null)));
+            Assert.Equal("6012", ex.Code);
+            Db.Exec("delete from xf_bonusledger");
+            Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 1, "B0"), OperationEnum.Delete, null, null, null));
+            Assert.Equal("1", Db.Value("select eb_isdelete from xf_rulemain where xf_ruleid='BR1'"));
+        }
     }
 }
