@@ -7,6 +7,7 @@ using VIPCoreLibrary.ComboModel;
 using VIPCoreLibrary.IntegralManage;
 using VIPCoreLibrary.WebServiceManage;
 using VIPCoreLibrary.FactoryManage;
+using VIPCoreLibrary.MemberManage;
 using Xunit;
 
 namespace VIPCoreLibrary.Tests
@@ -20,10 +21,13 @@ namespace VIPCoreLibrary.Tests
             Db.Clear("eb_mall", "eb_store", "xf_vip", "xf_vipcardlist", "xf_vipgrade", "xf_vipgradestore", "xf_vipgradecatalog", "xf_vipgradecategory",
                 "xf_vipgrade_upgrade", "xf_vipmergelist", "xf_vipgroup", "xf_tender", "eb_params", "xf_bonusledger", "xf_bonusledger_bonusrule",
                 "xf_bonuspool", "xf_bonuspool_detail", "xf_bonuspool_negativeledger", "xf_rulemain", "xf_rulecollection", "xf_rulemain_ticket",
-                "xf_transsalestotal", "xf_transsalesitem", "xf_transsalestender");
+                "xf_transsalestotal", "xf_transsalesitem", "xf_transsalestender", "eb_catalog", "eb_category");
+            Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('PCA', 'Fashion')");
+            Db.Exec("insert into eb_category (eb_categoryid, eb_desc) values ('PCT', 'Shoes')");
             Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('PM1', 'PC1', 'Mall one')");
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid, eb_name) values ('PS1', 'PM1', 'PCA', 'PCT', 'Store one')");
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid, eb_name) values ('PS2', 'PM1', 'PCA', 'PCT', 'Store two')");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid, eb_name) values ('PS3', 'PM1', 'PCA', 'PCT', 'Store three')");
             Db.Exec("insert into xf_vipgrade (xf_grade, xf_desci, xf_seq, eb_circleid, xf_defaultamt, xf_defaultbonus) values ('PG1', 'Base', 1, 'PC1', 10, 1)");
             Db.Exec("insert into xf_vip (xf_vipcode, xf_surname, xf_sex, xf_active, eb_birthday, eb_birthmmdd, xf_birthdaymm) values ('PV1', 'Li', 'F', '1', ?, '0101', 1)", new DateTime(1990, 1, 1));
             Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate) values ('PV1C', 'PV1', 'PC1', 'PM1', 'PG1', '0', ?)", DateTime.Today.AddYears(1));
@@ -203,6 +207,106 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("delete from xf_bonusledger");
             Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 1, "B0"), OperationEnum.Delete, null, null, null));
             Assert.Equal("1", Db.Value("select eb_isdelete from xf_rulemain where xf_ruleid='BR1'"));
+        }
+            // A BR rule row and one value row of it; the cache is rebuilt as Public.ClearRuleData does.
+        private static void AddRule(string id, string type, decimal seq, string collect, string code, decimal amount, decimal bonus, decimal rate, decimal add, string logic = "No", string grade = null)
+        {
+            Db.Exec("insert into xf_rulemain (xf_ruleid, xf_ruledesci, eb_performtype, eb_type, xf_seq, xf_fromdate, xf_todate, eb_expirydate, eb_logic, xf_grade, eb_circleid, eb_isdelete, xf_isreview) values (?, ?, 'BR', ?, ?, ?, ?, ?, ?, ?, 'PC1', '0', '1')",
+                id, "Rule " + id, type, seq, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(2), DateTime.Today.AddMonths(6), logic, grade);
+            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_ncode, xf_amount, xf_bonus, eb_bonusrate, eb_addbonus) values (?, ?, ?, ?, ?, ?, ?, ?)",
+                id + code, id, collect, code, amount, bonus, rate, add);
+        }
+
+        private static void ReloadRules()
+        {
+            using (var ds = new DataAccess()) RuleFlowManage.RuleLogic.InitRuleCache(ds, null);
+        }
+
+        private static Vip_SalesData Sale(string store, string docno, params decimal[] tenders)
+        {
+            return new Vip_SalesData
+            {
+                VipCode = "PV1", MallId = "PM1", StoreId = store, TillId = "T1", DocNo = docno, TxDateTime = DateTime.Now, User = "pos",
+                TotalAmount = tenders.Sum(),
+                TenderList = tenders.Select(a => new Tender_SalesData { TenderId = "CASH", TenderAmount = a }).ToList(),
+                ItemList = new List<Item_SalesData> { new Item_SalesData { ItemNo = "I1", ItemQty = 1, ItemTotalAmount = tenders.Sum() - 50 }, new Item_SalesData { ItemNo = "I2", ItemQty = 2, ItemTotalAmount = 50 } }
+            };
+        }
+
+        // The rule engine's part of a sale, as RewardOperationLogic.Consume builds it.
+        private static BonusData RunBonus(Vip_SalesData sale, List<TransParams> trans)
+        {
+            var mcs = Public.GetRule_MCS(sale.StoreId);
+            var pd = new RuleFlowManage.ParamData { RangeAmount = sale.TotalAmount, RangeDate = sale.TxDateTime, Vip = TriggerDataCtl.GetVipBasicData("PV1", "PM1", true), Catalog = mcs.Catalog, Category = mcs.Category, Mall = mcs.Mall, Store = mcs.Store, SalesData = sale };
+            return SceneFactory.GetBonusRuleTrans(pd, "S0", trans, "", null);
+        }
+
+        [Fact]
+        public void PointsForSale_J14()
+        {
+            Setup();
+            AddRule("RG", "B2", 9, "Store", "PS1", 0, 0, 0, 100, "And", "PG9");  // only for grade PG9
+            AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);                  // double points
+            AddRule("R1", "B1", 4, "Store", "PS2", 100, 15, 0, 0);               // 15 a full 100, instead of grade points
+            AddRule("R2", "B2", 1, "Catalog", "PCA", 0, 0, 0, 7);                // 7 more
+            ReloadRules();
+            Db.InRequest(Public.ClearCompleteData);
+
+            var trans = new List<TransParams>();
+            var b = RunBonus(Sale("PS1", "D1", 200, 50), trans);
+            Assert.Equal(50, b.XF_BONUS);
+            Assert.Equal(25, b.XF_RULEBONUS);
+            Assert.Equal("R0", b.XF_RULEID);
+            Assert.True(DBHelper.dataaccess.TransRunQuery(trans));
+            // grade points and rule points go to separate pools, the rule's ending with the rule
+            Assert.Equal("25", Db.Value("select cast(xf_bonus as signed) from xf_bonuspool where eb_expirydate=?", DateTime.Today.AddMonths(6)));
+            Assert.Equal(50, Pool());
+            Assert.Equal("R0", Db.Value("select eb_rulecode from xf_bonusledger_bonusrule where xf_docno='D1'"));
+            Assert.Equal("S", Db.Value("select xf_action from xf_bonusledger where xf_docno='D1'"));
+
+            b = RunBonus(Sale("PS2", "D2", 250), null);
+            Assert.Equal(30, b.XF_BONUS);
+            Assert.Equal("R1", b.XF_RULEID);
+            b = RunBonus(Sale("PS3", "D3", 250), null);
+            Assert.Equal(32, b.XF_BONUS);
+            Assert.Equal("R2", b.XF_RULEID);
+
+            // grade points: the store's own rate first, then the category's, then the catalog's, then the grade's default
+            Db.Exec("insert into xf_vipgradestore (xf_grade, eb_storeid, xf_amount, xf_bonus) values ('PG1', 'PS3', 100, 3)");
+            Db.Exec("insert into xf_vipgradecatalog (xf_grade, xf_catalogcode, xf_amount, xf_bonus) values ('PG1', 'PCA', 50, 2)");
+            Db.InRequest(Public.ClearCompleteData);
+            var vip = TriggerDataCtl.GetVipBasicData("PV1", "PM1");
+            var g = GradeLogic.GetGradeBonusConfig(vip, Sale("PS3", "D4", 10));
+            Assert.Equal("Store", g.GradeType);
+            Assert.Equal(3, g.GradeBonus);
+            Assert.Equal("Catalog", GradeLogic.GetGradeBonusConfig(vip, Sale("PS1", "D4", 10)).GradeType);
+            Assert.Equal(3 + 7, RunBonus(Sale("PS3", "D4", 120), null).XF_BONUS);
+
+            // the back office's view of the matching rule
+            var cfg = BonusRuleLogic.GetGradeBonusConfig(vip, Sale("PS2", "D5", 10));
+            Assert.Equal("R1", cfg.BonusRuleID);
+            Assert.Equal("Store", cfg.BonusRuleStyle);
+            Assert.Equal(15, cfg.BonusRuleBonus);
+            Assert.Equal("Catalog", BonusRuleLogic.GetGradeBonusConfig(vip, Sale("PS3", "D5", 10)).BonusRuleStyle);
+
+            // no points for a frozen card
+            Db.Exec("update xf_vipcardlist set eb_isfreeze='1'");
+            var frozen = RunBonusFrozen(Sale("PS1", "D6", 100));
+            Assert.Equal(0, frozen.XF_BONUS);
+            Assert.Equal("R0", frozen.XF_RULEID);
+
+            var ex = Assert.ThrowsAny<EX>(() => GradeLogic.GetGradeBonusConfig(vip, Sale("NOPE", "D7", 10)));
+            Assert.Equal("9001", ex.Code);
+            vip.XF_VIPCARD.XF_GRADE = "PG9";
+            ex = Assert.ThrowsAny<EX>(() => GradeLogic.GetGradeBonusConfig(vip, Sale("PS1", "D7", 10)));
+            Assert.Equal("1003", ex.Code);
+        }
+
+        private static BonusData RunBonusFrozen(Vip_SalesData sale)
+        {
+            var mcs = Public.GetRule_MCS(sale.StoreId);
+            var pd = new RuleFlowManage.ParamData { RangeAmount = sale.TotalAmount, RangeDate = sale.TxDateTime, Vip = VIPLogic.GetVipBaseInfo("PV1", "PM1", "", false), Catalog = mcs.Catalog, Category = mcs.Category, Mall = mcs.Mall, Store = mcs.Store, SalesData = sale };
+            return SceneFactory.GetBonusRuleTrans(pd, "S0", null, "", null);
         }
     }
 }
