@@ -248,6 +248,7 @@ CREATE TABLE xf_bonusledger (
   eb_create_datetime datetime,
   eb_effectdate datetime,
   eb_expirydate datetime,
+  eb_locationstore varchar(200),
   eb_lastmodifyby varchar(200),
   eb_lastmodify_datetime datetime,
   eb_mallid varchar(200),
@@ -1120,6 +1121,7 @@ CREATE TABLE xf_salesofgift (
   xf_count_month decimal(18,4),
   xf_count_year decimal(18,4),
   xf_salesofgifttypeid varchar(200),
+  xf_desci varchar(1000),
   eb_isdelete varchar(200),
   PRIMARY KEY (xf_salesofgiftid)
 );
@@ -1149,6 +1151,7 @@ CREATE TABLE xf_salesofgiftledger (
 
 CREATE TABLE xf_salesofgiftledger_salesdata (
   eb_id varchar(200),
+  xf_salesofgiftledgerid varchar(200),
   eb_storeid varchar(200),
   xf_tillid varchar(200),
   xf_docno varchar(200),

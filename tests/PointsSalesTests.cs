@@ -32,6 +32,7 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into xf_vip (xf_vipcode, xf_surname, xf_sex, xf_active, eb_birthday, eb_birthmmdd, xf_birthdaymm) values ('PV1', 'Li', 'F', '1', ?, '0101', 1)", new DateTime(1990, 1, 1));
             Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate) values ('PV1C', 'PV1', 'PC1', 'PM1', 'PG1', '0', ?)", DateTime.Today.AddYears(1));
             Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus, xf_issalesgift_ticket) values ('CASH', '1', '1')");
+            Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus, xf_issalesgift_ticket) values ('CARD', '1', '0')");
             Db.InRequest(Public.ClearCompleteData);
         }
 
@@ -307,6 +308,59 @@ namespace VIPCoreLibrary.Tests
             var mcs = Public.GetRule_MCS(sale.StoreId);
             var pd = new RuleFlowManage.ParamData { RangeAmount = sale.TotalAmount, RangeDate = sale.TxDateTime, Vip = VIPLogic.GetVipBaseInfo("PV1", "PM1", "", false), Catalog = mcs.Catalog, Category = mcs.Category, Mall = mcs.Mall, Store = mcs.Store, SalesData = sale };
             return SceneFactory.GetBonusRuleTrans(pd, "S0", null, "", null);
+        }
+            private static SalesData_WebService WsSale(string vip, string docno, DateTime at, params decimal[] items)
+        {
+            return new SalesData_WebService
+            {
+                VipCode = vip, StoreId = "PS1", TillId = "T1", DocNo = docno, TxDateTime = at.ToString("yyyyMMddHHmmss"),
+                ItemList = items.Select((a, i) => new Item_SalesData_WebService { ItemNo = "I" + i, ItemQty = a < 0 ? -1 : 1, ItemTotalAmount = a }).ToList(),
+                TenderList = new List<Tender_SalesData_WebService> { new Tender_SalesData_WebService { TenderId = "CASH", TenderAmount = items.Sum() - Math.Sign(items.Sum()) * 20 }, new Tender_SalesData_WebService { TenderId = "CARD", TenderAmount = Math.Sign(items.Sum()) * 20 } }
+            };
+        }
+
+        [Fact]
+        public void PurchaseAndReturn_J20()
+        {
+            Setup();
+            AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);
+            ReloadRules();
+            DateTime at = DateTime.Now.AddMinutes(-5);
+            var r = WebServiceLogic.Consume_WebService(WsSale("PV1", "D1", at, 200, 50));
+            Assert.Equal(50, r.BonusEarn);
+            Assert.Equal(50, r.CurrentBonus);
+            Assert.Equal("D1", r.Traceno);
+            Assert.Equal("PV1", Db.Value("select xf_vipcode from xf_transsalestotal where xf_docno='D1' and xf_action='S' and xf_netamount=250"));
+            Assert.Equal("2", Db.Value("select count(*) from xf_transsalesitem where xf_docno='D1'"));
+            Assert.Equal("2", Db.Value("select count(*) from xf_transsalestender where xf_docno='D1'"));
+
+            // the same receipt again is refused
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(WsSale("PV1", "D1", at, 200, 50)));
+            Assert.Equal("4007", ex.Code);
+
+            // the return names its parent receipt and takes the points back
+            var ret = WsSale("PV1", "D2", DateTime.Now, -200, -50);
+            ret.Parent_DocNo = "D1"; ret.Parent_StoreId = "PS1"; ret.Parent_TillId = "T1"; ret.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
+            r = WebServiceLogic.Consume_WebService(ret);
+            Assert.Equal(-50, r.BonusEarn);
+            Assert.Equal(0, r.CurrentBonus);
+            Assert.Equal("T", Db.Value("select xf_action from xf_transsalestotal where xf_docno='D2' and xf_parent_docno='D1'"));
+            Assert.Equal("-25", Db.Value("select cast(eb_rulebonus as signed) from xf_bonusledger where xf_docno='D2' and xf_action='T'"));
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(WsSale("PV1", "D1", at, 200, 50)));
+            Assert.Equal("4012", ex.Code);
+            ret.DocNo = "D5";
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(ret));
+            Assert.Equal("3011", ex.Code);
+
+            // a return for another member's receipt; a sale with an empty item code
+            var other = WsSale("PV2", "D3", DateTime.Now, -250);
+            other.Parent_DocNo = "D1"; other.Parent_StoreId = "PS1"; other.Parent_TillId = "T1"; other.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(other));
+            Assert.Equal("4010", ex.Code);
+            var empty = WsSale("PV1", "D4", DateTime.Now, 100);
+            empty.ItemList[0].ItemNo = "";
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(empty));
+            Assert.Equal("4014", ex.Code);
         }
     }
 }
