@@ -443,7 +443,7 @@ namespace VIPCoreLibrary.FactoryManage
             if (_XF_TRANSSALESTOTAL != null)
             {
                 Validation.CheckExp(!string.IsNullOrEmpty(_XF_TRANSSALESTOTAL.XF_VIPCODE), string.Format("该单销售补录:{0} 已经做过会员销售补录了", SalesData.DocNo), "4007");
-                Validation.CheckExp(string.IsNullOrEmpty(_XF_TRANSSALESTOTAL.XF_VIPCODE), string.Format("该单销售补录:{0} 已经做过非会员销售补录了", SalesData.DocNo), "4008");
+                Validation.CheckExp(string.IsNullOrEmpty(_XF_TRANSSALESTOTAL.XF_VIPCODE) && string.IsNullOrEmpty(SalesData.VipCode), string.Format("该单销售补录:{0} 已经做过非会员销售补录了", SalesData.DocNo), "4008");
             }
             if (string.IsNullOrEmpty(SalesData.Parent_DocNo) && string.IsNullOrEmpty(SalesData.Parent_StoreId))
             {

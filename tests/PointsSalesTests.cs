@@ -362,5 +362,30 @@ namespace VIPCoreLibrary.Tests
             ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(empty));
             Assert.Equal("4014", ex.Code);
         }
+            [Fact]
+        public void PurchaseByQRCode_J21()
+        {
+            Setup();
+            ReloadRules();
+            var r = WebServiceLogic.Consume_WebService(WsSale("", "Q1", DateTime.Now.AddMinutes(-1), 180, 70));
+            Assert.Equal(0, r.BonusEarn);
+            Assert.False(string.IsNullOrEmpty(r.QRCode));
+            Assert.Equal("", Db.Value("select nvl(xf_vipcode, '') from xf_transsalestotal where xf_docno='Q1'"));
+
+            var q = WebServiceLogic.Consume_QRCode_WebService("PV1", r.QRCode);
+            Assert.Equal(25, q.BonusEarn);
+            Assert.Equal(25, q.CurrentBonus);
+            Assert.Equal("Q1", q.Traceno);
+            Assert.Equal("PV1", Db.Value("select xf_vipcode from xf_transsalestotal where xf_docno='Q1'"));
+            Assert.Equal("1", Db.Value("select count(*) from xf_transsalestotal"));
+
+            // the code is used up; a code that is not one of ours; no member
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("PV1", r.QRCode));
+            Assert.Equal("4007", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("PV1", AESEncryption.AESEncrypt("20200101|PS1")));
+            Assert.Equal("1013", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("", r.QRCode));
+            Assert.Equal("1009", ex.Code);
+        }
     }
 }
