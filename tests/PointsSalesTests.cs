@@ -387,5 +387,70 @@ namespace VIPCoreLibrary.Tests
             ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("", r.QRCode));
             Assert.Equal("1009", ex.Code);
         }
+            [Fact]
+        public void CheckPurchase_J22()
+        {
+            Setup();
+            AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);
+            ReloadRules();
+            var c = WebServiceLogic.CheckConsume_WebService(WsSale("PV1", "C1", DateTime.Now, 200, 50));
+            Assert.Equal(50, c.BonusEarn);
+            Assert.Equal(0, c.CurrentBonus);
+            Assert.Equal("C1", c.Traceno);
+            Assert.False(string.IsNullOrEmpty(c.QRCode));
+            Assert.Equal("0", Db.Value("select count(*) from xf_bonusledger"));
+            Assert.Equal("0", Db.Value("select count(*) from xf_transsalestotal"));
+
+            var d = RewardOperationLogic.CheckConsume(Sale("PS1", "C2", 120));
+            Assert.Equal("0", d.SalesAction);
+            Assert.Equal(24, d.FinalBonus);
+            Assert.Equal("Rule R0", d.BonusRuleDesci);
+
+            // a receipt already entered without a member may still be claimed by one
+            WebServiceLogic.Consume_WebService(WsSale("", "C3", DateTime.Now, 100));
+            var claim = Sale("PS1", "C3", 100);
+            Assert.Equal("1", RewardOperationLogic.CheckConsume(claim).SalesAction);
+            claim.VipCode = "";
+            var ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.CheckConsume(claim));
+            Assert.Equal("4008", ex.Code);
+            var none = Sale("PS1", "C4", 100);
+            none.TenderList.Clear();
+            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.CheckConsume(none));
+            Assert.Equal("1009", ex.Code);
+            var old = Sale("PS1", "C5", 100);
+            old.TxDateTime = DateTime.Now.AddDays(-40);
+            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.CheckConsume(old));
+            Assert.Equal("4014", ex.Code);
+        }
+
+        [Fact]
+        public void PointsForPastReceipt_J23()
+        {
+            Setup();
+            ReloadRules();
+            var q = WsSale("", "M1", DateTime.Now.AddDays(-2), 300, 50);
+            WebServiceLogic.Consume_WebService(q);
+            Db.Exec("update xf_transsalestotal set xf_invoiceid='INV1' where xf_docno='M1'");
+
+            var data = RewardOperationLogic.GetNoVipSalesData_InvoiceId("INV1");
+            Assert.Equal("M1", data.DocNo);
+            Assert.Equal(350, data.TotalAmount);
+            Assert.Equal(2, data.ItemList.Count);
+            Assert.Equal(350, data.TenderList.Sum(a => a.TenderAmount));
+
+            Assert.True(RewardOperationLogic.VipSalesBonusMakeup("INV1", "PV1"));
+            Assert.Equal(35, Pool());
+            Assert.Equal("PV1", Db.Value("select xf_vipcode from xf_transsalestotal where xf_invoiceid='INV1'"));
+            Assert.Equal("S", Db.Value("select xf_action from xf_bonusledger where xf_docno='M1'"));
+
+            var ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.GetNoVipSalesData_InvoiceId("INV1"));
+            Assert.Equal("4013", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.VipSalesBonusMakeup("INV1", "PV1"));
+            Assert.Equal("4007", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.VipSalesBonusMakeup("NOPE", "PV1"));
+            Assert.Equal("4002", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.GetNoVipSalesData_InvoiceId(""));
+            Assert.Equal("1009", ex.Code);
+        }
     }
 }
