@@ -398,6 +398,17 @@ CREATE TABLE xf_bonusworth (
   PRIMARY KEY (xf_bonusworthid)
 );
 
+-- 积分抵现规则的店铺设定（BonusWorthLogic.BonusWorth_Query）
+CREATE TABLE xf_bonusworthstore (
+  xf_bonusworthid varchar(200),
+  eb_storeid varchar(200),
+  eb_basebonus decimal(18,4),
+  eb_basebonus_to_amount decimal(18,4),
+  eb_bonus_incremental decimal(18,4),
+  eb_basebonus_singlemax_amount decimal(18,4),
+  PRIMARY KEY (xf_bonusworthid, eb_storeid)
+);
+
 -- 规则主档（积分规则、满赠、礼品兑换、券规则等共用）
 CREATE TABLE xf_rulemain (
   xf_ruleid varchar(200),

@@ -452,5 +452,74 @@ namespace VIPCoreLibrary.Tests
             ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.GetNoVipSalesData_InvoiceId(""));
             Assert.Equal("1009", ex.Code);
         }
+            [Fact]
+        public void PayWithPoints_J19()
+        {
+            Setup();
+            Db.Clear("xf_bonusworth", "xf_bonusworthstore");
+            Db.Exec("insert into xf_bonusworth (xf_bonusworthid, eb_effect_datetime, eb_expirydate, eb_circleid, xf_isreview, eb_isdelete, xf_seq, eb_basebonus, eb_basebonus_to_amount, eb_basebonus_singlemax_amount) values ('W1', ?, ?, 'PC1', '1', '0', 1, 100, 10, 50)", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(9));
+            Db.Exec("insert into xf_bonusworth (xf_bonusworthid, eb_effect_datetime, eb_expirydate, eb_circleid, xf_isreview, eb_isdelete, xf_seq, xf_grade, eb_basebonus, eb_basebonus_to_amount) values ('W2', ?, ?, 'PC1', '1', '0', 9, 'PG9', 1, 1)", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(9));
+            Db.Exec("insert into xf_bonusworthstore (xf_bonusworthid, eb_storeid, eb_basebonus, eb_basebonus_to_amount) values ('W1', 'PS2', 200, 10)");
+            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 500);
+
+            var q = WebServiceLogic.BonusWorth_Query_WebService("PS1", "PV1");
+            Assert.Equal(100, q.BaseBonus);
+            Assert.Equal(10, q.BaseBonus_To_Amount);
+            Assert.Equal(50, q.BaseBonus_SingleMAX_Amount);
+            Assert.Equal(200, WebServiceLogic.BonusWorth_Query_WebService("PS2", "PV1").BaseBonus);
+
+            var pay = new Vip_SalesData_BonusWorth_WebService
+            {
+                VipCode = "PV1", MallId = "PM1", StoreId = "PS1", TillId = "T1", DocNo = "W1", TxDateTime = DateTime.Now.ToString("yyyyMMddHHmmss"),
+                TenderList = new List<Tender_SalesData_BonusWorth_WedService>
+                {
+                    new Tender_SalesData_BonusWorth_WedService { TenderId = "PTS", TenderAmount = 30, IsBonusWorth = "1" },
+                    new Tender_SalesData_BonusWorth_WedService { TenderId = "CASH", TenderAmount = 70, IsBonusWorth = "0" }
+                }
+            };
+            var paid = WebServiceLogic.PayBonusWorth_WebService(pay);
+            Assert.Equal(30, paid.PayAmount);
+            Assert.Equal(300, paid.PayBonus);
+            Assert.Equal(200, Pool());
+            var check = WebServiceLogic.CheckBonusWorth_WebService("PS1", "W1");
+            Assert.Equal(30, check.PayAmount);
+            Assert.Equal(300, check.PayBonus);
+
+            // over the single-payment limit; more points than the member has; unknown receipt; unknown store
+            pay.TenderList[0].TenderAmount = 60;
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.PayBonusWorth_WebService(pay));
+            Assert.Equal("3017", ex.Code);
+            pay.TenderList[0].TenderAmount = 25;
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.PayBonusWorth_WebService(pay));
+            Assert.Equal("3007", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.CheckBonusWorth_WebService("PS1", "NOPE"));
+            Assert.Equal("3018", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.BonusWorth_Query_WebService("NOPE", "PV1"));
+            Assert.Equal("9001", ex.Code);
+        }
+
+        [Fact]
+        public void PurchasePaidWithPointsAndItsReturn()
+        {
+            Setup();
+            Db.Clear("xf_bonusworth", "xf_bonusworthstore");
+            Db.Exec("insert into xf_bonusworth (xf_bonusworthid, eb_effect_datetime, eb_expirydate, eb_circleid, xf_isreview, eb_isdelete, xf_seq, eb_basebonus, eb_basebonus_to_amount) values ('W1', ?, ?, 'PC1', '1', '0', 1, 100, 10)", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(9));
+            ReloadRules();
+            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 300);
+            DateTime at = DateTime.Now.AddMinutes(-5);
+            var sale = WsSale("PV1", "P1", at, 80, 20);
+            sale.TenderList[1].IsBonusWorth = true;   // 20 paid with 200 points
+            var r = WebServiceLogic.Consume_WebService(sale);
+            Assert.Equal(10, r.BonusEarn);
+            Assert.Equal(110, r.CurrentBonus);
+            Assert.Equal("-200", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='N' and xf_docno='P1'"));
+
+            var ret = WsSale("PV1", "P2", DateTime.Now, -80, -20);
+            ret.Parent_DocNo = "P1"; ret.Parent_StoreId = "PS1"; ret.Parent_TillId = "T1"; ret.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
+            r = WebServiceLogic.Consume_WebService(ret);
+            // the return gives back the points paid and takes back the points earned
+            Assert.Equal(300, r.CurrentBonus);
+            Assert.Equal("200", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='N' and xf_docno='P2' and xf_parent_docno='P1'"));
+        }
     }
 }

@@ -31,7 +31,7 @@ namespace VIPCoreLibrary.IntegralManage
             Validation.CheckExp(string.IsNullOrEmpty(VipCode), string.Format("【{0}】传入参数：{1} 不能为空", MethodBase.GetCurrentMethod().Name, "VipCode"), "1009");
             Vip_BaseData Vip = VIPLogic.GetVipBaseInfo(VipCode, MallId);
 
-            XF_BONUSWORTH Worth = Validation.ObjCheckNull(XF_BONUSWORTH.GetList("EB_EFFECT_DATETIME<=? and EB_EXPIRYDATE>=? and EB_CIRCLEID=? and XF_ISREVIEW='Y' and EB_ISDELETE='N'", NH.getParam(DateTime.Now, DateTime.Now, Vip.XF_VIPCARD.EB_CIRCLEID))
+            XF_BONUSWORTH Worth = Validation.ObjCheckNull(XF_BONUSWORTH.GetList("EB_EFFECT_DATETIME<=? and EB_EXPIRYDATE>=? and EB_CIRCLEID=? and XF_ISREVIEW='1' and EB_ISDELETE='0'", NH.getParam(DateTime.Now, DateTime.Now, Vip.XF_VIPCARD.EB_CIRCLEID))
                 .Where(a => string.IsNullOrEmpty(a.XF_GRADE) || a.XF_GRADE.Contains(Vip.XF_VIPCARD.XF_GRADE)).OrderByDescending(a => a.XF_SEQ).FirstOrDefault(), "没有可用的积分抵现规则", "3016");
 
             Vip_BonusWorthResult Result = new Vip_BonusWorthResult
