@@ -521,5 +521,64 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(300, r.CurrentBonus);
             Assert.Equal("200", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='N' and xf_docno='P2' and xf_parent_docno='P1'"));
         }
+            private static Vip_SalesData PromoSale()
+        {
+            return new Vip_SalesData
+            {
+                VipCode = "PV1", MallId = "PM1", StoreId = "PS1", TillId = "T1", DocNo = "PR1", TxDateTime = DateTime.Now, TotalAmount = 150,
+                ItemList = new List<Item_SalesData>
+                {
+                    new Item_SalesData { ItemNo = "A", ItemQty = 2, ItemUnitAmount = 50, ItemTotalAmount = 100 },
+                    new Item_SalesData { ItemNo = "B", ItemQty = 1, ItemUnitAmount = 50, ItemTotalAmount = 50 }
+                },
+                TenderList = new List<Tender_SalesData> { new Tender_SalesData { TenderId = "CASH", TenderAmount = 100 }, new Tender_SalesData { TenderId = "CARD", TenderAmount = 50 } }
+            };
+        }
+
+        private static void AddPromo(string id, string type, int seq, string condition, string algorithm)
+        {
+            Db.Exec("insert into eb_promo_detail (eb_promo_id, eb_promo_type, eb_seq, eb_condition_exp, eb_algorithm_exp) values (?, ?, ?, ?, ?)", id, type, seq, condition, algorithm);
+        }
+
+        [Fact]
+        public void Promotions_J24()
+        {
+            Db.Clear("eb_promo_detail");
+            AddPromo("P1", "1", 3, "ItemNo = 'A'", "ItemTotalAmount * 0.8");
+            AddPromo("P2", "2", 2, "TenderId = 'CARD'", "TenderAmount - 3");
+            AddPromo("P3", "3", 1, "UnitNo = 'B_0'", "CurUnitPrice - 5");
+            SalesManage.PromoLogic.li = null;
+            try
+            {
+                // one after another: A 100 -> 80 (tenders rescaled), CARD -3 (items rescaled), B's one unit -5
+                var r = new SalesManage.PromoLogic(PromoSale()).RunPromo();
+                Assert.Equal(122, r.TotalAmount);
+                Assert.Equal(122, r.TenderList.Sum(a => a.TenderAmount));
+                Assert.Equal(122, r.ItemList.Sum(a => a.ItemTotalAmount));
+                Assert.Equal(43.85m, r.ItemList[1].ItemTotalAmount);
+
+                // each promotion on its own, the cheapest kept: the whole order 150 - 40
+                AddPromo("P4", "0", 0, "TotalAmount >= 100", "TotalAmount - 40");
+                SalesManage.PromoLogic.li = null;
+                var each = new SalesManage.PromoLogic(PromoSale()) { TypeRelationShip = "0" }.RunPromo();
+                Assert.Equal(110, each.TotalAmount);
+                Assert.Equal(new[] { 73.33m, 36.67m }, each.TenderList.Select(a => a.TenderAmount).ToArray());
+                Assert.Equal(new[] { 73.33m, 36.67m }, each.ItemList.Select(a => a.ItemTotalAmount).ToArray());
+
+                var bad = PromoSale();
+                bad.TotalAmount = 140;
+                Assert.Equal("商品总计与传入整单价格不符", Assert.ThrowsAny<Exception>(() => new SalesManage.PromoLogic(bad)).Message);
+                bad = PromoSale();
+                bad.ItemList[1].ItemUnitAmount = 40;
+                Assert.Equal("B的单价数量统计与传入小计不符", Assert.ThrowsAny<Exception>(() => new SalesManage.PromoLogic(bad)).Message);
+                bad = PromoSale();
+                bad.TenderList[0].TenderAmount = 90;
+                Assert.Equal("付款方式总计与传入整单价格不符", Assert.ThrowsAny<Exception>(() => new SalesManage.PromoLogic(bad)).Message);
+            }
+            finally
+            {
+                SalesManage.PromoLogic.li = null;
+            }
+        }
     }
 }
