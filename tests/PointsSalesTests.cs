@@ -325,8 +325,14 @@ namespace VIPCoreLibrary.Tests
             Setup();
             AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);
             ReloadRules();
+            // 200 spent in a day lifts PG1 to PG2
+            Db.Exec("insert into xf_vipgrade (xf_grade, xf_desci, xf_seq, eb_circleid, xf_defaultamt, xf_defaultbonus) values ('PG2', 'Gold', 2, 'PC1', 10, 2)");
+            Db.Exec("insert into xf_vipgrade_upgrade (xf_upgrade_id, xf_grade, eb_circleid, xf_upgrade_type, xf_data_format, xf_qty, xf_upgradeamt, xf_upgradebonus, xf_isjumpgrade) values ('U1', 'PG2', 'PC1', '0', 'D', 1, 200, 9999, '0')");
+            Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_Expirydate', 'SameDay')");
+            Db.InRequest(Public.ClearCompleteData);
             DateTime at = DateTime.Now.AddMinutes(-5);
             var r = WebServiceLogic.Consume_WebService(WsSale("PV1", "D1", at, 200, 50));
+            Assert.Equal("PG2", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode='PV1'"));
             Assert.Equal(50, r.BonusEarn);
             Assert.Equal(50, r.CurrentBonus);
             Assert.Equal("D1", r.Traceno);
