@@ -218,9 +218,17 @@ namespace VIPCoreLibrary.Tests
                 id + code, id, collect, code, amount, bonus, rate, add);
         }
 
+        // Setup's Public.ClearCompleteData reloads the rules on a background thread, which may
+        // finish after this reload: reload until the cache holds every rule row.
         private static void ReloadRules()
         {
-            using (var ds = new DataAccess()) RuleFlowManage.RuleLogic.InitRuleCache(ds, null);
+            string rows = Db.Value("select count(*) from xf_rulemain");
+            for (int i = 0; i < 20; i++)
+            {
+                using (var ds = new DataAccess()) RuleFlowManage.RuleLogic.InitRuleCache(ds, null);
+                System.Threading.Thread.Sleep(100);
+                if (RuleFlowManage.RuleLogic.RuleCache.Count.ToString() == rows) return;
+            }
         }
 
         private static Vip_SalesData Sale(string store, string docno, params decimal[] tenders)
