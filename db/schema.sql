@@ -252,6 +252,7 @@ CREATE TABLE xf_bonusledger (
   eb_create_datetime datetime,
   eb_effectdate datetime,
   eb_expirydate datetime,
+  eb_locationstore varchar(200),
   eb_lastmodifyby varchar(200),
   eb_lastmodify_datetime datetime,
   eb_mallid varchar(200),
@@ -399,6 +400,17 @@ CREATE TABLE xf_bonusworth (
   eb_bonus_incremental decimal(18,4),
   eb_basebonus_singlemax_amount decimal(18,4),
   PRIMARY KEY (xf_bonusworthid)
+);
+
+-- 积分抵现规则的店铺设定（BonusWorthLogic.BonusWorth_Query）
+CREATE TABLE xf_bonusworthstore (
+  xf_bonusworthid varchar(200),
+  eb_storeid varchar(200),
+  eb_basebonus decimal(18,4),
+  eb_basebonus_to_amount decimal(18,4),
+  eb_bonus_incremental decimal(18,4),
+  eb_basebonus_singlemax_amount decimal(18,4),
+  PRIMARY KEY (xf_bonusworthid, eb_storeid)
 );
 
 -- 规则主档（积分规则、满赠、礼品兑换、券规则等共用）
@@ -1104,6 +1116,7 @@ CREATE TABLE xf_salesofgift (
   xf_count_month decimal(18,4),
   xf_count_year decimal(18,4),
   xf_salesofgifttypeid varchar(200),
+  xf_desci varchar(1000),
   eb_isdelete varchar(200),
   xf_desci varchar(1000),
   xf_gifttype varchar(200),

@@ -1,0 +1,598 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CRM3_0.Model;
+using EBLibrary;
+using VIPCoreLibrary.ComboModel;
+using VIPCoreLibrary.IntegralManage;
+using VIPCoreLibrary.WebServiceManage;
+using VIPCoreLibrary.FactoryManage;
+using VIPCoreLibrary.MemberManage;
+using Xunit;
+
+namespace VIPCoreLibrary.Tests
+{
+    public class PointsSalesTests
+    {
+        // Mall PM1 in circle PC1, store PS1 (catalog PCA), grade PG1 earning 1 point a 10 spent,
+        // member PV1 with card PV1C; cash tender CASH earns points.
+        private static void Setup()
+        {
+            Db.Clear("eb_mall", "eb_store", "xf_vip", "xf_vipcardlist", "xf_vipgrade", "xf_vipgradestore", "xf_vipgradecatalog", "xf_vipgradecategory",
+                "xf_vipgrade_upgrade", "xf_vipmergelist", "xf_vipgroup", "xf_tender", "eb_params", "xf_bonusledger", "xf_bonusledger_bonusrule",
+                "xf_bonuspool", "xf_bonuspool_detail", "xf_bonuspool_negativeledger", "xf_rulemain", "xf_rulecollection", "xf_rulemain_ticket",
+                "xf_transsalestotal", "xf_transsalesitem", "xf_transsalestender", "eb_catalog", "eb_category");
+            Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('PCA', 'Fashion')");
+            Db.Exec("insert into eb_category (eb_categoryid, eb_desc) values ('PCT', 'Shoes')");
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('PM1', 'PC1', 'Mall one')");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid, eb_name) values ('PS1', 'PM1', 'PCA', 'PCT', 'Store one')");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid, eb_name) values ('PS2', 'PM1', 'PCA', 'PCT', 'Store two')");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid, eb_name) values ('PS3', 'PM1', 'PCA', 'PCT', 'Store three')");
+            Db.Exec("insert into xf_vipgrade (xf_grade, xf_desci, xf_seq, eb_circleid, xf_defaultamt, xf_defaultbonus) values ('PG1', 'Base', 1, 'PC1', 10, 1)");
+            Db.Exec("insert into xf_vip (xf_vipcode, xf_surname, xf_sex, xf_active, eb_birthday, eb_birthmmdd, xf_birthdaymm) values ('PV1', 'Li', 'F', '1', ?, '0101', 1)", new DateTime(1990, 1, 1));
+            Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate) values ('PV1C', 'PV1', 'PC1', 'PM1', 'PG1', '0', ?)", DateTime.Today.AddYears(1));
+            Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus, xf_issalesgift_ticket) values ('CASH', '1', '1')");
+            Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus, xf_issalesgift_ticket) values ('CARD', '1', '0')");
+            Db.InRequest(Public.ClearCompleteData);
+        }
+
+        private static decimal Pool(string vip = "PV1")
+        {
+            string v = Db.Value("select sum(xf_bonus) from xf_bonuspool where xf_vipcode=?", vip);
+            return string.IsNullOrEmpty(v) ? 0 : Convert.ToDecimal(v);
+        }
+
+        [Fact]
+        public void ChangePoints_J15()
+        {
+            Setup();
+            Assert.True(BonusLogic.System_AdjustmentBonus("PV1", "PM1", 50, "u1", "gift", "I"));
+            var ws = WebServiceLogic.BonusChange_WebService("PV1", "PM1", -20, "A", "u1", "fix", "", "R1");
+            Assert.Equal(30, ws.CurrentBonus);
+            Assert.Equal(-20, ws.BonusEarn);
+            Assert.StartsWith("BA", ws.DocNo);
+            Assert.Equal(30, Pool());
+            Assert.Equal("2", Db.Value("select count(*) from xf_bonusledger where xf_vipcode='PV1' and xf_vipcardno='PV1C' and eb_circleid='PC1'"));
+            Assert.Equal("-20", Db.Value("select cast(sum(xf_bonus) as signed) from xf_bonuspool_detail where xf_vipcode='PV1'"));
+
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.BonusChange_WebService("PV1", "PM1", 5, "A", "u1", "no reason"));
+            Assert.Equal("1009", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.BonusChange_WebService("PV1", "PM1", 5, "X", "u1", ""));
+            Assert.Equal("3015", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => BonusLogic.System_AdjustmentBonus("PV1", "PM1", 0));
+            Assert.Equal("1011", ex.Code);
+            // not enough points when negative points are not allowed
+            ex = Assert.ThrowsAny<EX>(() => BonusLogic.System_AdjustmentBonus("PV1", "PM1", -31));
+            Assert.Equal("3007", ex.Code);
+        }
+            [Fact]
+        public void ClearPoints_J16()
+        {
+            Setup();
+            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 40, "u1");
+            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 25, "u1");
+            Assert.Equal(65, Public.GetRangeBonus("PV1", DateTime.Today, DateTime.Today));
+            Assert.True(BonusLogic.BonusClear(new BonusClearRequest { vipcode = "PV1", mallid = "PM1", start = DateTime.Today.AddDays(-1), end = DateTime.Today, user = "u1", remark = "year end" }));
+            Assert.Equal(0, Pool());
+            Assert.Equal("-65", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='R' and xf_vipcode='PV1'"));
+            Assert.StartsWith("VR", Db.Value("select xf_docno from xf_bonusledger where xf_action='R'"));
+            // nothing left to clear
+            var ex = Assert.ThrowsAny<EX>(() => BonusLogic.BonusClear(new BonusClearRequest { vipcode = "PV1", mallid = "PM1", start = DateTime.Today, end = DateTime.Today }));
+            Assert.Equal("3009", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => BonusLogic.BonusClear(new BonusClearRequest { vipcode = "", mallid = "PM1" }));
+            Assert.Equal("1009", ex.Code);
+        }
+
+        [Fact]
+        public void BuyPoints_J17()
+        {
+            Setup();
+            Db.Clear("eb_bonuspurchase_mode");
+            var modes = new List<EB_BONUSPURCHASE_MODE>
+            {
+                new EB_BONUSPURCHASE_MODE { EB_ID = "BP1", EB_GRADE = "PG1", EB_EFFECT_DATETIME = DateTime.Today.AddDays(-1), EB_EXPIRY_DATETIME = DateTime.Today.AddDays(10), EB_ISDELETE = "0", EB_STATUS = "0" },
+                new EB_BONUSPURCHASE_MODE { EB_ID = "BP2", EB_GRADE = "PG1", EB_EFFECT_DATETIME = DateTime.Today.AddDays(-1), EB_EXPIRY_DATETIME = DateTime.Today.AddDays(10), EB_ISDELETE = "0", EB_STATUS = "0" }
+            };
+            Assert.True(BonusRuleLogic.BonusPurchaseMode_Modify(modes, OperationEnum.Add));
+            Assert.Null(BonusRuleLogic.GetPurchaseBonusInfo("PG1"));
+            Assert.True(BonusRuleLogic.ReviewByBonusPurchase("BP2", true, "boss"));
+            var mode = BonusRuleLogic.GetPurchaseBonusInfo("PG1");
+            Assert.Equal("BP2", mode.EB_ID);
+            Assert.Equal("boss", mode.EB_CONFIRMBY);
+            Assert.True(BonusRuleLogic.ReviewByBonusPurchase("BP2", false, "boss"));
+            Assert.Equal("0", Db.Value("select eb_status from eb_bonuspurchase_mode where eb_id='BP2'"));
+
+            // 200 bought at 10 points a 100
+            Assert.Equal(20, BonusRuleLogic.PurchaseBonus("PV1", "200", "10", "100", "u1", "PM1"));
+            Assert.Equal("M", Db.Value("select xf_action from xf_bonusledger where xf_vipcode='PV1'"));
+            var ex = Assert.ThrowsAny<Exception>(() => BonusRuleLogic.PurchaseBonus("PV1", "", "10", "100", "u1", "PM1"));
+            Assert.Contains("PurchasePointValue", ex.Message);
+            ex = Assert.ThrowsAny<Exception>(() => BonusRuleLogic.BonusPurchaseMode_Modify(new List<EB_BONUSPURCHASE_MODE>(), OperationEnum.Add));
+            Assert.Equal("数据有误，请检查操作", ex.Message);
+        }
+
+        [Fact]
+        public void PointsLedger_J18()
+        {
+            Setup();
+            Db.Clear("xf_bonusaction", "xf_reason");
+            Db.Exec("insert into xf_bonusaction (xf_action, xf_action_desci) values ('I', 'Adjust')");
+            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 40, "u1", "first", "I");
+            BonusLogic.System_AdjustmentBonus("PV1", "PM1", -15, "u1", "second", "A", "R1");
+            var all = WebServiceLogic.SelectBonusLedger_WebService("PV1", "PM1", "PC1", DateTime.Today.ToString("yyyyMMdd"), DateTime.Today.ToString("yyyyMMdd"));
+            Assert.Equal(2, all.Count);
+            Assert.Equal(25, all.Sum(a => a.Bonus));
+            var adjust = WebServiceLogic.SelectBonusLedger_WebService("PV1", "", "", "", "", new List<string> { "I" });
+            Assert.Equal("Adjust", adjust.Single().ActionDesci);
+            Assert.Equal(2, WebServiceLogic.SelectBonusLedger_WebService("PV1", "", "", "", "", new List<string> { "I", "A" }, "1", "10").Count);
+            Assert.Single(WebServiceLogic.SelectBonusLedger_WebService("PV1", "", "", "", "", null, "2", "1"));
+            Assert.Equal(25, Public.GetRangeBonus("PV1", DateTime.Today, DateTime.Today));
+            Assert.Equal(0, Public.GetRangeBonus("PV1", DateTime.Today.AddDays(-5), DateTime.Today.AddDays(-1)));
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.SelectBonusLedger_WebService("", "PM1", "", "", ""));
+            Assert.Equal("1009", ex.Code);
+        }
+            private static XF_VIPBONUSRULE_HASPERMIT BonusRule(string id, decimal seq, string type)
+        {
+            return new XF_VIPBONUSRULE_HASPERMIT
+            {
+                XF_RULEID = id, XF_RULEDESCI = "Rule " + id, EB_TYPE = type, EB_MALLID = "PM1", EB_CIRCLEID = "PC1", XF_SEQ = seq, EB_LOGIC = "No",
+                XF_FROMDATE = DateTime.Today.AddDays(-1), XF_TODATE = DateTime.Today.AddDays(5), EB_EXPIRYDATE = DateTime.Today.AddYears(1), EB_CREATEBY = "u1"
+            };
+        }
+
+        // Waits for the reload that Public.ClearRuleData starts on a background thread.
+        private static RuleFlowManage.RuleFlow CachedRule(string id, Func<RuleFlowManage.RuleFlow, bool> ready)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                var rule = RuleFlowManage.RuleLogic.RuleCache.ToList().OfType<RuleFlowManage.RuleFlow>().FirstOrDefault(a => a.ruleData.XF_RULEID == id);
+                if (rule != null && ready(rule)) return rule;
+                System.Threading.Thread.Sleep(50);
+            }
+            return null;
+        }
+
+        [Fact]
+        public void SetUpPointRules_J13()
+        {
+            Setup();
+            Db.Clear("eb_userinfo", "eb_data_role_detail", "eb_catalog", "eb_category");
+            Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('admin', 1, 'R0')");
+            Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('PCA', 'Fashion')");
+            Public.GetMallCompleteData();
+            var stores = new List<XF_VIPBONUSRULESTORE_HASPERMIT>
+            {
+                new XF_VIPBONUSRULESTORE_HASPERMIT { XF_RULEID = "BR1", EB_STOREID = "PS1", EB_BONUSRATE = 2 },
+                new XF_VIPBONUSRULESTORE_HASPERMIT { XF_RULEID = "BR1", EB_STOREID = "PS2", EB_BONUSRATE = 3 }
+            };
+            var catalogs = new List<XF_VIPBONUSRULECATALOG_HASPERMIT> { new XF_VIPBONUSRULECATALOG_HASPERMIT { XF_RULEID = "BR1", XF_CATALOGCODE = "PCA", EB_BONUSRATE = 1.5m } };
+            Db.InRequest(() => Assert.True(BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 1, "B0"), OperationEnum.Add, stores, null, catalogs)));
+            Assert.Equal("3", Db.Value("select count(*) from xf_rulecollection where xf_ruleid='BR1'"));
+            Assert.Equal("BR", Db.Value("select eb_performtype from xf_rulemain where xf_ruleid='BR1'"));
+            Assert.Equal(3, CachedRule("BR1", r => r.ruleSet.Count == 3).ruleSet.Count);
+
+            string level = "";
+            var list = BonusRuleLogic.GetBonusRuleList("admin", ref level);
+            Assert.Equal("Rule BR1", list.Single().XF_RULEDESCI);
+            var info = BonusRuleLogic.GetBonusRuleInfo("BR1", "admin");
+            Assert.Equal(new[] { "PS1", "PS2" }, info.XF_VIPBONUSRULESTORE_List.Select(a => a.EB_STOREID).OrderBy(a => a).ToArray());
+            Assert.Equal("Store one", info.XF_VIPBONUSRULESTORE_List.First(a => a.EB_STOREID == "PS1").XF_STORENAME);
+            Assert.Equal("Fashion", info.XF_VIPBONUSRULECATALOG_List.Single().EB_CATALOGDESCI);
+
+            // modify: one store left
+            var rule = BonusRule("BR1", 1, "B0");
+            rule.XF_RULEDESCI = "Changed";
+            Db.InRequest(() => BonusRuleLogic.BonusRuleModify(rule, OperationEnum.Modify, stores.Take(1).ToList(), null, null));
+            Assert.Equal("Changed", Db.Value("select xf_ruledesci from xf_rulemain where xf_ruleid='BR1'"));
+            Assert.NotNull(CachedRule("BR1", r => r.ruleSet.Count == 1));
+
+            // a user below level 1 sees the rule only with the rights to its stores
+            Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('clerk', 0, 'R1')");
+            Assert.Equal("0", BonusRuleLogic.GetBonusRuleList("clerk", ref level).Single().XF_HASPERMIT);
+
+            var ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 2, "B0"), OperationEnum.Add, stores, null, null)));
+            Assert.Equal("6002", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR2", 1, "B0"), OperationEnum.Add, stores, null, null)));
+            Assert.Equal("6001", ex.Code);
+            var bad = BonusRule("BR3", 3, "B0");
+            bad.EB_MALLID = "NOPE";
+            ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(bad, OperationEnum.Add, stores, null, null)));
+            Assert.Equal("10001", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => BonusRuleLogic.GetBonusRuleInfo("BR9", "admin"));
+            Assert.Equal("1003", ex.Code);
+
+            // deleting a rule that points were given under is refused; an unused one is marked deleted
+            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, eb_rulecode) values ('L1', 'BR1')");
+            ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 1, "B0"), OperationEnum.Delete, null, null, null)));
+            Assert.Equal("6012", ex.Code);
+            Db.Exec("delete from xf_bonusledger");
+            Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 1, "B0"), OperationEnum.Delete, null, null, null));
+            Assert.Equal("1", Db.Value("select eb_isdelete from xf_rulemain where xf_ruleid='BR1'"));
+        }
+            // A BR rule row and one value row of it; the cache is rebuilt as Public.ClearRuleData does.
+        private static void AddRule(string id, string type, decimal seq, string collect, string code, decimal amount, decimal bonus, decimal rate, decimal add, string logic = "No", string grade = null)
+        {
+            Db.Exec("insert into xf_rulemain (xf_ruleid, xf_ruledesci, eb_performtype, eb_type, xf_seq, xf_fromdate, xf_todate, eb_expirydate, eb_logic, xf_grade, eb_circleid, eb_isdelete, xf_isreview) values (?, ?, 'BR', ?, ?, ?, ?, ?, ?, ?, 'PC1', '0', '1')",
+                id, "Rule " + id, type, seq, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(2), DateTime.Today.AddMonths(6), logic, grade);
+            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_ncode, xf_amount, xf_bonus, eb_bonusrate, eb_addbonus) values (?, ?, ?, ?, ?, ?, ?, ?)",
+                id + code, id, collect, code, amount, bonus, rate, add);
+        }
+
+        // Setup's Public.ClearCompleteData reloads the rules on a background thread, which may
+        // finish after this reload: reload until the cache holds every rule row.
+        private static void ReloadRules()
+        {
+            string rows = Db.Value("select count(*) from xf_rulemain");
+            for (int i = 0; i < 20; i++)
+            {
+                using (var ds = new DataAccess()) RuleFlowManage.RuleLogic.InitRuleCache(ds, null);
+                System.Threading.Thread.Sleep(100);
+                if (RuleFlowManage.RuleLogic.RuleCache.Count.ToString() == rows) return;
+            }
+        }
+
+        private static Vip_SalesData Sale(string store, string docno, params decimal[] tenders)
+        {
+            return new Vip_SalesData
+            {
+                VipCode = "PV1", MallId = "PM1", StoreId = store, TillId = "T1", DocNo = docno, TxDateTime = DateTime.Now, User = "pos",
+                TotalAmount = tenders.Sum(),
+                TenderList = tenders.Select(a => new Tender_SalesData { TenderId = "CASH", TenderAmount = a }).ToList(),
+                ItemList = new List<Item_SalesData> { new Item_SalesData { ItemNo = "I1", ItemQty = 1, ItemTotalAmount = tenders.Sum() - 50 }, new Item_SalesData { ItemNo = "I2", ItemQty = 2, ItemTotalAmount = 50 } }
+            };
+        }
+
+        // The rule engine's part of a sale, as RewardOperationLogic.Consume builds it.
+        private static BonusData RunBonus(Vip_SalesData sale, List<TransParams> trans)
+        {
+            var mcs = Public.GetRule_MCS(sale.StoreId);
+            var pd = new RuleFlowManage.ParamData { RangeAmount = sale.TotalAmount, RangeDate = sale.TxDateTime, Vip = TriggerDataCtl.GetVipBasicData("PV1", "PM1", true), Catalog = mcs.Catalog, Category = mcs.Category, Mall = mcs.Mall, Store = mcs.Store, SalesData = sale };
+            return SceneFactory.GetBonusRuleTrans(pd, "S0", trans, "", null);
+        }
+
+        [Fact]
+        public void PointsForSale_J14()
+        {
+            Setup();
+            AddRule("RG", "B2", 9, "Store", "PS1", 0, 0, 0, 100, "And", "PG9");  // only for grade PG9
+            AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);                  // double points
+            AddRule("R1", "B1", 4, "Store", "PS2", 100, 15, 0, 0);               // 15 a full 100, instead of grade points
+            AddRule("R2", "B2", 1, "Catalog", "PCA", 0, 0, 0, 7);                // 7 more
+            ReloadRules();
+            Db.InRequest(Public.ClearCompleteData);
+
+            var trans = new List<TransParams>();
+            var b = RunBonus(Sale("PS1", "D1", 200, 50), trans);
+            Assert.Equal(50, b.XF_BONUS);
+            Assert.Equal(25, b.XF_RULEBONUS);
+            Assert.Equal("R0", b.XF_RULEID);
+            Assert.True(DBHelper.dataaccess.TransRunQuery(trans));
+            // grade points and rule points go to separate pools, the rule's ending with the rule
+            Assert.Equal("25", Db.Value("select cast(xf_bonus as signed) from xf_bonuspool where eb_expirydate=?", DateTime.Today.AddMonths(6)));
+            Assert.Equal(50, Pool());
+            Assert.Equal("R0", Db.Value("select eb_rulecode from xf_bonusledger_bonusrule where xf_docno='D1'"));
+            Assert.Equal("S", Db.Value("select xf_action from xf_bonusledger where xf_docno='D1'"));
+
+            b = RunBonus(Sale("PS2", "D2", 250), null);
+            Assert.Equal(30, b.XF_BONUS);
+            Assert.Equal("R1", b.XF_RULEID);
+            b = RunBonus(Sale("PS3", "D3", 250), null);
+            Assert.Equal(32, b.XF_BONUS);
+            Assert.Equal("R2", b.XF_RULEID);
+
+            // grade points: the store's own rate first, then the category's, then the catalog's, then the grade's default
+            Db.Exec("insert into xf_vipgradestore (xf_grade, eb_storeid, xf_amount, xf_bonus) values ('PG1', 'PS3', 100, 3)");
+            Db.Exec("insert into xf_vipgradecatalog (xf_grade, xf_catalogcode, xf_amount, xf_bonus) values ('PG1', 'PCA', 50, 2)");
+            Db.InRequest(Public.ClearCompleteData);
+            var vip = TriggerDataCtl.GetVipBasicData("PV1", "PM1");
+            var g = GradeLogic.GetGradeBonusConfig(vip, Sale("PS3", "D4", 10));
+            Assert.Equal("Store", g.GradeType);
+            Assert.Equal(3, g.GradeBonus);
+            Assert.Equal("Catalog", GradeLogic.GetGradeBonusConfig(vip, Sale("PS1", "D4", 10)).GradeType);
+            Assert.Equal(3 + 7, RunBonus(Sale("PS3", "D4", 120), null).XF_BONUS);
+
+            // the back office's view of the matching rule
+            var cfg = BonusRuleLogic.GetGradeBonusConfig(vip, Sale("PS2", "D5", 10));
+            Assert.Equal("R1", cfg.BonusRuleID);
+            Assert.Equal("Store", cfg.BonusRuleStyle);
+            Assert.Equal(15, cfg.BonusRuleBonus);
+            Assert.Equal("Catalog", BonusRuleLogic.GetGradeBonusConfig(vip, Sale("PS3", "D5", 10)).BonusRuleStyle);
+
+            // no points for a frozen card
+            Db.Exec("update xf_vipcardlist set eb_isfreeze='1'");
+            var frozen = RunBonusFrozen(Sale("PS1", "D6", 100));
+            Assert.Equal(0, frozen.XF_BONUS);
+            Assert.Equal("R0", frozen.XF_RULEID);
+
+            var ex = Assert.ThrowsAny<EX>(() => GradeLogic.GetGradeBonusConfig(vip, Sale("NOPE", "D7", 10)));
+            Assert.Equal("9001", ex.Code);
+            vip.XF_VIPCARD.XF_GRADE = "PG9";
+            ex = Assert.ThrowsAny<EX>(() => GradeLogic.GetGradeBonusConfig(vip, Sale("PS1", "D7", 10)));
+            Assert.Equal("1003", ex.Code);
+        }
+
+        private static BonusData RunBonusFrozen(Vip_SalesData sale)
+        {
+            var mcs = Public.GetRule_MCS(sale.StoreId);
+            var pd = new RuleFlowManage.ParamData { RangeAmount = sale.TotalAmount, RangeDate = sale.TxDateTime, Vip = VIPLogic.GetVipBaseInfo("PV1", "PM1", "", false), Catalog = mcs.Catalog, Category = mcs.Category, Mall = mcs.Mall, Store = mcs.Store, SalesData = sale };
+            return SceneFactory.GetBonusRuleTrans(pd, "S0", null, "", null);
+        }
+            private static SalesData_WebService WsSale(string vip, string docno, DateTime at, params decimal[] items)
+        {
+            return new SalesData_WebService
+            {
+                VipCode = vip, StoreId = "PS1", TillId = "T1", DocNo = docno, TxDateTime = at.ToString("yyyyMMddHHmmss"),
+                ItemList = items.Select((a, i) => new Item_SalesData_WebService { ItemNo = "I" + i, ItemQty = a < 0 ? -1 : 1, ItemTotalAmount = a }).ToList(),
+                TenderList = new List<Tender_SalesData_WebService> { new Tender_SalesData_WebService { TenderId = "CASH", TenderAmount = items.Sum() - Math.Sign(items.Sum()) * 20 }, new Tender_SalesData_WebService { TenderId = "CARD", TenderAmount = Math.Sign(items.Sum()) * 20 } }
+            };
+        }
+
+        [Fact]
+        public void PurchaseAndReturn_J20()
+        {
+            Setup();
+            AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);
+            ReloadRules();
+            // 200 spent in a day lifts PG1 to PG2
+            Db.Exec("insert into xf_vipgrade (xf_grade, xf_desci, xf_seq, eb_circleid, xf_defaultamt, xf_defaultbonus) values ('PG2', 'Gold', 2, 'PC1', 10, 2)");
+            Db.Exec("insert into xf_vipgrade_upgrade (xf_upgrade_id, xf_grade, eb_circleid, xf_upgrade_type, xf_data_format, xf_qty, xf_upgradeamt, xf_upgradebonus, xf_isjumpgrade) values ('U1', 'PG2', 'PC1', '0', 'D', 1, 200, 9999, '0')");
+            Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_Expirydate', 'SameDay')");
+            Db.InRequest(Public.ClearCompleteData);
+            DateTime at = DateTime.Now.AddMinutes(-5);
+            var r = WebServiceLogic.Consume_WebService(WsSale("PV1", "D1", at, 200, 50));
+            Assert.Equal("PG2", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode='PV1'"));
+            Assert.Equal(50, r.BonusEarn);
+            Assert.Equal(50, r.CurrentBonus);
+            Assert.Equal("D1", r.Traceno);
+            Assert.Equal("PV1", Db.Value("select xf_vipcode from xf_transsalestotal where xf_docno='D1' and xf_action='S' and xf_netamount=250"));
+            Assert.Equal("2", Db.Value("select count(*) from xf_transsalesitem where xf_docno='D1'"));
+            Assert.Equal("2", Db.Value("select count(*) from xf_transsalestender where xf_docno='D1'"));
+
+            // the same receipt again is refused
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(WsSale("PV1", "D1", at, 200, 50)));
+            Assert.Equal("4007", ex.Code);
+
+            // the return names its parent receipt and takes the points back
+            var ret = WsSale("PV1", "D2", DateTime.Now, -200, -50);
+            ret.Parent_DocNo = "D1"; ret.Parent_StoreId = "PS1"; ret.Parent_TillId = "T1"; ret.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
+            r = WebServiceLogic.Consume_WebService(ret);
+            Assert.Equal(-50, r.BonusEarn);
+            Assert.Equal(0, r.CurrentBonus);
+            Assert.Equal("T", Db.Value("select xf_action from xf_transsalestotal where xf_docno='D2' and xf_parent_docno='D1'"));
+            Assert.Equal("-25", Db.Value("select cast(eb_rulebonus as signed) from xf_bonusledger where xf_docno='D2' and xf_action='T'"));
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(WsSale("PV1", "D1", at, 200, 50)));
+            Assert.Equal("4012", ex.Code);
+            ret.DocNo = "D5";
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(ret));
+            Assert.Equal("3011", ex.Code);
+
+            // a return for another member's receipt; a sale with an empty item code
+            var other = WsSale("PV2", "D3", DateTime.Now, -250);
+            other.Parent_DocNo = "D1"; other.Parent_StoreId = "PS1"; other.Parent_TillId = "T1"; other.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(other));
+            Assert.Equal("4010", ex.Code);
+            var empty = WsSale("PV1", "D4", DateTime.Now, 100);
+            empty.ItemList[0].ItemNo = "";
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(empty));
+            Assert.Equal("4014", ex.Code);
+        }
+            [Fact]
+        public void PurchaseByQRCode_J21()
+        {
+            Setup();
+            ReloadRules();
+            var r = WebServiceLogic.Consume_WebService(WsSale("", "Q1", DateTime.Now.AddMinutes(-1), 180, 70));
+            Assert.Equal(0, r.BonusEarn);
+            Assert.False(string.IsNullOrEmpty(r.QRCode));
+            Assert.Equal("", Db.Value("select nvl(xf_vipcode, '') from xf_transsalestotal where xf_docno='Q1'"));
+
+            var q = WebServiceLogic.Consume_QRCode_WebService("PV1", r.QRCode);
+            Assert.Equal(25, q.BonusEarn);
+            Assert.Equal(25, q.CurrentBonus);
+            Assert.Equal("Q1", q.Traceno);
+            Assert.Equal("PV1", Db.Value("select xf_vipcode from xf_transsalestotal where xf_docno='Q1'"));
+            Assert.Equal("1", Db.Value("select count(*) from xf_transsalestotal"));
+
+            // the code is used up; a code that is not one of ours; no member
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("PV1", r.QRCode));
+            Assert.Equal("4007", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("PV1", AESEncryption.AESEncrypt("20200101|PS1")));
+            Assert.Equal("1013", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("", r.QRCode));
+            Assert.Equal("1009", ex.Code);
+        }
+            [Fact]
+        public void CheckPurchase_J22()
+        {
+            Setup();
+            AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);
+            ReloadRules();
+            var c = WebServiceLogic.CheckConsume_WebService(WsSale("PV1", "C1", DateTime.Now, 200, 50));
+            Assert.Equal(50, c.BonusEarn);
+            Assert.Equal(0, c.CurrentBonus);
+            Assert.Equal("C1", c.Traceno);
+            Assert.False(string.IsNullOrEmpty(c.QRCode));
+            Assert.Equal("0", Db.Value("select count(*) from xf_bonusledger"));
+            Assert.Equal("0", Db.Value("select count(*) from xf_transsalestotal"));
+
+            var d = RewardOperationLogic.CheckConsume(Sale("PS1", "C2", 120));
+            Assert.Equal("0", d.SalesAction);
+            Assert.Equal(24, d.FinalBonus);
+            Assert.Equal("Rule R0", d.BonusRuleDesci);
+
+            // a receipt already entered without a member may still be claimed by one
+            WebServiceLogic.Consume_WebService(WsSale("", "C3", DateTime.Now, 100));
+            var claim = Sale("PS1", "C3", 100);
+            Assert.Equal("1", RewardOperationLogic.CheckConsume(claim).SalesAction);
+            claim.VipCode = "";
+            var ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.CheckConsume(claim));
+            Assert.Equal("4008", ex.Code);
+            var none = Sale("PS1", "C4", 100);
+            none.TenderList.Clear();
+            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.CheckConsume(none));
+            Assert.Equal("1009", ex.Code);
+            var old = Sale("PS1", "C5", 100);
+            old.TxDateTime = DateTime.Now.AddDays(-40);
+            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.CheckConsume(old));
+            Assert.Equal("4014", ex.Code);
+        }
+
+        [Fact]
+        public void PointsForPastReceipt_J23()
+        {
+            Setup();
+            ReloadRules();
+            var q = WsSale("", "M1", DateTime.Now.AddDays(-2), 300, 50);
+            WebServiceLogic.Consume_WebService(q);
+            Db.Exec("update xf_transsalestotal set xf_invoiceid='INV1' where xf_docno='M1'");
+
+            var data = RewardOperationLogic.GetNoVipSalesData_InvoiceId("INV1");
+            Assert.Equal("M1", data.DocNo);
+            Assert.Equal(350, data.TotalAmount);
+            Assert.Equal(2, data.ItemList.Count);
+            Assert.Equal(350, data.TenderList.Sum(a => a.TenderAmount));
+
+            Assert.True(RewardOperationLogic.VipSalesBonusMakeup("INV1", "PV1"));
+            Assert.Equal(35, Pool());
+            Assert.Equal("PV1", Db.Value("select xf_vipcode from xf_transsalestotal where xf_invoiceid='INV1'"));
+            Assert.Equal("S", Db.Value("select xf_action from xf_bonusledger where xf_docno='M1'"));
+
+            var ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.GetNoVipSalesData_InvoiceId("INV1"));
+            Assert.Equal("4013", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.VipSalesBonusMakeup("INV1", "PV1"));
+            Assert.Equal("4007", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.VipSalesBonusMakeup("NOPE", "PV1"));
+            Assert.Equal("4002", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.GetNoVipSalesData_InvoiceId(""));
+            Assert.Equal("1009", ex.Code);
+        }
+            [Fact]
+        public void PayWithPoints_J19()
+        {
+            Setup();
+            Db.Clear("xf_bonusworth", "xf_bonusworthstore");
+            Db.Exec("insert into xf_bonusworth (xf_bonusworthid, eb_effect_datetime, eb_expirydate, eb_circleid, xf_isreview, eb_isdelete, xf_seq, eb_basebonus, eb_basebonus_to_amount, eb_basebonus_singlemax_amount) values ('W1', ?, ?, 'PC1', '1', '0', 1, 100, 10, 50)", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(9));
+            Db.Exec("insert into xf_bonusworth (xf_bonusworthid, eb_effect_datetime, eb_expirydate, eb_circleid, xf_isreview, eb_isdelete, xf_seq, xf_grade, eb_basebonus, eb_basebonus_to_amount) values ('W2', ?, ?, 'PC1', '1', '0', 9, 'PG9', 1, 1)", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(9));
+            Db.Exec("insert into xf_bonusworthstore (xf_bonusworthid, eb_storeid, eb_basebonus, eb_basebonus_to_amount) values ('W1', 'PS2', 200, 10)");
+            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 500);
+
+            var q = WebServiceLogic.BonusWorth_Query_WebService("PS1", "PV1");
+            Assert.Equal(100, q.BaseBonus);
+            Assert.Equal(10, q.BaseBonus_To_Amount);
+            Assert.Equal(50, q.BaseBonus_SingleMAX_Amount);
+            Assert.Equal(200, WebServiceLogic.BonusWorth_Query_WebService("PS2", "PV1").BaseBonus);
+
+            var pay = new Vip_SalesData_BonusWorth_WebService
+            {
+                VipCode = "PV1", MallId = "PM1", StoreId = "PS1", TillId = "T1", DocNo = "W1", TxDateTime = DateTime.Now.ToString("yyyyMMddHHmmss"),
+                TenderList = new List<Tender_SalesData_BonusWorth_WedService>
+                {
+                    new Tender_SalesData_BonusWorth_WedService { TenderId = "PTS", TenderAmount = 30, IsBonusWorth = "1" },
+                    new Tender_SalesData_BonusWorth_WedService { TenderId = "CASH", TenderAmount = 70, IsBonusWorth = "0" }
+                }
+            };
+            var paid = WebServiceLogic.PayBonusWorth_WebService(pay);
+            Assert.Equal(30, paid.PayAmount);
+            Assert.Equal(300, paid.PayBonus);
+            Assert.Equal(200, Pool());
+            var check = WebServiceLogic.CheckBonusWorth_WebService("PS1", "W1");
+            Assert.Equal(30, check.PayAmount);
+            Assert.Equal(300, check.PayBonus);
+
+            // over the single-payment limit; more points than the member has; unknown receipt; unknown store
+            pay.TenderList[0].TenderAmount = 60;
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.PayBonusWorth_WebService(pay));
+            Assert.Equal("3017", ex.Code);
+            pay.TenderList[0].TenderAmount = 25;
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.PayBonusWorth_WebService(pay));
+            Assert.Equal("3007", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.CheckBonusWorth_WebService("PS1", "NOPE"));
+            Assert.Equal("3018", ex.Code);
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.BonusWorth_Query_WebService("NOPE", "PV1"));
+            Assert.Equal("9001", ex.Code);
+        }
+
+        [Fact]
+        public void PurchasePaidWithPointsAndItsReturn()
+        {
+            Setup();
+            Db.Clear("xf_bonusworth", "xf_bonusworthstore");
+            Db.Exec("insert into xf_bonusworth (xf_bonusworthid, eb_effect_datetime, eb_expirydate, eb_circleid, xf_isreview, eb_isdelete, xf_seq, eb_basebonus, eb_basebonus_to_amount) values ('W1', ?, ?, 'PC1', '1', '0', 1, 100, 10)", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(9));
+            ReloadRules();
+            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 300);
+            DateTime at = DateTime.Now.AddMinutes(-5);
+            var sale = WsSale("PV1", "P1", at, 80, 20);
+            sale.TenderList[1].IsBonusWorth = true;   // 20 paid with 200 points
+            var r = WebServiceLogic.Consume_WebService(sale);
+            Assert.Equal(10, r.BonusEarn);
+            Assert.Equal(110, r.CurrentBonus);
+            Assert.Equal("-200", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='N' and xf_docno='P1'"));
+
+            var ret = WsSale("PV1", "P2", DateTime.Now, -80, -20);
+            ret.Parent_DocNo = "P1"; ret.Parent_StoreId = "PS1"; ret.Parent_TillId = "T1"; ret.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
+            r = WebServiceLogic.Consume_WebService(ret);
+            // the return gives back the points paid and takes back the points earned
+            Assert.Equal(300, r.CurrentBonus);
+            Assert.Equal("200", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='N' and xf_docno='P2' and xf_parent_docno='P1'"));
+        }
+            private static Vip_SalesData PromoSale()
+        {
+            return new Vip_SalesData
+            {
+                VipCode = "PV1", MallId = "PM1", StoreId = "PS1", TillId = "T1", DocNo = "PR1", TxDateTime = DateTime.Now, TotalAmount = 150,
+                ItemList = new List<Item_SalesData>
+                {
+                    new Item_SalesData { ItemNo = "A", ItemQty = 2, ItemUnitAmount = 50, ItemTotalAmount = 100 },
+                    new Item_SalesData { ItemNo = "B", ItemQty = 1, ItemUnitAmount = 50, ItemTotalAmount = 50 }
+                },
+                TenderList = new List<Tender_SalesData> { new Tender_SalesData { TenderId = "CASH", TenderAmount = 100 }, new Tender_SalesData { TenderId = "CARD", TenderAmount = 50 } }
+            };
+        }
+
+        private static void AddPromo(string id, string type, int seq, string condition, string algorithm)
+        {
+            Db.Exec("insert into eb_promo_detail (eb_promo_id, eb_promo_type, eb_seq, eb_condition_exp, eb_algorithm_exp) values (?, ?, ?, ?, ?)", id, type, seq, condition, algorithm);
+        }
+
+        [Fact]
+        public void Promotions_J24()
+        {
+            Db.Clear("eb_promo_detail");
+            AddPromo("P1", "1", 3, "ItemNo = 'A'", "ItemTotalAmount * 0.8");
+            AddPromo("P2", "2", 2, "TenderId = 'CARD'", "TenderAmount - 3");
+            AddPromo("P3", "3", 1, "UnitNo = 'B_0'", "CurUnitPrice - 5");
+            SalesManage.PromoLogic.li = null;
+            try
+            {
+                // one after another: A 100 -> 80 (tenders rescaled), CARD -3 (items rescaled), B's one unit -5
+                var r = new SalesManage.PromoLogic(PromoSale()).RunPromo();
+                Assert.Equal(122, r.TotalAmount);
+                Assert.Equal(122, r.TenderList.Sum(a => a.TenderAmount));
+                Assert.Equal(122, r.ItemList.Sum(a => a.ItemTotalAmount));
+                Assert.Equal(43.85m, r.ItemList[1].ItemTotalAmount);
+
+                // each promotion on its own, the cheapest kept: the whole order 150 - 40
+                AddPromo("P4", "0", 0, "TotalAmount >= 100", "TotalAmount - 40");
+                SalesManage.PromoLogic.li = null;
+                var each = new SalesManage.PromoLogic(PromoSale()) { TypeRelationShip = "0" }.RunPromo();
+                Assert.Equal(110, each.TotalAmount);
+                Assert.Equal(new[] { 73.33m, 36.67m }, each.TenderList.Select(a => a.TenderAmount).ToArray());
+                Assert.Equal(new[] { 73.33m, 36.67m }, each.ItemList.Select(a => a.ItemTotalAmount).ToArray());
+
+                var bad = PromoSale();
+                bad.TotalAmount = 140;
+                Assert.Equal("商品总计与传入整单价格不符", Assert.ThrowsAny<Exception>(() => new SalesManage.PromoLogic(bad)).Message);
+                bad = PromoSale();
+                bad.ItemList[1].ItemUnitAmount = 40;
+                Assert.Equal("B的单价数量统计与传入小计不符", Assert.ThrowsAny<Exception>(() => new SalesManage.PromoLogic(bad)).Message);
+                bad = PromoSale();
+                bad.TenderList[0].TenderAmount = 90;
+                Assert.Equal("付款方式总计与传入整单价格不符", Assert.ThrowsAny<Exception>(() => new SalesManage.PromoLogic(bad)).Message);
+            }
+            finally
+            {
+                SalesManage.PromoLogic.li = null;
+            }
+        }
+    }
+}
