@@ -1118,7 +1118,6 @@ CREATE TABLE xf_salesofgift (
   xf_salesofgifttypeid varchar(200),
   xf_desci varchar(1000),
   eb_isdelete varchar(200),
-  xf_desci varchar(1000),
   xf_gifttype varchar(200),
   eb_create_datetime datetime,
   eb_createby varchar(200),

@@ -16,6 +16,13 @@ namespace VIPCoreLibrary.Tests
 {
     public class GiftsGamesTests
     {
+        /// <summary>The rule cache as it stands, read under its lock (reloads run on background threads).</summary>
+        private static List<RuleFlowManage.RuleFlow> Cached()
+        {
+            var cache = RuleFlowManage.RuleLogic.RuleCache;
+            lock (cache) return cache.OfType<RuleFlowManage.RuleFlow>().ToList();
+        }
+
         /// <summary>Mall M01 (circle C01), store S01, member V01 with card and 1000 points.</summary>
         private static void Member()
         {
@@ -42,8 +49,7 @@ namespace VIPCoreLibrary.Tests
                     g[0], "Gift " + g[0], g[1], "B" + g[0]);
                 Db.Exec("insert into eb_item_itemext (xf_storecode, xf_plu, xf_qoh, xf_aucost, xf_style) values ('S01', ?, 5, 10, ?)", g[0], g[0]);
             }
-            Db.Exec("delete from xf_rulecollection where xf_ruleid in (select xf_ruleid from xf_rulemain where eb_performtype = 'IT')");
-            Db.Exec("delete from xf_rulemain where eb_performtype = 'IT'");
+            Db.Clear("xf_rulecollection", "xf_rulemain");
             ReloadRules();
         }
 
@@ -107,7 +113,7 @@ namespace VIPCoreLibrary.Tests
             {
                 using (var ds = new DataAccess()) RuleFlowManage.RuleLogic.InitRuleCache(ds, null);
                 System.Threading.Thread.Sleep(100);
-                var cached = RuleFlowManage.RuleLogic.RuleCache.OfType<RuleFlowManage.RuleFlow>().Select(r => r.ruleData.XF_RULEID + r.ruleData.EB_TYPE).OrderBy(x => x);
+                var cached = Cached().Select(r => r.ruleData.XF_RULEID + r.ruleData.EB_TYPE).OrderBy(x => x);
                 var stored = Db.Rows("select xf_ruleid, eb_type from xf_rulemain").Rows.Cast<DataRow>().Select(r => r[0] + "" + r[1]).OrderBy(x => x);
                 if (cached.SequenceEqual(stored)) return;
             }
@@ -406,7 +412,7 @@ namespace VIPCoreLibrary.Tests
             Assert.True(SalesGiftLogic.ReviewBySalesGift("SG1", true, "admin"));
 
             // a sale of 300 in S01 hands out the gift bag: two coupons and 30 points
-            var rule = RuleFlowManage.RuleLogic.RuleCache.OfType<RuleFlowManage.RuleFlow>().Single(r => r.ruleData.XF_RULEID == "SG1");
+            var rule = Cached().Single(r => r.ruleData.XF_RULEID == "SG1");
             var sale = new Vip_SalesData { TransactionId = "TX1", VipCode = "V01", MallId = "M01", StoreId = "S01", TillId = "01", DocNo = "D100", TxDateTime = DateTime.Now, TotalAmount = 300, User = "u1" };
             var pd = new RuleFlowManage.ParamData
             {

@@ -14,6 +14,13 @@ namespace VIPCoreLibrary.Tests
 {
     public class PointsSalesTests
     {
+        /// <summary>The rule cache as it stands, read under its lock (reloads run on background threads).</summary>
+        private static List<RuleFlowManage.RuleFlow> Cached()
+        {
+            var cache = RuleFlowManage.RuleLogic.RuleCache;
+            lock (cache) return cache.OfType<RuleFlowManage.RuleFlow>().ToList();
+        }
+
         // Mall PM1 in circle PC1, store PS1 (catalog PCA), grade PG1 earning 1 point a 10 spent,
         // member PV1 with card PV1C; cash tender CASH earns points.
         private static void Setup()
@@ -145,7 +152,7 @@ namespace VIPCoreLibrary.Tests
         {
             for (int i = 0; i < 100; i++)
             {
-                var rule = RuleFlowManage.RuleLogic.RuleCache.ToList().OfType<RuleFlowManage.RuleFlow>().FirstOrDefault(a => a.ruleData.XF_RULEID == id);
+                var rule = Cached().FirstOrDefault(a => a.ruleData.XF_RULEID == id);
                 if (rule != null && ready(rule)) return rule;
                 System.Threading.Thread.Sleep(50);
             }
