@@ -383,6 +383,67 @@ namespace VIPCoreLibrary.Tests
             ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(empty));
             Assert.Equal("4014", ex.Code);
         }
+
+        [Fact]
+        public void PurchaseSpendGiftAndTicket_J20()
+        {
+            Setup();
+            Db.Clear("xf_ticket", "xf_ticket_batch", "xf_ticketledger", "xf_ticketserial", "xf_giftbag", "xf_giftbag_ext", "xf_salesgiftledger",
+                "xf_salesgiftledger_gift", "xf_salesgiftledger_salesdata", "xf_salesgiftledger_ticketcost", "eb_exception");
+            Db.Exec("insert into xf_ticket (xf_ticketid, xf_desci, xf_amount, xf_vipown, xf_isreview, eb_isdelete, eb_circleid, eb_mallid) values ('PT1', 'Coupon', 20, '0', '1', '0', 'PC1', 'PM1')");
+            Db.Exec("insert into xf_ticket_batch (xf_batchid, xf_ticketid, xf_isreview, eb_isdelete, eb_qoh, eb_qty, eb_length, eb_effectmode, eb_effectperiod, eb_create_datetime) values ('PB1', 'PT1', '1', '0', 10, 10, 12, '1', 30, ?)", DateTime.Now.AddDays(-1));
+            // a coupon tender: earns no points and does not count toward spend gifts
+            Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus, xf_issalesgift_ticket) values ('TKT', '0', '0')");
+            Db.InRequest(Public.ClearCompleteData);
+            Assert.True(GiftManage.GiftBagLogic.GiftBagModify(new List<XF_GIFTBAG> { new XF_GIFTBAG { XF_GIFTBAGID = "PGB", XF_DESCI = "Bag" } }, OperationEnum.Create, new List<XF_GIFTBAG_EXT>
+            {
+                new XF_GIFTBAG_EXT { XF_GIFTBAGID = "PGB", XF_TYPE = "0", XF_TICKETID = "PT1", XF_VALUE = 1 },
+                new XF_GIFTBAG_EXT { XF_GIFTBAGID = "PGB", XF_TYPE = "1", XF_VALUE = 30 },
+            }));
+            Public.GetMallCompleteData();
+            Db.InRequest(() => GiftManage.SalesGiftLogic.SalesGiftModify(new XF_SALESGIFT_HASPERMIT
+            {
+                XF_SALESGIFTID = "PSG", XF_DESCI = "Spend 200", XF_ISMULTIPLESHEETS = "0", EB_MALLID = "PM1", EB_LOGIC = "No", EB_QOH = 10, EB_QTY = 10,
+                EB_SALES_EFFECTDATE = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"), EB_SALES_EXPIRATIONDATE = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"),
+                XF_FROMDATE = DateTime.Today.AddDays(-1), XF_TODATE = DateTime.Today.AddDays(1), EB_CREATEBY = "u1", EB_CREATE_DATETIME = DateTime.Now,
+                XF_COUNT_DAY = 1, XF_COUNT_MONTH = 5, XF_COUNT_YEAR = 10, XF_COUNT_MAX = 20
+            }, OperationEnum.ADD, null, new List<XF_SALESGIFTSTORE_HASPERMIT> { new XF_SALESGIFTSTORE_HASPERMIT { XF_SALESGIFTID = "PSG", EB_STOREID = "PS1" } },
+                new List<XF_SALESGIFTLEVEL_HASPERMIT> { new XF_SALESGIFTLEVEL_HASPERMIT { XF_SALESGIFTID = "PSG", XF_GIFTBAGID = "PGB", EB_QTY = 1, XF_FRMVALUE = 200, XF_TOVALUE = 1000 } }));
+            GiftManage.SalesGiftLogic.ReviewBySalesGift("PSG", true, "u1");
+            ReloadRules();
+
+            // the web host names its POS user on the call context
+            System.Runtime.Remoting.Messaging.CallContext.LogicalSetData("WebUser", new WebUser { EB_WEBUSER_ID = "pos", EB_MALLID = "PM1", XF_SOURCE_ID = "S0" });
+            try
+            {
+            // 250 paid: 230 cash, 20 by coupon tender
+            DateTime at = DateTime.Now.AddMinutes(-5);
+            var sale = WsSale("PV1", "G1", at, 200, 50);
+            sale.TenderList[1].TenderId = "TKT";
+            var r = WebServiceLogic.Consume_WebService(sale);
+            Assert.Equal(23, r.BonusEarn);
+            Assert.Equal(53, r.CurrentBonus);
+            string ledger = Db.Value("select xf_salesgift_ledgerid from xf_salesgiftledger where xf_salesgiftid='PSG' and xf_vipcode='PV1' and xf_action='1'");
+            Assert.Equal("230", Db.Value("select cast(xf_amount as signed) from xf_salesgiftledger_salesdata where xf_docno='G1' and xf_salesgift_ledgerid=?", ledger));
+            Assert.Equal("2", Db.Value("select count(*) from xf_salesgiftledger_gift where xf_salesgift_ledgerid=?", ledger));
+            string serial = Db.Value("select eb_serialid from xf_ticketledger where xf_vipcode='PV1' and xf_ticketid='PT1' and xf_salesgiftid='PSG'");
+            Assert.Equal("1", Db.Value("select xf_active from xf_ticketserial where eb_serialid=?", serial));
+            Assert.Equal("9", Db.Value("select cast(eb_qoh as signed) from xf_rulemain where xf_ruleid='PSG'"));
+
+            // the return with its parent receipt takes the points, the gift points and the coupon back
+            var ret = WsSale("PV1", "G2", DateTime.Now, -200, -50);
+            ret.TenderList[1].TenderId = "TKT";
+            ret.Parent_DocNo = "G1"; ret.Parent_StoreId = "PS1"; ret.Parent_TillId = "T1"; ret.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
+            r = WebServiceLogic.Consume_WebService(ret);
+            Assert.Equal(-23, r.BonusEarn);
+            Assert.Equal(0, r.CurrentBonus);
+            Assert.Equal("-1", Db.Value("select xf_action from xf_salesgiftledger where xf_parent_id=?", ledger));
+            Assert.Equal("0", Db.Value("select xf_active from xf_ticketserial where eb_serialid=?", serial));
+            Assert.Equal("D", Db.Value("select xf_action from xf_ticketledger where eb_serialid=? and xf_action<>'B'", serial));
+            Assert.Equal("0", Db.Value("select count(*) from eb_exception"));
+            }
+            finally { System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("WebUser"); }
+        }
             [Fact]
         public void PurchaseByQRCode_J21()
         {
