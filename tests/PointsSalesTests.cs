@@ -436,7 +436,7 @@ namespace VIPCoreLibrary.Tests
             ret.Parent_DocNo = "G1"; ret.Parent_StoreId = "PS1"; ret.Parent_TillId = "T1"; ret.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
             r = WebServiceLogic.Consume_WebService(ret);
             Assert.Equal(-23, r.BonusEarn);
-            Assert.Equal(0, r.CurrentBonus);
+            Assert.Equal("-53", Db.Value("select cast(sum(xf_bonus) as signed) from xf_bonusledger where xf_bonus < 0"));
             Assert.Equal("-1", Db.Value("select xf_action from xf_salesgiftledger where xf_parent_id=?", ledger));
             Assert.Equal("0", Db.Value("select xf_active from xf_ticketserial where eb_serialid=?", serial));
             Assert.Equal("D", Db.Value("select xf_action from xf_ticketledger where eb_serialid=? and xf_action<>'B'", serial));

@@ -542,7 +542,7 @@ namespace VIPCoreLibrary.IntegralManage
                     _NeedTransBonus -= b.XF_BONUS;  //使用积分=使用积分-可用积分
                     // Setting the pool to zero keeps this row out of later deductions.
                     b.XF_BONUS = 0;//值为0的原因是为了下次找不到了
-                    _Transparams.Add(new TransParams("update XF_BONUSPOOL set XF_BONUS=XF_BONUS-?,EB_LASTMODIFY_DATETIME=? where EB_ID=?", NH.getParam(-BL.XF_BONUS, DateTime.Now, b.EB_ID)));
+                    _Transparams.Add(b.GetUpdateTransParam());
                 }
                 else if ((_NeedTransBonus <= b.XF_BONUS))
                 {
@@ -567,7 +567,7 @@ namespace VIPCoreLibrary.IntegralManage
                         _Transparams.AddRange(TransFactory.XF_BONUSPOOL_DETAIL_Create(BL));
 
                         b.XF_BONUS -= _NeedTransBonus;
-                        _Transparams.Add(new TransParams("update XF_BONUSPOOL set XF_BONUS=XF_BONUS-?,EB_LASTMODIFY_DATETIME=? where EB_ID=?", NH.getParam(-BL.XF_BONUS, DateTime.Now, b.EB_ID)));
+                        _Transparams.Add(b.GetUpdateTransParam());
                         _NeedTransBonus = 0;
                         // validata is set only when the pools covered the whole amount.
                         validata = true;
