@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Web;
 using EB_CORE;
+using VIPCoreLibrary.RuleFlowManage;
 
 namespace VIPCoreLibrary.Tests
 {
@@ -44,6 +46,29 @@ namespace VIPCoreLibrary.Tests
         public static string Value(string sql, params object[] values)
         {
             return DBHelper.dataaccess.GetStringValue(sql, NH.getParam(values));
+        }
+
+        /// <summary>The rule cache as it stands, read under its lock (reloads run on background threads).</summary>
+        public static List<RuleFlow> Cached()
+        {
+            var cache = RuleLogic.RuleCache;
+            lock (cache) return cache.OfType<RuleFlow>().ToList();
+        }
+
+        /// <summary>
+        /// A full reload of the rule cache, as Public.ClearRuleData does on its background thread; repeated
+        /// until no reload of an earlier call (from any test) has put other rules back.
+        /// </summary>
+        public static void ReloadRules()
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                using (var ds = new DataAccess()) RuleLogic.InitRuleCache(ds, null);
+                System.Threading.Thread.Sleep(100);
+                var cached = Cached().Select(r => r.ruleData.XF_RULEID + r.ruleData.EB_TYPE).OrderBy(x => x);
+                var stored = Rows("select xf_ruleid, eb_type from xf_rulemain").Rows.Cast<DataRow>().Select(r => r[0] + "" + r[1]).OrderBy(x => x);
+                if (cached.SequenceEqual(stored)) return;
+            }
         }
     }
 }

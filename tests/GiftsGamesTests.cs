@@ -16,13 +16,6 @@ namespace VIPCoreLibrary.Tests
 {
     public class GiftsGamesTests
     {
-        /// <summary>The rule cache as it stands, read under its lock (reloads run on background threads).</summary>
-        private static List<RuleFlowManage.RuleFlow> Cached()
-        {
-            var cache = RuleFlowManage.RuleLogic.RuleCache;
-            lock (cache) return cache.OfType<RuleFlowManage.RuleFlow>().ToList();
-        }
-
         /// <summary>Mall M01 (circle C01), store S01, member V01 with card and 1000 points.</summary>
         private static void Member()
         {
@@ -50,7 +43,7 @@ namespace VIPCoreLibrary.Tests
                 Db.Exec("insert into eb_item_itemext (xf_storecode, xf_plu, xf_qoh, xf_aucost, xf_style) values ('S01', ?, 5, 10, ?)", g[0], g[0]);
             }
             Db.Clear("xf_rulecollection", "xf_rulemain");
-            ReloadRules();
+            Db.ReloadRules();
         }
 
         private static decimal Dec(string sql, params object[] values)
@@ -99,24 +92,8 @@ namespace VIPCoreLibrary.Tests
                     new EB_ITEM_RULE_INVOLVEDITEM_HASPERMIT { EB_ITEMRULEID = id, XF_ITEMNO = "G01", XF_BONUS = bonus, XF_DISCOUNT = discount },
                     new EB_ITEM_RULE_INVOLVEDITEM_HASPERMIT { EB_ITEMRULEID = id, XF_ITEMNO = "G02", XF_BONUS = bonus, XF_DISCOUNT = discount },
                 }));
-            ReloadRules();
+            Db.ReloadRules();
             return ok;
-        }
-
-        /// <summary>
-        /// A full reload of the rule cache, as Public.ClearRuleData does on its background thread; repeated
-        /// until no reload of an earlier call (from any test) has put other rules back.
-        /// </summary>
-        private static void ReloadRules()
-        {
-            for (int i = 0; i < 20; i++)
-            {
-                using (var ds = new DataAccess()) RuleFlowManage.RuleLogic.InitRuleCache(ds, null);
-                System.Threading.Thread.Sleep(100);
-                var cached = Cached().Select(r => r.ruleData.XF_RULEID + r.ruleData.EB_TYPE).OrderBy(x => x);
-                var stored = Db.Rows("select xf_ruleid, eb_type from xf_rulemain").Rows.Cast<DataRow>().Select(r => r[0] + "" + r[1]).OrderBy(x => x);
-                if (cached.SequenceEqual(stored)) return;
-            }
         }
 
         private static void Users()
@@ -384,7 +361,7 @@ namespace VIPCoreLibrary.Tests
                 new List<XF_SALESGIFTMALL_HASPERMIT> { new XF_SALESGIFTMALL_HASPERMIT { XF_SALESGIFTID = id, EB_MALLID = "M01" }, new XF_SALESGIFTMALL_HASPERMIT { XF_SALESGIFTID = id, EB_MALLID = "M02" } },
                 new List<XF_SALESGIFTSTORE_HASPERMIT> { new XF_SALESGIFTSTORE_HASPERMIT { XF_SALESGIFTID = id, EB_STOREID = "S01" } },
                 new List<XF_SALESGIFTLEVEL_HASPERMIT> { new XF_SALESGIFTLEVEL_HASPERMIT { XF_SALESGIFTID = id, XF_GIFTBAGID = "GB1", EB_QTY = 1, XF_FRMVALUE = 100, XF_TOVALUE = 1000 } }));
-            ReloadRules();
+            Db.ReloadRules();
             return ok;
         }
 
@@ -412,7 +389,7 @@ namespace VIPCoreLibrary.Tests
             Assert.True(SalesGiftLogic.ReviewBySalesGift("SG1", true, "admin"));
 
             // a sale of 300 in S01 hands out the gift bag: two coupons and 30 points
-            var rule = Cached().Single(r => r.ruleData.XF_RULEID == "SG1");
+            var rule = Db.Cached().Single(r => r.ruleData.XF_RULEID == "SG1");
             var sale = new Vip_SalesData { TransactionId = "TX1", VipCode = "V01", MallId = "M01", StoreId = "S01", TillId = "01", DocNo = "D100", TxDateTime = DateTime.Now, TotalAmount = 300, User = "u1" };
             var pd = new RuleFlowManage.ParamData
             {

@@ -14,13 +14,6 @@ namespace VIPCoreLibrary.Tests
 {
     public class PointsSalesTests
     {
-        /// <summary>The rule cache as it stands, read under its lock (reloads run on background threads).</summary>
-        private static List<RuleFlowManage.RuleFlow> Cached()
-        {
-            var cache = RuleFlowManage.RuleLogic.RuleCache;
-            lock (cache) return cache.OfType<RuleFlowManage.RuleFlow>().ToList();
-        }
-
         // Mall PM1 in circle PC1, store PS1 (catalog PCA), grade PG1 earning 1 point a 10 spent,
         // member PV1 with card PV1C; cash tender CASH earns points.
         private static void Setup()
@@ -152,7 +145,7 @@ namespace VIPCoreLibrary.Tests
         {
             for (int i = 0; i < 100; i++)
             {
-                var rule = Cached().FirstOrDefault(a => a.ruleData.XF_RULEID == id);
+                var rule = Db.Cached().FirstOrDefault(a => a.ruleData.XF_RULEID == id);
                 if (rule != null && ready(rule)) return rule;
                 System.Threading.Thread.Sleep(50);
             }
@@ -225,19 +218,6 @@ namespace VIPCoreLibrary.Tests
                 id + code, id, collect, code, amount, bonus, rate, add);
         }
 
-        // Setup's Public.ClearCompleteData reloads the rules on a background thread, which may
-        // finish after this reload: reload until the cache holds every rule row.
-        private static void ReloadRules()
-        {
-            string rows = Db.Value("select count(*) from xf_rulemain");
-            for (int i = 0; i < 20; i++)
-            {
-                using (var ds = new DataAccess()) RuleFlowManage.RuleLogic.InitRuleCache(ds, null);
-                System.Threading.Thread.Sleep(100);
-                if (RuleFlowManage.RuleLogic.RuleCache.Count.ToString() == rows) return;
-            }
-        }
-
         private static Vip_SalesData Sale(string store, string docno, params decimal[] tenders)
         {
             return new Vip_SalesData
@@ -265,7 +245,7 @@ namespace VIPCoreLibrary.Tests
             AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);                  // double points
             AddRule("R1", "B1", 4, "Store", "PS2", 100, 15, 0, 0);               // 15 a full 100, instead of grade points
             AddRule("R2", "B2", 1, "Catalog", "PCA", 0, 0, 0, 7);                // 7 more
-            ReloadRules();
+            Db.ReloadRules();
             Db.InRequest(Public.ClearCompleteData);
 
             var trans = new List<TransParams>();
@@ -339,7 +319,7 @@ namespace VIPCoreLibrary.Tests
         {
             Setup();
             AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);
-            ReloadRules();
+            Db.ReloadRules();
             // 200 spent in a day lifts PG1 to PG2
             Db.Exec("insert into xf_vipgrade (xf_grade, xf_desci, xf_seq, eb_circleid, xf_defaultamt, xf_defaultbonus) values ('PG2', 'Gold', 2, 'PC1', 10, 2)");
             Db.Exec("insert into xf_vipgrade_upgrade (xf_upgrade_id, xf_grade, eb_circleid, xf_upgrade_type, xf_data_format, xf_qty, xf_upgradeamt, xf_upgradebonus, xf_isjumpgrade) values ('U1', 'PG2', 'PC1', '0', 'D', 1, 200, 9999, '0')");
@@ -410,7 +390,7 @@ namespace VIPCoreLibrary.Tests
             }, OperationEnum.ADD, null, new List<XF_SALESGIFTSTORE_HASPERMIT> { new XF_SALESGIFTSTORE_HASPERMIT { XF_SALESGIFTID = "PSG", EB_STOREID = "PS1" } },
                 new List<XF_SALESGIFTLEVEL_HASPERMIT> { new XF_SALESGIFTLEVEL_HASPERMIT { XF_SALESGIFTID = "PSG", XF_GIFTBAGID = "PGB", EB_QTY = 1, XF_FRMVALUE = 200, XF_TOVALUE = 1000 } }));
             GiftManage.SalesGiftLogic.ReviewBySalesGift("PSG", true, "u1");
-            ReloadRules();
+            Db.ReloadRules();
 
             // the web host names its POS user on the call context
             System.Runtime.Remoting.Messaging.CallContext.LogicalSetData("WebUser", new WebUser { EB_WEBUSER_ID = "pos", EB_MALLID = "PM1", XF_SOURCE_ID = "S0" });
@@ -448,7 +428,7 @@ namespace VIPCoreLibrary.Tests
         public void PurchaseByQRCode_J21()
         {
             Setup();
-            ReloadRules();
+            Db.ReloadRules();
             var r = WebServiceLogic.Consume_WebService(WsSale("", "Q1", DateTime.Now.AddMinutes(-1), 180, 70));
             Assert.Equal(0, r.BonusEarn);
             Assert.False(string.IsNullOrEmpty(r.QRCode));
@@ -474,7 +454,7 @@ namespace VIPCoreLibrary.Tests
         {
             Setup();
             AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);
-            ReloadRules();
+            Db.ReloadRules();
             var c = WebServiceLogic.CheckConsume_WebService(WsSale("PV1", "C1", DateTime.Now, 200, 50));
             Assert.Equal(50, c.BonusEarn);
             Assert.Equal(0, c.CurrentBonus);
@@ -509,7 +489,7 @@ namespace VIPCoreLibrary.Tests
         public void PointsForPastReceipt_J23()
         {
             Setup();
-            ReloadRules();
+            Db.ReloadRules();
             var q = WsSale("", "M1", DateTime.Now.AddDays(-2), 300, 50);
             WebServiceLogic.Consume_WebService(q);
             Db.Exec("update xf_transsalestotal set xf_invoiceid='INV1' where xf_docno='M1'");
@@ -586,7 +566,7 @@ namespace VIPCoreLibrary.Tests
             Setup();
             Db.Clear("xf_bonusworth", "xf_bonusworthstore");
             Db.Exec("insert into xf_bonusworth (xf_bonusworthid, eb_effect_datetime, eb_expirydate, eb_circleid, xf_isreview, eb_isdelete, xf_seq, eb_basebonus, eb_basebonus_to_amount) values ('W1', ?, ?, 'PC1', '1', '0', 1, 100, 10)", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(9));
-            ReloadRules();
+            Db.ReloadRules();
             BonusLogic.System_AdjustmentBonus("PV1", "PM1", 300);
             DateTime at = DateTime.Now.AddMinutes(-5);
             var sale = WsSale("PV1", "P1", at, 80, 20);

@@ -13,13 +13,6 @@ namespace VIPCoreLibrary.Tests
 {
     public class TicketsTests
     {
-        /// <summary>The rule cache as it stands, read under its lock (reloads run on background threads).</summary>
-        private static List<RuleFlowManage.RuleFlow> Cached()
-        {
-            var cache = RuleFlowManage.RuleLogic.RuleCache;
-            lock (cache) return cache.OfType<RuleFlowManage.RuleFlow>().ToList();
-        }
-
         /// <summary>
         /// Mall M01 (circle C01), stores S01/S02 (catalog CAT1), warehouse W01, member V001 (grade G1).
         /// </summary>
@@ -47,7 +40,7 @@ namespace VIPCoreLibrary.Tests
         {
             foreach (string key in new[] { "StoreCompleteData", "MallCompleteData", "CatalogCompleteData", "CategoryCompleteData", "TicketCompleteData" })
                 common.ClearCache(key);
-            using (DataAccess ds = new DataAccess()) RuleLogic.InitRuleCache(ds, null);
+            Db.ReloadRules();
             // Loaded outside a request: under Mono the runtime cache cannot store while one is current.
             Public.GetStoreCompleteData();
             Public.GetMallCompleteData();
@@ -146,8 +139,8 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("TU", rules.Rows[1][1]);
             Assert.Equal("6", Db.Value("select count(*) from xf_rulecollection where xf_ruleid in ('TSM1', 'TUM1')"));
             // Both rules reach the rule cache (reloaded on background threads).
-            for (int i = 0; i < 50 && Cached().Count(r => r.ruleData.XF_TICKETID == "TM1") < 2; i++) System.Threading.Thread.Sleep(100);
-            Assert.Equal(new[] { "TS", "TU" }, Cached().Where(r => r.ruleData.XF_TICKETID == "TM1").Select(r => r.ruleData.EB_PERFORMTYPE).OrderBy(x => x));
+            for (int i = 0; i < 50 && Db.Cached().Count(r => r.ruleData.XF_TICKETID == "TM1") < 2; i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal(new[] { "TS", "TU" }, Db.Cached().Where(r => r.ruleData.XF_TICKETID == "TM1").Select(r => r.ruleData.EB_PERFORMTYPE).OrderBy(x => x));
 
             // Batches: added (reviewed, stock = quantity), stock lowered 100 -> 80 with a ledger row of -20.
             var batch = new XF_TICKET_BATCH { XF_BATCHID = "BM1", XF_TICKETID = "TM1", XF_BATCHNAME = "First", EB_EFFECTMODE = "1", EB_EFFECTPERIOD = 30, EB_QTY = 100,
@@ -435,7 +428,7 @@ namespace VIPCoreLibrary.Tests
             Assert.True(InReq(() => TicketLogic.TicketModify(unused, NewRule("TS_T2"), NewRule("TU_T2"), OperationEnum.Delete, null, null, null, null)));
             Assert.Equal("111", Db.Value("select concat(t.eb_isdelete, s.eb_isdelete, u.eb_isdelete) from xf_ticket t, xf_rulemain s, xf_rulemain u where t.xf_ticketid = 'T2' and s.xf_ruleid = 'TS_T2' and u.xf_ruleid = 'TU_T2'"));
             // The rule cache takes the delete too (reloaded on background threads).
-            Func<int> deleted = () => Cached().Count(r => r.ruleData.XF_TICKETID == "T2" && r.ruleData.EB_ISDELETE == "1");
+            Func<int> deleted = () => Db.Cached().Count(r => r.ruleData.XF_TICKETID == "T2" && r.ruleData.EB_ISDELETE == "1");
             for (int i = 0; i < 50 && deleted() < 2; i++) System.Threading.Thread.Sleep(100);
             Assert.Equal(2, deleted());
 

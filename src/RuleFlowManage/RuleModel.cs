@@ -115,52 +115,8 @@ namespace VIPCoreLibrary.RuleFlowManage
     /// XF_COLLECTTYPE: Mall, Store, Catalog, Category, Item, VipGrade, Range
     /// </summary>
     [DataContract]
-    public class RuleCollection
+    public class RuleCollection : XF_RULECOLLECTION
     {
-        [DataMember]
-        public string XF_RULEID { get; set; }
-        [DataMember]
-        public string XF_COLLECTTYPE { get; set; }
-        /// <summary>
-        /// 值集编码（店铺、业态、品类、项目、物品、等级）
-        /// </summary>
-        [DataMember]
-        public string XF_NCODE { get; set; }
-        [DataMember]
-        public string XF_ACTIVE { get; set; }
-        [DataMember]
-        public decimal XF_AMOUNT { get; set; }
-        [DataMember]
-        public decimal XF_BONUS { get; set; }
-        [DataMember]
-        public decimal EB_BONUSRATE { get; set; }
-        [DataMember]
-        public decimal EB_ADDBONUS { get; set; }
-        [DataMember]
-        public decimal XF_DISCOUNT { get; set; }
-        /// <summary>
-        /// 领券所扣积分（VipGrade）
-        /// </summary>
-        [DataMember]
-        public decimal XF_LESSBONUS { get; set; }
-        /// <summary>
-        /// 金额区间（Range），文本存放
-        /// </summary>
-        [DataMember]
-        public string XF_FRMVALUE { get; set; }
-        [DataMember]
-        public string XF_TOVALUE { get; set; }
-        /// <summary>
-        /// 区间可核销张数（Range）
-        /// </summary>
-        [DataMember]
-        public decimal XF_COUNT { get; set; }
-        [DataMember]
-        public string EB_SENDCODE { get; set; }
-        [DataMember]
-        public string EB_SENDTYPE { get; set; }
-        [DataMember]
-        public decimal EB_SENDNUM { get; set; }
     }
 
     /// <summary>
