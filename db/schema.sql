@@ -1,5 +1,6 @@
 -- MariaDB schema of VIPCoreLibrary. Loaded by db/setup.sh into a server run with sql-mode=ORACLE and
--- lower-case-table-names=1 (see ../shared/DESIGN.md).
+-- lower-case-table-names=1: the given SQL mixes Oracle forms with its MYSQL branches, and names one
+-- table in several cases.
 
 
 -- 会员主档

@@ -97,10 +97,15 @@ namespace VIPCoreLibrary.ComboModel
         }
 
         /// <summary>
-        /// 已参与满赠的关联单号（未参与为 null）
+        /// 关联单号
         /// </summary>
+        private string _RefTicketCode;
         [DataMember]
-        public string RefTicketCode { get; set; }
+        public string RefTicketCode
+        {
+            get { return _RefTicketCode; }
+            set { this._RefTicketCode = value; }
+        }
 
 
 

@@ -10,7 +10,7 @@ namespace VIPCoreLibrary.GiftManage
     public static class GiftGroupLogic
     {
         /// <summary>
-        /// 检查物品分组的兑换数量限制（当日、当月、本年度、总共），超出时报 11026
+        /// 检查物品分组的兑换数量，转调 Public.CheckItemGroupQTY
         /// </summary>
         public static void CheckItemGroup(Vip_BaseData Vip, EB_ITEM_LIBRARY Item, DateTime TxDate, decimal Qty)
         {

@@ -113,7 +113,7 @@ namespace VIPCoreLibrary.TicketManage
 
                 // These are set only after all checks for this code have passed, so a rejected
                 // code never reaches the pool list.
-                TicketLedger.EB_LEDGERID = Helper.GetSingleUniqueKey(false);  //each code its own ledger row
+                TicketLedger.EB_LEDGERID = Helper.GetSingleUniqueKey(false);  //每个兑换码一条流水
                 TicketLedger.EB_SERIALID = item.EB_SERIALID;  //流水表中兑换码
                 TicketLedger.EB_USE_EFFECTDATE = ticketserial.EB_USE_EFFECTDATE;  //流水表中效期开始时间
                 TicketLedger.EB_USE_EXPIRATIONDATE = ticketserial.EB_USE_EXPIRATIONDATE;
