@@ -471,12 +471,22 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("0.0000 9.0000", Db.Value("select group_concat(eb_qoh order by xf_batchid separator ' ') from xf_ticket_batch"));
 
             // Stock runs out, non-member tickets are not given by the system, member tickets not without a member.
+            Assert.Equal("7038", Assert.ThrowsAny<EX>(() => Db.InRequest(() => TicketLogic.GetTicketByNoVip("T1", "u1", 1))).Code);
             Db.Exec("update xf_ticket_batch set eb_qoh = 0");
             Assert.Equal("7058", Assert.ThrowsAny<EX>(() => TicketLogic.System_GiveTicket("V001", "M01", "T1", "u1")).Code);
-            AddTicket("T2", "0", 20, vipown: "0");
+            // A non-member ticket set up by the back office (the ticket says 1 in stock, its batch 40).
+            var t2 = NewTicket("T2", "0");
+            t2.XF_VIPOWN = "0";
+            Assert.True(InReq(() => TicketLogic.TicketModify(t2, NewRule("TS_T2"), NewRule("TU_T2"), OperationEnum.Add, new List<XF_TICKETSTORE_HASPERMIT> { new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TU_T2", EB_STOREID = "S01", XF_ACTIVE = "1" } },
+                new List<XF_TICKETCATALOG_HASPERMIT>(), new List<XF_TICKETVIPGRADE_HASPERMIT>(), new List<XF_TICKETAMOUNT_HASPERMIT> { new XF_TICKETAMOUNT_HASPERMIT { XF_RULEID = "TU_T2", XF_COUNT = 1 } })));
+            Assert.True(TicketLogic.TicketBatchModify(new XF_TICKET_BATCH { XF_BATCHID = "B_T2", XF_TICKETID = "T2", XF_BATCHNAME = "b", EB_EFFECTMODE = "1", EB_EFFECTPERIOD = 30, EB_QTY = 40,
+                EB_FROMDATE = DateTime.Now.AddDays(-1), EB_TODATE = DateTime.Now.AddDays(30), EB_LENGTH = 12, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }, OperationEnum.Add));
             Reload();
             Assert.Equal("7028", Assert.ThrowsAny<EX>(() => TicketLogic.System_GiveTicket("V001", "M01", "T2", "u1")).Code);
-            Assert.Equal("7038", Assert.ThrowsAny<EX>(() => Db.InRequest(() => TicketLogic.GetTicketByNoVip("T1", "u1", 1))).Code);
+            // Issued without a member from the batch's stock: 2 by the back office, 3 to a media business.
+            Db.InRequest(() => TicketLogic.GetTicketByNoVip("T2", "u1", 2));
+            Assert.Equal("2", Db.Value("select count(*) from xf_ticketserial where xf_ticketid = 'T2'"));
+            Assert.Equal(3, WebServiceManage.WebServiceLogic.GetTicketByNoVip_WebService("T2", "MB1", 3).SerialId_List.Count);
             Assert.Equal("7001", Assert.ThrowsAny<EX>(() => WebServiceManage.WebServiceLogic.GetTicketByNoVip_WebService("NOPE", "MB1", 1)).Code);
         }
 

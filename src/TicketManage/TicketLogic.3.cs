@@ -99,10 +99,11 @@ namespace VIPCoreLibrary.TicketManage
 			{
 				List<TicketInfo> templist = Public.GetTicketCompleteData().TicketInfo;
 				XF_TICKET TicketInfo = Validation.ObjCheckNull((from t in templist where t.XF_TICKET.XF_TICKETID == TicketId select t).FirstOrDefault(), "没有有效的券的主档信息", "7001").XF_TICKET;
-                // Stock is checked against the cached master data before any statement is built;
-                // each issue also deducts the batch stock in the database through the generated
-                // statements.
-                Validation.CheckExp(TicketInfo.EB_QOH < Qty, string.Format("超过该电子券剩余库存数量，一次过最多只能发{0}张", TicketInfo.EB_QOH), "7043");
+                // Stock is checked against the batches that can be issued now before any statement
+                // is built; each issue also deducts the batch stock in the database through the
+                // generated statements.
+                decimal Qoh = GetTicket_Batch_Qoh(TicketId).CANRECEIVE_QOH;
+                Validation.CheckExp(Qoh < Qty, string.Format("超过该电子券剩余库存数量，一次过最多只能发{0}张", Qoh), "7043");
 				// Coupons tied to a member cannot be issued without a member here.
 				Validation.CheckExp(TicketInfo.XF_VIPOWN == "1", "不能派发对应会员的电子券", "7038");
 				List<XF_TICKETSERIAL_Info> XFTIList = new List<XF_TICKETSERIAL_Info>();

@@ -1018,7 +1018,8 @@ where 1=1 ";
                 VIPCoreLibrary.ComboModel.TicketCompleteData TicketInfo = Public.GetTicketCompleteData();
                 //找到该券的数据信息
                 XF_TICKET xf_ticket = Validation.ObjCheckNull(TicketInfo.TicketInfo.Where(a => a.XF_TICKET.XF_TICKETID == TicketId).FirstOrDefault(), "没有有效的券的主档信息", "7001").XF_TICKET;
-                Validation.CheckExp(xf_ticket.EB_QOH < (decimal)Qty, string.Format("超过该电子券剩余库存数量，一次过最多只能发{0}张", xf_ticket.EB_QOH), "7043");
+                decimal qoh = TicketLogic.GetTicket_Batch_Qoh(TicketId).CANRECEIVE_QOH;
+                Validation.CheckExp(qoh < (decimal)Qty, string.Format("超过该电子券剩余库存数量，一次过最多只能发{0}张", qoh), "7043");
                 Validation.CheckExp(xf_ticket.XF_VIPOWN == "1", "不能派发对应会员的电子券", "7038");
 
                 lstTicketInfo.TicketId = TicketId;
