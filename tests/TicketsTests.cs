@@ -285,7 +285,12 @@ namespace VIPCoreLibrary.Tests
             Assert.All(used.Rows.Cast<System.Data.DataRow>(), r => { Assert.Equal("U", r[2]); Assert.Equal(-1m, r[3]); Assert.Equal("2", r[4]); });
 
             // A discount ticket with its password: 10% of 200.
-            var disc = WebServiceManage.WebServiceLogic.TicketPay_BySerialPassword("V001", new List<string> { "D1" }, 0, new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200 }, "123");
+            // The web host names its user and source on the call context.
+            System.Runtime.Remoting.Messaging.CallContext.LogicalSetData("WebUser", new WebUser { EB_WEBUSER_ID = "pos", XF_SOURCE_ID = "S0" });
+            TicketValueData_WbeService disc;
+            try { disc = WebServiceManage.WebServiceLogic.TicketPay_BySerialPassword("V001", new List<string> { "D1" }, 0, new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200 }, "123"); }
+            finally { System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("WebUser"); }
+            Assert.Equal("pos S0", Db.Value("select concat(eb_createby, ' ', xf_source_id) from xf_ticketledger where eb_serialid = 'D1' and xf_action = 'U'"));
             Assert.Equal(20m, disc.CanUseAmount);
             Assert.Equal(10m, disc.CanUseDiscount);
             Assert.Equal("2", Db.Value("select xf_active from xf_ticketserial where eb_serialid = 'D1'"));

@@ -923,7 +923,7 @@ where 1=1 ";
                 source_id = user.XF_SOURCE_ID;
             }
             DateTime txdatetime = System.DateTime.Now;
-            VIPCoreLibrary.ComboModel.TicketValueData ticketvaluedata = TicketLogic.CRMTicketPay(VipCode, SalesData_Ticket.StoreId, SerialId, SalesData_Ticket.TotalAmount, SalesData_Ticket.TillId, txdatetime, SalesData_Ticket.TransactionId, S_PWD, IsWriteOff, RedemptionAmount, source_id, "A1");
+            VIPCoreLibrary.ComboModel.TicketValueData ticketvaluedata = TicketLogic.CRMTicketPay(VipCode, SalesData_Ticket.StoreId, SerialId, SalesData_Ticket.TotalAmount, SalesData_Ticket.TillId, txdatetime, SalesData_Ticket.TransactionId, S_PWD, IsWriteOff, RedemptionAmount, webuser, source_id);
             VIPCoreLibrary.ComboModel.TicketValueData_WbeService returnticket = new ComboModel.TicketValueData_WbeService()
             {
                 TransactionId = ticketvaluedata.TransactionId,
