@@ -327,13 +327,16 @@ namespace VIPCoreLibrary.Tests
             var back = WebServiceManage.WebServiceLogic.TicketReturn("TX1", "S01", "01", "RT1");
             Assert.Equal("RT1", back.TransactionId);
             Assert.Equal(new[] { "A1", "A2" }, back.TicketInfo_List.Select(a => a.SerialId).OrderBy(a => a));
+            Assert.Equal("T1", back.TicketInfo_List[0].TicketId);
             Assert.Equal("2", Db.Value("select count(*) from xf_ticketledger where xf_transactionid = 'RT1' and xf_action = 'R' and xf_parent_docno is not null"));
             Assert.Equal("11", Db.Value("select group_concat(xf_active separator '') from xf_ticketserial where eb_serialid in ('A1', 'A2')"));
             Assert.Null(WebServiceManage.WebServiceLogic.TicketReturn("TX1", "S01", "01", "RT2").TicketInfo_List);
 
+            // The uses given back at the till are no longer uses in error.
+            Assert.DoesNotContain(TicketLogic.QueryTicketUsedError("V001"), u => u.EB_SERIALID == "A1");
+
             // The sale TX2 is refunded by its receipt.
-            foreach (string n in new[] { "1", "2" })
-                Db.Exec("insert into xf_transsalestotal (xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_transactionid) values (?, ?, ?, ?, ?)", DateTime.Today, "S01", "01", "D" + n, "TX" + n);
+            Db.Exec("insert into xf_transsalestotal (xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_transactionid) values (?, ?, ?, ?, ?)", DateTime.Today, "S01", "01", "D2", "TX2");
             var byReceipt = TicketLogic.SendBackTicket_BySalesData(new ParentSalesData { Parent_TxDate = DateTime.Today.ToString("yyyyMMdd"), Parent_StoreId = "S01", Parent_TillId = "01", Parent_DocNo = "D2" }, "S01", "01", "RT3");
             Assert.Equal("A3", Assert.Single(byReceipt.CRMTender_List).TenderID);
             Assert.Equal("1", Db.Value("select xf_active from xf_ticketserial where eb_serialid = 'A3'"));

@@ -302,7 +302,7 @@ where xf_vipcode = ?";
                 inner join xf_ticket t on l.xf_ticketid = t.xf_ticketid
                 inner join xf_ticketserial s on s.eb_serialid = l.eb_serialid
                 where l.xf_action = 'U' and l.xf_transactionid is not null and not exists (select 1 from xf_transsalestotal where xf_transactionid = l.xf_transactionid) and l.xf_vipcode = ?
-                and not exists (select 1 from xf_ticketledger where xf_action = 'R' and xf_transactionid = l.xf_transactionid)",
+                and not exists (select 1 from xf_ticketledger where xf_action = 'R' and (xf_transactionid = l.xf_transactionid or xf_parent_docno = l.xf_docno))",
 					new List<dsParams>() { new dsParams { Value = vipcode } }, null, CommandType.Text);
 				// The table is named before it is converted to TicketLedger.
 				dataTable.TableName = "data";

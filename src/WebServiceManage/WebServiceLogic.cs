@@ -971,7 +971,7 @@ where 1=1 ";
                     {
                         a.SerialId = b.TenderID;
                         a.TicketDesci = b.TenderDesci;
-                        a.TicketId = b.TenderID;
+                        a.TicketId = b.Tender_TicketId;
                         a.TicketType = b.TenderType;
                     });
                     ticketreturndata.TicketInfo_List = ticketlist;
