@@ -285,7 +285,12 @@ namespace VIPCoreLibrary.Tests
             Assert.All(used.Rows.Cast<System.Data.DataRow>(), r => { Assert.Equal("U", r[2]); Assert.Equal(-1m, r[3]); Assert.Equal("2", r[4]); });
 
             // A discount ticket with its password: 10% of 200.
-            var disc = WebServiceManage.WebServiceLogic.TicketPay_BySerialPassword("V001", new List<string> { "D1" }, 0, new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200 }, "123");
+            // The web host names its user and source on the call context.
+            System.Runtime.Remoting.Messaging.CallContext.LogicalSetData("WebUser", new WebUser { EB_WEBUSER_ID = "pos", XF_SOURCE_ID = "S0" });
+            TicketValueData_WbeService disc;
+            try { disc = WebServiceManage.WebServiceLogic.TicketPay_BySerialPassword("V001", new List<string> { "D1" }, 0, new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200 }, "123"); }
+            finally { System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("WebUser"); }
+            Assert.Equal("pos S0", Db.Value("select concat(eb_createby, ' ', xf_source_id) from xf_ticketledger where eb_serialid = 'D1' and xf_action = 'U'"));
             Assert.Equal(20m, disc.CanUseAmount);
             Assert.Equal(10m, disc.CanUseDiscount);
             Assert.Equal("2", Db.Value("select xf_active from xf_ticketserial where eb_serialid = 'D1'"));
@@ -322,13 +327,16 @@ namespace VIPCoreLibrary.Tests
             var back = WebServiceManage.WebServiceLogic.TicketReturn("TX1", "S01", "01", "RT1");
             Assert.Equal("RT1", back.TransactionId);
             Assert.Equal(new[] { "A1", "A2" }, back.TicketInfo_List.Select(a => a.SerialId).OrderBy(a => a));
+            Assert.Equal("T1", back.TicketInfo_List[0].TicketId);
             Assert.Equal("2", Db.Value("select count(*) from xf_ticketledger where xf_transactionid = 'RT1' and xf_action = 'R' and xf_parent_docno is not null"));
             Assert.Equal("11", Db.Value("select group_concat(xf_active separator '') from xf_ticketserial where eb_serialid in ('A1', 'A2')"));
             Assert.Null(WebServiceManage.WebServiceLogic.TicketReturn("TX1", "S01", "01", "RT2").TicketInfo_List);
 
+            // The uses given back at the till are no longer uses in error.
+            Assert.DoesNotContain(TicketLogic.QueryTicketUsedError("V001"), u => u.EB_SERIALID == "A1");
+
             // The sale TX2 is refunded by its receipt.
-            foreach (string n in new[] { "1", "2" })
-                Db.Exec("insert into xf_transsalestotal (xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_transactionid) values (?, ?, ?, ?, ?)", DateTime.Today, "S01", "01", "D" + n, "TX" + n);
+            Db.Exec("insert into xf_transsalestotal (xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_transactionid) values (?, ?, ?, ?, ?)", DateTime.Today, "S01", "01", "D2", "TX2");
             var byReceipt = TicketLogic.SendBackTicket_BySalesData(new ParentSalesData { Parent_TxDate = DateTime.Today.ToString("yyyyMMdd"), Parent_StoreId = "S01", Parent_TillId = "01", Parent_DocNo = "D2" }, "S01", "01", "RT3");
             Assert.Equal("A3", Assert.Single(byReceipt.CRMTender_List).TenderID);
             Assert.Equal("1", Db.Value("select xf_active from xf_ticketserial where eb_serialid = 'A3'"));
@@ -471,12 +479,22 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("0.0000 9.0000", Db.Value("select group_concat(eb_qoh order by xf_batchid separator ' ') from xf_ticket_batch"));
 
             // Stock runs out, non-member tickets are not given by the system, member tickets not without a member.
+            Assert.Equal("7038", Assert.ThrowsAny<EX>(() => Db.InRequest(() => TicketLogic.GetTicketByNoVip("T1", "u1", 1))).Code);
             Db.Exec("update xf_ticket_batch set eb_qoh = 0");
             Assert.Equal("7058", Assert.ThrowsAny<EX>(() => TicketLogic.System_GiveTicket("V001", "M01", "T1", "u1")).Code);
-            AddTicket("T2", "0", 20, vipown: "0");
+            // A non-member ticket set up by the back office (the ticket says 1 in stock, its batch 40).
+            var t2 = NewTicket("T2", "0");
+            t2.XF_VIPOWN = "0";
+            Assert.True(InReq(() => TicketLogic.TicketModify(t2, NewRule("TS_T2"), NewRule("TU_T2"), OperationEnum.Add, new List<XF_TICKETSTORE_HASPERMIT> { new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TU_T2", EB_STOREID = "S01", XF_ACTIVE = "1" } },
+                new List<XF_TICKETCATALOG_HASPERMIT>(), new List<XF_TICKETVIPGRADE_HASPERMIT>(), new List<XF_TICKETAMOUNT_HASPERMIT> { new XF_TICKETAMOUNT_HASPERMIT { XF_RULEID = "TU_T2", XF_COUNT = 1 } })));
+            Assert.True(TicketLogic.TicketBatchModify(new XF_TICKET_BATCH { XF_BATCHID = "B_T2", XF_TICKETID = "T2", XF_BATCHNAME = "b", EB_EFFECTMODE = "1", EB_EFFECTPERIOD = 30, EB_QTY = 40,
+                EB_FROMDATE = DateTime.Now.AddDays(-1), EB_TODATE = DateTime.Now.AddDays(30), EB_LENGTH = 12, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }, OperationEnum.Add));
             Reload();
             Assert.Equal("7028", Assert.ThrowsAny<EX>(() => TicketLogic.System_GiveTicket("V001", "M01", "T2", "u1")).Code);
-            Assert.Equal("7038", Assert.ThrowsAny<EX>(() => Db.InRequest(() => TicketLogic.GetTicketByNoVip("T1", "u1", 1))).Code);
+            // Issued without a member from the batch's stock: 2 by the back office, 3 to a media business.
+            Db.InRequest(() => TicketLogic.GetTicketByNoVip("T2", "u1", 2));
+            Assert.Equal("2", Db.Value("select count(*) from xf_ticketserial where xf_ticketid = 'T2'"));
+            Assert.Equal(3, WebServiceManage.WebServiceLogic.GetTicketByNoVip_WebService("T2", "MB1", 3).SerialId_List.Count);
             Assert.Equal("7001", Assert.ThrowsAny<EX>(() => WebServiceManage.WebServiceLogic.GetTicketByNoVip_WebService("NOPE", "MB1", 1)).Code);
         }
 

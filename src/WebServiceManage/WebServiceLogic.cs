@@ -923,7 +923,7 @@ where 1=1 ";
                 source_id = user.XF_SOURCE_ID;
             }
             DateTime txdatetime = System.DateTime.Now;
-            VIPCoreLibrary.ComboModel.TicketValueData ticketvaluedata = TicketLogic.CRMTicketPay(VipCode, SalesData_Ticket.StoreId, SerialId, SalesData_Ticket.TotalAmount, SalesData_Ticket.TillId, txdatetime, SalesData_Ticket.TransactionId, S_PWD, IsWriteOff, RedemptionAmount, source_id, "A1");
+            VIPCoreLibrary.ComboModel.TicketValueData ticketvaluedata = TicketLogic.CRMTicketPay(VipCode, SalesData_Ticket.StoreId, SerialId, SalesData_Ticket.TotalAmount, SalesData_Ticket.TillId, txdatetime, SalesData_Ticket.TransactionId, S_PWD, IsWriteOff, RedemptionAmount, webuser, source_id);
             VIPCoreLibrary.ComboModel.TicketValueData_WbeService returnticket = new ComboModel.TicketValueData_WbeService()
             {
                 TransactionId = ticketvaluedata.TransactionId,
@@ -971,7 +971,7 @@ where 1=1 ";
                     {
                         a.SerialId = b.TenderID;
                         a.TicketDesci = b.TenderDesci;
-                        a.TicketId = b.TenderID;
+                        a.TicketId = b.Tender_TicketId;
                         a.TicketType = b.TenderType;
                     });
                     ticketreturndata.TicketInfo_List = ticketlist;
@@ -1018,7 +1018,8 @@ where 1=1 ";
                 VIPCoreLibrary.ComboModel.TicketCompleteData TicketInfo = Public.GetTicketCompleteData();
                 //找到该券的数据信息
                 XF_TICKET xf_ticket = Validation.ObjCheckNull(TicketInfo.TicketInfo.Where(a => a.XF_TICKET.XF_TICKETID == TicketId).FirstOrDefault(), "没有有效的券的主档信息", "7001").XF_TICKET;
-                Validation.CheckExp(xf_ticket.EB_QOH < (decimal)Qty, string.Format("超过该电子券剩余库存数量，一次过最多只能发{0}张", xf_ticket.EB_QOH), "7043");
+                decimal qoh = TicketLogic.GetTicket_Batch_Qoh(TicketId).CANRECEIVE_QOH;
+                Validation.CheckExp(qoh < (decimal)Qty, string.Format("超过该电子券剩余库存数量，一次过最多只能发{0}张", qoh), "7043");
                 Validation.CheckExp(xf_ticket.XF_VIPOWN == "1", "不能派发对应会员的电子券", "7038");
 
                 lstTicketInfo.TicketId = TicketId;
