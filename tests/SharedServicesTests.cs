@@ -127,6 +127,11 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into eb_item_itemtaskrate (xf_plu, xf_effectdate, xf_inputvat) values (?, ?, ?)", "I2", new DateTime(2023, 1, 1), 13);
             r = Public.Query(QueryModel.GetItemInfo, null, sp: new SortParam { Field = "XF_ITEMNO" });
             Assert.Equal(new[] { "I1:9.0000", "I2:13.0000" }, r.result.Rows.Cast<DataRow>().Select(d => d["xf_itemno"] + ":" + d["xf_inputvat"]));
+            // a supplier's rate in effect, with a newer one not yet in effect
+            Db.Clear("eb_item_supptaskrate");
+            Db.Exec("insert into eb_supplier (eb_supplier_id) values (?)", "P1");
+            Db.Exec("insert into eb_item_supptaskrate (xf_suppcode, xf_effectdate, xf_inputvat) values (?, ?, ?), (?, ?, ?)", "P1", new DateTime(2024, 4, 1), 6, "P1", DateTime.Today.AddMonths(1), 9);
+            Assert.Equal("P1:6.0000", Public.Query(QueryModel.GetSUP, null).result.Rows.Cast<DataRow>().Select(d => d["eb_supplier_id"] + ":" + d["xf_inputvat"]).Single());
 
             // every model the switch handles runs against the schema
             foreach (QueryModel m in System.Enum.GetValues(typeof(QueryModel)))
