@@ -435,7 +435,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("1009", Code(() => VIPLogic.GetConstellationZodiac(DateTime.MinValue, VipConstellationZodiac.Zodiac)));
 
             string other = Create("13800001002");
-            var precision = VIPLogic.GetVipPrecisionData(new List<MemoryCondition> { new MemoryCondition { Field = "xf_vipcode", Logic = MLogic.and, Operator = MOperator.Equal, Type = MType.String, value = code } }, "C01");
+            var precision = VIPLogic.GetVipPrecisionData(new List<MemoryCondition> { new MemoryCondition { Field = "v.xf_vipcode", Logic = MLogic.and, Operator = MOperator.Equal, Type = MType.String, value = code } }, "C01");
             Assert.Equal(code + "|G1", string.Join(",", precision.Select(p => p.XF_VIPCODE + "|" + p.XF_GRADE)));
             Assert.Equal("1009", Code(() => VIPLogic.GetVipPrecisionData(new List<MemoryCondition> { new MemoryCondition { Field = "xf_vipcode", value = "" } }, "C01")));
             Assert.Equal("1003", Code(() => VIPLogic.GetVip_EcologicalPortraitData(code, "C02")));

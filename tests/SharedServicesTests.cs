@@ -133,6 +133,12 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into eb_item_supptaskrate (xf_suppcode, xf_effectdate, xf_inputvat) values (?, ?, ?), (?, ?, ?)", "P1", new DateTime(2024, 4, 1), 6, "P1", DateTime.Today.AddMonths(1), 9);
             Assert.Equal("P1:6.0000", Public.Query(QueryModel.GetSUP, null).result.Rows.Cast<DataRow>().Select(d => d["eb_supplier_id"] + ":" + d["xf_inputvat"]).Single());
 
+            // conditions on columns that the statement filters on but does not list
+            Db.Clear("xf_vip", "xf_vipcardlist");
+            Db.Exec("insert into xf_vip (xf_vipcode) values (?), (?)", "V001", "V002");
+            Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid) values (?, ?, ?), (?, ?, ?)", "C1", "V001", "CI1", "C2", "V002", "CI2");
+            Assert.Equal("V002", Public.Query(QueryModel.VipFilterCodeList, Where("EB_CIRCLEID", "CI2")).result.Rows.Cast<DataRow>().Single()["xf_vipcode"]);
+
             // every model the switch handles runs against the schema
             foreach (QueryModel m in System.Enum.GetValues(typeof(QueryModel)))
                 Assert.NotNull(Public.Query(m, null, pagesize: 5, isPager: true));

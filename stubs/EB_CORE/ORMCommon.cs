@@ -88,7 +88,7 @@ namespace EB_CORE
         }
 
         /// <summary>
-        /// 查询一条 SQL 的结果：SQL 作为子查询，条件、排序、分页加在外层。出错时返回 ErrorMsg。
+        /// 查询一条 SQL 的结果：条件、排序、分页接在 SQL 本身之后（SQL 没有最外层的 where、group by、order by），总行数按加了条件的 SQL 计。出错时返回 ErrorMsg。
         /// </summary>
         public static MemoryResult querySQL(string sql, IList<MemoryCondition> Condition, int? size, int pagesize = 100, int pageno = 0, bool isPager = false, SortParam sp = null, string flag = null, bool showtotal = true)
         {
@@ -102,7 +102,7 @@ namespace EB_CORE
                 }
                 try
                 {
-                    return Run("select * from (" + sql + ") querysql" + where, ps, size, pagesize, pageno, isPager, sp, showtotal);
+                    return Run(sql + where, ps, size, pagesize, pageno, isPager, sp, showtotal);
                 }
                 catch (MySqlException ex) when (ex.ErrorCode == MySqlErrorCode.DuplicateFieldName)
                 {
@@ -111,7 +111,7 @@ namespace EB_CORE
                     // (col, col1) through a WITH list.
                     DataTable columns = DBHelper.dataaccess.GetTable(sql + " limit 0");
                     string names = string.Join(",", columns.Columns.Cast<DataColumn>().Select(c => "`" + c.ColumnName.Replace("`", "``") + "`"));
-                    return Run("with querysql (" + names + ") as (" + sql + ") select * from querysql" + where, ps, size, pagesize, pageno, isPager, sp, showtotal);
+                    return Run("with querysql (" + names + ") as (" + sql + where + ") select * from querysql", ps, size, pagesize, pageno, isPager, sp, showtotal);
                 }
             }
             catch (Exception ex)
