@@ -75,6 +75,22 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(3m, Dec("select xf_qoh from eb_item_itemext where xf_plu = 'G01'"));
             Assert.Equal(750m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
             Assert.Equal(-250m, Dec("select xf_bonus from xf_bonusledger where xf_docno = ? and xf_action = 'G'", result.GiftUseh_DocNo));
+
+            // returning one G01 of the two gives its 100 points back; returning 3 more is refused
+            string line = Db.Value("select eb_id from eb_item_giftuseitem where xf_docno = ? and xf_itemno = 'G01'", result.GiftUseh_DocNo);
+            Assert.True(GiveBack(result.GiftUseh_DocNo, line, 1));
+            Assert.Equal(850m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal("11023", Assert.ThrowsAny<EX>(() => GiveBack(result.GiftUseh_DocNo, line, 3)).Code);
+            // a rule line of -5 points is refused when checked
+            Users();
+            SaveRule("R1", "I0", OperationEnum.ADD, -5, 0);
+            Assert.Equal("18002", Assert.ThrowsAny<EX>(() => GiftRuleLogic.CheckGiftRule("V01", "G01", "S01", DateTime.Now)).Code);
+        }
+
+        private static bool GiveBack(string parent, string line, decimal qty)
+        {
+            return new EB_ITEM_GIFTUSEH { XF_VIPCODE = "V01", XF_MALLID = "M01", XF_STORECODE = "S01", XF_PARENTNO = parent, XF_TXDATE = DateTime.Now, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }
+                .Item_Exchange(new List<EB_ITEM_GIFTUSEITEM> { new EB_ITEM_GIFTUSEITEM { EB_ID = line, XF_ITEMNO = "G01", XF_QTY = -qty } });
         }
     
         /// <summary>Saves a gift rule of the given type for malls M01 and M02 on gifts G01 and G02, as the back office does.</summary>

@@ -168,12 +168,12 @@ namespace VIPCoreLibrary.GiftManage
                                 itemQty += (decimal)table.Rows[i]["XF_QTY"];
                                 if (string.IsNullOrEmpty(table.Rows[i]["XF_PARENTNO"].ToString()))
                                 {
-                                    item.XF_BONUS = (decimal)table.Rows[i]["XF_BONUS"] / (decimal)table.Rows[i]["XF_QTY"] * item.XF_QTY;
-                                    item.XF_AMOUNT = (decimal)table.Rows[i]["XF_AMOUNT"] / (decimal)table.Rows[i]["XF_QTY"] * item.XF_QTY;
+                                    item.XF_BONUS = (decimal)table.Rows[i]["XF_BONUS"];
+                                    item.XF_AMOUNT = (decimal)table.Rows[i]["XF_AMOUNT"];
                                 }
                             }
                         }
-                        Validation.CheckExp((itemQty < item.XF_QTY), string.Format("物品兑换记录 {0} 中，编号为 {1} 的物品可退货数量不足", GiftUseh.XF_PARENTNO, item.XF_ITEMNO), "11023");
+                        Validation.CheckExp((itemQty < -item.XF_QTY), string.Format("物品兑换记录 {0} 中，编号为 {1} 的物品可退货数量不足", GiftUseh.XF_PARENTNO, item.XF_ITEMNO), "11023");
                     }
                     GiftUseh.XF_DOCNO = Public.GetDocno("", "SR", 18); //获取兑会员换物品单号
                     Ls_DocNo = GiftUseh.XF_DOCNO;

@@ -272,20 +272,20 @@ namespace VIPCoreLibrary.GiftManage
                             EB_ITEM_RULE_INVOLVEDITEM item_rule_involveditem = ResultInfo.EB_ITEM_RULE_INVOLVEDITEM_List.Where(a => a.XF_ITEMNO == ItemNo).ToList().FirstOrDefault();
                             if (item_rule_involveditem != null)
                             {
-                                // Only a negative value throws. EB_TYPE values other than "0" to
-                                // "3" skip validation but still fill the result.
+                                // Only a negative value throws. EB_TYPE values other than "I0" to
+                                // "I3" skip validation but still fill the result.
                                 switch (ResultInfo.EB_ITEM_RULE.EB_TYPE)
                                 {
-                                    case "0":
+                                    case "I0":
                                         Validation.CheckExp(item_rule_involveditem.XF_BONUS < 0, "礼品兑换规则的积分覆盖（纯积分）不能小于零", "18002");
                                         break;
-                                    case "1":
+                                    case "I1":
                                         Validation.CheckExp(item_rule_involveditem.XF_BONUS < 0, "礼品兑换规则的折扣比例（纯积分）不能小于零", "18003");
                                         break;
-                                    case "2":
+                                    case "I2":
                                         Validation.CheckExp(item_rule_involveditem.XF_AMOUNT < 0, "礼品兑换规则的积分覆盖（积分+金额）的金额不能小于零", "18004");
                                         break;
-                                    case "3":
+                                    case "I3":
                                         Validation.CheckExp(item_rule_involveditem.XF_AMOUNT < 0, "礼品兑换规则的折扣比例（积分+金额）的金额不能小于零", "18005");
                                         break;
 
