@@ -753,6 +753,10 @@ CREATE TABLE eb_item_costadjd (
 
 CREATE TABLE eb_item_costadjh (
   xf_costadjno varchar(200) NOT NULL,
+  eb_createby varchar(200),
+  eb_create_datetime datetime,
+  eb_lastmodifyby varchar(200),
+  eb_lastmodify_datetime datetime,
   xf_adjtype varchar(200),
   xf_localstorecode varchar(200),
   xf_status varchar(200),
@@ -949,6 +953,10 @@ CREATE TABLE eb_item_qtyadjd (
 
 CREATE TABLE eb_item_qtyadjh (
   xf_qtyadjno varchar(200) NOT NULL,
+  eb_createby varchar(200),
+  eb_create_datetime datetime,
+  eb_lastmodifyby varchar(200),
+  eb_lastmodify_datetime datetime,
   xf_adjtype varchar(200),
   xf_status varchar(200),
   xf_storecode varchar(200),
@@ -971,6 +979,10 @@ CREATE TABLE eb_item_stkcnt (
 
 CREATE TABLE eb_item_stkimgh (
   xf_stkno varchar(200) NOT NULL,
+  eb_createby varchar(200),
+  eb_create_datetime datetime,
+  eb_lastmodifyby varchar(200),
+  eb_lastmodify_datetime datetime,
   xf_status varchar(200),
   xf_stkdate datetime,
   xf_storecode varchar(200),

@@ -1396,24 +1396,22 @@ desc");
             // Sums quantities of sale and sale-return lines for the group's items. Four variants
             // restrict to today, this month, this year, and no date at all.
             string sql = @"SELECT 
-                              sum(dm.xf_qty) as qty
+                              " + SqlParse.IsNull("sum(dm.xf_qty)") + @" as qty
                             FROM eb_item_itemdm dm
                             LEFT JOIN eb_item_library li
                             ON li.xf_itemno=dm.xf_plu
                             LEFT JOIN eb_item_group g
                             ON g.xf_group=li.eb_group
                             where (dm.xf_txtype='SA' OR dm.xf_txtype='SR')  and li.eb_group=?";
-            string sql1 = sql + " and dm.xf_txdate=" + SqlParse.GetToday();
-            // Month and year are compared as formatted text from the application server's clock,
-            // while the daily variant uses the database's current date.
+            string sql1 = sql + string.Format(" and " + SqlParse.DateToChar("dm.xf_txdate", "YYYY-MM-DD") + " = '{0}'", DateTime.Now.ToString("yyyy-MM-dd"));
+            // Day, month and year are compared as formatted text from the application server's clock.
             string sql2 = sql + string.Format(" and " + SqlParse.DateToChar("dm.xf_txdate", "YYYY-MM") + " = '{0}'", DateTime.Now.ToString("yyyy-MM"));
             string sql3 = sql + string.Format(" and " + SqlParse.DateToChar("dm.xf_txdate", "YYYY") + " = '{0}'", DateTime.Now.ToString("yyyy"));
             DataAccess db = DBHelper.dataaccess;
             // The group must exist; its daily, monthly, yearly and total exchange limits are read
             // from it.
             EB_ITEM_GROUP eb_item_group = new EB_ITEM_GROUP() { XF_GROUP = Group }.GetRecordByField();
-            // Each SUM must return a parseable number; with no matching lines SUM yields null and
-            // decimal.Parse fails.
+            // With no matching lines each SUM gives 0.
             decimal today_qty = decimal.Parse(db.GetStringValue(sql1, new List<dsParams>() { new dsParams("eb_group", Group) }));
             decimal month_qty = decimal.Parse(db.GetStringValue(sql2, new List<dsParams>() { new dsParams("eb_group", Group) }));
             decimal year_qty = decimal.Parse(db.GetStringValue(sql3, new List<dsParams>() { new dsParams("eb_group", Group) }));

@@ -223,6 +223,8 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(13m, ((DataTable)gt.EtailedList).Rows[0]["XF_INPUTVAT"]);
             Assert.Equal(30m, ((DataTable)GiftLogic.GetTOHInfo("TO1").EtailedList).Rows[1]["TOTAL"]);
             Assert.Equal(2, ((DataTable)GiftLogic.GetTINInfo("TI1").EtailedList).Rows.Count);
+            Assert.All(new[] { GiftLogic.GetAdjInfo("QA1"), GiftLogic.GetCostAdjInfo("CA1"), GiftLogic.GetTOHInfo("TO1"), GiftLogic.GetStkInfo("ST1") },
+                r => Assert.Contains("\"S01\"", Newtonsoft.Json.JsonConvert.SerializeObject(r.MianInfo)));
             var gr = GiftLogic.GetGRinfo("GR1");
             Assert.NotNull(gr.MianInfo);
             Assert.Equal(26m, ((DataTable)gr.EtailedList).Rows[0]["TAX"]);
@@ -259,6 +261,8 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("库存已锁定，不可更改", Assert.ThrowsAny<Exception>(() => GiftLogic.CheckLock(DateTime.Now)).Message);
 
             GiftLogic.CheckVIP(DBHelper.dataaccess, "V01", "M01");
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('M02', 'C01', 'Mall two')");
+            GiftLogic.CheckVIP(DBHelper.dataaccess, "V01", "M02");
             Db.Exec("update xf_vip set xf_active = '0'");
             Assert.Equal("2001", Assert.ThrowsAny<EX>(() => GiftLogic.CheckVIP(DBHelper.dataaccess, "V01", "M01")).Code);
         }
@@ -270,10 +274,11 @@ namespace VIPCoreLibrary.Tests
             Db.Clear("eb_item_group");
             Db.Exec("insert into eb_item_group (xf_group, xf_desc, xf_day_exchange, xf_month_exchange, xf_year_exchange, xf_total_exchange) values ('A', 'Toys', 3, 10, 10, 10)");
             Db.Exec("update eb_item_library set eb_group = 'A'");
+            Public.CheckItemGroupQTY("A");
             Db.Exec("insert into eb_item_itemdm (xf_docno, xf_txtype, xf_plu, xf_qty, xf_txdate) values ('D1', 'SA', 'G01', -1, ?)", DateTime.Today);
             Db.Exec("insert into eb_item_itemdm (xf_docno, xf_txtype, xf_plu, xf_qty, xf_txdate) values ('D2', 'SA', 'G02', -1, ?)", DateTime.Today);
             Public.CheckItemGroupQTY("A");
-            Db.Exec("insert into eb_item_itemdm (xf_docno, xf_txtype, xf_plu, xf_qty, xf_txdate) values ('D3', 'SA', 'G02', -1, ?)", DateTime.Today);
+            Db.Exec("insert into eb_item_itemdm (xf_docno, xf_txtype, xf_plu, xf_qty, xf_txdate) values ('D3', 'SA', 'G02', -1, ?)", DateTime.Now);
             var ex = Assert.ThrowsAny<EX>(() => Public.CheckItemGroupQTY("A"));
             Assert.Equal("11026", ex.Code);
             Assert.Contains("当日", ex.Message);

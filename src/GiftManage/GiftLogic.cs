@@ -484,7 +484,7 @@ namespace VIPCoreLibrary.GiftManage
             XF_VIP vip = Transform.ToList<XF_VIP>(Ds.GetTable(@"select * from XF_VIP where eb_isdelete = '0' and xf_vipcode = ?", new List<dsParams> { new dsParams("XF_VIPCODE", VipCode) }), null).FirstOrDefault();
             Validation.CheckExp(vip == null, "不是有效会员", "2001");
             Validation.CheckExp(vip.XF_ACTIVE != "1", "不是有效会员", "2001");
-            XF_VIPCARDLIST card = Transform.ToList<XF_VIPCARDLIST>(Ds.GetTable(@"select * from XF_VIPCARDLIST where xf_vipcode=? and EB_MALLID=?", new List<dsParams> { new dsParams("XF_VIPCODE", vip.XF_VIPCODE), new dsParams("XF_MALLID", MallId)}), null).FirstOrDefault();
+            XF_VIPCARDLIST card = Transform.ToList<XF_VIPCARDLIST>(Ds.GetTable(@"select * from XF_VIPCARDLIST where xf_vipcode=? and EB_CIRCLEID=(select eb_circleid from eb_mall where eb_mallid=?)", new List<dsParams> { new dsParams("XF_VIPCODE", vip.XF_VIPCODE), new dsParams("XF_MALLID", MallId)}), null).FirstOrDefault();
             XF_VIPGRADE grade = Transform.ToList<XF_VIPGRADE>(Ds.GetTable(@"select * from xf_vipgrade where xf_grade = ?", new List<dsParams> { new dsParams("XF_GRADE", card.XF_GRADE) }), null).FirstOrDefault();
             Validation.CheckExp(grade != null && string.Equals(grade.XF_STANDARDAMT.ToString(), "InternalStaff", StringComparison.CurrentCultureIgnoreCase), "内部员工不可兑换礼品", "11015");
         }

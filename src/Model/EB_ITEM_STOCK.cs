@@ -12,6 +12,20 @@ namespace CRM3_0.Model
         [DataMember]
         [PK]
         public string XF_COSTADJNO { get; set; }
+        [DataMember]
+        public string EB_CREATEBY { get; set; }
+        [DataMember]
+        public DateTime EB_CREATE_DATETIME { get; set; }
+        [DataMember]
+        public string EB_LASTMODIFYBY { get; set; }
+        [DataMember]
+        public DateTime EB_LASTMODIFY_DATETIME { get; set; }
+        [DataMember]
+        public string XF_ADJTYPE { get; set; }
+        [DataMember]
+        public string XF_LOCALSTORECODE { get; set; }
+        [DataMember]
+        public string XF_STATUS { get; set; }
     }
 
     /// <summary>
@@ -47,6 +61,20 @@ namespace CRM3_0.Model
         [DataMember]
         [PK]
         public string XF_QTYADJNO { get; set; }
+        [DataMember]
+        public string EB_CREATEBY { get; set; }
+        [DataMember]
+        public DateTime EB_CREATE_DATETIME { get; set; }
+        [DataMember]
+        public string EB_LASTMODIFYBY { get; set; }
+        [DataMember]
+        public DateTime EB_LASTMODIFY_DATETIME { get; set; }
+        [DataMember]
+        public string XF_ADJTYPE { get; set; }
+        [DataMember]
+        public string XF_STATUS { get; set; }
+        [DataMember]
+        public string XF_STORECODE { get; set; }
     }
 
     /// <summary>
@@ -58,6 +86,20 @@ namespace CRM3_0.Model
         [DataMember]
         [PK]
         public string XF_STKNO { get; set; }
+        [DataMember]
+        public string EB_CREATEBY { get; set; }
+        [DataMember]
+        public DateTime EB_CREATE_DATETIME { get; set; }
+        [DataMember]
+        public string EB_LASTMODIFYBY { get; set; }
+        [DataMember]
+        public DateTime EB_LASTMODIFY_DATETIME { get; set; }
+        [DataMember]
+        public string XF_STATUS { get; set; }
+        [DataMember]
+        public DateTime XF_STKDATE { get; set; }
+        [DataMember]
+        public string XF_STORECODE { get; set; }
     }
 
     /// <summary>
@@ -69,5 +111,27 @@ namespace CRM3_0.Model
         [DataMember]
         [PK]
         public string XF_TRFOUTNO { get; set; }
+        [DataMember]
+        public string EB_CREATEBY { get; set; }
+        [DataMember]
+        public DateTime EB_CREATE_DATETIME { get; set; }
+        [DataMember]
+        public string EB_LASTMODIFYBY { get; set; }
+        [DataMember]
+        public DateTime EB_LASTMODIFY_DATETIME { get; set; }
+        [DataMember]
+        public string XF_STATUS { get; set; }
+        [DataMember]
+        public string XF_TRFCONFIRMBY { get; set; }
+        [DataMember]
+        public DateTime XF_TRFCONFIRMDATE { get; set; }
+        [DataMember]
+        public string XF_TRFINSTORE { get; set; }
+        [DataMember]
+        public DateTime XF_TRFOUTDATE { get; set; }
+        [DataMember]
+        public string XF_TRFOUTSTORE { get; set; }
+        [DataMember]
+        public string XF_VERSION { get; set; }
     }
 }
