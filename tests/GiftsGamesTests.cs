@@ -344,6 +344,7 @@ namespace VIPCoreLibrary.Tests
         [Fact]
         public void WelcomeBirthdayGifts_J35()
         {
+            Member();
             Users();
             Db.Clear("xf_viplargess", "xf_viplargess_mall");
             var malls = new List<XF_VIPLARGESS_MALL> { new XF_VIPLARGESS_MALL { XF_LARGESSID = "L1", EB_MALLID = "M01" }, new XF_VIPLARGESS_MALL { XF_LARGESSID = "L1", EB_MALLID = "M02" } };
@@ -361,7 +362,10 @@ namespace VIPCoreLibrary.Tests
             Assert.True(LargessLogic.LargessModify(Largess("L3", "Birthday", 80), null, OperationEnum.Delete));
             Assert.Equal("1", Db.Value("select eb_isdelete from xf_viplargess where xf_largessid = 'L3'"));
 
-            Assert.Equal(3, LargessLogic.GetVIPLargessList("admin").Count);
+            var other = Largess("L5", "Profile", 10);
+            other.EB_CIRCLEID = "C02";
+            Assert.True(LargessLogic.LargessModify(other, null, OperationEnum.Create));
+            Assert.Equal(4, LargessLogic.GetVIPLargessList("admin").Count);
             Assert.Equal(3, LargessLogic.GetVIPLargessList("clerk").Count);
 
             Assert.Equal("8002", Assert.ThrowsAny<EX>(() => LargessLogic.LargessModify(Largess("L1", "Birthday", 50), null, OperationEnum.Create)).Code);

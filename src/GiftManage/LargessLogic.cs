@@ -177,7 +177,7 @@ namespace VIPCoreLibrary.GiftManage
 
             list_All_Mall = list1.Union(list2).ToList();
 
-            return list_All_VIPLargess;
+            return list_All_VIPLargess.Where(s => list_All_Mall.Any(a => a.EB_CIRCLEID == s.EB_CIRCLEID)).ToList();
         }
 
         /// <summary>
