@@ -479,6 +479,10 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(1m, SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V01", "M01", "u1", DateTime.Now, ref list, ref levels, ref sum, 0, false));
             Assert.Equal(350m, sum);
             Assert.Equal(300m, Assert.Single(levels).XF_AMOUNT);
+            // 150 alone reaches only the 100 level
+            var one = new List<VIP_SalesOfGift_SalesData> { list.First(r => r.DocNo == "D1") };
+            SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V01", "M01", "u1", DateTime.Now, ref one, ref levels, ref sum);
+            Assert.Equal(100m, Assert.Single(levels).XF_AMOUNT);
 
             Db.Exec("insert into xf_salesofgiftledger (eb_id, xf_salesofgiftid, xf_salesofgifttypeid, xf_vipcode, xf_exchange_datetime, eb_count, xf_action) values ('L1', 'SO1', 'TY', 'V01', ?, 1, '1')", DateTime.Now);
             var count = SalesOfGift_30_Logic.GetVip_SalesOfGift_CountData("V01", "SO1");

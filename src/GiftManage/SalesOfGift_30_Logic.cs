@@ -166,9 +166,8 @@ namespace VIPCoreLibrary.GiftManage
                                 levelid_list.Add(level);
                         }
                     }
-                    else
-                        Validation.CheckExp(levelid_list.Count < 1, "该满赠活动的库存不足", "14039", null);
                 }
+                Validation.CheckExp(levelid_list.Count < 1, "该满赠活动的库存不足", "14039", null);
 
                 #endregion
 
