@@ -75,6 +75,22 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(3m, Dec("select xf_qoh from eb_item_itemext where xf_plu = 'G01'"));
             Assert.Equal(750m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
             Assert.Equal(-250m, Dec("select xf_bonus from xf_bonusledger where xf_docno = ? and xf_action = 'G'", result.GiftUseh_DocNo));
+
+            // returning one G01 of the two gives its 100 points back; returning 3 more is refused
+            string line = Db.Value("select eb_id from eb_item_giftuseitem where xf_docno = ? and xf_itemno = 'G01'", result.GiftUseh_DocNo);
+            Assert.True(GiveBack(result.GiftUseh_DocNo, line, 1));
+            Assert.Equal(850m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal("11023", Assert.ThrowsAny<EX>(() => GiveBack(result.GiftUseh_DocNo, line, 3)).Code);
+            // a rule line of -5 points is refused when checked
+            Users();
+            SaveRule("R1", "I0", OperationEnum.ADD, -5, 0);
+            Assert.Equal("18002", Assert.ThrowsAny<EX>(() => GiftRuleLogic.CheckGiftRule("V01", "G01", "S01", DateTime.Now)).Code);
+        }
+
+        private static bool GiveBack(string parent, string line, decimal qty)
+        {
+            return new EB_ITEM_GIFTUSEH { XF_VIPCODE = "V01", XF_MALLID = "M01", XF_STORECODE = "S01", XF_PARENTNO = parent, XF_TXDATE = DateTime.Now, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }
+                .Item_Exchange(new List<EB_ITEM_GIFTUSEITEM> { new EB_ITEM_GIFTUSEITEM { EB_ID = line, XF_ITEMNO = "G01", XF_QTY = -qty } });
         }
     
         /// <summary>Saves a gift rule of the given type for malls M01 and M02 on gifts G01 and G02, as the back office does.</summary>
@@ -207,6 +223,8 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(13m, ((DataTable)gt.EtailedList).Rows[0]["XF_INPUTVAT"]);
             Assert.Equal(30m, ((DataTable)GiftLogic.GetTOHInfo("TO1").EtailedList).Rows[1]["TOTAL"]);
             Assert.Equal(2, ((DataTable)GiftLogic.GetTINInfo("TI1").EtailedList).Rows.Count);
+            Assert.All(new[] { GiftLogic.GetAdjInfo("QA1"), GiftLogic.GetCostAdjInfo("CA1"), GiftLogic.GetTOHInfo("TO1"), GiftLogic.GetStkInfo("ST1") },
+                r => Assert.Contains("\"S01\"", Newtonsoft.Json.JsonConvert.SerializeObject(r.MianInfo)));
             var gr = GiftLogic.GetGRinfo("GR1");
             Assert.NotNull(gr.MianInfo);
             Assert.Equal(26m, ((DataTable)gr.EtailedList).Rows[0]["TAX"]);
@@ -243,6 +261,8 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("库存已锁定，不可更改", Assert.ThrowsAny<Exception>(() => GiftLogic.CheckLock(DateTime.Now)).Message);
 
             GiftLogic.CheckVIP(DBHelper.dataaccess, "V01", "M01");
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('M02', 'C01', 'Mall two')");
+            GiftLogic.CheckVIP(DBHelper.dataaccess, "V01", "M02");
             Db.Exec("update xf_vip set xf_active = '0'");
             Assert.Equal("2001", Assert.ThrowsAny<EX>(() => GiftLogic.CheckVIP(DBHelper.dataaccess, "V01", "M01")).Code);
         }
@@ -254,10 +274,11 @@ namespace VIPCoreLibrary.Tests
             Db.Clear("eb_item_group");
             Db.Exec("insert into eb_item_group (xf_group, xf_desc, xf_day_exchange, xf_month_exchange, xf_year_exchange, xf_total_exchange) values ('A', 'Toys', 3, 10, 10, 10)");
             Db.Exec("update eb_item_library set eb_group = 'A'");
+            Public.CheckItemGroupQTY("A");
             Db.Exec("insert into eb_item_itemdm (xf_docno, xf_txtype, xf_plu, xf_qty, xf_txdate) values ('D1', 'SA', 'G01', -1, ?)", DateTime.Today);
             Db.Exec("insert into eb_item_itemdm (xf_docno, xf_txtype, xf_plu, xf_qty, xf_txdate) values ('D2', 'SA', 'G02', -1, ?)", DateTime.Today);
             Public.CheckItemGroupQTY("A");
-            Db.Exec("insert into eb_item_itemdm (xf_docno, xf_txtype, xf_plu, xf_qty, xf_txdate) values ('D3', 'SA', 'G02', -1, ?)", DateTime.Today);
+            Db.Exec("insert into eb_item_itemdm (xf_docno, xf_txtype, xf_plu, xf_qty, xf_txdate) values ('D3', 'SA', 'G02', -1, ?)", DateTime.Now);
             var ex = Assert.ThrowsAny<EX>(() => Public.CheckItemGroupQTY("A"));
             Assert.Equal("11026", ex.Code);
             Assert.Contains("当日", ex.Message);
@@ -323,6 +344,7 @@ namespace VIPCoreLibrary.Tests
         [Fact]
         public void WelcomeBirthdayGifts_J35()
         {
+            Member();
             Users();
             Db.Clear("xf_viplargess", "xf_viplargess_mall");
             var malls = new List<XF_VIPLARGESS_MALL> { new XF_VIPLARGESS_MALL { XF_LARGESSID = "L1", EB_MALLID = "M01" }, new XF_VIPLARGESS_MALL { XF_LARGESSID = "L1", EB_MALLID = "M02" } };
@@ -340,7 +362,10 @@ namespace VIPCoreLibrary.Tests
             Assert.True(LargessLogic.LargessModify(Largess("L3", "Birthday", 80), null, OperationEnum.Delete));
             Assert.Equal("1", Db.Value("select eb_isdelete from xf_viplargess where xf_largessid = 'L3'"));
 
-            Assert.Equal(3, LargessLogic.GetVIPLargessList("admin").Count);
+            var other = Largess("L5", "Profile", 10);
+            other.EB_CIRCLEID = "C02";
+            Assert.True(LargessLogic.LargessModify(other, null, OperationEnum.Create));
+            Assert.Equal(4, LargessLogic.GetVIPLargessList("admin").Count);
             Assert.Equal(3, LargessLogic.GetVIPLargessList("clerk").Count);
 
             Assert.Equal("8002", Assert.ThrowsAny<EX>(() => LargessLogic.LargessModify(Largess("L1", "Birthday", 50), null, OperationEnum.Create)).Code);
@@ -454,6 +479,10 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(1m, SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V01", "M01", "u1", DateTime.Now, ref list, ref levels, ref sum, 0, false));
             Assert.Equal(350m, sum);
             Assert.Equal(300m, Assert.Single(levels).XF_AMOUNT);
+            // 150 alone reaches only the 100 level
+            var one = new List<VIP_SalesOfGift_SalesData> { list.First(r => r.DocNo == "D1") };
+            SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V01", "M01", "u1", DateTime.Now, ref one, ref levels, ref sum);
+            Assert.Equal(100m, Assert.Single(levels).XF_AMOUNT);
 
             Db.Exec("insert into xf_salesofgiftledger (eb_id, xf_salesofgiftid, xf_salesofgifttypeid, xf_vipcode, xf_exchange_datetime, eb_count, xf_action) values ('L1', 'SO1', 'TY', 'V01', ?, 1, '1')", DateTime.Now);
             var count = SalesOfGift_30_Logic.GetVip_SalesOfGift_CountData("V01", "SO1");

@@ -168,12 +168,12 @@ namespace VIPCoreLibrary.GiftManage
                                 itemQty += (decimal)table.Rows[i]["XF_QTY"];
                                 if (string.IsNullOrEmpty(table.Rows[i]["XF_PARENTNO"].ToString()))
                                 {
-                                    item.XF_BONUS = (decimal)table.Rows[i]["XF_BONUS"] / (decimal)table.Rows[i]["XF_QTY"] * item.XF_QTY;
-                                    item.XF_AMOUNT = (decimal)table.Rows[i]["XF_AMOUNT"] / (decimal)table.Rows[i]["XF_QTY"] * item.XF_QTY;
+                                    item.XF_BONUS = (decimal)table.Rows[i]["XF_BONUS"];
+                                    item.XF_AMOUNT = (decimal)table.Rows[i]["XF_AMOUNT"];
                                 }
                             }
                         }
-                        Validation.CheckExp((itemQty < item.XF_QTY), string.Format("物品兑换记录 {0} 中，编号为 {1} 的物品可退货数量不足", GiftUseh.XF_PARENTNO, item.XF_ITEMNO), "11023");
+                        Validation.CheckExp((itemQty < -item.XF_QTY), string.Format("物品兑换记录 {0} 中，编号为 {1} 的物品可退货数量不足", GiftUseh.XF_PARENTNO, item.XF_ITEMNO), "11023");
                     }
                     GiftUseh.XF_DOCNO = Public.GetDocno("", "SR", 18); //获取兑会员换物品单号
                     Ls_DocNo = GiftUseh.XF_DOCNO;
@@ -484,7 +484,7 @@ namespace VIPCoreLibrary.GiftManage
             XF_VIP vip = Transform.ToList<XF_VIP>(Ds.GetTable(@"select * from XF_VIP where eb_isdelete = '0' and xf_vipcode = ?", new List<dsParams> { new dsParams("XF_VIPCODE", VipCode) }), null).FirstOrDefault();
             Validation.CheckExp(vip == null, "不是有效会员", "2001");
             Validation.CheckExp(vip.XF_ACTIVE != "1", "不是有效会员", "2001");
-            XF_VIPCARDLIST card = Transform.ToList<XF_VIPCARDLIST>(Ds.GetTable(@"select * from XF_VIPCARDLIST where xf_vipcode=? and EB_MALLID=?", new List<dsParams> { new dsParams("XF_VIPCODE", vip.XF_VIPCODE), new dsParams("XF_MALLID", MallId)}), null).FirstOrDefault();
+            XF_VIPCARDLIST card = Transform.ToList<XF_VIPCARDLIST>(Ds.GetTable(@"select * from XF_VIPCARDLIST where xf_vipcode=? and EB_CIRCLEID=(select eb_circleid from eb_mall where eb_mallid=?)", new List<dsParams> { new dsParams("XF_VIPCODE", vip.XF_VIPCODE), new dsParams("XF_MALLID", MallId)}), null).FirstOrDefault();
             XF_VIPGRADE grade = Transform.ToList<XF_VIPGRADE>(Ds.GetTable(@"select * from xf_vipgrade where xf_grade = ?", new List<dsParams> { new dsParams("XF_GRADE", card.XF_GRADE) }), null).FirstOrDefault();
             Validation.CheckExp(grade != null && string.Equals(grade.XF_STANDARDAMT.ToString(), "InternalStaff", StringComparison.CurrentCultureIgnoreCase), "内部员工不可兑换礼品", "11015");
         }
