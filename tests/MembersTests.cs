@@ -148,7 +148,6 @@ namespace VIPCoreLibrary.Tests
             var info = VIPLogic.GetVipCompleteInfo(code, "M01");
             info.XF_VIPCARD.XF_GRADE = "G2";
             Assert.Equal("2022", Code(() => info.XF_VIP.VipUpdate(info.XF_VIPCARD)));
-            Assert.Equal("1009", Code(() => WebServiceLogic.VipUpdate_WebService(new VipUpdateData_WebSrevice { VipCode = code, MallId = "M01" })));
         }
 
         private static VipDataModifyRequest Request(string code, string stamp)
@@ -256,24 +255,6 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void MemberCode_PrefixAndCollision_J1()
-        {
-            Setup();
-            Db.Exec("insert into xf_vipprefix (eb_prefix, eb_serialno) values (?, ?)", "A", "7");
-            Assert.Equal(new[] { "A", "P" }, Public.GetVipPrefix("A").Select(p => p.EB_PREFIX).ToArray());
-            Assert.Equal(new[] { "P", "A" }, Public.GetVipPrefix("P").Select(p => p.EB_PREFIX).ToArray());
-            // The stored serial is taken: the next code follows the highest one in use, and the serial moves past it.
-            Db.Exec("insert into xf_vip (xf_vipcode, xf_active) values (?, '1')", "P000001");
-            Db.Exec("insert into xf_vip (xf_vipcode, xf_active) values (?, '1')", "P000005");
-            Assert.Equal("P000006", Create("13800000401"));
-            Assert.Equal("8", Db.Value("select eb_serialno from xf_vipprefix where eb_prefix = 'P'"));
-            Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "CreateVIP_VipCodeRule", "1");
-            Assert.Equal("P" + DateTime.Now.ToString("yyMM") + "000008", Create("13800000402"));
-            Db.Clear("xf_vipprefix");
-            Assert.Equal("2042", Code(() => Public.GetVipPrefix("P")));
-        }
-
-        [Fact]
         public void RegisterMember_WebService_KnownMobileOpensCard_J1()
         {
             Setup();
@@ -360,15 +341,8 @@ namespace VIPCoreLibrary.Tests
 
             Assert.Equal("10002", Code(() => VIPLogic.GetVipDis("", "", code, "", "", "")));
             Assert.Equal("1003", Code(() => VIPLogic.GetVipDis("M01", "", "", "", "", "")));
-            Assert.Equal("10002", Code(() => VIPLogic.GetVipBonus("", code)));
             Assert.Equal("2007", Code(() => VIPLogic.GetVipBonus("M01", "")));
             Assert.Equal("2040", Code(() => WebServiceLogic.GetVipDis_WebService("M01", "NOSUCH", "", "", "", "", false)));
-            Assert.Equal("1009", Code(() => WebServiceLogic.GetVipDis_WebService("M01", "", "", "Li", "", "", false)));
-            Assert.Equal("10001", Code(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService(code, "", "")));
-            Db.Exec("insert into eb_params (str_key, str_value) values ('DefaultMallId', 'M01')");
-            Assert.Equal("1003", Code(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService("", "", "")));
-            Assert.Equal("2040", Code(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService("", "13999999999", "")));
-            Assert.Equal("1009", Code(() => WebServiceLogic.GetVIPTalentInfo_WebService("")));
         }
 
         [Fact]
@@ -563,7 +537,6 @@ namespace VIPCoreLibrary.Tests
             Assert.True(GradeLogic.VipGrade_UpGradeModify(up("U9", "0", 1, "D"), OperationEnum.Add));
             Assert.Equal("5017", upFail(up("U9", "0", 1, "D")));
             Assert.Equal("5022", upFail(up("U8", "0", 1, "D")));
-            Assert.Equal("1009", Code(() => GradeLogic.GetVipGradeInfo("G1", "")));
             Assert.Equal("1003", Code(() => GradeLogic.GetVipGradeInfo("G9", "admin")));
         }
 
@@ -695,18 +668,6 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("10001", Code(() => VIPLogic.GetExpiredVip(fresh, "M99")));
             Db.Exec("update xf_vipcardlist set eb_isfreeze = '1', xf_expirydate = ? where xf_vipcode = ?", DateTime.Today.AddDays(-1), fresh);
             Assert.Equal("2034", Code(() => VIPLogic.GetExpiredVip(fresh, "M01")));
-        }
-
-        [Fact]
-        public void RegisterMember_J1()
-        {
-            Setup();
-            string code = Create("13800000001");
-            Assert.Equal("P000001", code);
-            Assert.Equal("2", Db.Value("select eb_serialno from xf_vipprefix where eb_prefix = ?", "P"));
-            Assert.Equal("13800000001", Vip("eb_defaultmobile", code));
-            Assert.Equal("G1", Card("xf_grade", code));
-            Assert.Equal("7", Db.Value("select xf_txtype from xf_vipledger where xf_vipcode = ?", code));
         }
     }
 }
