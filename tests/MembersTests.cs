@@ -298,6 +298,7 @@ namespace VIPCoreLibrary.Tests
             Db.Exec(Pool, "b3", code, 99, DateTime.Today.AddDays(-40), DateTime.Today.AddDays(-1));
             Db.Exec("insert into xf_vipmedialist (xf_vipcode, xf_mediabusinessid, xf_type, eb_mediaid, eb_lastmodify_datetime) values (?, 'WX', 'WX', 'open-7', ?)", code, DateTime.Now);
             Db.Exec("update xf_vip set eb_group10 = 'food' where xf_vipcode = ?", code);
+            Assert.True(VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> { Mob(code, "13800000703") }));
 
             Assert.Equal("G1", VIPLogic.GetVipBaseInfo(code, "M01").XF_VIPCARD.XF_GRADE);
             Assert.Equal(code, TriggerDataCtl.GetVipBasicData(code, "M01").XF_VIP.XF_VIPCODE);
@@ -379,9 +380,10 @@ namespace VIPCoreLibrary.Tests
         {
             Setup();
             Db.Clear("eb_store", "eb_catalog", "eb_brand");
-            Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('CA', 'Food'), ('CB', 'Fashion')");
-            Db.Exec("insert into eb_brand (eb_brandid, eb_name) values ('BA', 'Brand A'), ('BB', 'Brand B')");
-            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_brandid) values ('S1', 'M01', 'CA', 'BA'), ('S2', 'M01', 'CB', 'BB')");
+            Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('CA', 'Fashion'), ('CB', 'Food')");
+            Db.Exec("insert into eb_brand (eb_brandid, eb_name) values ('BA', 'Brand B'), ('BB', 'Brand A')");
+            // The favourite catalog and brand (S1's) come last in their tables.
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_brandid) values ('S1', 'M01', 'CB', 'BB'), ('S2', 'M01', 'CA', 'BA')");
             Db.Exec("insert into eb_dmtable_number (eb_group, eb_from, eb_to, eb_desci, eb_seq) values ('BusinessHours', 0, 115959, 'Morning', 1), ('BusinessHours', 120000, 235959, 'Afternoon', 2)");
             Db.Exec("insert into eb_dmtable_number (eb_group, eb_from, eb_to, eb_desci) values ('xingzuo', 1222, 2000, 'Capricorn'), ('xingzuo', 321, 419, 'Aries')");
             Db.Exec("insert into eb_dmtable_date (eb_from, eb_zodiac) values (?, 'Horse')", new DateTime(1990, 4, 1));

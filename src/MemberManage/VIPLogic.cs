@@ -1270,10 +1270,10 @@ namespace VIPCoreLibrary.MemberManage
                                                               }, System.Data.CommandType.Text).ToList<Vip_EcologicalPortraitData_GetTable>().FirstOrDefault(), "传入参数有误", "1003");
 
             //计算会员消费偏好目录
-            data.XF_SHOPPINGCATALOGDESC = dataaccess.GetStringValue(@"select ca.eb_desc XF_SHOPPINGCATALOGDESC from (select bl.xf_vipcode,s.eb_catalogid,count(s.eb_catalogid) c from xf_bonusledger bl,eb_store s where bl.eb_storeid=s.eb_storeid and bl.xf_action in ('S','E') and bl.xf_vipcode=? and bl.eb_circleid=? group by bl.xf_vipcode,s.eb_catalogid order by c desc) a,EB_CATALOG ca where ca.eb_catalogid=a.eb_catalogid", new List<dsParams> { new dsParams("xf_vipcode", VipCode), new dsParams("eb_circleid", CircleId) }, System.Data.CommandType.Text);
+            data.XF_SHOPPINGCATALOGDESC = dataaccess.GetStringValue(@"select ca.eb_desc XF_SHOPPINGCATALOGDESC from (select bl.xf_vipcode,s.eb_catalogid,count(s.eb_catalogid) c from xf_bonusledger bl,eb_store s where bl.eb_storeid=s.eb_storeid and bl.xf_action in ('S','E') and bl.xf_vipcode=? and bl.eb_circleid=? group by bl.xf_vipcode,s.eb_catalogid) a,EB_CATALOG ca where ca.eb_catalogid=a.eb_catalogid order by a.c desc", new List<dsParams> { new dsParams("xf_vipcode", VipCode), new dsParams("eb_circleid", CircleId) }, System.Data.CommandType.Text);
 
             //查询会员消费偏好品牌
-            data.XF_SHOPPINGBRANDNAME = dataaccess.GetStringValue(@"select br.eb_name XF_SHOPPINGBRANDNAME from (select bl.xf_vipcode,s.eb_brandid,count(s.eb_brandid) b from xf_bonusledger bl,eb_store s where bl.eb_storeid=s.eb_storeid and bl.xf_action in ('S','E') and bl.xf_vipcode=? and bl.eb_circleid=? group by bl.xf_vipcode,s.eb_brandid order by b desc) a,EB_BRAND br where br.eb_brandid=a.eb_brandid", new List<dsParams> { new dsParams("xf_vipcode", VipCode), new dsParams("eb_circleid", CircleId) }, System.Data.CommandType.Text);
+            data.XF_SHOPPINGBRANDNAME = dataaccess.GetStringValue(@"select br.eb_name XF_SHOPPINGBRANDNAME from (select bl.xf_vipcode,s.eb_brandid,count(s.eb_brandid) b from xf_bonusledger bl,eb_store s where bl.eb_storeid=s.eb_storeid and bl.xf_action in ('S','E') and bl.xf_vipcode=? and bl.eb_circleid=? group by bl.xf_vipcode,s.eb_brandid) a,EB_BRAND br where br.eb_brandid=a.eb_brandid order by a.b desc", new List<dsParams> { new dsParams("xf_vipcode", VipCode), new dsParams("eb_circleid", CircleId) }, System.Data.CommandType.Text);
 
             if (data.EB_COUNT != 0)
             {
@@ -1349,7 +1349,7 @@ namespace VIPCoreLibrary.MemberManage
             //检查开卡项目号是否有效
             var CircleId = Validation.ObjCheckNull(Public.GetMallCompleteData().Where(x=>x.EB_MALLID==MallId).FirstOrDefault(), "不是有效的项目号", "10001").EB_CIRCLEID;
 
-            string sql = @"select c.EB_EXTEND_VIPCODE,c.EB_SOURCE_CODE,v.XF_VIPCODE,v.XF_SURNAME,v.XF_ADDRESS1,v.XF_ADDRESS2,v.EB_DEFAULTMOBILE EB_MOBILE,v.XF_TELEPHONE,v.XF_BIRTHDAYYYYY,v.XF_BIRTHDAYMM,v.XF_BIRTHDAYDD,v.XF_SEX,c.XF_JOINTDATE,c.XF_EXPIRYDATE,c.XF_GRADE,v.XF_ACTIVE,v.XF_POSTAL,v.XF_VIPEMAIL,v.XF_VIPID,v.XF_REMARK,v.EB_CARDTYPE XF_IDCARDTYPE,c.EB_ISFREEZE,c.XF_VIPCARDNO,g.XF_DISCOUNT,
+            string sql = @"select distinct c.EB_EXTEND_VIPCODE,c.EB_SOURCE_CODE,v.XF_VIPCODE,v.XF_SURNAME,v.XF_ADDRESS1,v.XF_ADDRESS2,v.EB_DEFAULTMOBILE EB_MOBILE,v.XF_TELEPHONE,v.XF_BIRTHDAYYYYY,v.XF_BIRTHDAYMM,v.XF_BIRTHDAYDD,v.XF_SEX,c.XF_JOINTDATE,c.XF_EXPIRYDATE,c.XF_GRADE,v.XF_ACTIVE,v.XF_POSTAL,v.XF_VIPEMAIL,v.XF_VIPID,v.XF_REMARK,v.EB_CARDTYPE XF_IDCARDTYPE,c.EB_ISFREEZE,c.XF_VIPCARDNO,g.XF_DISCOUNT,
                             (select nvl(sum(xf_bonus),0) from xf_bonuspool b where b.xf_vipcode=v.xf_vipcode and b.eb_expirydate>=" + SqlParse.GetToday() + "  and b.EB_EFFECTDATE<=" + SqlParse.GetToday() + " and b.eb_circleid=c.eb_circleid) as XF_BONUS,\r\n                            vm.EB_MEDIAID as XF_WEIXIN \r\n                            from XF_VIP v left join XF_VIPCARDLIST c on c.XF_VIPCODE=v.XF_VIPCODE inner join XF_VIPMOBILELIST m on v.xf_vipcode=m.xf_vipcode  left join XF_VIPGRADE g on g.XF_GRADE=c.XF_GRADE\r\n                            left join XF_VIPMEDIALIST vm on vm.XF_VIPCODE=v.XF_VIPCODE and vm.XF_TYPE='WX' \r\n                            where c.eb_circleid = ? ";
             List<dsParams> dsParams = new List<dsParams>();
             dsParams.Add(new dsParams("eb_circleid", CircleId));
@@ -1484,7 +1484,7 @@ namespace VIPCoreLibrary.MemberManage
             DataAccess dataaccess=DBHelper.dataaccess;
             var mall=Public.GetDefaultMall();
             Validation.CheckExp(string.IsNullOrEmpty(VipCode) && string.IsNullOrEmpty(Mobile) && string.IsNullOrEmpty(OpenId), "传入参数有误", "1003");
-            string sql = @"select v.XF_VIPCODE,v.XF_SURNAME,v.XF_ADDRESS1,v.XF_ADDRESS2,v.EB_DEFAULTMOBILE EB_MOBILE,v.XF_TELEPHONE,v.XF_BIRTHDAYYYYY,v.XF_BIRTHDAYMM,v.XF_BIRTHDAYDD,v.XF_SEX,c.XF_JOINTDATE,c.XF_EXPIRYDATE,c.XF_GRADE,v.XF_ACTIVE,v.XF_POSTAL,v.XF_VIPEMAIL,v.XF_VIPID,v.XF_REMARK,v.EB_CARDTYPE XF_IDCARDTYPE,c.EB_ISFREEZE,c.XF_VIPCARDNO,
+            string sql = @"select distinct v.XF_VIPCODE,v.XF_SURNAME,v.XF_ADDRESS1,v.XF_ADDRESS2,v.EB_DEFAULTMOBILE EB_MOBILE,v.XF_TELEPHONE,v.XF_BIRTHDAYYYYY,v.XF_BIRTHDAYMM,v.XF_BIRTHDAYDD,v.XF_SEX,c.XF_JOINTDATE,c.XF_EXPIRYDATE,c.XF_GRADE,v.XF_ACTIVE,v.XF_POSTAL,v.XF_VIPEMAIL,v.XF_VIPID,v.XF_REMARK,v.EB_CARDTYPE XF_IDCARDTYPE,c.EB_ISFREEZE,c.XF_VIPCARDNO,
                             (select nvl(sum(xf_bonus),0) from xf_bonuspool b where b.xf_vipcode=v.xf_vipcode and b.eb_expirydate>=? and b.EB_EFFECTDATE<=? and b.eb_circleid=c.eb_circleid) as XF_BONUS,
                             vm.EB_MEDIAID as XF_WEIXIN 
                             from XF_VIP v inner join XF_VIPCARDLIST c on c.XF_VIPCODE=v.XF_VIPCODE inner join XF_VIPMOBILELIST m on v.xf_vipcode=m.xf_vipcode 
