@@ -365,6 +365,8 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("2010", Code(() => WebServiceLogic.GetVipBaseInfoByMobile("1380000", "AA:03", "M01")));
             Assert.Equal("1009", Code(() => WebServiceLogic.GetVipBaseInfoByMobile("13800000903", "", "M01")));
             Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipBaseInfoByMobile("13800000903", "AA:01", "M01"));
+            WebServiceLogic.GetVipBaseInfoByMobile("13800000901", "AA:09", "M01");
+            Assert.Equal(code, Db.Value("select xf_vipcode from xf_vipmacaddress where xf_macaddress = 'AA:09'"));
         }
 
         private const string Pool = "insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, xf_bonus, eb_effectdate, eb_expirydate) values (?, ?, 'C01', ?, ?, ?)";

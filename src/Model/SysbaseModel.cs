@@ -100,15 +100,15 @@ namespace CRM3_0.Model
         }
 
         /// <summary>
-        /// 以列组成 "A=? and B=?" 条件，并把当前实体的值加入参数表
+        /// 以列组成 "A=? and B=?" 条件，并把当前实体的值（给出 values 时取其中的值）加入参数表
         /// </summary>
-        protected string WhereOf(IEnumerable<PropertyInfo> cols, List<dsParams> ps)
+        protected string WhereOf(IEnumerable<PropertyInfo> cols, List<dsParams> ps, Dictionary<string, object> values = null)
         {
             List<string> parts = new List<string>();
             foreach (PropertyInfo p in cols)
             {
                 parts.Add(p.Name + "=?");
-                ps.Add(new dsParams(p.Name, p.GetValue(this, null)));
+                ps.Add(new dsParams(p.Name, values != null ? values[p.Name] : p.GetValue(this, null)));
             }
             return string.Join(" and ", parts);
         }
@@ -141,9 +141,9 @@ namespace CRM3_0.Model
         private List<PropertyInfo> loadedColumns;
 
         /// <summary>
-        /// 读出本实体时的主键值（更新时以它为条件，主键列本身也可更新）
+        /// 读出本实体时各列的值（更新时条件列取这些值，条件列本身也可更新）
         /// </summary>
-        private object[] loadedKeys;
+        private Dictionary<string, object> loadedValues;
         #endregion
 
         #region 查询
@@ -161,12 +161,10 @@ namespace CRM3_0.Model
             DataTable dt = DBHelper.dataaccess.GetTable(sql, ps ?? new List<dsParams>());
             List<T> list = dt.ToList<T>();
             List<PropertyInfo> read = cols == null || cols.Count == 0 ? null : cols;
-            List<PropertyInfo> pk = PKColumns;
             foreach (T item in list)
             {
                 item.loadedColumns = read;
-                if (pk.Count > 0 && pk.All(p => read == null || read.Contains(p)))
-                    item.loadedKeys = pk.Select(p => p.GetValue(item, null)).ToArray();
+                item.loadedValues = (read ?? Columns).ToDictionary(p => p.Name, p => p.GetValue(item, null));
             }
             return list;
         }
@@ -293,18 +291,18 @@ namespace CRM3_0.Model
         /// 更新语句
         /// </summary>
         /// <param name="fields">要更新的列（PropertiesEnum），为 null 时更新条件列以外的全部列（实体只读了部分列时，只更新读出的列）</param>
-        /// <param name="whereFields">条件列（PropertiesEnum），为 null 时以主键为条件（实体从库中读出时，取读出时的主键值，主键列也一并更新）</param>
+        /// <param name="whereFields">条件列（PropertiesEnum），为 null 时以主键为条件（实体从库中读出时，条件列取读出时的值，条件列也一并更新）</param>
         /// <param name="onlyAssigned">为 true 时只更新已赋值的列（非 null、非默认值），未赋值的列保留库中原值</param>
         public TransParams GetUpdateTransParam(Enum fields = null, Enum whereFields = null, bool onlyAssigned = false)
         {
             List<PropertyInfo> where = ColumnsOf(whereFields) ?? PKColumns;
-            bool byLoadedKeys = whereFields == null && loadedKeys != null;
-            List<PropertyInfo> set = ColumnsOf(fields) ?? (loadedColumns ?? Columns).Where(p => byLoadedKeys || !where.Contains(p)).ToList();
+            bool loaded = loadedValues != null && where.Count > 0 && where.All(p => loadedValues.ContainsKey(p.Name));
+            List<PropertyInfo> set = ColumnsOf(fields) ?? (loadedColumns ?? Columns).Where(p => loaded || !where.Contains(p)).ToList();
             if (onlyAssigned)
                 set = set.Where(p => HasValue(p.GetValue(this, null), p.PropertyType)).ToList();
             List<dsParams> ps = set.Select(p => new dsParams(p.Name, p.GetValue(this, null))).ToList();
             string sql = "update " + TableName + " set " + string.Join(",", set.Select(p => p.Name + "=?"))
-                + " where " + (byLoadedKeys ? PKWhere(loadedKeys, ps) : WhereOf(where, ps));
+                + " where " + WhereOf(where, ps, loaded ? loadedValues : null);
             return new TransParams(sql, ps);
         }
 
