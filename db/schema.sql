@@ -99,7 +99,7 @@ CREATE TABLE xf_vipmobilelist (
 CREATE TABLE xf_vipmedialist (
   xf_vipcode varchar(200),
   xf_mediabusinessid varchar(200),
-  xf_type varchar(200),
+  xf_type varchar(50),
   eb_createby varchar(200),
   eb_create_datetime datetime,
   eb_group1 varchar(200),
@@ -116,7 +116,7 @@ CREATE TABLE xf_vipmedialist (
   eb_lastmodify_datetime datetime,
   eb_mediaid varchar(200),
   xf_remark varchar(200),
-  PRIMARY KEY (xf_vipcode, xf_mediabusinessid, xf_type)
+  PRIMARY KEY (xf_vipcode, xf_mediabusinessid, xf_type, eb_mediaid)
 );
 
 -- 会员合并记录

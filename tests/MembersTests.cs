@@ -283,6 +283,7 @@ namespace VIPCoreLibrary.Tests
 
             Assert.True(VIPLogic.BindOpenID_OldWebService("", "13800000601", "o-1"));
             Assert.Equal(code, Db.Value("select xf_vipcode from xf_vipmedialist where eb_mediaid = 'o-1'"));
+            Assert.True(VIPLogic.BindOpenID_OldWebService(code, "", "o-3"));
             Assert.Equal("1009", Code(() => VIPLogic.BindOpenID_OldWebService(code, "", "")));
             Assert.Equal("2001", Code(() => VIPLogic.BindOpenID_OldWebService("", "13999999999", "o-2")));
         }

@@ -83,6 +83,7 @@ namespace CRM3_0.Model
         public string EB_LASTMODIFYBY { get; set; }
         [DataMember]
         public DateTime EB_LASTMODIFY_DATETIME { get; set; }
+        [PK]
         [DataMember]
         public string EB_MEDIAID { get; set; }
         [DataMember]
