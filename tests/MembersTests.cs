@@ -118,6 +118,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("13800000101", Vip("eb_defaultmobile", code));
             Assert.Equal("999", Card("xf_password", code));
             Assert.Equal("Li", Db.Value("select xf_original from xf_vip_updataledger where xf_txtype = 'XF_SURNAME'"));
+            Assert.Equal("", Db.Value("select xf_original from xf_vip_updataledger where xf_txtype = 'XF_VIPEMAIL'"));
 
             Assert.True(VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> {
                 Mob(code, "13800000102"),

@@ -117,7 +117,7 @@ namespace EBLibrary
         }
 
         /// <summary>
-        /// 比较两个同类对象，返回值不同的属性（值为 JSON 文本，字符串带引号）
+        /// 比较两个同类对象，返回值不同的属性（值为 JSON 文本，字符串带引号；没有值时为 null）
         /// </summary>
         public static List<DifferenceData> GetDifference<T>(T oldObj, T newObj)
         {
@@ -125,8 +125,8 @@ namespace EBLibrary
             foreach (PropertyInfo p in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (!p.CanRead || p.GetIndexParameters().Length > 0) continue;
-                string oldValue = oldObj == null ? null : JsonConvert.SerializeObject(p.GetValue(oldObj, null));
-                string newValue = newObj == null ? null : JsonConvert.SerializeObject(p.GetValue(newObj, null));
+                string oldValue = oldObj == null || p.GetValue(oldObj, null) == null ? null : JsonConvert.SerializeObject(p.GetValue(oldObj, null));
+                string newValue = newObj == null || p.GetValue(newObj, null) == null ? null : JsonConvert.SerializeObject(p.GetValue(newObj, null));
                 if (oldValue != newValue)
                 {
                     list.Add(new DifferenceData { DF_Field = p.Name, OldValue = oldValue, NewValue = newValue });
