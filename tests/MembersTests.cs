@@ -576,8 +576,9 @@ namespace VIPCoreLibrary.Tests
             string reason = "";
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(600), 0, config, ref reason));
             Assert.Equal("0", reason);
+            // Only spend within the last 30 days counts toward the N-day standard.
+            Sale("o0", code, "S1", 750, 0, DateTime.Today.AddDays(-60));
             Assert.Equal("", AlgorithmCtl.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
-            // Spend within the last 30 days counts toward the N-day standard.
             Sale("o1", code, "S1", 750, 0, DateTime.Today.AddDays(-10));
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
             Assert.Equal("2", reason);
@@ -589,6 +590,7 @@ namespace VIPCoreLibrary.Tests
             Sale("o2", code, "S1", 2000, 0, DateTime.Today.AddDays(-100));
             Sale("o3", merged, "S1", 2000, 0, DateTime.Today.AddDays(-200));
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
+            Assert.Equal("4", reason);
             Db.Exec("insert into eb_params (str_key, str_value) values ('VIPGrade_UpGradeSetting', 'JumpGrade')");
             Assert.Equal("G3", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
             Db.Exec("update eb_params set str_value = '1' where str_key = 'VIP_UpGradeToDays'");

@@ -624,7 +624,7 @@ namespace VIPCoreLibrary.MemberManage
                 {
                     // The window is the sale date minus M_Days through the sale date. The
                     // subtraction happens in SQL on the date parameter.
-                    amt = dbhelper.GetTable(string.Format(@"select " + SqlParse.IsNull("sum(b.xf_amount)") + " Month_Amount," + SqlParse.IsNull("sum(b.xf_bonus)") + " Month_Bonus from xf_bonusledger b where b.XF_ACTION in ('S','T','E') and b.eb_circleid=? and b.xf_vipcode in ({0}) and (b.XF_TXDATE between (? -?) and ?)", Vip_str), NH.getParam(new object[] { Vip.XF_VIPCARD.EB_CIRCLEID, SalesData.TxDateTime.Date, M_Days, SalesData.TxDateTime.Date }), null, CommandType.Text).ToList<VIPAmt_Bonus>(a => a).FirstOrDefault();
+                    amt = dbhelper.GetTable(string.Format(@"select " + SqlParse.IsNull("sum(b.xf_amount)") + " Month_Amount," + SqlParse.IsNull("sum(b.xf_bonus)") + " Month_Bonus from xf_bonusledger b where b.XF_ACTION in ('S','T','E') and b.eb_circleid=? and b.xf_vipcode in ({0}) and (b.XF_TXDATE between (" + (dbhelper.DBType == "MYSQL" ? "date_sub(?, interval ? day)" : "? -?") + ") and ?)", Vip_str), NH.getParam(new object[] { Vip.XF_VIPCARD.EB_CIRCLEID, SalesData.TxDateTime.Date, M_Days, SalesData.TxDateTime.Date }), null, CommandType.Text).ToList<VIPAmt_Bonus>(a => a).FirstOrDefault();
                 }
                 else
                 {
@@ -641,7 +641,7 @@ namespace VIPCoreLibrary.MemberManage
                 }
                 else if (Action == "month")
                 {
-                    amt = dbhelper.GetTable(@"select " + SqlParse.IsNull("sum(b.xf_amount)") + " Month_Amount," + SqlParse.IsNull("sum(b.xf_bonus)") + " Month_Bonus from xf_bonusledger b where b.XF_ACTION in ('S','T','E') and b.eb_circleid=? and b.xf_vipcode=? and (b.XF_TXDATE between (? -?) and ?)", new List<dsParams>() { new dsParams("eb_circleid", Vip.XF_VIPCARD.EB_CIRCLEID), new dsParams("xf_vipcode", Vip.XF_VIP.XF_VIPCODE), new dsParams("XF_TXDATE", SalesData.TxDateTime.Date), new dsParams("30", M_Days), new dsParams("XF_TXDATE", SalesData.TxDateTime.Date) }, null, CommandType.Text).ToList<VIPAmt_Bonus>(a => a).FirstOrDefault();
+                    amt = dbhelper.GetTable(@"select " + SqlParse.IsNull("sum(b.xf_amount)") + " Month_Amount," + SqlParse.IsNull("sum(b.xf_bonus)") + " Month_Bonus from xf_bonusledger b where b.XF_ACTION in ('S','T','E') and b.eb_circleid=? and b.xf_vipcode=? and (b.XF_TXDATE between (" + (dbhelper.DBType == "MYSQL" ? "date_sub(?, interval ? day)" : "? -?") + ") and ?)", new List<dsParams>() { new dsParams("eb_circleid", Vip.XF_VIPCARD.EB_CIRCLEID), new dsParams("xf_vipcode", Vip.XF_VIP.XF_VIPCODE), new dsParams("XF_TXDATE", SalesData.TxDateTime.Date), new dsParams("30", M_Days), new dsParams("XF_TXDATE", SalesData.TxDateTime.Date) }, null, CommandType.Text).ToList<VIPAmt_Bonus>(a => a).FirstOrDefault();
                 }
                 else
                 {
