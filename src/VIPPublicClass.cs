@@ -1031,7 +1031,7 @@ desc");
                     List<XF_VIPGRADE_UPGRADE> upGrade = new List<XF_VIPGRADE_UPGRADE>();
                     // Ordered by grade then sequence, both descending, so callers scanning from
                     // the front meet the highest grade's rules first.
-                    upGrade = Validation.ListNullorEmpty(XF_VIPGRADE_UPGRADE.GetList(), "没有有效的付款方式信息", "12002").OrderByDescending(a => a.XF_GRADE).ThenByDescending(a => a.XF_SEQ).ToList();
+                    upGrade = XF_VIPGRADE_UPGRADE.GetList().OrderByDescending(a => a.XF_GRADE).ThenByDescending(a => a.XF_SEQ).ToList();
                     return upGrade;
                 }
             }, "GetUpGradeCompleteData", 60);

@@ -608,14 +608,14 @@ namespace VIPCoreLibrary.Tests
                 XF_UPGRADE_ID = id, XF_GRADE = grade, EB_CIRCLEID = "C01", XF_UPGRADE_TYPE = format == null ? "1" : "0", XF_DATA_FORMAT = format, XF_QTY = 3,
                 XF_UPGRADEAMT = amount, XF_UPGRADEBONUS = 99999, XF_ISJUMPGRADE = jump, EB_UPGRADE_EFFECTDATE = from, EB_UPGRADE_EXPIRATIONDATE = to
             };
+            string code = Create("13800001501");
+            var vip = VIPLogic.GetVipBaseInfo(code, "M01");
+            string reason = "";
+            Assert.Equal("", GradeLogic.GetUpGrade(vip, SaleOf(400), 0, ref reason));
             var year = new DateTime(DateTime.Today.Year, 1, 1);
             Assert.True(DBHelper.dataaccess.TransRunQuery(new[] { rule("U2", "G2", "D", 500, "0", DateTime.MinValue, DateTime.MinValue), rule("U3", "G3", "M", 5000, "0", DateTime.MinValue, DateTime.MinValue),
                 rule("U4", "G3", null, 8000, "1", year, year.AddYears(1).AddSeconds(-1)) }.Select(r => r.GetAddTransParam()).ToList()));
             Db.InRequest(Public.ClearCompleteData);
-
-            string code = Create("13800001501");
-            var vip = VIPLogic.GetVipBaseInfo(code, "M01");
-            string reason = "";
             Assert.Equal("", GradeLogic.GetUpGrade(vip, SaleOf(400), 0, ref reason));
             // G3's month rule is met but G2 lies between, and only jump rules may skip it.
             Sale("n1", code, "S1", 4600, 0, DateTime.Today.AddDays(-1));
