@@ -654,9 +654,12 @@ namespace VIPCoreLibrary.Tests
             string jump = Expired("13800001603", "G3", 300);
             string fresh = Create("13800001604");
             Assert.Equal(new[] { jump, kept, low }, VIPLogic.GetExpiredVip().Select(v => v.XF_VIP.XF_VIPCODE).OrderByDescending(c => c).ToArray());
+            string both = Expired("13800001605", "G2", 300);
+            Sale("m1", fresh, "S1", 700, 0, DateTime.Today.AddMonths(-6));
+            Assert.True(VIPLogic.MergeVip(both, new List<string> { fresh }, "u", "M01", ""));
             bool continued = false;
             Assert.True(GradeLogic.ContinuedOrDownGrade(ref continued, "", "", ""));
-            Assert.Equal("G1|G2|G2|G1", string.Join("|", new[] { low, kept, jump, fresh }.Select(c => Card("xf_grade", c))));
+            Assert.Equal("G1|G2|G2|G1|G2", string.Join("|", new[] { low, kept, jump, fresh, both }.Select(c => Card("xf_grade", c))));
             Assert.Equal(DateTime.Today.AddYears(1), Convert.ToDateTime(Card("xf_expirydate", kept)));
             Assert.Equal("续卡|5|admin|M01", Db.Value("select eb_remark || '|' || xf_txtype || '|' || eb_createby || '|' || eb_mallid from xf_vipledger where xf_vipcode = ? and xf_txtype <> '7'", kept));
             Assert.Equal("降级|2", Db.Value("select eb_remark || '|' || xf_txtype from xf_vipledger where xf_vipcode = ? and xf_txtype <> '7'", low));

@@ -1204,7 +1204,6 @@ namespace VIPCoreLibrary.MemberManage
             {
                 carkList = SysbaseModel<XF_VIPCARDLIST>.GetList("XF_EXPIRYDATE<? and EB_ISFREEZE='0'", NH.getParam(DateTime.Now));
             }
-            var vipmergelist = SysbaseModel<XF_VIPMERGELIST>.GetList("XF_MERGEVIPCODE=?", NH.getParam(VipCode));
             if (carkList != null && carkList.Count > 0)
             {
                 foreach (var item in carkList)
@@ -1216,7 +1215,7 @@ namespace VIPCoreLibrary.MemberManage
                         Vip_CompleteData vipdata = new Vip_CompleteData();
                         vipdata.XF_VIP = vip;
                         vipdata.XF_VIPCARD_LIST = new List<XF_VIPCARDLIST> { item };
-                        vipdata.XF_VIPMERGE_LIST = vipmergelist;
+                        vipdata.XF_VIPMERGE_LIST = SysbaseModel<XF_VIPMERGELIST>.GetList("XF_MERGEVIPCODE=?", NH.getParam(item.XF_VIPCODE));
                         list.Add(vipdata);
                     }
                 }
