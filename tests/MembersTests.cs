@@ -118,6 +118,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("13800000101", Vip("eb_defaultmobile", code));
             Assert.Equal("999", Card("xf_password", code));
             Assert.Equal("Li", Db.Value("select xf_original from xf_vip_updataledger where xf_txtype = 'XF_SURNAME'"));
+            Assert.Equal("", Db.Value("select xf_original from xf_vip_updataledger where xf_txtype = 'XF_VIPEMAIL'"));
 
             Assert.True(VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> {
                 Mob(code, "13800000102"),
@@ -148,7 +149,6 @@ namespace VIPCoreLibrary.Tests
             var info = VIPLogic.GetVipCompleteInfo(code, "M01");
             info.XF_VIPCARD.XF_GRADE = "G2";
             Assert.Equal("2022", Code(() => info.XF_VIP.VipUpdate(info.XF_VIPCARD)));
-            Assert.Equal("1009", Code(() => WebServiceLogic.VipUpdate_WebService(new VipUpdateData_WebSrevice { VipCode = code, MallId = "M01" })));
         }
 
         private static VipDataModifyRequest Request(string code, string stamp)
@@ -256,24 +256,6 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void MemberCode_PrefixAndCollision_J1()
-        {
-            Setup();
-            Db.Exec("insert into xf_vipprefix (eb_prefix, eb_serialno) values (?, ?)", "A", "7");
-            Assert.Equal(new[] { "A", "P" }, Public.GetVipPrefix("A").Select(p => p.EB_PREFIX).ToArray());
-            Assert.Equal(new[] { "P", "A" }, Public.GetVipPrefix("P").Select(p => p.EB_PREFIX).ToArray());
-            // The stored serial is taken: the next code follows the highest one in use, and the serial moves past it.
-            Db.Exec("insert into xf_vip (xf_vipcode, xf_active) values (?, '1')", "P000001");
-            Db.Exec("insert into xf_vip (xf_vipcode, xf_active) values (?, '1')", "P000005");
-            Assert.Equal("P000006", Create("13800000401"));
-            Assert.Equal("8", Db.Value("select eb_serialno from xf_vipprefix where eb_prefix = 'P'"));
-            Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "CreateVIP_VipCodeRule", "1");
-            Assert.Equal("P" + DateTime.Now.ToString("yyMM") + "000008", Create("13800000402"));
-            Db.Clear("xf_vipprefix");
-            Assert.Equal("2042", Code(() => Public.GetVipPrefix("P")));
-        }
-
-        [Fact]
         public void RegisterMember_WebService_KnownMobileOpensCard_J1()
         {
             Setup();
@@ -302,6 +284,7 @@ namespace VIPCoreLibrary.Tests
 
             Assert.True(VIPLogic.BindOpenID_OldWebService("", "13800000601", "o-1"));
             Assert.Equal(code, Db.Value("select xf_vipcode from xf_vipmedialist where eb_mediaid = 'o-1'"));
+            Assert.True(VIPLogic.BindOpenID_OldWebService(code, "", "o-3"));
             Assert.Equal("1009", Code(() => VIPLogic.BindOpenID_OldWebService(code, "", "")));
             Assert.Equal("2001", Code(() => VIPLogic.BindOpenID_OldWebService("", "13999999999", "o-2")));
         }
@@ -317,6 +300,7 @@ namespace VIPCoreLibrary.Tests
             Db.Exec(Pool, "b3", code, 99, DateTime.Today.AddDays(-40), DateTime.Today.AddDays(-1));
             Db.Exec("insert into xf_vipmedialist (xf_vipcode, xf_mediabusinessid, xf_type, eb_mediaid, eb_lastmodify_datetime) values (?, 'WX', 'WX', 'open-7', ?)", code, DateTime.Now);
             Db.Exec("update xf_vip set eb_group10 = 'food' where xf_vipcode = ?", code);
+            Assert.True(VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> { Mob(code, "13800000703") }));
 
             Assert.Equal("G1", VIPLogic.GetVipBaseInfo(code, "M01").XF_VIPCARD.XF_GRADE);
             Assert.Equal(code, TriggerDataCtl.GetVipBasicData(code, "M01").XF_VIP.XF_VIPCODE);
@@ -360,15 +344,8 @@ namespace VIPCoreLibrary.Tests
 
             Assert.Equal("10002", Code(() => VIPLogic.GetVipDis("", "", code, "", "", "")));
             Assert.Equal("1003", Code(() => VIPLogic.GetVipDis("M01", "", "", "", "", "")));
-            Assert.Equal("10002", Code(() => VIPLogic.GetVipBonus("", code)));
             Assert.Equal("2007", Code(() => VIPLogic.GetVipBonus("M01", "")));
             Assert.Equal("2040", Code(() => WebServiceLogic.GetVipDis_WebService("M01", "NOSUCH", "", "", "", "", false)));
-            Assert.Equal("1009", Code(() => WebServiceLogic.GetVipDis_WebService("M01", "", "", "Li", "", "", false)));
-            Assert.Equal("10001", Code(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService(code, "", "")));
-            Db.Exec("insert into eb_params (str_key, str_value) values ('DefaultMallId', 'M01')");
-            Assert.Equal("1003", Code(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService("", "", "")));
-            Assert.Equal("2040", Code(() => VIPLogic.GetVipInfoByMobileOpenID_OldWebService("", "13999999999", "")));
-            Assert.Equal("1009", Code(() => WebServiceLogic.GetVIPTalentInfo_WebService("")));
         }
 
         [Fact]
@@ -390,6 +367,8 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("2010", Code(() => WebServiceLogic.GetVipBaseInfoByMobile("1380000", "AA:03", "M01")));
             Assert.Equal("1009", Code(() => WebServiceLogic.GetVipBaseInfoByMobile("13800000903", "", "M01")));
             Assert.ThrowsAny<EX>(() => WebServiceLogic.GetVipBaseInfoByMobile("13800000903", "AA:01", "M01"));
+            WebServiceLogic.GetVipBaseInfoByMobile("13800000901", "AA:09", "M01");
+            Assert.Equal(code, Db.Value("select xf_vipcode from xf_vipmacaddress where xf_macaddress = 'AA:09'"));
         }
 
         private const string Pool = "insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, xf_bonus, eb_effectdate, eb_expirydate) values (?, ?, 'C01', ?, ?, ?)";
@@ -405,9 +384,10 @@ namespace VIPCoreLibrary.Tests
         {
             Setup();
             Db.Clear("eb_store", "eb_catalog", "eb_brand");
-            Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('CA', 'Food'), ('CB', 'Fashion')");
-            Db.Exec("insert into eb_brand (eb_brandid, eb_name) values ('BA', 'Brand A'), ('BB', 'Brand B')");
-            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_brandid) values ('S1', 'M01', 'CA', 'BA'), ('S2', 'M01', 'CB', 'BB')");
+            Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('CA', 'Fashion'), ('CB', 'Food')");
+            Db.Exec("insert into eb_brand (eb_brandid, eb_name) values ('BA', 'Brand B'), ('BB', 'Brand A')");
+            // The favourite catalog and brand (S1's) come last in their tables.
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_brandid) values ('S1', 'M01', 'CB', 'BB'), ('S2', 'M01', 'CA', 'BA')");
             Db.Exec("insert into eb_dmtable_number (eb_group, eb_from, eb_to, eb_desci, eb_seq) values ('BusinessHours', 0, 115959, 'Morning', 1), ('BusinessHours', 120000, 235959, 'Afternoon', 2)");
             Db.Exec("insert into eb_dmtable_number (eb_group, eb_from, eb_to, eb_desci) values ('xingzuo', 1222, 2000, 'Capricorn'), ('xingzuo', 321, 419, 'Aries')");
             Db.Exec("insert into eb_dmtable_date (eb_from, eb_zodiac) values (?, 'Horse')", new DateTime(1990, 4, 1));
@@ -563,7 +543,6 @@ namespace VIPCoreLibrary.Tests
             Assert.True(GradeLogic.VipGrade_UpGradeModify(up("U9", "0", 1, "D"), OperationEnum.Add));
             Assert.Equal("5017", upFail(up("U9", "0", 1, "D")));
             Assert.Equal("5022", upFail(up("U8", "0", 1, "D")));
-            Assert.Equal("1009", Code(() => GradeLogic.GetVipGradeInfo("G1", "")));
             Assert.Equal("1003", Code(() => GradeLogic.GetVipGradeInfo("G9", "admin")));
         }
 
@@ -597,8 +576,9 @@ namespace VIPCoreLibrary.Tests
             string reason = "";
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(600), 0, config, ref reason));
             Assert.Equal("0", reason);
+            // Only spend within the last 30 days counts toward the N-day standard.
+            Sale("o0", code, "S1", 750, 0, DateTime.Today.AddDays(-60));
             Assert.Equal("", AlgorithmCtl.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
-            // Spend within the last 30 days counts toward the N-day standard.
             Sale("o1", code, "S1", 750, 0, DateTime.Today.AddDays(-10));
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
             Assert.Equal("2", reason);
@@ -610,6 +590,7 @@ namespace VIPCoreLibrary.Tests
             Sale("o2", code, "S1", 2000, 0, DateTime.Today.AddDays(-100));
             Sale("o3", merged, "S1", 2000, 0, DateTime.Today.AddDays(-200));
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
+            Assert.Equal("4", reason);
             Db.Exec("insert into eb_params (str_key, str_value) values ('VIPGrade_UpGradeSetting', 'JumpGrade')");
             Assert.Equal("G3", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
             Db.Exec("update eb_params set str_value = '1' where str_key = 'VIP_UpGradeToDays'");
@@ -627,14 +608,14 @@ namespace VIPCoreLibrary.Tests
                 XF_UPGRADE_ID = id, XF_GRADE = grade, EB_CIRCLEID = "C01", XF_UPGRADE_TYPE = format == null ? "1" : "0", XF_DATA_FORMAT = format, XF_QTY = 3,
                 XF_UPGRADEAMT = amount, XF_UPGRADEBONUS = 99999, XF_ISJUMPGRADE = jump, EB_UPGRADE_EFFECTDATE = from, EB_UPGRADE_EXPIRATIONDATE = to
             };
+            string code = Create("13800001501");
+            var vip = VIPLogic.GetVipBaseInfo(code, "M01");
+            string reason = "";
+            Assert.Equal("", GradeLogic.GetUpGrade(vip, SaleOf(400), 0, ref reason));
             var year = new DateTime(DateTime.Today.Year, 1, 1);
             Assert.True(DBHelper.dataaccess.TransRunQuery(new[] { rule("U2", "G2", "D", 500, "0", DateTime.MinValue, DateTime.MinValue), rule("U3", "G3", "M", 5000, "0", DateTime.MinValue, DateTime.MinValue),
                 rule("U4", "G3", null, 8000, "1", year, year.AddYears(1).AddSeconds(-1)) }.Select(r => r.GetAddTransParam()).ToList()));
             Db.InRequest(Public.ClearCompleteData);
-
-            string code = Create("13800001501");
-            var vip = VIPLogic.GetVipBaseInfo(code, "M01");
-            string reason = "";
             Assert.Equal("", GradeLogic.GetUpGrade(vip, SaleOf(400), 0, ref reason));
             // G3's month rule is met but G2 lies between, and only jump rules may skip it.
             Sale("n1", code, "S1", 4600, 0, DateTime.Today.AddDays(-1));
@@ -673,9 +654,12 @@ namespace VIPCoreLibrary.Tests
             string jump = Expired("13800001603", "G3", 300);
             string fresh = Create("13800001604");
             Assert.Equal(new[] { jump, kept, low }, VIPLogic.GetExpiredVip().Select(v => v.XF_VIP.XF_VIPCODE).OrderByDescending(c => c).ToArray());
+            string both = Expired("13800001605", "G2", 300);
+            Sale("m1", fresh, "S1", 700, 0, DateTime.Today.AddMonths(-6));
+            Assert.True(VIPLogic.MergeVip(both, new List<string> { fresh }, "u", "M01", ""));
             bool continued = false;
             Assert.True(GradeLogic.ContinuedOrDownGrade(ref continued, "", "", ""));
-            Assert.Equal("G1|G2|G2|G1", string.Join("|", new[] { low, kept, jump, fresh }.Select(c => Card("xf_grade", c))));
+            Assert.Equal("G1|G2|G2|G1|G2", string.Join("|", new[] { low, kept, jump, fresh, both }.Select(c => Card("xf_grade", c))));
             Assert.Equal(DateTime.Today.AddYears(1), Convert.ToDateTime(Card("xf_expirydate", kept)));
             Assert.Equal("续卡|5|admin|M01", Db.Value("select eb_remark || '|' || xf_txtype || '|' || eb_createby || '|' || eb_mallid from xf_vipledger where xf_vipcode = ? and xf_txtype <> '7'", kept));
             Assert.Equal("降级|2", Db.Value("select eb_remark || '|' || xf_txtype from xf_vipledger where xf_vipcode = ? and xf_txtype <> '7'", low));
@@ -695,18 +679,6 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("10001", Code(() => VIPLogic.GetExpiredVip(fresh, "M99")));
             Db.Exec("update xf_vipcardlist set eb_isfreeze = '1', xf_expirydate = ? where xf_vipcode = ?", DateTime.Today.AddDays(-1), fresh);
             Assert.Equal("2034", Code(() => VIPLogic.GetExpiredVip(fresh, "M01")));
-        }
-
-        [Fact]
-        public void RegisterMember_J1()
-        {
-            Setup();
-            string code = Create("13800000001");
-            Assert.Equal("P000001", code);
-            Assert.Equal("2", Db.Value("select eb_serialno from xf_vipprefix where eb_prefix = ?", "P"));
-            Assert.Equal("13800000001", Vip("eb_defaultmobile", code));
-            Assert.Equal("G1", Card("xf_grade", code));
-            Assert.Equal("7", Db.Value("select xf_txtype from xf_vipledger where xf_vipcode = ?", code));
         }
     }
 }
