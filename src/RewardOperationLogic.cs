@@ -215,7 +215,7 @@ namespace VIPCoreLibrary.FactoryManage
                             {
                                 #region 已获得满赠礼品的信息
                                 // 会员已销售的满赠
-                                List<XF_SALESGIFTLEDGER> _XF_SALESGIFTLEDGER_List = XF_SALESGIFTLEDGER.GetList("XF_VIPCODE=? and XF_ACTION='1'", NH.getParam(new object[] { VipData2.XF_VIP.XF_VIPCODE }), XF_SALESGIFTLEDGER.PropertiesEnum.EB_LINENUM);
+                                List<XF_SALESGIFTLEDGER> _XF_SALESGIFTLEDGER_List = XF_SALESGIFTLEDGER.GetList("XF_VIPCODE=? and XF_ACTION='1'", NH.getParam(new object[] { VipData2.XF_VIP.XF_VIPCODE }), XF_SALESGIFTLEDGER.PropertiesEnum.EB_LINENUM | XF_SALESGIFTLEDGER.PropertiesEnum.XF_SALESGIFTID | XF_SALESGIFTLEDGER.PropertiesEnum.XF_EXCHANGEDATE);
                                 _ParamData.Count_Day = new Dictionary<string, decimal>();
                                 _ParamData.Count_Month = new Dictionary<string, decimal>();
                                 _ParamData.Count_Year = new Dictionary<string, decimal>();
@@ -528,7 +528,7 @@ namespace VIPCoreLibrary.FactoryManage
                     if (_CheckHaveSalesGiftResult.IsHaveSalesGift_Status == "1")
                     {
                         // 仅接收满赠处理的条件
-                        _Transparams.AddRange(SalesGiftLogic.ReutnSalesGift_ReturnTransParams(new SalesData_PK
+                        _Transparams?.AddRange(SalesGiftLogic.ReutnSalesGift_ReturnTransParams(new SalesData_PK
                         {
                             DocNo = SalesData.Parent_DocNo,
                             TxDate = SalesData.Parent_TxDateTime.Date,

@@ -386,7 +386,7 @@ namespace VIPCoreLibrary.Tests
                 XF_SALESGIFTID = "PSG", XF_DESCI = "Spend 200", XF_ISMULTIPLESHEETS = "0", EB_MALLID = "PM1", EB_LOGIC = "No", EB_QOH = 10, EB_QTY = 10,
                 EB_SALES_EFFECTDATE = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"), EB_SALES_EXPIRATIONDATE = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"),
                 XF_FROMDATE = DateTime.Today.AddDays(-1), XF_TODATE = DateTime.Today.AddDays(1), EB_CREATEBY = "u1", EB_CREATE_DATETIME = DateTime.Now,
-                XF_COUNT_DAY = 1, XF_COUNT_MONTH = 5, XF_COUNT_YEAR = 10, XF_COUNT_MAX = 20
+                XF_COUNT_DAY = 2, XF_COUNT_MONTH = 5, XF_COUNT_YEAR = 10, XF_COUNT_MAX = 20
             }, OperationEnum.ADD, null, new List<XF_SALESGIFTSTORE_HASPERMIT> { new XF_SALESGIFTSTORE_HASPERMIT { XF_SALESGIFTID = "PSG", EB_STOREID = "PS1" } },
                 new List<XF_SALESGIFTLEVEL_HASPERMIT> { new XF_SALESGIFTLEVEL_HASPERMIT { XF_SALESGIFTID = "PSG", XF_GIFTBAGID = "PGB", EB_QTY = 1, XF_FRMVALUE = 200, XF_TOVALUE = 1000 } }));
             GiftManage.SalesGiftLogic.ReviewBySalesGift("PSG", true, "u1");
@@ -414,12 +414,17 @@ namespace VIPCoreLibrary.Tests
             var ret = WsSale("PV1", "G2", DateTime.Now, -200, -50);
             ret.TenderList[1].TenderId = "TKT";
             ret.Parent_DocNo = "G1"; ret.Parent_StoreId = "PS1"; ret.Parent_TillId = "T1"; ret.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
+            Assert.Equal(-23, WebServiceLogic.CheckConsume_WebService(ret).BonusEarn);
             r = WebServiceLogic.Consume_WebService(ret);
             Assert.Equal(-23, r.BonusEarn);
             Assert.Equal("-53", Db.Value("select cast(sum(xf_bonus) as signed) from xf_bonusledger where xf_bonus < 0"));
+            Assert.Equal(0, r.CurrentBonus);
+            Assert.Equal(0, Pool());
             Assert.Equal("-1", Db.Value("select xf_action from xf_salesgiftledger where xf_parent_id=?", ledger));
             Assert.Equal("0", Db.Value("select xf_active from xf_ticketserial where eb_serialid=?", serial));
             Assert.Equal("D", Db.Value("select xf_action from xf_ticketledger where eb_serialid=? and xf_action<>'B'", serial));
+            // a second gift the same day (two allowed): 25 points and 30 gift points
+            Assert.Equal(55, WebServiceLogic.Consume_WebService(WsSale("PV1", "G3", DateTime.Now, 200, 50)).CurrentBonus);
             Assert.Equal("0", Db.Value("select count(*) from eb_exception"));
             }
             finally { System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("WebUser"); }

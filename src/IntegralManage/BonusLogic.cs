@@ -307,15 +307,15 @@ namespace VIPCoreLibrary.IntegralManage
                             _nB = b.XF_BONUS;
                             b.XF_BONUS = 0;
 
-                            _Transparams.Add(b.GetUpdateTransParam());
+                            _Transparams.Add(new TransParams("update XF_BONUSPOOL set XF_BONUS=XF_BONUS+?,EB_LASTMODIFY_DATETIME=? where EB_ID=?", NH.getParam(-_nB, DateTime.Now, b.EB_ID)));
                             Ledger.XF_BONUS += Decimal.Round(_nB, 2);
                         }
                         else if (Ledger.XF_BONUS <= Math.Abs(b.XF_BONUS))
                         {
                             b.XF_BONUS += Decimal.Round(Ledger.XF_BONUS, 2);
+                            _Transparams.Add(new TransParams("update XF_BONUSPOOL set XF_BONUS=XF_BONUS+?,EB_LASTMODIFY_DATETIME=? where EB_ID=?", NH.getParam(Decimal.Round(Ledger.XF_BONUS, 2), DateTime.Now, b.EB_ID)));
                             Ledger.XF_BONUS = 0;
 
-                            _Transparams.Add(b.GetUpdateTransParam());
                             break;
                         }
                     }
@@ -540,9 +540,9 @@ namespace VIPCoreLibrary.IntegralManage
                     };
                     _Transparams.AddRange(TransFactory.XF_BONUSPOOL_DETAIL_Create(BL));//积分使用记录
                     _NeedTransBonus -= b.XF_BONUS;  //使用积分=使用积分-可用积分
-                    // Setting the pool to zero keeps this row out of later deductions.
                     b.XF_BONUS = 0;//值为0的原因是为了下次找不到了
-                    _Transparams.Add(b.GetUpdateTransParam());
+                    // Taken off the row as stored, so a second deduction from it in one transaction counts too.
+                    _Transparams.Add(new TransParams("update XF_BONUSPOOL set XF_BONUS=XF_BONUS+?,EB_LASTMODIFY_DATETIME=? where EB_ID=?", NH.getParam(BL.XF_BONUS, DateTime.Now, b.EB_ID)));
                 }
                 else if ((_NeedTransBonus <= b.XF_BONUS))
                 {
@@ -567,7 +567,7 @@ namespace VIPCoreLibrary.IntegralManage
                         _Transparams.AddRange(TransFactory.XF_BONUSPOOL_DETAIL_Create(BL));
 
                         b.XF_BONUS -= _NeedTransBonus;
-                        _Transparams.Add(b.GetUpdateTransParam());
+                        _Transparams.Add(new TransParams("update XF_BONUSPOOL set XF_BONUS=XF_BONUS+?,EB_LASTMODIFY_DATETIME=? where EB_ID=?", NH.getParam(BL.XF_BONUS, DateTime.Now, b.EB_ID)));
                         _NeedTransBonus = 0;
                         // validata is set only when the pools covered the whole amount.
                         validata = true;
