@@ -407,6 +407,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("230", Db.Value("select cast(xf_amount as signed) from xf_salesgiftledger_salesdata where xf_docno='G1' and xf_salesgift_ledgerid=?", ledger));
             Assert.Equal("2", Db.Value("select count(*) from xf_salesgiftledger_gift where xf_salesgift_ledgerid=?", ledger));
             string serial = Db.Value("select eb_serialid from xf_ticketledger where xf_vipcode='PV1' and xf_ticketid='PT1' and xf_salesgiftid='PSG'");
+            Assert.Equal(ledger, Db.Value("select xf_salesgift_ledgerid from xf_ticketledger where eb_serialid=?", serial));
             Assert.Equal("1", Db.Value("select xf_active from xf_ticketserial where eb_serialid=?", serial));
             Assert.Equal("9", Db.Value("select cast(eb_qoh as signed) from xf_rulemain where xf_ruleid='PSG'"));
 

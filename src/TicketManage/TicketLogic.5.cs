@@ -282,7 +282,7 @@ namespace VIPCoreLibrary.TicketManage
                     XF_QTY = TicketLedger.XF_QTY,
                     XF_REASONCODE = TicketLedger.XF_REASONCODE,
                     XF_REMARK = TicketLedger.XF_REMARK,
-                    XF_SALESGIFT_LEDGERID = TicketLedger.XF_SALESGIFTID,
+                    XF_SALESGIFT_LEDGERID = TicketLedger.XF_SALESGIFT_LEDGERID,
                     XF_SALESGIFTID = TicketLedger.XF_SALESGIFTID,
                     XF_SERIAL_TYPE = TicketLedger.XF_SERIAL_TYPE,
                     XF_TICKETID = TicketLedger.XF_TICKETID,
