@@ -632,6 +632,8 @@ namespace VIPCoreLibrary.Tests
                 Assert.Equal(110, each.TotalAmount);
                 Assert.Equal(new[] { 73.33m, 36.67m }, each.TenderList.Select(a => a.TenderAmount).ToArray());
                 Assert.Equal(new[] { 73.33m, 36.67m }, each.ItemList.Select(a => a.ItemTotalAmount).ToArray());
+                // chained, the whole order is 40 off what the others left: 122 - 40
+                Assert.Equal(82, new SalesManage.PromoLogic(PromoSale()).RunPromo().TotalAmount);
 
                 var bad = PromoSale();
                 bad.TotalAmount = 140;

@@ -676,7 +676,7 @@ where 1=1 ";
                 vipsalesdata.User = webuser.EB_WEBUSER_ID;
             }
 
-            SalesData_WebService.TransactionId = string.IsNullOrEmpty(SalesData_WebService.TransactionId) ? Helper.GetSingleUniqueKey(false) : SalesData_WebService.TransactionId;
+            vipsalesdata.TransactionId = string.IsNullOrEmpty(SalesData_WebService.TransactionId) ? Helper.GetSingleUniqueKey(false) : SalesData_WebService.TransactionId;
             vipsalesdata.TxDateTime = Public.CheckTimeFormat(SalesData_WebService.TxDateTime.Substring(0, 8), SalesData_WebService.TxDateTime.Substring(8, 6));
             if (!string.IsNullOrEmpty(SalesData_WebService.Parent_TxDateTime))
             {
