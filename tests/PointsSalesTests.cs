@@ -72,8 +72,13 @@ namespace VIPCoreLibrary.Tests
             BonusLogic.System_AdjustmentBonus("PV1", "PM1", 40, "u1");
             BonusLogic.System_AdjustmentBonus("PV1", "PM1", 25, "u1");
             Assert.Equal(65, Public.GetRangeBonus("PV1", DateTime.Today, DateTime.Today));
+            // 30 more on the member's card in circle PC2: clearing at PM1 clears PC1 only
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('PM2', 'PC2', 'Mall two')");
+            Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate) values ('PV1C2', 'PV1', 'PC2', 'PM2', 'PG1', '0', ?)", DateTime.Today.AddYears(1));
+            Db.InRequest(Public.ClearCompleteData);
+            BonusLogic.System_AdjustmentBonus("PV1", "PM2", 30, "u1");
             Assert.True(BonusLogic.BonusClear(new BonusClearRequest { vipcode = "PV1", mallid = "PM1", start = DateTime.Today.AddDays(-1), end = DateTime.Today, user = "u1", remark = "year end" }));
-            Assert.Equal(0, Pool());
+            Assert.Equal(30, Pool());
             Assert.Equal("-65", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='R' and xf_vipcode='PV1'"));
             Assert.StartsWith("VR", Db.Value("select xf_docno from xf_bonusledger where xf_action='R'"));
             // nothing left to clear

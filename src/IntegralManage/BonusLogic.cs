@@ -634,9 +634,9 @@ namespace VIPCoreLibrary.IntegralManage
             Validation.CheckExp(string.IsNullOrEmpty(Request.mallid), string.Format("【{0}】传入参数：{1} 不能为空", MethodBase.GetCurrentMethod().Name, "request.mallid"), "1009");
             Vip_BaseData Vip = VIPLogic.GetVipBaseInfo(Request.vipcode, Request.mallid, "", true);
 
-            // The points to clear are what the member earned between start and end. Nothing to
-            // clear throws 3009.
-            decimal _Bonus = Public.GetRangeBonus(Request.vipcode, Request.start, Request.end);
+            // The points to clear are what the member earned between start and end on the card's
+            // circle, the only pools the deduction draws from. Nothing to clear throws 3009.
+            decimal _Bonus = XF_BONUSPOOL.GetList("EB_CREATE_DATETIME>=? and EB_CREATE_DATETIME<? and EB_EXPIRYDATE>=? and EB_EFFECTDATE<=? and XF_VIPCODE=? and EB_CIRCLEID=?", NH.getParam(Request.start.Date, Request.end.Date.AddDays(1), DateTime.Today, DateTime.Today, Request.vipcode, Vip.XF_VIPCARD.EB_CIRCLEID)).Sum(a => a.XF_BONUS);
             Validation.CheckExp(_Bonus <= 0, "这个时间段内没有有效的积分", "3009");
             XF_BONUSLEDGER tenderLedger = new XF_BONUSLEDGER
             {
