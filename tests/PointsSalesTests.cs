@@ -234,14 +234,6 @@ namespace VIPCoreLibrary.Tests
             };
         }
 
-        // The rule engine's part of a sale, as RewardOperationLogic.Consume builds it.
-        private static BonusData RunBonus(Vip_SalesData sale, List<TransParams> trans)
-        {
-            var mcs = Public.GetRule_MCS(sale.StoreId);
-            var pd = new RuleFlowManage.ParamData { RangeAmount = sale.TotalAmount, RangeDate = sale.TxDateTime, Vip = TriggerDataCtl.GetVipBasicData("PV1", "PM1", true), Catalog = mcs.Catalog, Category = mcs.Category, Mall = mcs.Mall, Store = mcs.Store, SalesData = sale };
-            return SceneFactory.GetBonusRuleTrans(pd, "S0", trans, "", null);
-        }
-
         [Fact]
         public void PointsForSale_J14()
         {
@@ -253,24 +245,19 @@ namespace VIPCoreLibrary.Tests
             Db.ReloadRules();
             Db.InRequest(Public.ClearCompleteData);
 
-            var trans = new List<TransParams>();
-            var b = RunBonus(Sale("PS1", "D1", 200, 50), trans);
-            Assert.Equal(50, b.XF_BONUS);
-            Assert.Equal(25, b.XF_RULEBONUS);
-            Assert.Equal("R0", b.XF_RULEID);
-            Assert.True(DBHelper.dataaccess.TransRunQuery(trans));
+            Assert.Equal(50, WebServiceLogic.Consume_WebService(WsSale("PV1", "D1", DateTime.Now, 200, 50)).BonusEarn);
             // grade points and rule points go to separate pools, the rule's ending with the rule
             Assert.Equal("25", Db.Value("select cast(xf_bonus as signed) from xf_bonuspool where eb_expirydate=?", DateTime.Today.AddMonths(6)));
             Assert.Equal(50, Pool());
             Assert.Equal("R0", Db.Value("select eb_rulecode from xf_bonusledger_bonusrule where xf_docno='D1'"));
             Assert.Equal("S", Db.Value("select xf_action from xf_bonusledger where xf_docno='D1'"));
 
-            b = RunBonus(Sale("PS2", "D2", 250), null);
-            Assert.Equal(30, b.XF_BONUS);
-            Assert.Equal("R1", b.XF_RULEID);
-            b = RunBonus(Sale("PS3", "D3", 250), null);
-            Assert.Equal(32, b.XF_BONUS);
-            Assert.Equal("R2", b.XF_RULEID);
+            var c = RewardOperationLogic.CheckConsume(Sale("PS2", "D2", 250));
+            Assert.Equal(30, c.FinalBonus);
+            Assert.Equal("Rule R1", c.BonusRuleDesci);
+            c = RewardOperationLogic.CheckConsume(Sale("PS3", "D3", 250));
+            Assert.Equal(32, c.FinalBonus);
+            Assert.Equal("Rule R2", c.BonusRuleDesci);
 
             // grade points: the store's own rate first, then the category's, then the catalog's, then the grade's default
             Db.Exec("insert into xf_vipgradestore (xf_grade, eb_storeid, xf_amount, xf_bonus) values ('PG1', 'PS3', 100, 3)");
@@ -281,7 +268,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("Store", g.GradeType);
             Assert.Equal(3, g.GradeBonus);
             Assert.Equal("Catalog", GradeLogic.GetGradeBonusConfig(vip, Sale("PS1", "D4", 10)).GradeType);
-            Assert.Equal(3 + 7, RunBonus(Sale("PS3", "D4", 120), null).XF_BONUS);
+            Assert.Equal(3 + 7, RewardOperationLogic.CheckConsume(Sale("PS3", "D4", 120)).FinalBonus);
 
             // the back office's view of the matching rule
             var cfg = BonusRuleLogic.GetGradeBonusConfig(vip, Sale("PS2", "D5", 10));
@@ -292,22 +279,17 @@ namespace VIPCoreLibrary.Tests
 
             // no points for a frozen card
             Db.Exec("update xf_vipcardlist set eb_isfreeze='1'");
-            var frozen = RunBonusFrozen(Sale("PS1", "D6", 100));
-            Assert.Equal(0, frozen.XF_BONUS);
-            Assert.Equal("R0", frozen.XF_RULEID);
+            Assert.Equal(0, RewardOperationLogic.CheckConsume(Sale("PS1", "D6", 100)).FinalBonus);
 
             var ex = Assert.ThrowsAny<EX>(() => GradeLogic.GetGradeBonusConfig(vip, Sale("NOPE", "D7", 10)));
             Assert.Equal("9001", ex.Code);
             vip.XF_VIPCARD.XF_GRADE = "PG9";
             ex = Assert.ThrowsAny<EX>(() => GradeLogic.GetGradeBonusConfig(vip, Sale("PS1", "D7", 10)));
             Assert.Equal("1003", ex.Code);
-        }
-
-        private static BonusData RunBonusFrozen(Vip_SalesData sale)
-        {
-            var mcs = Public.GetRule_MCS(sale.StoreId);
-            var pd = new RuleFlowManage.ParamData { RangeAmount = sale.TotalAmount, RangeDate = sale.TxDateTime, Vip = VIPLogic.GetVipBaseInfo("PV1", "PM1", "", false), Catalog = mcs.Catalog, Category = mcs.Category, Mall = mcs.Mall, Store = mcs.Store, SalesData = sale };
-            return SceneFactory.GetBonusRuleTrans(pd, "S0", null, "", null);
+            // a fixed-step rule with no step amount
+            Db.Exec("update xf_rulecollection set xf_amount=0 where xf_ruleid='R1'");
+            ex = Assert.ThrowsAny<EX>(() => BonusRuleLogic.GetGradeBonusConfig(vip, Sale("PS2", "D7", 10)));
+            Assert.Equal("6010", ex.Code);
         }
             private static SalesData_WebService WsSale(string vip, string docno, DateTime at, params decimal[] items)
         {
@@ -470,6 +452,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(50, c.BonusEarn);
             Assert.Equal(0, c.CurrentBonus);
             Assert.Equal("C1", c.Traceno);
+            Assert.False(string.IsNullOrEmpty(c.TransactionId));
             Assert.False(string.IsNullOrEmpty(c.QRCode));
             Assert.Equal("0", Db.Value("select count(*) from xf_bonusledger"));
             Assert.Equal("0", Db.Value("select count(*) from xf_transsalestotal"));

@@ -41,10 +41,10 @@ namespace VIPCoreLibrary.IntegralManage
             if (Type == OperationEnum.Add || Type == OperationEnum.Modify)
             {
                 BonusRule.EB_ISDELETE = "0";
-                Validation.CheckExp(!string.IsNullOrEmpty(dataAccess.GetStringValue(@"select 1 from XF_RULEMAIN where XF_SEQ=? and EB_CIRCLEID=? and XF_RULEID<>? and EB_PERFORMTYPE='BR'", new List<dsParams>() { new dsParams("XF_SEQ", BonusRule.XF_SEQ), new dsParams("EB_CIRCLEID", BonusRule.EB_CIRCLEID), new dsParams("XF_BONUSWORTHID", BonusRule.XF_RULEID) }, CommandType.Text)), "该促销积分规则顺序已存在", "6001");
                 List<EB_MALL> MallList = Public.GetMallCompleteData();
                 EB_MALL Mall = Validation.ObjCheckNull(MallList.Where(a => a.EB_MALLID == BonusRule.EB_MALLID).FirstOrDefault(), "不是有效的项目号", "10001");
                 BonusRule.EB_CIRCLEID = Mall.EB_CIRCLEID;
+                Validation.CheckExp(!string.IsNullOrEmpty(dataAccess.GetStringValue(@"select 1 from XF_RULEMAIN where XF_SEQ=? and EB_CIRCLEID=? and XF_RULEID<>? and EB_PERFORMTYPE='BR'", new List<dsParams>() { new dsParams("XF_SEQ", BonusRule.XF_SEQ), new dsParams("EB_CIRCLEID", BonusRule.EB_CIRCLEID), new dsParams("XF_BONUSWORTHID", BonusRule.XF_RULEID) }, CommandType.Text)), "该促销积分规则顺序已存在", "6001");
                 if (Type == OperationEnum.Add)
                 {
                     BonusRule.EB_CREATE_DATETIME = DateTime.Now;
@@ -253,14 +253,14 @@ namespace VIPCoreLibrary.IntegralManage
                             {
                                 switch (BonusRuleInfo.XF_VIPBONUSRULE.EB_TYPE)
                                 {
-                                    case "0":
+                                    case "B0":
                                         Validation.CheckExp(BonusRuleStore.EB_BONUSRATE <= 0, "促销积分规则的多倍积分的倍数不能小于等于零", "6008");
                                         break;
-                                    case "1":
+                                    case "B1":
                                         Validation.CheckExp(BonusRuleStore.XF_AMOUNT <= 0, "促销积分规则的全新比例的金额不能小于等于零", "6010");
                                         Validation.CheckExp(BonusRuleStore.XF_BONUS < 0, "促销积分规则的全新比例的金额不能小于零", "6011");
                                         break;
-                                    case "2":
+                                    case "B2":
                                         Validation.CheckExp(BonusRuleStore.EB_ADDBONUS < 0, "促销积分规则的固定加分的分数不能小于零", "6009");
                                         break;
                                 }
@@ -286,14 +286,14 @@ namespace VIPCoreLibrary.IntegralManage
                             {
                                 switch (BonusRuleInfo.XF_VIPBONUSRULE.EB_TYPE)
                                 {
-                                    case "0":
+                                    case "B0":
                                         Validation.CheckExp(BonusRuleCatalog.EB_BONUSRATE <= 0, "促销积分规则的多倍积分的倍数不能小于等于零", null);
                                         break;
-                                    case "1":
+                                    case "B1":
                                         Validation.CheckExp(BonusRuleCatalog.XF_AMOUNT <= 0, "促销积分规则的全新比例的金额不能小于等于零", null);
                                         Validation.CheckExp(BonusRuleCatalog.XF_BONUS < 0, "促销积分规则的全新比例的金额不能小于零", null);
                                         break;
-                                    case "2":
+                                    case "B2":
                                         Validation.CheckExp(BonusRuleCatalog.EB_ADDBONUS < 0, "促销积分规则的固定加分的分数不能小于零", null);
                                         break;
                                 }
