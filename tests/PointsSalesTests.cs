@@ -199,6 +199,10 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("6002", ex.Code);
             ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR2", 1, "B0"), OperationEnum.Add, stores, null, null)));
             Assert.Equal("6001", ex.Code);
+            var mallOnly = BonusRule("BR4", 1, "B0");
+            mallOnly.EB_CIRCLEID = null;
+            ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(mallOnly, OperationEnum.Add, stores, null, null)));
+            Assert.Equal("6001", ex.Code);
             var bad = BonusRule("BR3", 3, "B0");
             bad.EB_MALLID = "NOPE";
             ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(bad, OperationEnum.Add, stores, null, null)));

@@ -138,6 +138,7 @@ namespace VIPCoreLibrary.SalesManage
                             //单品促销
                             curSD = UnitPromo(curSD, Ds, o, this.unit_dt);
                         }
+                        RefreshTotal(curSD, (decimal)curSD["TotalAmount"], this.main_dt);
                     });
                     ReturnModel = Transform.JsonToObject<Vip_SalesData>(curSD.ToString());
                 }
