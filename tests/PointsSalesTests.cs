@@ -72,8 +72,13 @@ namespace VIPCoreLibrary.Tests
             BonusLogic.System_AdjustmentBonus("PV1", "PM1", 40, "u1");
             BonusLogic.System_AdjustmentBonus("PV1", "PM1", 25, "u1");
             Assert.Equal(65, Public.GetRangeBonus("PV1", DateTime.Today, DateTime.Today));
+            // 30 more on the member's card in circle PC2: clearing at PM1 clears PC1 only
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('PM2', 'PC2', 'Mall two')");
+            Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate) values ('PV1C2', 'PV1', 'PC2', 'PM2', 'PG1', '0', ?)", DateTime.Today.AddYears(1));
+            Db.InRequest(Public.ClearCompleteData);
+            BonusLogic.System_AdjustmentBonus("PV1", "PM2", 30, "u1");
             Assert.True(BonusLogic.BonusClear(new BonusClearRequest { vipcode = "PV1", mallid = "PM1", start = DateTime.Today.AddDays(-1), end = DateTime.Today, user = "u1", remark = "year end" }));
-            Assert.Equal(0, Pool());
+            Assert.Equal(30, Pool());
             Assert.Equal("-65", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='R' and xf_vipcode='PV1'"));
             Assert.StartsWith("VR", Db.Value("select xf_docno from xf_bonusledger where xf_action='R'"));
             // nothing left to clear
@@ -194,6 +199,10 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("6002", ex.Code);
             ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR2", 1, "B0"), OperationEnum.Add, stores, null, null)));
             Assert.Equal("6001", ex.Code);
+            var mallOnly = BonusRule("BR4", 1, "B0");
+            mallOnly.EB_CIRCLEID = null;
+            ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(mallOnly, OperationEnum.Add, stores, null, null)));
+            Assert.Equal("6001", ex.Code);
             var bad = BonusRule("BR3", 3, "B0");
             bad.EB_MALLID = "NOPE";
             ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(bad, OperationEnum.Add, stores, null, null)));
@@ -229,14 +238,6 @@ namespace VIPCoreLibrary.Tests
             };
         }
 
-        // The rule engine's part of a sale, as RewardOperationLogic.Consume builds it.
-        private static BonusData RunBonus(Vip_SalesData sale, List<TransParams> trans)
-        {
-            var mcs = Public.GetRule_MCS(sale.StoreId);
-            var pd = new RuleFlowManage.ParamData { RangeAmount = sale.TotalAmount, RangeDate = sale.TxDateTime, Vip = TriggerDataCtl.GetVipBasicData("PV1", "PM1", true), Catalog = mcs.Catalog, Category = mcs.Category, Mall = mcs.Mall, Store = mcs.Store, SalesData = sale };
-            return SceneFactory.GetBonusRuleTrans(pd, "S0", trans, "", null);
-        }
-
         [Fact]
         public void PointsForSale_J14()
         {
@@ -248,24 +249,19 @@ namespace VIPCoreLibrary.Tests
             Db.ReloadRules();
             Db.InRequest(Public.ClearCompleteData);
 
-            var trans = new List<TransParams>();
-            var b = RunBonus(Sale("PS1", "D1", 200, 50), trans);
-            Assert.Equal(50, b.XF_BONUS);
-            Assert.Equal(25, b.XF_RULEBONUS);
-            Assert.Equal("R0", b.XF_RULEID);
-            Assert.True(DBHelper.dataaccess.TransRunQuery(trans));
+            Assert.Equal(50, WebServiceLogic.Consume_WebService(WsSale("PV1", "D1", DateTime.Now, 200, 50)).BonusEarn);
             // grade points and rule points go to separate pools, the rule's ending with the rule
             Assert.Equal("25", Db.Value("select cast(xf_bonus as signed) from xf_bonuspool where eb_expirydate=?", DateTime.Today.AddMonths(6)));
             Assert.Equal(50, Pool());
             Assert.Equal("R0", Db.Value("select eb_rulecode from xf_bonusledger_bonusrule where xf_docno='D1'"));
             Assert.Equal("S", Db.Value("select xf_action from xf_bonusledger where xf_docno='D1'"));
 
-            b = RunBonus(Sale("PS2", "D2", 250), null);
-            Assert.Equal(30, b.XF_BONUS);
-            Assert.Equal("R1", b.XF_RULEID);
-            b = RunBonus(Sale("PS3", "D3", 250), null);
-            Assert.Equal(32, b.XF_BONUS);
-            Assert.Equal("R2", b.XF_RULEID);
+            var c = RewardOperationLogic.CheckConsume(Sale("PS2", "D2", 250));
+            Assert.Equal(30, c.FinalBonus);
+            Assert.Equal("Rule R1", c.BonusRuleDesci);
+            c = RewardOperationLogic.CheckConsume(Sale("PS3", "D3", 250));
+            Assert.Equal(32, c.FinalBonus);
+            Assert.Equal("Rule R2", c.BonusRuleDesci);
 
             // grade points: the store's own rate first, then the category's, then the catalog's, then the grade's default
             Db.Exec("insert into xf_vipgradestore (xf_grade, eb_storeid, xf_amount, xf_bonus) values ('PG1', 'PS3', 100, 3)");
@@ -276,7 +272,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("Store", g.GradeType);
             Assert.Equal(3, g.GradeBonus);
             Assert.Equal("Catalog", GradeLogic.GetGradeBonusConfig(vip, Sale("PS1", "D4", 10)).GradeType);
-            Assert.Equal(3 + 7, RunBonus(Sale("PS3", "D4", 120), null).XF_BONUS);
+            Assert.Equal(3 + 7, RewardOperationLogic.CheckConsume(Sale("PS3", "D4", 120)).FinalBonus);
 
             // the back office's view of the matching rule
             var cfg = BonusRuleLogic.GetGradeBonusConfig(vip, Sale("PS2", "D5", 10));
@@ -287,22 +283,17 @@ namespace VIPCoreLibrary.Tests
 
             // no points for a frozen card
             Db.Exec("update xf_vipcardlist set eb_isfreeze='1'");
-            var frozen = RunBonusFrozen(Sale("PS1", "D6", 100));
-            Assert.Equal(0, frozen.XF_BONUS);
-            Assert.Equal("R0", frozen.XF_RULEID);
+            Assert.Equal(0, RewardOperationLogic.CheckConsume(Sale("PS1", "D6", 100)).FinalBonus);
 
             var ex = Assert.ThrowsAny<EX>(() => GradeLogic.GetGradeBonusConfig(vip, Sale("NOPE", "D7", 10)));
             Assert.Equal("9001", ex.Code);
             vip.XF_VIPCARD.XF_GRADE = "PG9";
             ex = Assert.ThrowsAny<EX>(() => GradeLogic.GetGradeBonusConfig(vip, Sale("PS1", "D7", 10)));
             Assert.Equal("1003", ex.Code);
-        }
-
-        private static BonusData RunBonusFrozen(Vip_SalesData sale)
-        {
-            var mcs = Public.GetRule_MCS(sale.StoreId);
-            var pd = new RuleFlowManage.ParamData { RangeAmount = sale.TotalAmount, RangeDate = sale.TxDateTime, Vip = VIPLogic.GetVipBaseInfo("PV1", "PM1", "", false), Catalog = mcs.Catalog, Category = mcs.Category, Mall = mcs.Mall, Store = mcs.Store, SalesData = sale };
-            return SceneFactory.GetBonusRuleTrans(pd, "S0", null, "", null);
+            // a fixed-step rule with no step amount
+            Db.Exec("update xf_rulecollection set xf_amount=0 where xf_ruleid='R1'");
+            ex = Assert.ThrowsAny<EX>(() => BonusRuleLogic.GetGradeBonusConfig(vip, Sale("PS2", "D7", 10)));
+            Assert.Equal("6010", ex.Code);
         }
             private static SalesData_WebService WsSale(string vip, string docno, DateTime at, params decimal[] items)
         {
@@ -386,7 +377,7 @@ namespace VIPCoreLibrary.Tests
                 XF_SALESGIFTID = "PSG", XF_DESCI = "Spend 200", XF_ISMULTIPLESHEETS = "0", EB_MALLID = "PM1", EB_LOGIC = "No", EB_QOH = 10, EB_QTY = 10,
                 EB_SALES_EFFECTDATE = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"), EB_SALES_EXPIRATIONDATE = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"),
                 XF_FROMDATE = DateTime.Today.AddDays(-1), XF_TODATE = DateTime.Today.AddDays(1), EB_CREATEBY = "u1", EB_CREATE_DATETIME = DateTime.Now,
-                XF_COUNT_DAY = 1, XF_COUNT_MONTH = 5, XF_COUNT_YEAR = 10, XF_COUNT_MAX = 20
+                XF_COUNT_DAY = 2, XF_COUNT_MONTH = 5, XF_COUNT_YEAR = 10, XF_COUNT_MAX = 20
             }, OperationEnum.ADD, null, new List<XF_SALESGIFTSTORE_HASPERMIT> { new XF_SALESGIFTSTORE_HASPERMIT { XF_SALESGIFTID = "PSG", EB_STOREID = "PS1" } },
                 new List<XF_SALESGIFTLEVEL_HASPERMIT> { new XF_SALESGIFTLEVEL_HASPERMIT { XF_SALESGIFTID = "PSG", XF_GIFTBAGID = "PGB", EB_QTY = 1, XF_FRMVALUE = 200, XF_TOVALUE = 1000 } }));
             GiftManage.SalesGiftLogic.ReviewBySalesGift("PSG", true, "u1");
@@ -407,6 +398,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("230", Db.Value("select cast(xf_amount as signed) from xf_salesgiftledger_salesdata where xf_docno='G1' and xf_salesgift_ledgerid=?", ledger));
             Assert.Equal("2", Db.Value("select count(*) from xf_salesgiftledger_gift where xf_salesgift_ledgerid=?", ledger));
             string serial = Db.Value("select eb_serialid from xf_ticketledger where xf_vipcode='PV1' and xf_ticketid='PT1' and xf_salesgiftid='PSG'");
+            Assert.Equal(ledger, Db.Value("select xf_salesgift_ledgerid from xf_ticketledger where eb_serialid=?", serial));
             Assert.Equal("1", Db.Value("select xf_active from xf_ticketserial where eb_serialid=?", serial));
             Assert.Equal("9", Db.Value("select cast(eb_qoh as signed) from xf_rulemain where xf_ruleid='PSG'"));
 
@@ -414,12 +406,17 @@ namespace VIPCoreLibrary.Tests
             var ret = WsSale("PV1", "G2", DateTime.Now, -200, -50);
             ret.TenderList[1].TenderId = "TKT";
             ret.Parent_DocNo = "G1"; ret.Parent_StoreId = "PS1"; ret.Parent_TillId = "T1"; ret.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
+            Assert.Equal(-23, WebServiceLogic.CheckConsume_WebService(ret).BonusEarn);
             r = WebServiceLogic.Consume_WebService(ret);
             Assert.Equal(-23, r.BonusEarn);
             Assert.Equal("-53", Db.Value("select cast(sum(xf_bonus) as signed) from xf_bonusledger where xf_bonus < 0"));
+            Assert.Equal(0, r.CurrentBonus);
+            Assert.Equal(0, Pool());
             Assert.Equal("-1", Db.Value("select xf_action from xf_salesgiftledger where xf_parent_id=?", ledger));
             Assert.Equal("0", Db.Value("select xf_active from xf_ticketserial where eb_serialid=?", serial));
             Assert.Equal("D", Db.Value("select xf_action from xf_ticketledger where eb_serialid=? and xf_action<>'B'", serial));
+            // a second gift the same day (two allowed): 25 points and 30 gift points
+            Assert.Equal(55, WebServiceLogic.Consume_WebService(WsSale("PV1", "G3", DateTime.Now, 200, 50)).CurrentBonus);
             Assert.Equal("0", Db.Value("select count(*) from eb_exception"));
             }
             finally { System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("WebUser"); }
@@ -459,6 +456,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(50, c.BonusEarn);
             Assert.Equal(0, c.CurrentBonus);
             Assert.Equal("C1", c.Traceno);
+            Assert.False(string.IsNullOrEmpty(c.TransactionId));
             Assert.False(string.IsNullOrEmpty(c.QRCode));
             Assert.Equal("0", Db.Value("select count(*) from xf_bonusledger"));
             Assert.Equal("0", Db.Value("select count(*) from xf_transsalestotal"));
@@ -626,6 +624,8 @@ namespace VIPCoreLibrary.Tests
                 Assert.Equal(110, each.TotalAmount);
                 Assert.Equal(new[] { 73.33m, 36.67m }, each.TenderList.Select(a => a.TenderAmount).ToArray());
                 Assert.Equal(new[] { 73.33m, 36.67m }, each.ItemList.Select(a => a.ItemTotalAmount).ToArray());
+                // chained, the whole order is 40 off what the others left: 122 - 40
+                Assert.Equal(82, new SalesManage.PromoLogic(PromoSale()).RunPromo().TotalAmount);
 
                 var bad = PromoSale();
                 bad.TotalAmount = 140;
