@@ -8,7 +8,9 @@ using EBLibrary;
 using EBLibrary.Validation;
 using VIPCoreLibrary.ComboModel;
 using VIPCoreLibrary.GiftManage;
+using VIPCoreLibrary.IntegralManage;
 using VIPCoreLibrary.MemberManage;
+using VIPCoreLibrary.TicketManage;
 using VIPCoreLibrary.WebServiceManage;
 using Xunit;
 
@@ -16,18 +18,19 @@ namespace VIPCoreLibrary.Tests
 {
     public class GiftsGamesTests
     {
-        /// <summary>Mall M01 (circle C01), store S01, member V01 with card and 1000 points.</summary>
+        /// <summary>Mall M01 (circle C01), store S01, grade G1, member V000001 with card and 1000 points.</summary>
         private static void Member()
         {
-            Db.Clear("eb_mall", "eb_store", "xf_vip", "xf_vipcardlist", "xf_vipgroup", "xf_vipmergelist", "xf_vipgrade",
+            Db.Clear("eb_mall", "eb_store", "eb_params", "xf_vipprefix", "xf_vip", "xf_vipcardlist", "xf_vipgroup", "xf_vipmergelist", "xf_vipgrade", "xf_viplargess",
                 "xf_bonuspool", "xf_bonuspool_detail", "xf_bonusledger", "xf_bonusledger_bonusrule");
             Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "M01", "C01", "Mall");
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_name) values (?, ?, ?)", "S01", "M01", "Store");
-            Db.Exec("insert into xf_vip (xf_vipcode, xf_active, xf_sex, eb_isdelete) values (?, '1', 'M', '0')", "V01");
-            Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate, xf_jointdate) values (?, ?, ?, ?, ?, '0', ?, ?)",
-                "CARD01", "V01", "C01", "M01", "G1", DateTime.Now.AddYears(1), DateTime.Now.AddYears(-1));
-            Db.Exec("insert into xf_bonuspool (eb_id, eb_circleid, eb_mallid, eb_effectdate, eb_expirydate, xf_bonus, xf_bonus_ori, xf_vipcode) values (?, ?, ?, ?, ?, ?, ?, ?)",
-                "P01", "C01", "M01", DateTime.Now.AddYears(-1), DateTime.Now.AddYears(1), 1000, 1000, "V01");
+            Db.Exec("insert into xf_vipprefix (eb_prefix, eb_serialno) values ('V', 1)");
+            Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_Expirydate', '')");
+            Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = "G1", XF_DESCI = "Grade G1", XF_SEQ = 1, XF_PERIOD = 1, EB_CIRCLEID = "C01", XF_EFFECTIVE_DATE = DateTime.Today },
+                OperationEnum.Add, new List<XF_VIPGRADESTORE>(), new List<XF_VIPGRADECATEGORY>(), new List<XF_VIPGRADECATALOG>()));
+            Assert.Equal("V000001", new XF_VIP { XF_SEX = "M", EB_CREATEBY = "u1" }.VipCreate(new Vip_SocialMediaData { XF_VIPCARDLIST = new XF_VIPCARDLIST { EB_MALLID = "M01", EB_EXTEND_VIPCODE = "V" } }));
+            Assert.True(BonusLogic.System_AdjustmentBonus("V000001", "M01", 1000));
             foreach (string key in new[] { "StoreCompleteData", "MallCompleteData", "VipGradeCompleteData", "GetGiftBagCompleteData" }) common.ClearCache(key);
         }
 
@@ -62,7 +65,7 @@ namespace VIPCoreLibrary.Tests
 
             var result = WebServiceLogic.GiftUseh_WebService(new VipGiftUsehData_WebService
             {
-                VipCode = "V01", StoreId = "S01", TxDateTime = DateTime.Now.ToString("yyyyMMddHHmmss"), User = "u1",
+                VipCode = "V000001", StoreId = "S01", TxDateTime = DateTime.Now.ToString("yyyyMMddHHmmss"), User = "u1",
                 VipGiftUsehItem = new List<VipGiftUsehItemData_WebService>
                 {
                     new VipGiftUsehItemData_WebService { ItemNo = "G01", QTY = 2, Bonus = 100 },
@@ -70,26 +73,26 @@ namespace VIPCoreLibrary.Tests
                 }
             });
             Assert.Equal(250m, result.GiftUseh_Bonus);
-            Assert.Equal("V01", Db.Value("select xf_vipcode from eb_item_giftuseh where xf_docno = ? and xf_txtype = 'SA'", result.GiftUseh_DocNo));
+            Assert.Equal("V000001", Db.Value("select xf_vipcode from eb_item_giftuseh where xf_docno = ? and xf_txtype = 'SA'", result.GiftUseh_DocNo));
             Assert.Equal(3m, Dec("select sum(xf_qty) from eb_item_giftuseitem where xf_docno = ?", result.GiftUseh_DocNo));
             Assert.Equal(3m, Dec("select xf_qoh from eb_item_itemext where xf_plu = 'G01'"));
-            Assert.Equal(750m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal(750m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
             Assert.Equal(-250m, Dec("select xf_bonus from xf_bonusledger where xf_docno = ? and xf_action = 'G'", result.GiftUseh_DocNo));
 
             // returning one G01 of the two gives its 100 points back; returning 3 more is refused
             string line = Db.Value("select eb_id from eb_item_giftuseitem where xf_docno = ? and xf_itemno = 'G01'", result.GiftUseh_DocNo);
             Assert.True(GiveBack(result.GiftUseh_DocNo, line, 1));
-            Assert.Equal(850m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal(850m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
             Assert.Equal("11023", Assert.ThrowsAny<EX>(() => GiveBack(result.GiftUseh_DocNo, line, 3)).Code);
             // a rule line of -5 points is refused when checked
             Users();
             SaveRule("R1", "I0", OperationEnum.ADD, -5, 0);
-            Assert.Equal("18002", Assert.ThrowsAny<EX>(() => GiftRuleLogic.CheckGiftRule("V01", "G01", "S01", DateTime.Now)).Code);
+            Assert.Equal("18002", Assert.ThrowsAny<EX>(() => GiftRuleLogic.CheckGiftRule("V000001", "G01", "S01", DateTime.Now)).Code);
         }
 
         private static bool GiveBack(string parent, string line, decimal qty)
         {
-            return new EB_ITEM_GIFTUSEH { XF_VIPCODE = "V01", XF_MALLID = "M01", XF_STORECODE = "S01", XF_PARENTNO = parent, XF_TXDATE = DateTime.Now, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }
+            return new EB_ITEM_GIFTUSEH { XF_VIPCODE = "V000001", XF_MALLID = "M01", XF_STORECODE = "S01", XF_PARENTNO = parent, XF_TXDATE = DateTime.Now, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }
                 .Item_Exchange(new List<EB_ITEM_GIFTUSEITEM> { new EB_ITEM_GIFTUSEITEM { EB_ID = line, XF_ITEMNO = "G01", XF_QTY = -qty } });
         }
     
@@ -156,18 +159,18 @@ namespace VIPCoreLibrary.Tests
             Gifts();
             Users();
             SaveRule("R1", "I1", OperationEnum.ADD, 0, 25);
-            var check = GiftRuleLogic.CheckGiftRule("V01", "G01", "S01", DateTime.Now);
+            var check = GiftRuleLogic.CheckGiftRule("V000001", "G01", "S01", DateTime.Now);
             Assert.Equal("R1", check.EB_ITEMRULEID);
             Assert.Equal(25m, check.XF_DISCOUNT);
 
             // the rule's 25% off 100 points is what the member pays
-            var head = new EB_ITEM_GIFTUSEH { XF_VIPCODE = "V01", XF_MALLID = "M01", XF_STORECODE = "S01", XF_TXDATE = DateTime.Now, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" };
+            var head = new EB_ITEM_GIFTUSEH { XF_VIPCODE = "V000001", XF_MALLID = "M01", XF_STORECODE = "S01", XF_TXDATE = DateTime.Now, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" };
             Assert.True(head.Item_Exchange(new List<EB_ITEM_GIFTUSEITEM>
             {
                 new EB_ITEM_GIFTUSEITEM { EB_ID = "I1", XF_ITEMNO = "G01", XF_QTY = 1, XF_BONUS = 100, XF_TYPE = "0" },
                 new EB_ITEM_GIFTUSEITEM { EB_ID = "I2", XF_ITEMNO = "G01", XF_QTY = 1, XF_BONUS = 100, XF_TYPE = "0" },
             }));
-            Assert.Equal(850m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal(850m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
             Assert.Equal("R1", Db.Value("select eb_itemruleid from eb_item_giftuseitem where xf_itemno = 'G01'"));
             Assert.Equal(-2m, Dec("select xf_qty from eb_item_itemdm where xf_plu = 'G01'"));
 
@@ -184,7 +187,7 @@ namespace VIPCoreLibrary.Tests
         {
             WebServiceLogic.GiftUseh_WebService(new VipGiftUsehData_WebService
             {
-                VipCode = "V01", StoreId = "S01", TxDateTime = DateTime.Now.ToString("yyyyMMddHHmmss"), User = "u1",
+                VipCode = "V000001", StoreId = "S01", TxDateTime = DateTime.Now.ToString("yyyyMMddHHmmss"), User = "u1",
                 VipGiftUsehItem = new List<VipGiftUsehItemData_WebService> { new VipGiftUsehItemData_WebService { ItemNo = item, QTY = qty, Bonus = bonus } }
             });
         }
@@ -260,11 +263,11 @@ namespace VIPCoreLibrary.Tests
             GiftLogic.CheckLock(DateTime.Today);
             Assert.Equal("库存已锁定，不可更改", Assert.ThrowsAny<Exception>(() => GiftLogic.CheckLock(DateTime.Now)).Message);
 
-            GiftLogic.CheckVIP(DBHelper.dataaccess, "V01", "M01");
+            GiftLogic.CheckVIP(DBHelper.dataaccess, "V000001", "M01");
             Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('M02', 'C01', 'Mall two')");
-            GiftLogic.CheckVIP(DBHelper.dataaccess, "V01", "M02");
+            GiftLogic.CheckVIP(DBHelper.dataaccess, "V000001", "M02");
             Db.Exec("update xf_vip set xf_active = '0'");
-            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => GiftLogic.CheckVIP(DBHelper.dataaccess, "V01", "M01")).Code);
+            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => GiftLogic.CheckVIP(DBHelper.dataaccess, "V000001", "M01")).Code);
         }
 
         [Fact]
@@ -284,12 +287,22 @@ namespace VIPCoreLibrary.Tests
             Assert.Contains("当日", ex.Message);
         }
     
-        /// <summary>Coupon T01 (not member-bound, worth 20) with a reviewed batch of 10.</summary>
+        /// <summary>Coupon T01 (not member-bound, worth 20, used in S01) with a batch of 10, as the back office sets them up.</summary>
         private static void Ticket()
         {
-            Db.Clear("xf_ticket", "xf_ticket_batch", "xf_ticketledger", "xf_ticketserial", "xf_ticketserial_log", "xf_ticket_batch_ledger");
-            Db.Exec("insert into xf_ticket (xf_ticketid, xf_desci, xf_amount, xf_vipown, xf_isreview, eb_isdelete, eb_circleid, eb_mallid) values ('T01', 'Coupon', 20, '0', '1', '0', 'C01', 'M01')");
-            Db.Exec("insert into xf_ticket_batch (xf_batchid, xf_ticketid, xf_isreview, eb_isdelete, eb_qoh, eb_qty, eb_length, eb_effectmode, eb_effectperiod, eb_create_datetime) values ('TB1', 'T01', '1', '0', 10, 10, 12, '1', 30, ?)", DateTime.Now.AddDays(-1));
+            Db.Clear("xf_ticket", "xf_ticket_batch", "xf_ticketledger", "xf_ticketserial", "xf_ticketserial_log", "xf_ticket_batch_ledger", "xf_rulemain_ticket");
+            Db.Exec("delete from xf_rulecollection where xf_ruleid in ('TS1', 'TU1')");
+            Db.Exec("delete from xf_rulemain where xf_ruleid in ('TS1', 'TU1')");
+            DateTime now = DateTime.Now;
+            Func<string, XF_RULEMAIN> rule = id => new XF_RULEMAIN { XF_RULEID = id, EB_LOGIC = "No", XF_COUNT_DAY = 10, XF_COUNT_MONTH = 10, XF_COUNT_YEAR = 10, XF_COUNT_MAX = 10,
+                EB_CREATEBY = "admin", EB_LASTMODIFYBY = "admin", EB_CREATE_DATETIME = now, EB_LASTMODIFY_DATETIME = now };
+            Db.InRequest(() => Assert.True(TicketLogic.TicketModify(new XF_TICKET { XF_TICKETID = "T01", EB_MALLID = "M01", XF_VIPOWN = "0", XF_TYPE = "0", XF_DESCI = "Coupon", XF_ISONSHELVES = "1",
+                XF_AMOUNT = 20, EB_ISCOMMON = "0", EB_ISDELETE = "0", EB_CREATEBY = "admin", EB_LASTMODIFYBY = "admin", EB_CREATE_DATETIME = now, EB_LASTMODIFY_DATETIME = now }, rule("TS1"), rule("TU1"), OperationEnum.Add,
+                new List<XF_TICKETSTORE_HASPERMIT> { new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TU1", EB_STOREID = "S01", XF_ACTIVE = "1" } }, new List<XF_TICKETCATALOG_HASPERMIT>(),
+                new List<XF_TICKETVIPGRADE_HASPERMIT>(), new List<XF_TICKETAMOUNT_HASPERMIT> { new XF_TICKETAMOUNT_HASPERMIT { XF_RULEID = "TU1", XF_COUNT = 1 } })));
+            Assert.True(TicketLogic.TicketBatchModify(new XF_TICKET_BATCH { XF_BATCHID = "TB1", XF_TICKETID = "T01", XF_BATCHNAME = "First", EB_EFFECTMODE = "1", EB_EFFECTPERIOD = 30, EB_QTY = 10,
+                EB_LENGTH = 12, EB_FROMDATE = now.AddDays(-1), EB_TODATE = now.AddDays(30), EB_CREATEBY = "admin", EB_LASTMODIFYBY = "admin" }, OperationEnum.Add));
+            Db.ReloadRules();
             common.ClearCache("TicketCompleteData");
         }
 
@@ -312,14 +325,14 @@ namespace VIPCoreLibrary.Tests
             SaveBag("GB2", OperationEnum.Create);
             Assert.Equal(2, GiftBagLogic.GetGiftBagData("GB1").XF_GIFTBAG_EXT_List.Count);
 
-            var vip = VIPLogic.GetVipBaseInfo("V01", "M01");
+            var vip = VIPLogic.GetVipBaseInfo("V000001", "M01");
             var sql = new List<TransParams>();
             var sent = GiftBagLogic.SendGiftBag(new SendGiftBagData { GiftBagId = "GB1", Vip = vip, MallId = "M01", User = "u1", Action = "B", Action_T_Id = "SG1", Remark = "bag" }, sql);
             Assert.True(DBHelper.dataaccess.TransRunQuery(sql, CommandType.Text));
             Assert.Equal(2, sent.XF_SERIAL_LIST.Count);
             Assert.Equal(30m, Assert.Single(sent.XF_BONUS_LIST).XF_BONUS);
-            Assert.Equal(2m, Dec("select count(*) from xf_ticketledger where xf_vipcode = 'V01' and xf_ticketid = 'T01' and xf_salesgiftid = 'SG1'"));
-            Assert.Equal(1030m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal(2m, Dec("select count(*) from xf_ticketledger where xf_vipcode = 'V000001' and xf_ticketid = 'T01' and xf_salesgiftid = 'SG1'"));
+            Assert.Equal(1030m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
             Assert.Equal("A1", Db.Value("select xf_source_id from xf_bonusledger where xf_action = 'B' and xf_salesgiftid = 'SG1'"));
 
             // a deleted bag is no longer handed out; an empty description is refused
@@ -415,10 +428,10 @@ namespace VIPCoreLibrary.Tests
 
             // a sale of 300 in S01 hands out the gift bag: two coupons and 30 points
             var rule = Db.Cached().Single(r => r.ruleData.XF_RULEID == "SG1");
-            var sale = new Vip_SalesData { TransactionId = "TX1", VipCode = "V01", MallId = "M01", StoreId = "S01", TillId = "01", DocNo = "D100", TxDateTime = DateTime.Now, TotalAmount = 300, User = "u1" };
+            var sale = new Vip_SalesData { TransactionId = "TX1", VipCode = "V000001", MallId = "M01", StoreId = "S01", TillId = "01", DocNo = "D100", TxDateTime = DateTime.Now, TotalAmount = 300, User = "u1" };
             var pd = new RuleFlowManage.ParamData
             {
-                RangeAmount = 300, RangeDate = DateTime.Now, Vip = VIPLogic.GetVipBaseInfo("V01", "M01"), SalesData = sale,
+                RangeAmount = 300, RangeDate = DateTime.Now, Vip = VIPLogic.GetVipBaseInfo("V000001", "M01"), SalesData = sale,
                 Mall = Public.GetMallCompleteData().Single(m => m.EB_MALLID == "M01"), Store = Public.GetStoreCompleteData().Single(m => m.EB_STOREID == "S01")
             };
             var sql = new List<TransParams>();
@@ -426,8 +439,8 @@ namespace VIPCoreLibrary.Tests
             Assert.True(DBHelper.dataaccess.TransRunQuery(sql, CommandType.Text));
             Assert.Equal(9m, Dec("select eb_qoh from xf_rulemain where xf_ruleid = 'SG1'"));
             Assert.Equal(3m, Dec("select count(*) from xf_salesgiftledger_gift"));
-            Assert.Equal(1030m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
-            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, xf_action, xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_bonus) values ('BL1', 'V01', 'S', ?, 'S01', '01', 'D100', 300)", DateTime.Today);
+            Assert.Equal(1030m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
+            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, xf_action, xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_bonus) values ('BL1', 'V000001', 'S', ?, 'S01', '01', 'D100', 300)", DateTime.Today);
 
             var key = new SalesData_PK { TxDateTime = sale.TxDateTime, StoreId = "S01", TillId = "01", DocNo = "D100" };
             var have = SalesGiftLogic.CheckHaveSalesGift(key);
@@ -437,7 +450,7 @@ namespace VIPCoreLibrary.Tests
 
             // returning the sale takes the points and the coupons back, once
             Assert.True(SalesGiftLogic.ReutnSalesGift(key, "u1", have.CheckHaveSalesGift_Id, "return"));
-            Assert.Equal(1000m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal(1000m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
             Assert.Equal(2m, Dec("select count(*) from xf_ticketserial where xf_active = '0'"));
             Assert.Equal("-1", Db.Value("select xf_action from xf_salesgiftledger where xf_parent_id = ?", have.SalesGiftLedgerId));
             Assert.Equal("0", SalesGiftLogic.CheckHaveSalesGift(key).IsHaveSalesGift_Status);
@@ -461,40 +474,40 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into xf_salesofgiftlevel (xf_salesofgiftid, xf_amount, eb_qoh) values ('SO1', 300, 5)");
             foreach (var sale in new[] { new object[] { "D1", 150m }, new object[] { "D2", 200m }, new object[] { "D3", 90m } })
             {
-                Db.Exec("insert into xf_transsalestotal (xf_txdate, eb_storeid, xf_tillid, xf_docno, eb_mallid, xf_vipcode, xf_netamount, xf_txdatetime) values (?, 'S01', '01', ?, 'M01', 'V01', ?, ?)",
+                Db.Exec("insert into xf_transsalestotal (xf_txdate, eb_storeid, xf_tillid, xf_docno, eb_mallid, xf_vipcode, xf_netamount, xf_txdatetime) values (?, 'S01', '01', ?, 'M01', 'V000001', ?, ?)",
                     DateTime.Today, sale[0], sale[1], DateTime.Now.AddMinutes(-5));
-                Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, xf_action, xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_amount, xf_bonus) values (?, 'V01', 'S', ?, 'S01', '01', ?, ?, 0)",
+                Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, xf_action, xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_amount, xf_bonus) values (?, 'V000001', 'S', ?, 'S01', '01', ?, ?, 0)",
                     "BL" + sale[0], DateTime.Today, sale[0], sale[1]);
             }
             // D3 already went into a gift
             Db.Exec("insert into xf_salesofgiftledger_salesdata (eb_id, xf_txdate, eb_storeid, xf_tillid, xf_docno) values ('X1', ?, 'S01', '01', 'D3')", DateTime.Today);
 
-            var receipts = SalesOfGift_30_Logic.GetSalesDataBySalesOfGiftId("SO1", "V01", "M01", "u1");
+            var receipts = SalesOfGift_30_Logic.GetSalesDataBySalesOfGiftId("SO1", "V000001", "M01", "u1");
             Assert.Equal(new[] { "D1", "D2" }, receipts.Select(r => r.XF_DOCNO).OrderBy(d => d).ToArray());
 
             // 150 + 200 reaches the 300 level once
             var list = receipts.Select(r => new VIP_SalesOfGift_SalesData { TxDateTime = r.XF_TXDATETIME, StoreId = r.EB_STOREID, TillId = r.XF_TILLID, DocNo = r.XF_DOCNO }).ToList();
             var levels = new List<XF_SALESOFGIFTLEVEL_Info>();
             decimal sum = 0;
-            Assert.Equal(1m, SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V01", "M01", "u1", DateTime.Now, ref list, ref levels, ref sum, 0, false));
+            Assert.Equal(1m, SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref list, ref levels, ref sum, 0, false));
             Assert.Equal(350m, sum);
             Assert.Equal(300m, Assert.Single(levels).XF_AMOUNT);
             // 150 alone reaches only the 100 level
             var one = new List<VIP_SalesOfGift_SalesData> { list.First(r => r.DocNo == "D1") };
-            SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V01", "M01", "u1", DateTime.Now, ref one, ref levels, ref sum);
+            SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref one, ref levels, ref sum);
             Assert.Equal(100m, Assert.Single(levels).XF_AMOUNT);
 
-            Db.Exec("insert into xf_salesofgiftledger (eb_id, xf_salesofgiftid, xf_salesofgifttypeid, xf_vipcode, xf_exchange_datetime, eb_count, xf_action) values ('L1', 'SO1', 'TY', 'V01', ?, 1, '1')", DateTime.Now);
-            var count = SalesOfGift_30_Logic.GetVip_SalesOfGift_CountData("V01", "SO1");
+            Db.Exec("insert into xf_salesofgiftledger (eb_id, xf_salesofgiftid, xf_salesofgifttypeid, xf_vipcode, xf_exchange_datetime, eb_count, xf_action) values ('L1', 'SO1', 'TY', 'V000001', ?, 1, '1')", DateTime.Now);
+            var count = SalesOfGift_30_Logic.GetVip_SalesOfGift_CountData("V000001", "SO1");
             Assert.Equal(1m, count.Vip_Day_Over_Count);
             Assert.Equal(1m, count.Vip_Day_HasBeen_Count);
 
             // two more today pass the rule's daily limit of 2; a receipt already used; an unknown rule
             var again = receipts.Select(r => new VIP_SalesOfGift_SalesData { TxDateTime = r.XF_TXDATETIME, StoreId = r.EB_STOREID, TillId = r.XF_TILLID, DocNo = r.XF_DOCNO }).ToList();
-            Assert.Equal("14022", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V01", "M01", "u1", DateTime.Now, ref again, ref levels, ref sum, 2, false)).Code);
+            Assert.Equal("14022", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref again, ref levels, ref sum, 2, false)).Code);
             var used = new List<VIP_SalesOfGift_SalesData> { new VIP_SalesOfGift_SalesData { TxDateTime = DateTime.Now, StoreId = "S01", TillId = "01", DocNo = "D3" } };
-            Assert.Equal("14006", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V01", "M01", "u1", DateTime.Now, ref used, ref levels, ref sum)).Code);
-            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.GetVip_SalesOfGift_CountData("V01", "SO9")).Code);
+            Assert.Equal("14006", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref used, ref levels, ref sum)).Code);
+            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.GetVip_SalesOfGift_CountData("V000001", "SO9")).Code);
         }
     
         [Fact]
@@ -516,25 +529,25 @@ namespace VIPCoreLibrary.Tests
                 new List<XF_VIPGAMEGRADE> { new XF_VIPGAMEGRADE { XF_GAMEID = "GAME1", XF_GRADE = "G1", XF_BONUS = 10 }, new XF_VIPGAMEGRADE { XF_GAMEID = "GAME1", XF_GRADE = "G2", XF_BONUS = 5 } },
                 new List<XF_VIPGAMETYPE> { new XF_VIPGAMETYPE { XF_GAMEID = "GAME1", XF_GAMEGIFTID = "GG1", XF_VALUE = 50 }, new XF_VIPGAMETYPE { XF_GAMEID = "GAME1", XF_GAMEGIFTID = "GG2", XF_VALUE = 100 } }));
             Assert.Equal("C01", VIPGameLogic.GetVIPGame("GAME1").XF_VIPGAME.EB_CIRCLEID);
-            var query = VIPGameLogic.VIPGame_Query("V01", "M01", "");
+            var query = VIPGameLogic.VIPGame_Query("V000001", "M01", "");
             Assert.Equal(10m, Assert.Single(query.VipGameInfo).XF_VIPGAMEGRADE.XF_BONUS);
             Assert.Equal(2, query.VipGameInfo[0].XF_VIPGAMETYPE_List.Count);
 
-            var won = WebServiceLogic.VipGame_Play("V01", "GAME1", 60, "first", "M01");
+            var won = WebServiceLogic.VipGame_Play("V000001", "GAME1", 60, "first", "M01");
             Assert.Equal("GG1", won.VipGame_Gift.GameGiftId);
             Assert.Single(won.VipGame_Gift.Serial_List);
             Assert.Equal(20m, Assert.Single(won.VipGame_Gift.Bonus_List).Bonus);
-            Assert.Equal(1010m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal(1010m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
             Assert.Equal("GG1", Db.Value("select xf_gamegiftid from xf_vipgameledger where eb_ledgerid = ?", won.LedgerId));
             Assert.Equal("GAME1", Db.Value("select xf_gameid from xf_ticketledger where xf_game_ledgerid = ?", won.LedgerId));
 
-            var second = VIPGameLogic.VIPGame_Play("V01", "M01", "GAME1", 120);
+            var second = VIPGameLogic.VIPGame_Play("V000001", "M01", "GAME1", 120);
             Assert.Equal("GG2", second.XF_VIPGAME_GIFT.XF_GAMEGIFTID);
-            Assert.Equal(1080m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V01'"));
+            Assert.Equal(1080m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
 
             // a third play today, an unknown game, a gift in use, a wheel whose chances pass 100%
-            Assert.Equal("16009", Assert.ThrowsAny<EX>(() => VIPGameLogic.VIPGame_Play("V01", "M01", "GAME1", 60)).Code);
-            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => VIPGameLogic.VIPGame_Play("V01", "M01", "GAME9", 60)).Code);
+            Assert.Equal("16009", Assert.ThrowsAny<EX>(() => VIPGameLogic.VIPGame_Play("V000001", "M01", "GAME1", 60)).Code);
+            Assert.Equal("1003", Assert.ThrowsAny<EX>(() => VIPGameLogic.VIPGame_Play("V000001", "M01", "GAME9", 60)).Code);
             Assert.Equal("16001", Assert.ThrowsAny<EX>(() => VIPGameLogic.VIPGameGiftModify(new List<XF_VIPGAMEGIFT> { new XF_VIPGAMEGIFT { XF_GAMEGIFTID = "GG1", XF_DESCI = "x" } }, OperationEnum.Delete, null)).Code);
             Assert.Equal("16002", Assert.ThrowsAny<EX>(() => VIPGameLogic.VIPGameModify(new XF_VIPGAME { XF_GAMEID = "GAME2", XF_GAMENAME = "Wheel", EB_MALLID = "M01", XF_TYPE = "0", XF_COUNT_DAY = 1, XF_COUNT_MONTH = 1, XF_COUNT_YEAR = 1, XF_COUNT_MAX = 1 },
                 OperationEnum.Add, null, new List<XF_VIPGAMETYPE> { new XF_VIPGAMETYPE { XF_GAMEID = "GAME2", XF_VALUE = 0.6m }, new XF_VIPGAMETYPE { XF_GAMEID = "GAME2", XF_VALUE = 0.5m } })).Code);
