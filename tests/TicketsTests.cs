@@ -31,6 +31,7 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into xf_vipmobilelist (eb_mobile, xf_vipcode) values (?, ?)", "13800000001", "V001");
             Db.Exec("insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, eb_mallid, xf_bonus, xf_bonus_ori, eb_effectdate, eb_expirydate, eb_create_datetime) values (?, ?, ?, ?, ?, ?, ?, ?, ?)",
                 "P1", "V001", "C01", "M01", 100, 100, DateTime.Today.AddYears(-1), DateTime.Today.AddYears(1), DateTime.Now.AddDays(-1));
+            Reload();
         }
 
         /// <summary>
@@ -49,25 +50,28 @@ namespace VIPCoreLibrary.Tests
         }
 
         /// <summary>
-        /// A reviewed ticket with its send rule TS_id (grade G1 pays bonus points, 3 a member), its use rule TU_id
-        /// (store S01, or catalog CAT1; sales 100 to 1000 may use 2) and a reviewed batch B_id of 10 valid now.
+        /// A ticket set up by the back office: its send rule TS_id (grade G1 pays bonus points, 3 a member), its use rule TU_id
+        /// (store S01, or catalog CAT1; sales 100 to 1000 may use 2) and a batch B_id of 10 valid now.
         /// </summary>
         private static void AddTicket(string id, string type, decimal amount, string vipown = "1", decimal discount = 0, decimal bonus = 0, string itemno = null, string password = null)
         {
-            Db.Exec("insert into xf_ticket (xf_ticketid, eb_mallid, eb_circleid, eb_iscommon, eb_isdelete, xf_isreview, xf_type, xf_amount, xf_discount, xf_vipown, xf_desci, eb_qty, eb_qoh, xf_itemno, xf_serialpassword) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                id, "M01", "C01", "0", "0", "1", type, amount, discount, vipown, "Ticket " + id, 10, 10, itemno, password);
-            foreach (string kind in new[] { "TS", "TU" })
-            {
-                Db.Exec("insert into xf_rulemain (xf_ruleid, eb_performtype, eb_logic, eb_isdelete, xf_isreview, xf_seq, xf_fromdate, xf_todate, xf_count_day, xf_count_month, xf_count_year, xf_count_max) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                    kind + "_" + id, kind, "No", "0", "1", 1, new DateTime(2000, 1, 1), new DateTime(2099, 1, 1), 3, 3, 3, 3);
-                Db.Exec("insert into xf_rulemain_ticket (xf_ruleid, xf_ticketid) values (?, ?)", kind + "_" + id, id);
-            }
-            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_ncode, xf_lessbonus) values (?, ?, ?, ?, ?)", "RG_" + id, "TS_" + id, "VipGrade", "G1", bonus);
-            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_ncode, xf_active) values (?, ?, ?, ?, ?)", "RS_" + id, "TU_" + id, "Store", "S01", "1");
-            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_ncode, xf_active) values (?, ?, ?, ?, ?)", "RC_" + id, "TU_" + id, "Catalog", "CAT1", "1");
-            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_frmvalue, xf_tovalue, xf_count) values (?, ?, ?, ?, ?, ?)", "RR_" + id, "TU_" + id, "Range", "100", "1000", 2);
-            Db.Exec("insert into xf_ticket_batch (xf_batchid, xf_ticketid, xf_isreview, eb_isdelete, eb_qty, eb_qoh, eb_length, eb_effectmode, eb_use_effectdate, eb_use_expirationdate, eb_fromdate, eb_todate, eb_create_datetime) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                "B_" + id, id, "1", "0", 10, 10, 12, "0", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30), DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30), DateTime.Now.AddHours(-1));
+            var t = NewTicket(id, type);
+            t.XF_AMOUNT = amount;
+            t.XF_DISCOUNT = discount;
+            t.XF_VIPOWN = vipown;
+            t.XF_ITEMNO = itemno;
+            t.XF_SERIALPASSWORD = password;
+            var send = NewRule("TS_" + id);
+            send.XF_COUNT_DAY = send.XF_COUNT_MAX = 3;
+            var grades = new List<XF_TICKETVIPGRADE_HASPERMIT>();
+            if (vipown == "1") grades.Add(new XF_TICKETVIPGRADE_HASPERMIT { XF_RULEID = "TS_" + id, XF_GRADE = "G1", XF_BONUS = bonus });
+            Assert.True(InReq(() => TicketLogic.TicketModify(t, send, NewRule("TU_" + id), OperationEnum.Add,
+                new List<XF_TICKETSTORE_HASPERMIT> { new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TU_" + id, EB_STOREID = "S01", XF_ACTIVE = "1" } },
+                new List<XF_TICKETCATALOG_HASPERMIT> { new XF_TICKETCATALOG_HASPERMIT { XF_RULEID = "TU_" + id, XF_CATALOGCODE = "CAT1" } }, grades,
+                new List<XF_TICKETAMOUNT_HASPERMIT> { new XF_TICKETAMOUNT_HASPERMIT { XF_RULEID = "TU_" + id, XF_START_AMOUNT = 100, XF_END_AMOUNT = 1000, XF_COUNT = 2 } })));
+            DateTime from = DateTime.Today.AddDays(-1), to = DateTime.Today.AddDays(30);
+            Assert.True(TicketLogic.TicketBatchModify(new XF_TICKET_BATCH { XF_BATCHID = "B_" + id, XF_TICKETID = id, XF_BATCHNAME = "b", EB_EFFECTMODE = "0", EB_QTY = 10, EB_LENGTH = 12,
+                EB_FROMDATE = from, EB_TODATE = to, EB_USE_EFFECTDATE = from, EB_USE_EXPIRATIONDATE = to, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }, OperationEnum.Add));
         }
 
         /// <summary>
@@ -116,7 +120,6 @@ namespace VIPCoreLibrary.Tests
         public void SetUpTickets_J25()
         {
             Base();
-            Reload();
             // A member cash ticket: used at S01 (active) but not S02, or in catalog CAT1; grade G1 pays 5 points; 2 per sale above 100.
             var stores = new List<XF_TICKETSTORE_HASPERMIT> {
                 new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TUM1", EB_STOREID = "S01", XF_ACTIVE = "1" },
@@ -402,11 +405,11 @@ namespace VIPCoreLibrary.Tests
         public void SetUpChecks_J25()
         {
             Base();
+            Db.Clear("eb_item_library");
+            Db.Exec("insert into eb_item_library (xf_itemno, xf_itemdesci, xf_remarks) values (?, ?, ?)", "I1", "Umbrella", "Blue");
             AddTicket("T1", "0", 50);
             AddTicket("T2", "2", 0, itemno: "I1");
             AddSerial("A1", "T1", "V001");
-            Db.Clear("eb_item_library");
-            Db.Exec("insert into eb_item_library (xf_itemno, xf_itemdesci, xf_remarks) values (?, ?, ?)", "I1", "Umbrella", "Blue");
             Reload();
             var none = new List<XF_TICKETSTORE_HASPERMIT>();
             var stores = new List<XF_TICKETSTORE_HASPERMIT> { new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TUX", EB_STOREID = "S01", XF_ACTIVE = "1" } };
