@@ -75,14 +75,17 @@ namespace VIPCoreLibrary.Tests
         }
 
         /// <summary>
-        /// A serial held by a member (or by nobody), with the ledger row that issued it.
+        /// A serial the back office gives a member, renamed to the test's short name. One held by nobody no call
+        /// gives (member tickets go to members only), so that one is written by hand.
         /// </summary>
-        private static void AddSerial(string serial, string ticket, string vip, string active = "1")
+        private static void AddSerial(string serial, string ticket, string vip)
         {
-            Db.Exec("insert into xf_ticketserial (eb_serialid, xf_ticketid, xf_batchid, xf_vipcode, xf_active, eb_use_effectdate, eb_use_expirationdate) values (?, ?, ?, ?, ?, ?, ?)",
-                serial, ticket, "B_" + ticket, vip, active, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
-            Db.Exec("insert into xf_ticketledger (eb_ledgerid, eb_serialid, xf_ticketid, xf_batchid, xf_vipcode, xf_action, xf_qty, xf_amount, xf_docno, xf_txdatetime, eb_mallid, eb_circleid) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                "L_" + serial, serial, ticket, "B_" + ticket, vip, "I", 1, 50, "KI_" + serial, DateTime.Now.AddMinutes(-10), "M01", "C01");
+            if (vip == null)
+                Db.Exec("insert into xf_ticketserial (eb_serialid, xf_ticketid, xf_batchid, xf_active, eb_use_effectdate, eb_use_expirationdate) values (?, ?, ?, ?, ?, ?)",
+                    serial, ticket, "B_" + ticket, "1", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
+            else Assert.True(TicketLogic.System_GiveTicket(vip, "M01", ticket, "u1", IsCheckTicketRule: false));
+            foreach (string table in new[] { "xf_ticketserial", "xf_ticketledger" })
+                Db.Exec("update " + table + " set eb_serialid = ? where length(eb_serialid) = 12", serial);
         }
 
         /// <summary>
@@ -354,7 +357,7 @@ namespace VIPCoreLibrary.Tests
 
             // A ticket given for points is taken back: serial gone, stock and points restored.
             TicketLogic.System_GiveTicket("V001", "M01", "T5", "u1");
-            var given = Db.Rows("select eb_serialid, xf_docno from xf_ticketledger where xf_action = 'I' and xf_docno like 'KI%'").Rows[0];
+            var given = Db.Rows("select eb_serialid, xf_docno from xf_ticketledger where xf_action = 'I' and xf_ticketid = 'T5'").Rows[0];
             var vip = MemberManage.VIPLogic.GetVipBaseInfo("V001", "M01");
             var steps = TicketLogic.RetuenTicket(new XF_TICKETLEDGER { XF_PARENT_DOCNO = (string)given[1], XF_VIPCODE = "V001", XF_ACTION = "R", XF_QTY = 1, EB_MALLID = "M01", XF_TXDATETIME = DateTime.Now, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }, vip);
             Assert.True(DBHelper.dataaccess.TransRunQuery(steps, System.Data.CommandType.Text));
