@@ -29,9 +29,8 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate) values (?, ?, ?, ?, ?, ?, ?)",
                 "CARD1", "V001", "C01", "M01", "G1", "0", DateTime.Now.AddYears(1));
             Db.Exec("insert into xf_vipmobilelist (eb_mobile, xf_vipcode) values (?, ?)", "13800000001", "V001");
-            Db.Exec("insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, eb_mallid, xf_bonus, xf_bonus_ori, eb_effectdate, eb_expirydate, eb_create_datetime) values (?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                "P1", "V001", "C01", "M01", 100, 100, DateTime.Today.AddYears(-1), DateTime.Today.AddYears(1), DateTime.Now.AddDays(-1));
             Reload();
+            Assert.True(IntegralManage.BonusLogic.System_AdjustmentBonus("V001", "M01", 100, "u1"));
         }
 
         /// <summary>
@@ -204,7 +203,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(2, serials.Rows.Count);
             Assert.All(serials.Rows.Cast<System.Data.DataRow>(), r => { Assert.Equal("V001", r[1]); Assert.Equal("I", r[2]); Assert.Equal(5m, r[3]); Assert.Equal("B_T1", r[4]); });
             Assert.Equal("8.0000", Db.Value("select eb_qoh from xf_ticket_batch where xf_batchid = 'B_T1'"));
-            Assert.Equal("-10.0000", Db.Value("select sum(xf_bonus) from xf_bonusledger where xf_vipcode = 'V001'"));
+            Assert.Equal("-10.0000", Db.Value("select sum(xf_bonus) from xf_bonusledger where xf_ticketid = 'T1'"));
             // One more through the web service.
             Assert.True(WebServiceManage.WebServiceLogic.VipGetTicket("V001", "T1", "M01", "ws"));
             Assert.Equal("7.0000", Db.Value("select eb_qoh from xf_ticket_batch where xf_batchid = 'B_T1'"));
@@ -363,7 +362,7 @@ namespace VIPCoreLibrary.Tests
             Assert.True(DBHelper.dataaccess.TransRunQuery(steps, System.Data.CommandType.Text));
             Assert.Equal("0", Db.Value("select count(*) from xf_ticketserial where eb_serialid = ?", given[0]));
             Assert.Equal("10.0000", Db.Value("select eb_qoh from xf_ticket_batch where xf_batchid = 'B_T5'"));
-            Assert.Equal("0.0000", Db.Value("select sum(xf_bonus) from xf_bonusledger where xf_vipcode = 'V001'"));
+            Assert.Equal("0.0000", Db.Value("select sum(xf_bonus) from xf_bonusledger where xf_ticketid = 'T5'"));
 
             // Mistakes: no original document, an unknown one, an unknown use record.
             Assert.Equal("7022", Assert.ThrowsAny<EX>(() => TicketLogic.RetuenTicket(new XF_TICKETLEDGER(), vip)).Code);
