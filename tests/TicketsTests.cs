@@ -52,7 +52,7 @@ namespace VIPCoreLibrary.Tests
         /// A ticket set up by the back office: its send rule TS_id (grade G1 pays bonus points, 3 a member), its use rule TU_id
         /// (store S01, or catalog CAT1; sales 100 to 1000 may use 2) and a batch B_id of 10 valid now.
         /// </summary>
-        private static void AddTicket(string id, string type, decimal amount, string vipown = "1", decimal discount = 0, decimal bonus = 0, string itemno = null, string password = null)
+        private static void AddTicket(string id, string type, decimal amount, string vipown = "1", decimal discount = 0, decimal bonus = 0, string itemno = null, string password = null, string group = null)
         {
             var t = NewTicket(id, type);
             t.XF_AMOUNT = amount;
@@ -60,6 +60,7 @@ namespace VIPCoreLibrary.Tests
             t.XF_VIPOWN = vipown;
             t.XF_ITEMNO = itemno;
             t.XF_SERIALPASSWORD = password;
+            t.XF_TICKETGROUPID = group;
             var send = NewRule("TS_" + id);
             send.XF_COUNT_DAY = send.XF_COUNT_MAX = 3;
             var grades = new List<XF_TICKETVIPGRADE_HASPERMIT>();
@@ -68,9 +69,17 @@ namespace VIPCoreLibrary.Tests
                 new List<XF_TICKETSTORE_HASPERMIT> { new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TU_" + id, EB_STOREID = "S01", XF_ACTIVE = "1" } },
                 new List<XF_TICKETCATALOG_HASPERMIT> { new XF_TICKETCATALOG_HASPERMIT { XF_RULEID = "TU_" + id, XF_CATALOGCODE = "CAT1" } }, grades,
                 new List<XF_TICKETAMOUNT_HASPERMIT> { new XF_TICKETAMOUNT_HASPERMIT { XF_RULEID = "TU_" + id, XF_START_AMOUNT = 100, XF_END_AMOUNT = 1000, XF_COUNT = 2 } })));
+            Assert.True(TicketLogic.TicketBatchModify(Batch(id), OperationEnum.Add));
+        }
+
+        /// <summary>
+        /// The batch B_id of a ticket: 10 of them, its codes valid from yesterday for 30 days.
+        /// </summary>
+        private static XF_TICKET_BATCH Batch(string id)
+        {
             DateTime from = DateTime.Today.AddDays(-1), to = DateTime.Today.AddDays(30);
-            Assert.True(TicketLogic.TicketBatchModify(new XF_TICKET_BATCH { XF_BATCHID = "B_" + id, XF_TICKETID = id, XF_BATCHNAME = "b", EB_EFFECTMODE = "0", EB_QTY = 10, EB_LENGTH = 12,
-                EB_FROMDATE = from, EB_TODATE = to, EB_USE_EFFECTDATE = from, EB_USE_EXPIRATIONDATE = to, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }, OperationEnum.Add));
+            return new XF_TICKET_BATCH { XF_BATCHID = "B_" + id, XF_TICKETID = id, XF_BATCHNAME = "b", EB_EFFECTMODE = "0", EB_QTY = 10, EB_LENGTH = 12,
+                EB_FROMDATE = from, EB_TODATE = to, EB_USE_EFFECTDATE = from, EB_USE_EXPIRATIONDATE = to, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" };
         }
 
         /// <summary>
@@ -236,7 +245,7 @@ namespace VIPCoreLibrary.Tests
             AddSerial("A1", "T1", "V001");
             AddSerial("A2", "T1", "V001");
             AddSerial("G1", "T2", "V001");
-            Db.Exec("update xf_ticketserial set eb_use_expirationdate = ? where eb_serialid = 'A2'", DateTime.Today.AddDays(-1));
+            Assert.True(TicketLogic.UpdateTicketSerail_UseDate("A2", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(-1), "u1"));
             Reload();
             var sale = new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200 };
 
@@ -409,7 +418,7 @@ namespace VIPCoreLibrary.Tests
             Base();
             Db.Clear("eb_item_library");
             Db.Exec("insert into eb_item_library (xf_itemno, xf_itemdesci, xf_remarks) values (?, ?, ?)", "I1", "Umbrella", "Blue");
-            AddTicket("T1", "0", 50);
+            AddTicket("T1", "0", 50, group: "G01");
             AddTicket("T2", "2", 0, itemno: "I1");
             AddSerial("A1", "T1", "V001");
             Reload();
@@ -445,11 +454,10 @@ namespace VIPCoreLibrary.Tests
             for (int i = 0; i < 50 && deleted() < 2; i++) System.Threading.Thread.Sleep(100);
             Assert.Equal(2, deleted());
 
-            // A batch's stock only goes down; a group in use stays.
-            var batch = new XF_TICKET_BATCH { XF_BATCHID = "B_T1", XF_TICKETID = "T1", XF_BATCHNAME = "b", EB_EFFECTMODE = "0", EB_QOH = 11, EB_FROMDATE = DateTime.Today, EB_TODATE = DateTime.Today,
-                EB_USE_EFFECTDATE = DateTime.Today, EB_USE_EXPIRATIONDATE = DateTime.Today, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" };
+            // A batch's stock only goes down; a group in use (T1's G01) stays.
+            var batch = Batch("T1");
+            batch.EB_QOH = 11;
             Assert.Equal("7066", Assert.ThrowsAny<EX>(() => TicketLogic.TicketBatchModify(batch, OperationEnum.Modify)).Code);
-            Db.Exec("update xf_ticket set xf_ticketgroupid = 'G01' where xf_ticketid = 'T1'");
             var group = new List<XF_TICKETGROUP> { new XF_TICKETGROUP { XF_TICKETGROUPID = "G01", XF_DESCI = "Food", EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" } };
             Assert.Equal("7036", Assert.ThrowsAny<EX>(() => TicketLogic.TicketGroupModify(group, OperationEnum.Delete)).Code);
 
@@ -485,7 +493,7 @@ namespace VIPCoreLibrary.Tests
 
             // Stock runs out, non-member tickets are not given by the system, member tickets not without a member.
             Assert.Equal("7038", Assert.ThrowsAny<EX>(() => Db.InRequest(() => TicketLogic.GetTicketByNoVip("T1", "u1", 1))).Code);
-            Db.Exec("update xf_ticket_batch set eb_qoh = 0");
+            Assert.True(TicketLogic.TicketBatchModify(Batch("T1"), OperationEnum.Modify));
             Assert.Equal("7058", Assert.ThrowsAny<EX>(() => TicketLogic.System_GiveTicket("V001", "M01", "T1", "u1")).Code);
             // A non-member ticket set up by the back office (the ticket says 1 in stock, its batch 40).
             var t2 = NewTicket("T2", "0");
