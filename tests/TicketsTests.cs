@@ -29,8 +29,8 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate) values (?, ?, ?, ?, ?, ?, ?)",
                 "CARD1", "V001", "C01", "M01", "G1", "0", DateTime.Now.AddYears(1));
             Db.Exec("insert into xf_vipmobilelist (eb_mobile, xf_vipcode) values (?, ?)", "13800000001", "V001");
-            Db.Exec("insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, eb_mallid, xf_bonus, xf_bonus_ori, eb_effectdate, eb_expirydate, eb_create_datetime) values (?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                "P1", "V001", "C01", "M01", 100, 100, DateTime.Today.AddYears(-1), DateTime.Today.AddYears(1), DateTime.Now.AddDays(-1));
+            Reload();
+            Assert.True(IntegralManage.BonusLogic.System_AdjustmentBonus("V001", "M01", 100, "u1"));
         }
 
         /// <summary>
@@ -49,36 +49,51 @@ namespace VIPCoreLibrary.Tests
         }
 
         /// <summary>
-        /// A reviewed ticket with its send rule TS_id (grade G1 pays bonus points, 3 a member), its use rule TU_id
-        /// (store S01, or catalog CAT1; sales 100 to 1000 may use 2) and a reviewed batch B_id of 10 valid now.
+        /// A ticket set up by the back office: its send rule TS_id (grade G1 pays bonus points, 3 a member), its use rule TU_id
+        /// (store S01, or catalog CAT1; sales 100 to 1000 may use 2) and a batch B_id of 10 valid now.
         /// </summary>
-        private static void AddTicket(string id, string type, decimal amount, string vipown = "1", decimal discount = 0, decimal bonus = 0, string itemno = null, string password = null)
+        private static void AddTicket(string id, string type, decimal amount, string vipown = "1", decimal discount = 0, decimal bonus = 0, string itemno = null, string password = null, string group = null)
         {
-            Db.Exec("insert into xf_ticket (xf_ticketid, eb_mallid, eb_circleid, eb_iscommon, eb_isdelete, xf_isreview, xf_type, xf_amount, xf_discount, xf_vipown, xf_desci, eb_qty, eb_qoh, xf_itemno, xf_serialpassword) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                id, "M01", "C01", "0", "0", "1", type, amount, discount, vipown, "Ticket " + id, 10, 10, itemno, password);
-            foreach (string kind in new[] { "TS", "TU" })
-            {
-                Db.Exec("insert into xf_rulemain (xf_ruleid, eb_performtype, eb_logic, eb_isdelete, xf_isreview, xf_seq, xf_fromdate, xf_todate, xf_count_day, xf_count_month, xf_count_year, xf_count_max) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                    kind + "_" + id, kind, "No", "0", "1", 1, new DateTime(2000, 1, 1), new DateTime(2099, 1, 1), 3, 3, 3, 3);
-                Db.Exec("insert into xf_rulemain_ticket (xf_ruleid, xf_ticketid) values (?, ?)", kind + "_" + id, id);
-            }
-            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_ncode, xf_lessbonus) values (?, ?, ?, ?, ?)", "RG_" + id, "TS_" + id, "VipGrade", "G1", bonus);
-            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_ncode, xf_active) values (?, ?, ?, ?, ?)", "RS_" + id, "TU_" + id, "Store", "S01", "1");
-            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_ncode, xf_active) values (?, ?, ?, ?, ?)", "RC_" + id, "TU_" + id, "Catalog", "CAT1", "1");
-            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_frmvalue, xf_tovalue, xf_count) values (?, ?, ?, ?, ?, ?)", "RR_" + id, "TU_" + id, "Range", "100", "1000", 2);
-            Db.Exec("insert into xf_ticket_batch (xf_batchid, xf_ticketid, xf_isreview, eb_isdelete, eb_qty, eb_qoh, eb_length, eb_effectmode, eb_use_effectdate, eb_use_expirationdate, eb_fromdate, eb_todate, eb_create_datetime) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                "B_" + id, id, "1", "0", 10, 10, 12, "0", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30), DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30), DateTime.Now.AddHours(-1));
+            var t = NewTicket(id, type);
+            t.XF_AMOUNT = amount;
+            t.XF_DISCOUNT = discount;
+            t.XF_VIPOWN = vipown;
+            t.XF_ITEMNO = itemno;
+            t.XF_SERIALPASSWORD = password;
+            t.XF_TICKETGROUPID = group;
+            var send = NewRule("TS_" + id);
+            send.XF_COUNT_DAY = send.XF_COUNT_MAX = 3;
+            var grades = new List<XF_TICKETVIPGRADE_HASPERMIT>();
+            if (vipown == "1") grades.Add(new XF_TICKETVIPGRADE_HASPERMIT { XF_RULEID = "TS_" + id, XF_GRADE = "G1", XF_BONUS = bonus });
+            Assert.True(InReq(() => TicketLogic.TicketModify(t, send, NewRule("TU_" + id), OperationEnum.Add,
+                new List<XF_TICKETSTORE_HASPERMIT> { new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TU_" + id, EB_STOREID = "S01", XF_ACTIVE = "1" } },
+                new List<XF_TICKETCATALOG_HASPERMIT> { new XF_TICKETCATALOG_HASPERMIT { XF_RULEID = "TU_" + id, XF_CATALOGCODE = "CAT1" } }, grades,
+                new List<XF_TICKETAMOUNT_HASPERMIT> { new XF_TICKETAMOUNT_HASPERMIT { XF_RULEID = "TU_" + id, XF_START_AMOUNT = 100, XF_END_AMOUNT = 1000, XF_COUNT = 2 } })));
+            Assert.True(TicketLogic.TicketBatchModify(Batch(id), OperationEnum.Add));
         }
 
         /// <summary>
-        /// A serial held by a member (or by nobody), with the ledger row that issued it.
+        /// The batch B_id of a ticket: 10 of them, its codes valid from yesterday for 30 days.
         /// </summary>
-        private static void AddSerial(string serial, string ticket, string vip, string active = "1")
+        private static XF_TICKET_BATCH Batch(string id)
         {
-            Db.Exec("insert into xf_ticketserial (eb_serialid, xf_ticketid, xf_batchid, xf_vipcode, xf_active, eb_use_effectdate, eb_use_expirationdate) values (?, ?, ?, ?, ?, ?, ?)",
-                serial, ticket, "B_" + ticket, vip, active, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
-            Db.Exec("insert into xf_ticketledger (eb_ledgerid, eb_serialid, xf_ticketid, xf_batchid, xf_vipcode, xf_action, xf_qty, xf_amount, xf_docno, xf_txdatetime, eb_mallid, eb_circleid) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                "L_" + serial, serial, ticket, "B_" + ticket, vip, "I", 1, 50, "KI_" + serial, DateTime.Now.AddMinutes(-10), "M01", "C01");
+            DateTime from = DateTime.Today.AddDays(-1), to = DateTime.Today.AddDays(30);
+            return new XF_TICKET_BATCH { XF_BATCHID = "B_" + id, XF_TICKETID = id, XF_BATCHNAME = "b", EB_EFFECTMODE = "0", EB_QTY = 10, EB_LENGTH = 12,
+                EB_FROMDATE = from, EB_TODATE = to, EB_USE_EFFECTDATE = from, EB_USE_EXPIRATIONDATE = to, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" };
+        }
+
+        /// <summary>
+        /// A serial the back office gives a member, renamed to the test's short name. One held by nobody no call
+        /// gives (member tickets go to members only), so that one is written by hand.
+        /// </summary>
+        private static void AddSerial(string serial, string ticket, string vip)
+        {
+            if (vip == null)
+                Db.Exec("insert into xf_ticketserial (eb_serialid, xf_ticketid, xf_batchid, xf_active, eb_use_effectdate, eb_use_expirationdate) values (?, ?, ?, ?, ?, ?)",
+                    serial, ticket, "B_" + ticket, "1", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
+            else Assert.True(TicketLogic.System_GiveTicket(vip, "M01", ticket, "u1", IsCheckTicketRule: false));
+            foreach (string table in new[] { "xf_ticketserial", "xf_ticketledger" })
+                Db.Exec("update " + table + " set eb_serialid = ? where length(eb_serialid) = 12", serial);
         }
 
         /// <summary>
@@ -116,7 +131,6 @@ namespace VIPCoreLibrary.Tests
         public void SetUpTickets_J25()
         {
             Base();
-            Reload();
             // A member cash ticket: used at S01 (active) but not S02, or in catalog CAT1; grade G1 pays 5 points; 2 per sale above 100.
             var stores = new List<XF_TICKETSTORE_HASPERMIT> {
                 new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TUM1", EB_STOREID = "S01", XF_ACTIVE = "1" },
@@ -198,7 +212,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(2, serials.Rows.Count);
             Assert.All(serials.Rows.Cast<System.Data.DataRow>(), r => { Assert.Equal("V001", r[1]); Assert.Equal("I", r[2]); Assert.Equal(5m, r[3]); Assert.Equal("B_T1", r[4]); });
             Assert.Equal("8.0000", Db.Value("select eb_qoh from xf_ticket_batch where xf_batchid = 'B_T1'"));
-            Assert.Equal("-10.0000", Db.Value("select sum(xf_bonus) from xf_bonusledger where xf_vipcode = 'V001'"));
+            Assert.Equal("-10.0000", Db.Value("select sum(xf_bonus) from xf_bonusledger where xf_ticketid = 'T1'"));
             // One more through the web service.
             Assert.True(WebServiceManage.WebServiceLogic.VipGetTicket("V001", "T1", "M01", "ws"));
             Assert.Equal("7.0000", Db.Value("select eb_qoh from xf_ticket_batch where xf_batchid = 'B_T1'"));
@@ -231,7 +245,7 @@ namespace VIPCoreLibrary.Tests
             AddSerial("A1", "T1", "V001");
             AddSerial("A2", "T1", "V001");
             AddSerial("G1", "T2", "V001");
-            Db.Exec("update xf_ticketserial set eb_use_expirationdate = ? where eb_serialid = 'A2'", DateTime.Today.AddDays(-1));
+            Assert.True(TicketLogic.UpdateTicketSerail_UseDate("A2", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(-1), "u1"));
             Reload();
             var sale = new SalesData_Ticket_WebService { StoreId = "S01", TillId = "01", TotalAmount = 200 };
 
@@ -351,13 +365,13 @@ namespace VIPCoreLibrary.Tests
 
             // A ticket given for points is taken back: serial gone, stock and points restored.
             TicketLogic.System_GiveTicket("V001", "M01", "T5", "u1");
-            var given = Db.Rows("select eb_serialid, xf_docno from xf_ticketledger where xf_action = 'I' and xf_docno like 'KI%'").Rows[0];
+            var given = Db.Rows("select eb_serialid, xf_docno from xf_ticketledger where xf_action = 'I' and xf_ticketid = 'T5'").Rows[0];
             var vip = MemberManage.VIPLogic.GetVipBaseInfo("V001", "M01");
             var steps = TicketLogic.RetuenTicket(new XF_TICKETLEDGER { XF_PARENT_DOCNO = (string)given[1], XF_VIPCODE = "V001", XF_ACTION = "R", XF_QTY = 1, EB_MALLID = "M01", XF_TXDATETIME = DateTime.Now, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }, vip);
             Assert.True(DBHelper.dataaccess.TransRunQuery(steps, System.Data.CommandType.Text));
             Assert.Equal("0", Db.Value("select count(*) from xf_ticketserial where eb_serialid = ?", given[0]));
             Assert.Equal("10.0000", Db.Value("select eb_qoh from xf_ticket_batch where xf_batchid = 'B_T5'"));
-            Assert.Equal("0.0000", Db.Value("select sum(xf_bonus) from xf_bonusledger where xf_vipcode = 'V001'"));
+            Assert.Equal("0.0000", Db.Value("select sum(xf_bonus) from xf_bonusledger where xf_ticketid = 'T5'"));
 
             // Mistakes: no original document, an unknown one, an unknown use record.
             Assert.Equal("7022", Assert.ThrowsAny<EX>(() => TicketLogic.RetuenTicket(new XF_TICKETLEDGER(), vip)).Code);
@@ -402,11 +416,11 @@ namespace VIPCoreLibrary.Tests
         public void SetUpChecks_J25()
         {
             Base();
-            AddTicket("T1", "0", 50);
-            AddTicket("T2", "2", 0, itemno: "I1");
-            AddSerial("A1", "T1", "V001");
             Db.Clear("eb_item_library");
             Db.Exec("insert into eb_item_library (xf_itemno, xf_itemdesci, xf_remarks) values (?, ?, ?)", "I1", "Umbrella", "Blue");
+            AddTicket("T1", "0", 50, group: "G01");
+            AddTicket("T2", "2", 0, itemno: "I1");
+            AddSerial("A1", "T1", "V001");
             Reload();
             var none = new List<XF_TICKETSTORE_HASPERMIT>();
             var stores = new List<XF_TICKETSTORE_HASPERMIT> { new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TUX", EB_STOREID = "S01", XF_ACTIVE = "1" } };
@@ -440,11 +454,10 @@ namespace VIPCoreLibrary.Tests
             for (int i = 0; i < 50 && deleted() < 2; i++) System.Threading.Thread.Sleep(100);
             Assert.Equal(2, deleted());
 
-            // A batch's stock only goes down; a group in use stays.
-            var batch = new XF_TICKET_BATCH { XF_BATCHID = "B_T1", XF_TICKETID = "T1", XF_BATCHNAME = "b", EB_EFFECTMODE = "0", EB_QOH = 11, EB_FROMDATE = DateTime.Today, EB_TODATE = DateTime.Today,
-                EB_USE_EFFECTDATE = DateTime.Today, EB_USE_EXPIRATIONDATE = DateTime.Today, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" };
+            // A batch's stock only goes down; a group in use (T1's G01) stays.
+            var batch = Batch("T1");
+            batch.EB_QOH = 11;
             Assert.Equal("7066", Assert.ThrowsAny<EX>(() => TicketLogic.TicketBatchModify(batch, OperationEnum.Modify)).Code);
-            Db.Exec("update xf_ticket set xf_ticketgroupid = 'G01' where xf_ticketid = 'T1'");
             var group = new List<XF_TICKETGROUP> { new XF_TICKETGROUP { XF_TICKETGROUPID = "G01", XF_DESCI = "Food", EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" } };
             Assert.Equal("7036", Assert.ThrowsAny<EX>(() => TicketLogic.TicketGroupModify(group, OperationEnum.Delete)).Code);
 
@@ -480,7 +493,7 @@ namespace VIPCoreLibrary.Tests
 
             // Stock runs out, non-member tickets are not given by the system, member tickets not without a member.
             Assert.Equal("7038", Assert.ThrowsAny<EX>(() => Db.InRequest(() => TicketLogic.GetTicketByNoVip("T1", "u1", 1))).Code);
-            Db.Exec("update xf_ticket_batch set eb_qoh = 0");
+            Assert.True(TicketLogic.TicketBatchModify(Batch("T1"), OperationEnum.Modify));
             Assert.Equal("7058", Assert.ThrowsAny<EX>(() => TicketLogic.System_GiveTicket("V001", "M01", "T1", "u1")).Code);
             // A non-member ticket set up by the back office (the ticket says 1 in stock, its batch 40).
             var t2 = NewTicket("T2", "0");
