@@ -30,10 +30,13 @@ namespace VIPCoreLibrary.Tests
             Db.InRequest(Public.ClearCompleteData);
         }
 
-        private static void Grade(string grade, int seq, string circle, decimal continuedAmt)
+        /// <summary>A grade as the back office adds it, or edits it (op Edit); with a day standard it takes the old standards, bonus ones out of reach.</summary>
+        private static void Grade(string grade, int seq, string circle, decimal continuedAmt, decimal day = 0, decimal month = 0, decimal year = 0, OperationEnum op = OperationEnum.Add)
         {
-            Db.Exec("insert into xf_vipgrade (xf_grade, xf_desci, xf_seq, xf_period, eb_circleid, xf_effective_date, xf_continuedamt, xf_defaultamt, xf_defaultbonus, xf_discount) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                grade, "Grade " + grade, seq, 1, circle, DateTime.Today.AddYears(-1), continuedAmt, 1, 1, 1);
+            decimal bonus = day > 0 ? 99999 : 0;
+            Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = grade, XF_DESCI = "Grade " + grade, XF_SEQ = seq, XF_PERIOD = 1, EB_CIRCLEID = circle, XF_EFFECTIVE_DATE = DateTime.Today.AddYears(-1),
+                XF_CONTINUEDAMT = continuedAmt, XF_DEFAULTAMT = 1, XF_DEFAULTBONUS = 1, XF_DAYSTANDARDAMT = day, XF_MONTHSTANDARDAMT = month, XF_STANDARDAMT = year, XF_DAYSTANDARDBONUS = bonus, XF_MONTHSTANDARDBONUS = bonus, XF_STANDARDBONUS = bonus },
+                op, new List<XF_VIPGRADESTORE>(), new List<XF_VIPGRADECATEGORY>(), new List<XF_VIPGRADECATALOG>(), day > 0));
         }
 
         private static string Create(string mobile, string surname = "Li")
@@ -551,10 +554,8 @@ namespace VIPCoreLibrary.Tests
         /// </summary>
         private static void Standards()
         {
-            Grade("G3", 3, "C01", 2000);
-            Db.Exec("update xf_vipgrade set xf_daystandardbonus = 99999, xf_monthstandardbonus = 99999, xf_standardbonus = 99999");
-            Db.Exec("update xf_vipgrade set xf_daystandardamt = 500, xf_monthstandardamt = 800, xf_standardamt = 1000 where xf_grade = 'G2'");
-            Db.Exec("update xf_vipgrade set xf_daystandardamt = 5000, xf_monthstandardamt = 3000, xf_standardamt = 4000 where xf_grade = 'G3'");
+            Grade("G3", 3, "C01", 2000, 5000, 3000, 4000);
+            Grade("G2", 2, "C01", 1000, 500, 800, 1000, OperationEnum.Edit);
             Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_UpGradeToDays', '30')");
             Db.InRequest(Public.ClearCompleteData);
         }
@@ -605,7 +606,7 @@ namespace VIPCoreLibrary.Tests
             Standards();
             Func<string, string, string, decimal, string, DateTime, DateTime, XF_VIPGRADE_UPGRADE> rule = (id, grade, format, amount, jump, from, to) => new XF_VIPGRADE_UPGRADE
             {
-                XF_UPGRADE_ID = id, XF_GRADE = grade, EB_CIRCLEID = "C01", XF_UPGRADE_TYPE = format == null ? "1" : "0", XF_DATA_FORMAT = format, XF_QTY = 3,
+                XF_UPGRADE_ID = id, XF_DESCI = id, XF_UPGRADE_ORDER = id, XF_GRADE = grade, EB_CIRCLEID = "C01", XF_UPGRADE_TYPE = format == null ? "1" : "0", XF_DATA_FORMAT = format, XF_QTY = 3,
                 XF_UPGRADEAMT = amount, XF_UPGRADEBONUS = 99999, XF_ISJUMPGRADE = jump, EB_UPGRADE_EFFECTDATE = from, EB_UPGRADE_EXPIRATIONDATE = to
             };
             string code = Create("13800001501");
@@ -613,9 +614,8 @@ namespace VIPCoreLibrary.Tests
             string reason = "";
             Assert.Equal("", GradeLogic.GetUpGrade(vip, SaleOf(400), 0, ref reason));
             var year = new DateTime(DateTime.Today.Year, 1, 1);
-            Assert.True(DBHelper.dataaccess.TransRunQuery(new[] { rule("U2", "G2", "D", 500, "0", DateTime.MinValue, DateTime.MinValue), rule("U3", "G3", "M", 5000, "0", DateTime.MinValue, DateTime.MinValue),
-                rule("U4", "G3", null, 8000, "1", year, year.AddYears(1).AddSeconds(-1)) }.Select(r => r.GetAddTransParam()).ToList()));
-            Db.InRequest(Public.ClearCompleteData);
+            Assert.True(new[] { rule("U2", "G2", "D", 500, "0", DateTime.MinValue, DateTime.MinValue), rule("U3", "G3", "M", 5000, "0", DateTime.MinValue, DateTime.MinValue),
+                rule("U4", "G3", null, 8000, "1", year, year.AddYears(1).AddDays(-1)) }.All(r => GradeLogic.VipGrade_UpGradeModify(r, OperationEnum.Add)));
             Assert.Equal("", GradeLogic.GetUpGrade(vip, SaleOf(400), 0, ref reason));
             // G3's month rule is met but G2 lies between, and only jump rules may skip it.
             Sale("n1", code, "S1", 4600, 0, DateTime.Today.AddDays(-1));
