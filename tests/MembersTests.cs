@@ -5,6 +5,8 @@ using CRM3_0.Model;
 using EBLibrary;
 using EB_CORE;
 using VIPCoreLibrary.ComboModel;
+using VIPCoreLibrary.GiftManage;
+using VIPCoreLibrary.IntegralManage;
 using VIPCoreLibrary.MemberManage;
 using VIPCoreLibrary.WebServiceManage;
 using Xunit;
@@ -75,8 +77,8 @@ namespace VIPCoreLibrary.Tests
 
         private static void Largess(string id, string type, decimal bonus)
         {
-            Db.Exec("insert into xf_viplargess (xf_largessid, eb_circleid, eb_isdelete, xf_active, xf_largesstype, xf_bonus, eb_effectdate, eb_expirationdate, eb_count) values (?, ?, '0', '1', ?, ?, ?, ?, ?)",
-                id, "C01", type, bonus, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(10), 5);
+            Assert.True(LargessLogic.LargessModify(new XF_VIPLARGESS { XF_LARGESSID = id, XF_DESCI = id, EB_CIRCLEID = "C01", XF_ACTIVE = "1", XF_LARGESSTYPE = type, XF_BONUS = bonus,
+                EB_EFFECTDATE = DateTime.Today.AddDays(-1), EB_EXPIRATIONDATE = DateTime.Today.AddDays(10), EB_COUNT = 5, EB_LASTMODIFYBY = "u" }, null, OperationEnum.Create));
         }
 
         [Fact]
@@ -298,10 +300,10 @@ namespace VIPCoreLibrary.Tests
             Setup();
             string code = Create("13800000701", "Zhou");
             string other = Create("13800000702", "Zhou");
-            Db.Exec(Pool, "b1", code, 30, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
-            Db.Exec(Pool, "b2", code, 12, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
-            Db.Exec(Pool, "b3", code, 99, DateTime.Today.AddDays(-40), DateTime.Today.AddDays(-1));
-            Db.Exec("insert into xf_vipmedialist (xf_vipcode, xf_mediabusinessid, xf_type, eb_mediaid, eb_lastmodify_datetime) values (?, 'WX', 'WX', 'open-7', ?)", code, DateTime.Now);
+            Assert.True(BonusLogic.System_AdjustmentBonus(code, "M01", 30, ExpiryDate: DateTime.Today.AddDays(30)));
+            Assert.True(BonusLogic.System_AdjustmentBonus(code, "M01", 12, ExpiryDate: DateTime.Today.AddDays(30)));
+            Assert.True(BonusLogic.System_AdjustmentBonus(code, "M01", 99, ExpiryDate: DateTime.Today.AddDays(-1)));
+            Assert.True(WebServiceLogic.VipBindMediaId_WebService(new VipBindMediaIdData_WebSrevice { VipCode = code, MediaId = "open-7", User = "u" }));
             Db.Exec("update xf_vip set eb_group10 = 'food' where xf_vipcode = ?", code);
             Assert.True(VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> { Mob(code, "13800000703") }));
 
@@ -373,8 +375,6 @@ namespace VIPCoreLibrary.Tests
             WebServiceLogic.GetVipBaseInfoByMobile("13800000901", "AA:09", "M01");
             Assert.Equal(code, Db.Value("select xf_vipcode from xf_vipmacaddress where xf_macaddress = 'AA:09'"));
         }
-
-        private const string Pool = "insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, xf_bonus, eb_effectdate, eb_expirydate) values (?, ?, 'C01', ?, ?, ?)";
 
         private static void Sale(string id, string code, string store, decimal amount, decimal bonus, DateTime when, string action = "S")
         {
@@ -470,7 +470,7 @@ namespace VIPCoreLibrary.Tests
             Setup();
             Db.Clear("xf_vipmacaddress", "xf_vipmactimes");
             string code = Create("13800001301");
-            Db.Exec("insert into xf_vipmacaddress (xf_macaddress, xf_mobile, xf_vipcode, xf_mallid) values ('BB:01', '13800001301', ?, 'M01')", code);
+            WebServiceLogic.GetVipBaseInfoByMobile("13800001301", "BB:01", "M01");
             WebServiceLogic.VipMACRecord("BB:01", "P01", 3);
             WebServiceLogic.VipMACRecord("BB:01", "P02", 2);
             Assert.Equal(code + "|5|2", Db.Value("select max(xf_vipcode) || '|' || cast(sum(xf_times) as int) || '|' || count(distinct xf_mallid) from xf_vipmactimes where xf_macaddress = 'BB:01'"));
