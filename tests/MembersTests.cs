@@ -386,7 +386,8 @@ namespace VIPCoreLibrary.Tests
         public void MemberPortrait_J6()
         {
             Setup();
-            Db.Clear("eb_store", "eb_catalog", "eb_brand");
+            Db.Clear("eb_store", "eb_catalog", "eb_brand", "xf_tender");
+            Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus) values ('CASH', '1')");
             Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('CA', 'Fashion'), ('CB', 'Food')");
             Db.Exec("insert into eb_brand (eb_brandid, eb_name) values ('BA', 'Brand B'), ('BB', 'Brand A')");
             // The favourite catalog and brand (S1's) come last in their tables.
@@ -397,10 +398,13 @@ namespace VIPCoreLibrary.Tests
             string code = Create("13800001001");
             Db.Exec("update xf_vip set eb_birthday = ?, xf_job = 'Teacher' where xf_vipcode = ?", DateTime.Today.AddYears(-30), code);
             Db.Exec("update xf_vipcardlist set eb_count = 4, eb_amount = 1000 where xf_vipcode = ?", code);
-            Sale("s1", code, "S1", 100, 10, DateTime.Today.AddHours(9));
-            Sale("s2", code, "S1", 200, 20, DateTime.Today.AddHours(10));
-            Sale("s3", code, "S2", 700, 70, DateTime.Today.AddHours(15));
-            Sale("s4", code, "S2", 999, 0, DateTime.Today.AddHours(15), "B");
+            Action<string, string, decimal, int> buy = (doc, store, amount, hour) => WebServiceLogic.Consume_WebService(new SalesData_WebService { VipCode = code, StoreId = store, TillId = "T1", DocNo = doc,
+                TxDateTime = DateTime.Today.AddHours(hour).ToString("yyyyMMddHHmmss"), ItemList = new List<Item_SalesData_WebService> { new Item_SalesData_WebService { ItemNo = "I", ItemQty = 1, ItemTotalAmount = amount } },
+                TenderList = new List<Tender_SalesData_WebService> { new Tender_SalesData_WebService { TenderId = "CASH", TenderAmount = amount } } });
+            buy("s1", "S1", 100, 9);
+            buy("s2", "S1", 200, 10);
+            buy("s3", "S2", 700, 15);
+            Sale("s4", code, "S2", 999, 0, DateTime.Today.AddHours(15), "B"); // a ledger row of another action at S2 counts for nothing
 
             var data = VIPLogic.GetVip_EcologicalPortraitData(code, "C01");
             Assert.Equal(30, data.XF_AGE);
