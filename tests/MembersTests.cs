@@ -22,13 +22,14 @@ namespace VIPCoreLibrary.Tests
         {
             Db.Clear("eb_mall", "xf_vipgrade", "xf_vipgradestore", "xf_vipgradecatalog", "xf_vipgradecategory", "xf_vipgrade_upgrade",
                 "xf_vipprefix", "eb_params", "xf_vip", "xf_vipcardlist", "xf_vipmobilelist", "xf_vipmedialist", "xf_vipgroup",
-                "xf_vipledger", "xf_vip_updataledger", "xf_vipmergelist", "xf_viplargess", "xf_bonusledger", "xf_bonuspool", "eb_dmtable_number", "eb_dmtable_date");
+                "xf_vipledger", "xf_vip_updataledger", "xf_vipmergelist", "xf_viplargess", "xf_bonusledger", "xf_bonuspool", "eb_dmtable_number", "eb_dmtable_date", "xf_tender");
             Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "M01", "C01", "Mall one");
             Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "M02", "C02", "Mall two");
             Grade("G1", 1, "C01", 0);
             Grade("G2", 2, "C01", 1000);
             Db.Exec("insert into xf_vipprefix (eb_prefix, eb_serialno) values (?, ?)", "P", "1");
             Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "VIP_Expirydate", "");
+            Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus) values ('CASH', '1')");
             Db.InRequest(Public.ClearCompleteData);
         }
 
@@ -382,12 +383,19 @@ namespace VIPCoreLibrary.Tests
                 id, code, store, action, amount, bonus, when.Date, when);
         }
 
+        /// <summary>A sale paid in cash, as the till sends it.</summary>
+        private static void Buy(string doc, string code, string store, decimal amount, DateTime when)
+        {
+            WebServiceLogic.Consume_WebService(new SalesData_WebService { VipCode = code, StoreId = store, TillId = "T1", DocNo = doc, TxDateTime = when.ToString("yyyyMMddHHmmss"),
+                ItemList = new List<Item_SalesData_WebService> { new Item_SalesData_WebService { ItemNo = "I", ItemQty = 1, ItemTotalAmount = amount } },
+                TenderList = new List<Tender_SalesData_WebService> { new Tender_SalesData_WebService { TenderId = "CASH", TenderAmount = amount } } });
+        }
+
         [Fact]
         public void MemberPortrait_J6()
         {
             Setup();
-            Db.Clear("eb_store", "eb_catalog", "eb_brand", "xf_tender");
-            Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus) values ('CASH', '1')");
+            Db.Clear("eb_store", "eb_catalog", "eb_brand");
             Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('CA', 'Fashion'), ('CB', 'Food')");
             Db.Exec("insert into eb_brand (eb_brandid, eb_name) values ('BA', 'Brand B'), ('BB', 'Brand A')");
             // The favourite catalog and brand (S1's) come last in their tables.
@@ -398,12 +406,9 @@ namespace VIPCoreLibrary.Tests
             string code = Create("13800001001");
             Db.Exec("update xf_vip set eb_birthday = ?, xf_job = 'Teacher' where xf_vipcode = ?", DateTime.Today.AddYears(-30), code);
             Db.Exec("update xf_vipcardlist set eb_count = 4, eb_amount = 1000 where xf_vipcode = ?", code);
-            Action<string, string, decimal, int> buy = (doc, store, amount, hour) => WebServiceLogic.Consume_WebService(new SalesData_WebService { VipCode = code, StoreId = store, TillId = "T1", DocNo = doc,
-                TxDateTime = DateTime.Today.AddHours(hour).ToString("yyyyMMddHHmmss"), ItemList = new List<Item_SalesData_WebService> { new Item_SalesData_WebService { ItemNo = "I", ItemQty = 1, ItemTotalAmount = amount } },
-                TenderList = new List<Tender_SalesData_WebService> { new Tender_SalesData_WebService { TenderId = "CASH", TenderAmount = amount } } });
-            buy("s1", "S1", 100, 9);
-            buy("s2", "S1", 200, 10);
-            buy("s3", "S2", 700, 15);
+            Buy("s1", code, "S1", 100, DateTime.Today.AddHours(9));
+            Buy("s2", code, "S1", 200, DateTime.Today.AddHours(10));
+            Buy("s3", code, "S2", 700, DateTime.Today.AddHours(15));
             Sale("s4", code, "S2", 999, 0, DateTime.Today.AddHours(15), "B"); // a ledger row of another action at S2 counts for nothing
 
             var data = VIPLogic.GetVip_EcologicalPortraitData(code, "C01");
@@ -560,7 +565,9 @@ namespace VIPCoreLibrary.Tests
         {
             Grade("G3", 3, "C01", 2000, 5000, 3000, 4000);
             Grade("G2", 2, "C01", 1000, 500, 800, 1000, OperationEnum.Edit);
-            Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_UpGradeToDays', '30')");
+            Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_UpGradeToDays', '30'), ('Consume_MaxDay', '366')");
+            Db.Clear("eb_store");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid) values ('S1', 'M01')");
             Db.InRequest(Public.ClearCompleteData);
         }
 
@@ -582,9 +589,9 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(600), 0, config, ref reason));
             Assert.Equal("0", reason);
             // Only spend within the last 30 days counts toward the N-day standard.
-            Sale("o0", code, "S1", 750, 0, DateTime.Today.AddDays(-60));
+            Buy("o0", code, "S1", 750, DateTime.Today.AddDays(-60));
             Assert.Equal("", AlgorithmCtl.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
-            Sale("o1", code, "S1", 750, 0, DateTime.Today.AddDays(-10));
+            Buy("o1", code, "S1", 750, DateTime.Today.AddDays(-10));
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
             Assert.Equal("2", reason);
             // A merged member's spend is added.
@@ -592,8 +599,8 @@ namespace VIPCoreLibrary.Tests
             string merged = Create("13800001402");
             Assert.True(VIPLogic.MergeVip(code, new List<string> { merged }, "u", "M01", ""));
             vip = VIPLogic.GetVipBaseInfo(code, "M01");
-            Sale("o2", code, "S1", 2000, 0, DateTime.Today.AddDays(-100));
-            Sale("o3", merged, "S1", 2000, 0, DateTime.Today.AddDays(-200));
+            Buy("o2", code, "S1", 2000, DateTime.Today.AddDays(-100));
+            Buy("o3", merged, "S1", 2000, DateTime.Today.AddDays(-200));
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
             Assert.Equal("4", reason);
             Db.Exec("insert into eb_params (str_key, str_value) values ('VIPGrade_UpGradeSetting', 'JumpGrade')");
@@ -621,7 +628,7 @@ namespace VIPCoreLibrary.Tests
             Assert.True(new[] { rule("U2", "G2", "D", 500, "0", DateTime.MinValue, DateTime.MinValue), rule("U3", "G3", "M", 5000, "0", DateTime.MinValue, DateTime.MinValue),
                 rule("U4", "G3", null, 8000, "1", year, year.AddYears(1).AddDays(-1)) }.All(r => GradeLogic.VipGrade_UpGradeModify(r, OperationEnum.Add)));
             Assert.Equal("", GradeLogic.GetUpGrade(vip, SaleOf(400), 0, ref reason));
-            // G3's month rule is met but G2 lies between, and only jump rules may skip it.
+            // G3's month rule is met but G2 lies between, and only jump rules may skip it. (Ledger rows by hand: a sale would upgrade the card itself.)
             Sale("n1", code, "S1", 4600, 0, DateTime.Today.AddDays(-1));
             Assert.Equal("G2", AlgorithmCtl.GetUpGrade(vip, SaleOf(600), 0, ref reason));
             Assert.Equal("U2", reason);
@@ -643,8 +650,8 @@ namespace VIPCoreLibrary.Tests
         private static string Expired(string mobile, string grade, decimal spend)
         {
             string code = Create(mobile);
+            Buy("e" + mobile, code, "S1", spend, DateTime.Today.AddMonths(-6));
             Db.Exec("update xf_vipcardlist set xf_grade = ?, xf_effectdate = ?, xf_expirydate = ? where xf_vipcode = ?", grade, DateTime.Today.AddYears(-1), DateTime.Today.AddDays(-1), code);
-            Sale("e" + mobile, code, "S1", spend, 0, DateTime.Today.AddMonths(-6));
             return code;
         }
 
@@ -659,7 +666,7 @@ namespace VIPCoreLibrary.Tests
             string fresh = Create("13800001604");
             Assert.Equal(new[] { jump, kept, low }, VIPLogic.GetExpiredVip().Select(v => v.XF_VIP.XF_VIPCODE).OrderByDescending(c => c).ToArray());
             string both = Expired("13800001605", "G2", 300);
-            Sale("m1", fresh, "S1", 700, 0, DateTime.Today.AddMonths(-6));
+            Buy("m1", fresh, "S1", 700, DateTime.Today.AddMonths(-6));
             Assert.True(VIPLogic.MergeVip(both, new List<string> { fresh }, "u", "M01", ""));
             bool continued = false;
             Assert.True(GradeLogic.ContinuedOrDownGrade(ref continued, "", "", ""));
