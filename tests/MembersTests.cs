@@ -5,6 +5,8 @@ using CRM3_0.Model;
 using EBLibrary;
 using EB_CORE;
 using VIPCoreLibrary.ComboModel;
+using VIPCoreLibrary.GiftManage;
+using VIPCoreLibrary.IntegralManage;
 using VIPCoreLibrary.MemberManage;
 using VIPCoreLibrary.WebServiceManage;
 using Xunit;
@@ -20,20 +22,24 @@ namespace VIPCoreLibrary.Tests
         {
             Db.Clear("eb_mall", "xf_vipgrade", "xf_vipgradestore", "xf_vipgradecatalog", "xf_vipgradecategory", "xf_vipgrade_upgrade",
                 "xf_vipprefix", "eb_params", "xf_vip", "xf_vipcardlist", "xf_vipmobilelist", "xf_vipmedialist", "xf_vipgroup",
-                "xf_vipledger", "xf_vip_updataledger", "xf_vipmergelist", "xf_viplargess", "xf_bonusledger", "xf_bonuspool", "eb_dmtable_number", "eb_dmtable_date");
+                "xf_vipledger", "xf_vip_updataledger", "xf_vipmergelist", "xf_viplargess", "xf_bonusledger", "xf_bonuspool", "eb_dmtable_number", "eb_dmtable_date", "xf_tender");
             Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "M01", "C01", "Mall one");
             Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "M02", "C02", "Mall two");
             Grade("G1", 1, "C01", 0);
             Grade("G2", 2, "C01", 1000);
             Db.Exec("insert into xf_vipprefix (eb_prefix, eb_serialno) values (?, ?)", "P", "1");
             Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "VIP_Expirydate", "");
+            Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus) values ('CASH', '1')");
             Db.InRequest(Public.ClearCompleteData);
         }
 
-        private static void Grade(string grade, int seq, string circle, decimal continuedAmt)
+        /// <summary>A grade as the back office adds it, or edits it (op Edit); with a day standard it takes the old standards, bonus ones out of reach.</summary>
+        private static void Grade(string grade, int seq, string circle, decimal continuedAmt, decimal day = 0, decimal month = 0, decimal year = 0, OperationEnum op = OperationEnum.Add)
         {
-            Db.Exec("insert into xf_vipgrade (xf_grade, xf_desci, xf_seq, xf_period, eb_circleid, xf_effective_date, xf_continuedamt, xf_defaultamt, xf_defaultbonus, xf_discount) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                grade, "Grade " + grade, seq, 1, circle, DateTime.Today.AddYears(-1), continuedAmt, 1, 1, 1);
+            decimal bonus = day > 0 ? 99999 : 0;
+            Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = grade, XF_DESCI = "Grade " + grade, XF_SEQ = seq, XF_PERIOD = 1, EB_CIRCLEID = circle, XF_EFFECTIVE_DATE = DateTime.Today.AddYears(-1),
+                XF_CONTINUEDAMT = continuedAmt, XF_DEFAULTAMT = 1, XF_DEFAULTBONUS = 1, XF_DAYSTANDARDAMT = day, XF_MONTHSTANDARDAMT = month, XF_STANDARDAMT = year, XF_DAYSTANDARDBONUS = bonus, XF_MONTHSTANDARDBONUS = bonus, XF_STANDARDBONUS = bonus },
+                op, new List<XF_VIPGRADESTORE>(), new List<XF_VIPGRADECATEGORY>(), new List<XF_VIPGRADECATALOG>(), day > 0));
         }
 
         private static string Create(string mobile, string surname = "Li")
@@ -72,8 +78,8 @@ namespace VIPCoreLibrary.Tests
 
         private static void Largess(string id, string type, decimal bonus)
         {
-            Db.Exec("insert into xf_viplargess (xf_largessid, eb_circleid, eb_isdelete, xf_active, xf_largesstype, xf_bonus, eb_effectdate, eb_expirationdate, eb_count) values (?, ?, '0', '1', ?, ?, ?, ?, ?)",
-                id, "C01", type, bonus, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(10), 5);
+            Assert.True(LargessLogic.LargessModify(new XF_VIPLARGESS { XF_LARGESSID = id, XF_DESCI = id, EB_CIRCLEID = "C01", XF_ACTIVE = "1", XF_LARGESSTYPE = type, XF_BONUS = bonus,
+                EB_EFFECTDATE = DateTime.Today.AddDays(-1), EB_EXPIRATIONDATE = DateTime.Today.AddDays(10), EB_COUNT = 5, EB_LASTMODIFYBY = "u" }, null, OperationEnum.Create));
         }
 
         [Fact]
@@ -295,10 +301,10 @@ namespace VIPCoreLibrary.Tests
             Setup();
             string code = Create("13800000701", "Zhou");
             string other = Create("13800000702", "Zhou");
-            Db.Exec(Pool, "b1", code, 30, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
-            Db.Exec(Pool, "b2", code, 12, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
-            Db.Exec(Pool, "b3", code, 99, DateTime.Today.AddDays(-40), DateTime.Today.AddDays(-1));
-            Db.Exec("insert into xf_vipmedialist (xf_vipcode, xf_mediabusinessid, xf_type, eb_mediaid, eb_lastmodify_datetime) values (?, 'WX', 'WX', 'open-7', ?)", code, DateTime.Now);
+            Assert.True(BonusLogic.System_AdjustmentBonus(code, "M01", 30, ExpiryDate: DateTime.Today.AddDays(30)));
+            Assert.True(BonusLogic.System_AdjustmentBonus(code, "M01", 12, ExpiryDate: DateTime.Today.AddDays(30)));
+            Assert.True(BonusLogic.System_AdjustmentBonus(code, "M01", 99, ExpiryDate: DateTime.Today.AddDays(-1)));
+            Assert.True(WebServiceLogic.VipBindMediaId_WebService(new VipBindMediaIdData_WebSrevice { VipCode = code, MediaId = "open-7", User = "u" }));
             Db.Exec("update xf_vip set eb_group10 = 'food' where xf_vipcode = ?", code);
             Assert.True(VIPLogic.AddVipMobile(new List<XF_VIPMOBILELIST> { Mob(code, "13800000703") }));
 
@@ -371,12 +377,18 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(code, Db.Value("select xf_vipcode from xf_vipmacaddress where xf_macaddress = 'AA:09'"));
         }
 
-        private const string Pool = "insert into xf_bonuspool (eb_id, xf_vipcode, eb_circleid, xf_bonus, eb_effectdate, eb_expirydate) values (?, ?, 'C01', ?, ?, ?)";
-
         private static void Sale(string id, string code, string store, decimal amount, decimal bonus, DateTime when, string action = "S")
         {
             Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, eb_circleid, eb_storeid, xf_action, xf_amount, xf_bonus, xf_txdate, xf_txdatetime) values (?, ?, 'C01', ?, ?, ?, ?, ?, ?)",
                 id, code, store, action, amount, bonus, when.Date, when);
+        }
+
+        /// <summary>A sale paid in cash, as the till sends it.</summary>
+        private static void Buy(string doc, string code, string store, decimal amount, DateTime when)
+        {
+            WebServiceLogic.Consume_WebService(new SalesData_WebService { VipCode = code, StoreId = store, TillId = "T1", DocNo = doc, TxDateTime = when.ToString("yyyyMMddHHmmss"),
+                ItemList = new List<Item_SalesData_WebService> { new Item_SalesData_WebService { ItemNo = "I", ItemQty = 1, ItemTotalAmount = amount } },
+                TenderList = new List<Tender_SalesData_WebService> { new Tender_SalesData_WebService { TenderId = "CASH", TenderAmount = amount } } });
         }
 
         [Fact]
@@ -394,10 +406,10 @@ namespace VIPCoreLibrary.Tests
             string code = Create("13800001001");
             Db.Exec("update xf_vip set eb_birthday = ?, xf_job = 'Teacher' where xf_vipcode = ?", DateTime.Today.AddYears(-30), code);
             Db.Exec("update xf_vipcardlist set eb_count = 4, eb_amount = 1000 where xf_vipcode = ?", code);
-            Sale("s1", code, "S1", 100, 10, DateTime.Today.AddHours(9));
-            Sale("s2", code, "S1", 200, 20, DateTime.Today.AddHours(10));
-            Sale("s3", code, "S2", 700, 70, DateTime.Today.AddHours(15));
-            Sale("s4", code, "S2", 999, 0, DateTime.Today.AddHours(15), "B");
+            Buy("s1", code, "S1", 100, DateTime.Today.AddHours(9));
+            Buy("s2", code, "S1", 200, DateTime.Today.AddHours(10));
+            Buy("s3", code, "S2", 700, DateTime.Today.AddHours(15));
+            Sale("s4", code, "S2", 999, 0, DateTime.Today.AddHours(15), "B"); // a ledger row of another action at S2 counts for nothing
 
             var data = VIPLogic.GetVip_EcologicalPortraitData(code, "C01");
             Assert.Equal(30, data.XF_AGE);
@@ -467,7 +479,7 @@ namespace VIPCoreLibrary.Tests
             Setup();
             Db.Clear("xf_vipmacaddress", "xf_vipmactimes");
             string code = Create("13800001301");
-            Db.Exec("insert into xf_vipmacaddress (xf_macaddress, xf_mobile, xf_vipcode, xf_mallid) values ('BB:01', '13800001301', ?, 'M01')", code);
+            WebServiceLogic.GetVipBaseInfoByMobile("13800001301", "BB:01", "M01");
             WebServiceLogic.VipMACRecord("BB:01", "P01", 3);
             WebServiceLogic.VipMACRecord("BB:01", "P02", 2);
             Assert.Equal(code + "|5|2", Db.Value("select max(xf_vipcode) || '|' || cast(sum(xf_times) as int) || '|' || count(distinct xf_mallid) from xf_vipmactimes where xf_macaddress = 'BB:01'"));
@@ -551,11 +563,11 @@ namespace VIPCoreLibrary.Tests
         /// </summary>
         private static void Standards()
         {
-            Grade("G3", 3, "C01", 2000);
-            Db.Exec("update xf_vipgrade set xf_daystandardbonus = 99999, xf_monthstandardbonus = 99999, xf_standardbonus = 99999");
-            Db.Exec("update xf_vipgrade set xf_daystandardamt = 500, xf_monthstandardamt = 800, xf_standardamt = 1000 where xf_grade = 'G2'");
-            Db.Exec("update xf_vipgrade set xf_daystandardamt = 5000, xf_monthstandardamt = 3000, xf_standardamt = 4000 where xf_grade = 'G3'");
-            Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_UpGradeToDays', '30')");
+            Grade("G3", 3, "C01", 2000, 5000, 3000, 4000);
+            Grade("G2", 2, "C01", 1000, 500, 800, 1000, OperationEnum.Edit);
+            Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_UpGradeToDays', '30'), ('Consume_MaxDay', '366')");
+            Db.Clear("eb_store");
+            Db.Exec("insert into eb_store (eb_storeid, eb_mallid) values ('S1', 'M01')");
             Db.InRequest(Public.ClearCompleteData);
         }
 
@@ -577,9 +589,9 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(600), 0, config, ref reason));
             Assert.Equal("0", reason);
             // Only spend within the last 30 days counts toward the N-day standard.
-            Sale("o0", code, "S1", 750, 0, DateTime.Today.AddDays(-60));
+            Buy("o0", code, "S1", 750, DateTime.Today.AddDays(-60));
             Assert.Equal("", AlgorithmCtl.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
-            Sale("o1", code, "S1", 750, 0, DateTime.Today.AddDays(-10));
+            Buy("o1", code, "S1", 750, DateTime.Today.AddDays(-10));
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
             Assert.Equal("2", reason);
             // A merged member's spend is added.
@@ -587,8 +599,8 @@ namespace VIPCoreLibrary.Tests
             string merged = Create("13800001402");
             Assert.True(VIPLogic.MergeVip(code, new List<string> { merged }, "u", "M01", ""));
             vip = VIPLogic.GetVipBaseInfo(code, "M01");
-            Sale("o2", code, "S1", 2000, 0, DateTime.Today.AddDays(-100));
-            Sale("o3", merged, "S1", 2000, 0, DateTime.Today.AddDays(-200));
+            Buy("o2", code, "S1", 2000, DateTime.Today.AddDays(-100));
+            Buy("o3", merged, "S1", 2000, DateTime.Today.AddDays(-200));
             Assert.Equal("G2", GradeLogic.GetUpGrade_Old(vip, SaleOf(100), 0, config, ref reason));
             Assert.Equal("4", reason);
             Db.Exec("insert into eb_params (str_key, str_value) values ('VIPGrade_UpGradeSetting', 'JumpGrade')");
@@ -605,7 +617,7 @@ namespace VIPCoreLibrary.Tests
             Standards();
             Func<string, string, string, decimal, string, DateTime, DateTime, XF_VIPGRADE_UPGRADE> rule = (id, grade, format, amount, jump, from, to) => new XF_VIPGRADE_UPGRADE
             {
-                XF_UPGRADE_ID = id, XF_GRADE = grade, EB_CIRCLEID = "C01", XF_UPGRADE_TYPE = format == null ? "1" : "0", XF_DATA_FORMAT = format, XF_QTY = 3,
+                XF_UPGRADE_ID = id, XF_DESCI = id, XF_UPGRADE_ORDER = id, XF_GRADE = grade, EB_CIRCLEID = "C01", XF_UPGRADE_TYPE = format == null ? "1" : "0", XF_DATA_FORMAT = format, XF_QTY = 3,
                 XF_UPGRADEAMT = amount, XF_UPGRADEBONUS = 99999, XF_ISJUMPGRADE = jump, EB_UPGRADE_EFFECTDATE = from, EB_UPGRADE_EXPIRATIONDATE = to
             };
             string code = Create("13800001501");
@@ -613,11 +625,10 @@ namespace VIPCoreLibrary.Tests
             string reason = "";
             Assert.Equal("", GradeLogic.GetUpGrade(vip, SaleOf(400), 0, ref reason));
             var year = new DateTime(DateTime.Today.Year, 1, 1);
-            Assert.True(DBHelper.dataaccess.TransRunQuery(new[] { rule("U2", "G2", "D", 500, "0", DateTime.MinValue, DateTime.MinValue), rule("U3", "G3", "M", 5000, "0", DateTime.MinValue, DateTime.MinValue),
-                rule("U4", "G3", null, 8000, "1", year, year.AddYears(1).AddSeconds(-1)) }.Select(r => r.GetAddTransParam()).ToList()));
-            Db.InRequest(Public.ClearCompleteData);
+            Assert.True(new[] { rule("U2", "G2", "D", 500, "0", DateTime.MinValue, DateTime.MinValue), rule("U3", "G3", "M", 5000, "0", DateTime.MinValue, DateTime.MinValue),
+                rule("U4", "G3", null, 8000, "1", year, year.AddYears(1).AddDays(-1)) }.All(r => GradeLogic.VipGrade_UpGradeModify(r, OperationEnum.Add)));
             Assert.Equal("", GradeLogic.GetUpGrade(vip, SaleOf(400), 0, ref reason));
-            // G3's month rule is met but G2 lies between, and only jump rules may skip it.
+            // G3's month rule is met but G2 lies between, and only jump rules may skip it. (Ledger rows by hand: a sale would upgrade the card itself.)
             Sale("n1", code, "S1", 4600, 0, DateTime.Today.AddDays(-1));
             Assert.Equal("G2", AlgorithmCtl.GetUpGrade(vip, SaleOf(600), 0, ref reason));
             Assert.Equal("U2", reason);
@@ -639,8 +650,8 @@ namespace VIPCoreLibrary.Tests
         private static string Expired(string mobile, string grade, decimal spend)
         {
             string code = Create(mobile);
+            Buy("e" + mobile, code, "S1", spend, DateTime.Today.AddMonths(-6));
             Db.Exec("update xf_vipcardlist set xf_grade = ?, xf_effectdate = ?, xf_expirydate = ? where xf_vipcode = ?", grade, DateTime.Today.AddYears(-1), DateTime.Today.AddDays(-1), code);
-            Sale("e" + mobile, code, "S1", spend, 0, DateTime.Today.AddMonths(-6));
             return code;
         }
 
@@ -655,7 +666,7 @@ namespace VIPCoreLibrary.Tests
             string fresh = Create("13800001604");
             Assert.Equal(new[] { jump, kept, low }, VIPLogic.GetExpiredVip().Select(v => v.XF_VIP.XF_VIPCODE).OrderByDescending(c => c).ToArray());
             string both = Expired("13800001605", "G2", 300);
-            Sale("m1", fresh, "S1", 700, 0, DateTime.Today.AddMonths(-6));
+            Buy("m1", fresh, "S1", 700, DateTime.Today.AddMonths(-6));
             Assert.True(VIPLogic.MergeVip(both, new List<string> { fresh }, "u", "M01", ""));
             bool continued = false;
             Assert.True(GradeLogic.ContinuedOrDownGrade(ref continued, "", "", ""));
