@@ -28,12 +28,19 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid, eb_name) values ('PS1', 'PM1', 'PCA', 'PCT', 'Store one')");
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid, eb_name) values ('PS2', 'PM1', 'PCA', 'PCT', 'Store two')");
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid, eb_name) values ('PS3', 'PM1', 'PCA', 'PCT', 'Store three')");
-            Db.Exec("insert into xf_vipgrade (xf_grade, xf_desci, xf_seq, eb_circleid, xf_defaultamt, xf_defaultbonus) values ('PG1', 'Base', 1, 'PC1', 10, 1)");
+            Grade("PG1", "Base", 1, 1);
             Db.Exec("insert into xf_vip (xf_vipcode, xf_surname, xf_sex, xf_active, eb_birthday, eb_birthmmdd, xf_birthdaymm) values ('PV1', 'Li', 'F', '1', ?, '0101', 1)", new DateTime(1990, 1, 1));
             Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate) values ('PV1C', 'PV1', 'PC1', 'PM1', 'PG1', '0', ?)", DateTime.Today.AddYears(1));
             Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus, xf_issalesgift_ticket) values ('CASH', '1', '1')");
             Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus, xf_issalesgift_ticket) values ('CARD', '1', '0')");
             Db.InRequest(Public.ClearCompleteData);
+        }
+
+        // A grade of circle PC1 earning `bonus` points a 10 spent, as the back office sets it up (or edits it, with its rates).
+        private static void Grade(string id, string desci, decimal seq, decimal bonus, OperationEnum type = OperationEnum.Add, List<XF_VIPGRADESTORE> stores = null, List<XF_VIPGRADECATALOG> catalogs = null)
+        {
+            Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = id, XF_DESCI = desci, XF_SEQ = seq, EB_CIRCLEID = "PC1", XF_PERIOD = 1, XF_EFFECTIVE_DATE = DateTime.Today, XF_DEFAULTAMT = 10, XF_DEFAULTBONUS = bonus },
+                type, stores ?? new List<XF_VIPGRADESTORE>(), new List<XF_VIPGRADECATEGORY>(), catalogs ?? new List<XF_VIPGRADECATALOG>()));
         }
 
         private static decimal Pool(string vip = "PV1")
@@ -264,8 +271,8 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("Rule R2", c.BonusRuleDesci);
 
             // grade points: the store's own rate first, then the category's, then the catalog's, then the grade's default
-            Db.Exec("insert into xf_vipgradestore (xf_grade, eb_storeid, xf_amount, xf_bonus) values ('PG1', 'PS3', 100, 3)");
-            Db.Exec("insert into xf_vipgradecatalog (xf_grade, xf_catalogcode, xf_amount, xf_bonus) values ('PG1', 'PCA', 50, 2)");
+            Grade("PG1", "Base", 1, 1, OperationEnum.Edit, new List<XF_VIPGRADESTORE> { new XF_VIPGRADESTORE { XF_GRADE = "PG1", EB_STOREID = "PS3", XF_AMOUNT = 100, XF_BONUS = 3 } },
+                new List<XF_VIPGRADECATALOG> { new XF_VIPGRADECATALOG { XF_GRADE = "PG1", XF_CATALOGCODE = "PCA", XF_AMOUNT = 50, XF_BONUS = 2 } });
             Db.InRequest(Public.ClearCompleteData);
             var vip = TriggerDataCtl.GetVipBasicData("PV1", "PM1");
             var g = GradeLogic.GetGradeBonusConfig(vip, Sale("PS3", "D4", 10));
@@ -312,8 +319,9 @@ namespace VIPCoreLibrary.Tests
             AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);
             Db.ReloadRules();
             // 200 spent in a day lifts PG1 to PG2
-            Db.Exec("insert into xf_vipgrade (xf_grade, xf_desci, xf_seq, eb_circleid, xf_defaultamt, xf_defaultbonus) values ('PG2', 'Gold', 2, 'PC1', 10, 2)");
-            Db.Exec("insert into xf_vipgrade_upgrade (xf_upgrade_id, xf_grade, eb_circleid, xf_upgrade_type, xf_data_format, xf_qty, xf_upgradeamt, xf_upgradebonus, xf_isjumpgrade) values ('U1', 'PG2', 'PC1', '0', 'D', 1, 200, 9999, '0')");
+            Grade("PG2", "Gold", 2, 2);
+            Assert.True(GradeLogic.VipGrade_UpGradeModify(new XF_VIPGRADE_UPGRADE { XF_UPGRADE_ID = "U1", XF_DESCI = "Day", XF_GRADE = "PG2", EB_CIRCLEID = "PC1", XF_UPGRADE_TYPE = "0", XF_DATA_FORMAT = "D",
+                XF_QTY = 1, XF_UPGRADEAMT = 200, XF_UPGRADEBONUS = 9999, XF_ISJUMPGRADE = "0", XF_UPGRADE_ORDER = "1" }, OperationEnum.Add));
             Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_Expirydate', 'SameDay')");
             Db.InRequest(Public.ClearCompleteData);
             DateTime at = DateTime.Now.AddMinutes(-5);
