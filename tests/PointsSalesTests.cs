@@ -225,13 +225,15 @@ namespace VIPCoreLibrary.Tests
             Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 1, "B0"), OperationEnum.Delete, null, null, null));
             Assert.Equal("1", Db.Value("select eb_isdelete from xf_rulemain where xf_ruleid='BR1'"));
         }
-            // A BR rule row and one value row of it; the cache is rebuilt as Public.ClearRuleData does.
+            // A BR rule of mall PM1 with one store or catalog value row, set up by BonusRuleLogic.BonusRuleModify.
         private static void AddRule(string id, string type, decimal seq, string collect, string code, decimal amount, decimal bonus, decimal rate, decimal add, string logic = "No", string grade = null)
         {
-            Db.Exec("insert into xf_rulemain (xf_ruleid, xf_ruledesci, eb_performtype, eb_type, xf_seq, xf_fromdate, xf_todate, eb_expirydate, eb_logic, xf_grade, eb_circleid, eb_isdelete, xf_isreview) values (?, ?, 'BR', ?, ?, ?, ?, ?, ?, ?, 'PC1', '0', '1')",
-                id, "Rule " + id, type, seq, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(2), DateTime.Today.AddMonths(6), logic, grade);
-            Db.Exec("insert into xf_rulecollection (xf_rulecollectionid, xf_ruleid, xf_collecttype, xf_ncode, xf_amount, xf_bonus, eb_bonusrate, eb_addbonus) values (?, ?, ?, ?, ?, ?, ?, ?)",
-                id + code, id, collect, code, amount, bonus, rate, add);
+            var rule = BonusRule(id, seq, type);
+            rule.EB_LOGIC = logic; rule.XF_GRADE = grade; rule.EB_EXPIRYDATE = DateTime.Today.AddMonths(6);
+            var store = new XF_VIPBONUSRULESTORE_HASPERMIT { XF_RULEID = id, EB_STOREID = code, XF_AMOUNT = amount, XF_BONUS = bonus, EB_BONUSRATE = rate, EB_ADDBONUS = add };
+            var catalog = new XF_VIPBONUSRULECATALOG_HASPERMIT { XF_RULEID = id, XF_CATALOGCODE = code, XF_AMOUNT = amount, XF_BONUS = bonus, EB_BONUSRATE = rate, EB_ADDBONUS = add };
+            Db.InRequest(() => Assert.True(BonusRuleLogic.BonusRuleModify(rule, OperationEnum.Add, collect == "Store" ? new List<XF_VIPBONUSRULESTORE_HASPERMIT> { store } : null, null,
+                collect == "Catalog" ? new List<XF_VIPBONUSRULECATALOG_HASPERMIT> { catalog } : null)));
         }
 
         private static Vip_SalesData Sale(string store, string docno, params decimal[] tenders)
