@@ -8,6 +8,7 @@ using VIPCoreLibrary.IntegralManage;
 using VIPCoreLibrary.WebServiceManage;
 using VIPCoreLibrary.FactoryManage;
 using VIPCoreLibrary.MemberManage;
+using VIPCoreLibrary.TicketManage;
 using Xunit;
 
 namespace VIPCoreLibrary.Tests
@@ -371,8 +372,16 @@ namespace VIPCoreLibrary.Tests
             Setup();
             Db.Clear("xf_ticket", "xf_ticket_batch", "xf_ticketledger", "xf_ticketserial", "xf_giftbag", "xf_giftbag_ext", "xf_salesgiftledger",
                 "xf_salesgiftledger_gift", "xf_salesgiftledger_salesdata", "xf_salesgiftledger_ticketcost", "eb_exception");
-            Db.Exec("insert into xf_ticket (xf_ticketid, xf_desci, xf_amount, xf_vipown, xf_isreview, eb_isdelete, eb_circleid, eb_mallid) values ('PT1', 'Coupon', 20, '0', '1', '0', 'PC1', 'PM1')");
-            Db.Exec("insert into xf_ticket_batch (xf_batchid, xf_ticketid, xf_isreview, eb_isdelete, eb_qoh, eb_qty, eb_length, eb_effectmode, eb_effectperiod, eb_create_datetime) values ('PB1', 'PT1', '1', '0', 10, 10, 12, '1', 30, ?)", DateTime.Now.AddDays(-1));
+            // coupon PT1 of 20, for anyone, used at PS1, with its batch PB1 of 10, as the back office makes them
+            DateTime now = DateTime.Now;
+            Func<string, XF_RULEMAIN> rule = id => new XF_RULEMAIN { XF_RULEID = id, EB_LOGIC = "No", XF_COUNT_DAY = 5, XF_COUNT_MONTH = 5, XF_COUNT_YEAR = 5, XF_COUNT_MAX = 5, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1", EB_CREATE_DATETIME = now, EB_LASTMODIFY_DATETIME = now };
+            Public.GetMallCompleteData();
+            Db.InRequest(() => Assert.True(TicketLogic.TicketModify(new XF_TICKET { XF_TICKETID = "PT1", EB_MALLID = "PM1", XF_VIPOWN = "0", XF_TYPE = "0", XF_DESCI = "Coupon", XF_ISONSHELVES = "1", XF_AMOUNT = 20, EB_ISCOMMON = "0",
+                EB_ISDELETE = "0", EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1", EB_CREATE_DATETIME = now, EB_LASTMODIFY_DATETIME = now }, rule("TS_PT1"), rule("TU_PT1"), OperationEnum.Add,
+                new List<XF_TICKETSTORE_HASPERMIT> { new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TU_PT1", EB_STOREID = "PS1", XF_ACTIVE = "1" } }, new List<XF_TICKETCATALOG_HASPERMIT>(),
+                new List<XF_TICKETVIPGRADE_HASPERMIT>(), new List<XF_TICKETAMOUNT_HASPERMIT> { new XF_TICKETAMOUNT_HASPERMIT { XF_RULEID = "TU_PT1", XF_COUNT = 1 } })));
+            Assert.True(TicketLogic.TicketBatchModify(new XF_TICKET_BATCH { XF_BATCHID = "PB1", XF_TICKETID = "PT1", XF_BATCHNAME = "b", EB_EFFECTMODE = "1", EB_EFFECTPERIOD = 30, EB_QTY = 10,
+                EB_FROMDATE = now.AddDays(-1), EB_TODATE = now.AddDays(30), EB_LENGTH = 12, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }, OperationEnum.Add));
             // a coupon tender: earns no points and does not count toward spend gifts
             Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus, xf_issalesgift_ticket) values ('TKT', '0', '0')");
             Db.InRequest(Public.ClearCompleteData);
@@ -381,7 +390,6 @@ namespace VIPCoreLibrary.Tests
                 new XF_GIFTBAG_EXT { XF_GIFTBAGID = "PGB", XF_TYPE = "0", XF_TICKETID = "PT1", XF_VALUE = 1 },
                 new XF_GIFTBAG_EXT { XF_GIFTBAGID = "PGB", XF_TYPE = "1", XF_VALUE = 30 },
             }));
-            Public.GetMallCompleteData();
             Db.InRequest(() => GiftManage.SalesGiftLogic.SalesGiftModify(new XF_SALESGIFT_HASPERMIT
             {
                 XF_SALESGIFTID = "PSG", XF_DESCI = "Spend 200", XF_ISMULTIPLESHEETS = "0", EB_MALLID = "PM1", EB_LOGIC = "No", EB_QOH = 10, EB_QTY = 10,
