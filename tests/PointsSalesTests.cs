@@ -16,11 +16,11 @@ namespace VIPCoreLibrary.Tests
     public class PointsSalesTests
     {
         // Mall PM1 in circle PC1, store PS1 (catalog PCA), grade PG1 earning 1 point a 10 spent,
-        // member PV1 with card PV1C; cash tender CASH earns points.
+        // member PV000001 (VipCreate, code prefix PV) with card PV1C; cash tender CASH earns points.
         private static void Setup()
         {
             Db.Clear("eb_mall", "eb_store", "xf_vip", "xf_vipcardlist", "xf_vipgrade", "xf_vipgradestore", "xf_vipgradecatalog", "xf_vipgradecategory",
-                "xf_vipgrade_upgrade", "xf_vipmergelist", "xf_vipgroup", "xf_tender", "eb_params", "xf_bonusledger", "xf_bonusledger_bonusrule",
+                "xf_vipgrade_upgrade", "xf_vipmergelist", "xf_vipgroup", "xf_vipprefix", "xf_vipledger", "xf_tender", "eb_params", "xf_bonusledger", "xf_bonusledger_bonusrule",
                 "xf_bonuspool", "xf_bonuspool_detail", "xf_bonuspool_negativeledger", "xf_rulemain", "xf_rulecollection", "xf_rulemain_ticket",
                 "xf_transsalestotal", "xf_transsalesitem", "xf_transsalestender", "eb_catalog", "eb_category");
             Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('PCA', 'Fashion')");
@@ -30,21 +30,23 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid, eb_name) values ('PS2', 'PM1', 'PCA', 'PCT', 'Store two')");
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid, eb_name) values ('PS3', 'PM1', 'PCA', 'PCT', 'Store three')");
             Grade("PG1", "Base", 1, 1);
-            Db.Exec("insert into xf_vip (xf_vipcode, xf_surname, xf_sex, xf_active, eb_birthday, eb_birthmmdd, xf_birthdaymm) values ('PV1', 'Li', 'F', '1', ?, '0101', 1)", new DateTime(1990, 1, 1));
-            Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate) values ('PV1C', 'PV1', 'PC1', 'PM1', 'PG1', '0', ?)", DateTime.Today.AddYears(1));
+            Db.Exec("insert into xf_vipprefix (eb_prefix, eb_serialno) values ('PV', '1')");
+            Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_Expirydate', 'SameDay')");
+            Assert.Equal("PV000001", new XF_VIP { XF_SURNAME = "Li", XF_SEX = "F", EB_BIRTHDAY = new DateTime(1990, 1, 1), EB_CREATEBY = "u1" }.VipCreate(new Vip_SocialMediaData
+                { XF_VIPCARDLIST = new XF_VIPCARDLIST { XF_VIPCARDNO = "PV1C", EB_MALLID = "PM1", EB_EXTEND_VIPCODE = "PV" } }));
             Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus, xf_issalesgift_ticket) values ('CASH', '1', '1')");
             Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus, xf_issalesgift_ticket) values ('CARD', '1', '0')");
             Db.InRequest(Public.ClearCompleteData);
         }
 
-        // A grade of circle PC1 earning `bonus` points a 10 spent, as the back office sets it up (or edits it, with its rates).
-        private static void Grade(string id, string desci, decimal seq, decimal bonus, OperationEnum type = OperationEnum.Add, List<XF_VIPGRADESTORE> stores = null, List<XF_VIPGRADECATALOG> catalogs = null)
+        // A grade (of circle PC1) earning `bonus` points a 10 spent, as the back office sets it up (or edits it, with its rates).
+        private static void Grade(string id, string desci, decimal seq, decimal bonus, OperationEnum type = OperationEnum.Add, List<XF_VIPGRADESTORE> stores = null, List<XF_VIPGRADECATALOG> catalogs = null, string circle = "PC1")
         {
-            Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = id, XF_DESCI = desci, XF_SEQ = seq, EB_CIRCLEID = "PC1", XF_PERIOD = 1, XF_EFFECTIVE_DATE = DateTime.Today, XF_DEFAULTAMT = 10, XF_DEFAULTBONUS = bonus },
+            Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = id, XF_DESCI = desci, XF_SEQ = seq, EB_CIRCLEID = circle, XF_PERIOD = 1, XF_EFFECTIVE_DATE = DateTime.Today, XF_DEFAULTAMT = 10, XF_DEFAULTBONUS = bonus },
                 type, stores ?? new List<XF_VIPGRADESTORE>(), new List<XF_VIPGRADECATEGORY>(), catalogs ?? new List<XF_VIPGRADECATALOG>()));
         }
 
-        private static decimal Pool(string vip = "PV1")
+        private static decimal Pool(string vip = "PV000001")
         {
             string v = Db.Value("select sum(xf_bonus) from xf_bonuspool where xf_vipcode=?", vip);
             return string.IsNullOrEmpty(v) ? 0 : Convert.ToDecimal(v);
@@ -54,43 +56,44 @@ namespace VIPCoreLibrary.Tests
         public void ChangePoints_J15()
         {
             Setup();
-            Assert.True(BonusLogic.System_AdjustmentBonus("PV1", "PM1", 50, "u1", "gift", "I"));
-            var ws = WebServiceLogic.BonusChange_WebService("PV1", "PM1", -20, "A", "u1", "fix", "", "R1");
+            Assert.True(BonusLogic.System_AdjustmentBonus("PV000001", "PM1", 50, "u1", "gift", "I"));
+            var ws = WebServiceLogic.BonusChange_WebService("PV000001", "PM1", -20, "A", "u1", "fix", "", "R1");
             Assert.Equal(30, ws.CurrentBonus);
             Assert.Equal(-20, ws.BonusEarn);
             Assert.StartsWith("BA", ws.DocNo);
             Assert.Equal(30, Pool());
-            Assert.Equal("2", Db.Value("select count(*) from xf_bonusledger where xf_vipcode='PV1' and xf_vipcardno='PV1C' and eb_circleid='PC1'"));
-            Assert.Equal("-20", Db.Value("select cast(sum(xf_bonus) as signed) from xf_bonuspool_detail where xf_vipcode='PV1'"));
+            Assert.Equal("2", Db.Value("select count(*) from xf_bonusledger where xf_vipcode='PV000001' and xf_vipcardno='PV1C' and eb_circleid='PC1'"));
+            Assert.Equal("-20", Db.Value("select cast(sum(xf_bonus) as signed) from xf_bonuspool_detail where xf_vipcode='PV000001'"));
 
-            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.BonusChange_WebService("PV1", "PM1", 5, "A", "u1", "no reason"));
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.BonusChange_WebService("PV000001", "PM1", 5, "A", "u1", "no reason"));
             Assert.Equal("1009", ex.Code);
-            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.BonusChange_WebService("PV1", "PM1", 5, "X", "u1", ""));
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.BonusChange_WebService("PV000001", "PM1", 5, "X", "u1", ""));
             Assert.Equal("3015", ex.Code);
-            ex = Assert.ThrowsAny<EX>(() => BonusLogic.System_AdjustmentBonus("PV1", "PM1", 0));
+            ex = Assert.ThrowsAny<EX>(() => BonusLogic.System_AdjustmentBonus("PV000001", "PM1", 0));
             Assert.Equal("1011", ex.Code);
             // not enough points when negative points are not allowed
-            ex = Assert.ThrowsAny<EX>(() => BonusLogic.System_AdjustmentBonus("PV1", "PM1", -31));
+            ex = Assert.ThrowsAny<EX>(() => BonusLogic.System_AdjustmentBonus("PV000001", "PM1", -31));
             Assert.Equal("3007", ex.Code);
         }
             [Fact]
         public void ClearPoints_J16()
         {
             Setup();
-            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 40, "u1");
-            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 25, "u1");
-            Assert.Equal(65, Public.GetRangeBonus("PV1", DateTime.Today, DateTime.Today));
+            BonusLogic.System_AdjustmentBonus("PV000001", "PM1", 40, "u1");
+            BonusLogic.System_AdjustmentBonus("PV000001", "PM1", 25, "u1");
+            Assert.Equal(65, Public.GetRangeBonus("PV000001", DateTime.Today, DateTime.Today));
             // 30 more on the member's card in circle PC2: clearing at PM1 clears PC1 only
             Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('PM2', 'PC2', 'Mall two')");
-            Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid, eb_mallid, xf_grade, eb_isfreeze, xf_expirydate) values ('PV1C2', 'PV1', 'PC2', 'PM2', 'PG1', '0', ?)", DateTime.Today.AddYears(1));
+            Grade("PG3", "Base two", 1, 1, circle: "PC2");
+            new XF_VIP { XF_VIPCODE = "PV000001" }.VipCreate(new Vip_SocialMediaData { XF_VIPCARDLIST = new XF_VIPCARDLIST { XF_VIPCARDNO = "PV1C2", EB_MALLID = "PM2" } });
             Db.InRequest(Public.ClearCompleteData);
-            BonusLogic.System_AdjustmentBonus("PV1", "PM2", 30, "u1");
-            Assert.True(BonusLogic.BonusClear(new BonusClearRequest { vipcode = "PV1", mallid = "PM1", start = DateTime.Today.AddDays(-1), end = DateTime.Today, user = "u1", remark = "year end" }));
+            BonusLogic.System_AdjustmentBonus("PV000001", "PM2", 30, "u1");
+            Assert.True(BonusLogic.BonusClear(new BonusClearRequest { vipcode = "PV000001", mallid = "PM1", start = DateTime.Today.AddDays(-1), end = DateTime.Today, user = "u1", remark = "year end" }));
             Assert.Equal(30, Pool());
-            Assert.Equal("-65", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='R' and xf_vipcode='PV1'"));
+            Assert.Equal("-65", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='R' and xf_vipcode='PV000001'"));
             Assert.StartsWith("VR", Db.Value("select xf_docno from xf_bonusledger where xf_action='R'"));
             // nothing left to clear
-            var ex = Assert.ThrowsAny<EX>(() => BonusLogic.BonusClear(new BonusClearRequest { vipcode = "PV1", mallid = "PM1", start = DateTime.Today, end = DateTime.Today }));
+            var ex = Assert.ThrowsAny<EX>(() => BonusLogic.BonusClear(new BonusClearRequest { vipcode = "PV000001", mallid = "PM1", start = DateTime.Today, end = DateTime.Today }));
             Assert.Equal("3009", ex.Code);
             ex = Assert.ThrowsAny<EX>(() => BonusLogic.BonusClear(new BonusClearRequest { vipcode = "", mallid = "PM1" }));
             Assert.Equal("1009", ex.Code);
@@ -116,9 +119,9 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("0", Db.Value("select eb_status from eb_bonuspurchase_mode where eb_id='BP2'"));
 
             // 200 bought at 10 points a 100
-            Assert.Equal(20, BonusRuleLogic.PurchaseBonus("PV1", "200", "10", "100", "u1", "PM1"));
-            Assert.Equal("M", Db.Value("select xf_action from xf_bonusledger where xf_vipcode='PV1'"));
-            var ex = Assert.ThrowsAny<Exception>(() => BonusRuleLogic.PurchaseBonus("PV1", "", "10", "100", "u1", "PM1"));
+            Assert.Equal(20, BonusRuleLogic.PurchaseBonus("PV000001", "200", "10", "100", "u1", "PM1"));
+            Assert.Equal("M", Db.Value("select xf_action from xf_bonusledger where xf_vipcode='PV000001'"));
+            var ex = Assert.ThrowsAny<Exception>(() => BonusRuleLogic.PurchaseBonus("PV000001", "", "10", "100", "u1", "PM1"));
             Assert.Contains("PurchasePointValue", ex.Message);
             ex = Assert.ThrowsAny<Exception>(() => BonusRuleLogic.BonusPurchaseMode_Modify(new List<EB_BONUSPURCHASE_MODE>(), OperationEnum.Add));
             Assert.Equal("数据有误，请检查操作", ex.Message);
@@ -130,17 +133,17 @@ namespace VIPCoreLibrary.Tests
             Setup();
             Db.Clear("xf_bonusaction", "xf_reason");
             Db.Exec("insert into xf_bonusaction (xf_action, xf_action_desci) values ('I', 'Adjust')");
-            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 40, "u1", "first", "I");
-            BonusLogic.System_AdjustmentBonus("PV1", "PM1", -15, "u1", "second", "A", "R1");
-            var all = WebServiceLogic.SelectBonusLedger_WebService("PV1", "PM1", "PC1", DateTime.Today.ToString("yyyyMMdd"), DateTime.Today.ToString("yyyyMMdd"));
+            BonusLogic.System_AdjustmentBonus("PV000001", "PM1", 40, "u1", "first", "I");
+            BonusLogic.System_AdjustmentBonus("PV000001", "PM1", -15, "u1", "second", "A", "R1");
+            var all = WebServiceLogic.SelectBonusLedger_WebService("PV000001", "PM1", "PC1", DateTime.Today.ToString("yyyyMMdd"), DateTime.Today.ToString("yyyyMMdd"));
             Assert.Equal(2, all.Count);
             Assert.Equal(25, all.Sum(a => a.Bonus));
-            var adjust = WebServiceLogic.SelectBonusLedger_WebService("PV1", "", "", "", "", new List<string> { "I" });
+            var adjust = WebServiceLogic.SelectBonusLedger_WebService("PV000001", "", "", "", "", new List<string> { "I" });
             Assert.Equal("Adjust", adjust.Single().ActionDesci);
-            Assert.Equal(2, WebServiceLogic.SelectBonusLedger_WebService("PV1", "", "", "", "", new List<string> { "I", "A" }, "1", "10").Count);
-            Assert.Single(WebServiceLogic.SelectBonusLedger_WebService("PV1", "", "", "", "", null, "2", "1"));
-            Assert.Equal(25, Public.GetRangeBonus("PV1", DateTime.Today, DateTime.Today));
-            Assert.Equal(0, Public.GetRangeBonus("PV1", DateTime.Today.AddDays(-5), DateTime.Today.AddDays(-1)));
+            Assert.Equal(2, WebServiceLogic.SelectBonusLedger_WebService("PV000001", "", "", "", "", new List<string> { "I", "A" }, "1", "10").Count);
+            Assert.Single(WebServiceLogic.SelectBonusLedger_WebService("PV000001", "", "", "", "", null, "2", "1"));
+            Assert.Equal(25, Public.GetRangeBonus("PV000001", DateTime.Today, DateTime.Today));
+            Assert.Equal(0, Public.GetRangeBonus("PV000001", DateTime.Today.AddDays(-5), DateTime.Today.AddDays(-1)));
             var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.SelectBonusLedger_WebService("", "PM1", "", "", ""));
             Assert.Equal("1009", ex.Code);
         }
@@ -241,7 +244,7 @@ namespace VIPCoreLibrary.Tests
         {
             return new Vip_SalesData
             {
-                VipCode = "PV1", MallId = "PM1", StoreId = store, TillId = "T1", DocNo = docno, TxDateTime = DateTime.Now, User = "pos",
+                VipCode = "PV000001", MallId = "PM1", StoreId = store, TillId = "T1", DocNo = docno, TxDateTime = DateTime.Now, User = "pos",
                 TotalAmount = tenders.Sum(),
                 TenderList = tenders.Select(a => new Tender_SalesData { TenderId = "CASH", TenderAmount = a }).ToList(),
                 ItemList = new List<Item_SalesData> { new Item_SalesData { ItemNo = "I1", ItemQty = 1, ItemTotalAmount = tenders.Sum() - 50 }, new Item_SalesData { ItemNo = "I2", ItemQty = 2, ItemTotalAmount = 50 } }
@@ -259,7 +262,7 @@ namespace VIPCoreLibrary.Tests
             Db.ReloadRules();
             Db.InRequest(Public.ClearCompleteData);
 
-            Assert.Equal(50, WebServiceLogic.Consume_WebService(WsSale("PV1", "D1", DateTime.Now, 200, 50)).BonusEarn);
+            Assert.Equal(50, WebServiceLogic.Consume_WebService(WsSale("PV000001", "D1", DateTime.Now, 200, 50)).BonusEarn);
             // grade points and rule points go to separate pools, the rule's ending with the rule
             Assert.Equal("25", Db.Value("select cast(xf_bonus as signed) from xf_bonuspool where eb_expirydate=?", DateTime.Today.AddMonths(6)));
             Assert.Equal(50, Pool());
@@ -277,7 +280,7 @@ namespace VIPCoreLibrary.Tests
             Grade("PG1", "Base", 1, 1, OperationEnum.Edit, new List<XF_VIPGRADESTORE> { new XF_VIPGRADESTORE { XF_GRADE = "PG1", EB_STOREID = "PS3", XF_AMOUNT = 100, XF_BONUS = 3 } },
                 new List<XF_VIPGRADECATALOG> { new XF_VIPGRADECATALOG { XF_GRADE = "PG1", XF_CATALOGCODE = "PCA", XF_AMOUNT = 50, XF_BONUS = 2 } });
             Db.InRequest(Public.ClearCompleteData);
-            var vip = TriggerDataCtl.GetVipBasicData("PV1", "PM1");
+            var vip = TriggerDataCtl.GetVipBasicData("PV000001", "PM1");
             var g = GradeLogic.GetGradeBonusConfig(vip, Sale("PS3", "D4", 10));
             Assert.Equal("Store", g.GradeType);
             Assert.Equal(3, g.GradeBonus);
@@ -325,31 +328,30 @@ namespace VIPCoreLibrary.Tests
             Grade("PG2", "Gold", 2, 2);
             Assert.True(GradeLogic.VipGrade_UpGradeModify(new XF_VIPGRADE_UPGRADE { XF_UPGRADE_ID = "U1", XF_DESCI = "Day", XF_GRADE = "PG2", EB_CIRCLEID = "PC1", XF_UPGRADE_TYPE = "0", XF_DATA_FORMAT = "D",
                 XF_QTY = 1, XF_UPGRADEAMT = 200, XF_UPGRADEBONUS = 9999, XF_ISJUMPGRADE = "0", XF_UPGRADE_ORDER = "1" }, OperationEnum.Add));
-            Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_Expirydate', 'SameDay')");
             Db.InRequest(Public.ClearCompleteData);
             DateTime at = DateTime.Now.AddMinutes(-5);
-            var r = WebServiceLogic.Consume_WebService(WsSale("PV1", "D1", at, 200, 50));
-            Assert.Equal("PG2", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode='PV1'"));
+            var r = WebServiceLogic.Consume_WebService(WsSale("PV000001", "D1", at, 200, 50));
+            Assert.Equal("PG2", Db.Value("select xf_grade from xf_vipcardlist where xf_vipcode='PV000001'"));
             Assert.Equal(50, r.BonusEarn);
             Assert.Equal(50, r.CurrentBonus);
             Assert.Equal("D1", r.Traceno);
-            Assert.Equal("PV1", Db.Value("select xf_vipcode from xf_transsalestotal where xf_docno='D1' and xf_action='S' and xf_netamount=250"));
+            Assert.Equal("PV000001", Db.Value("select xf_vipcode from xf_transsalestotal where xf_docno='D1' and xf_action='S' and xf_netamount=250"));
             Assert.Equal("2", Db.Value("select count(*) from xf_transsalesitem where xf_docno='D1'"));
             Assert.Equal("2", Db.Value("select count(*) from xf_transsalestender where xf_docno='D1'"));
 
             // the same receipt again is refused
-            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(WsSale("PV1", "D1", at, 200, 50)));
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(WsSale("PV000001", "D1", at, 200, 50)));
             Assert.Equal("4007", ex.Code);
 
             // the return names its parent receipt and takes the points back
-            var ret = WsSale("PV1", "D2", DateTime.Now, -200, -50);
+            var ret = WsSale("PV000001", "D2", DateTime.Now, -200, -50);
             ret.Parent_DocNo = "D1"; ret.Parent_StoreId = "PS1"; ret.Parent_TillId = "T1"; ret.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
             r = WebServiceLogic.Consume_WebService(ret);
             Assert.Equal(-50, r.BonusEarn);
             Assert.Equal(0, r.CurrentBonus);
             Assert.Equal("T", Db.Value("select xf_action from xf_transsalestotal where xf_docno='D2' and xf_parent_docno='D1'"));
             Assert.Equal("-25", Db.Value("select cast(eb_rulebonus as signed) from xf_bonusledger where xf_docno='D2' and xf_action='T'"));
-            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(WsSale("PV1", "D1", at, 200, 50)));
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(WsSale("PV000001", "D1", at, 200, 50)));
             Assert.Equal("4012", ex.Code);
             ret.DocNo = "D5";
             ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(ret));
@@ -360,7 +362,7 @@ namespace VIPCoreLibrary.Tests
             other.Parent_DocNo = "D1"; other.Parent_StoreId = "PS1"; other.Parent_TillId = "T1"; other.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
             ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(other));
             Assert.Equal("4010", ex.Code);
-            var empty = WsSale("PV1", "D4", DateTime.Now, 100);
+            var empty = WsSale("PV000001", "D4", DateTime.Now, 100);
             empty.ItemList[0].ItemNo = "";
             ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(empty));
             Assert.Equal("4014", ex.Code);
@@ -407,21 +409,21 @@ namespace VIPCoreLibrary.Tests
             {
             // 250 paid: 230 cash, 20 by coupon tender
             DateTime at = DateTime.Now.AddMinutes(-5);
-            var sale = WsSale("PV1", "G1", at, 200, 50);
+            var sale = WsSale("PV000001", "G1", at, 200, 50);
             sale.TenderList[1].TenderId = "TKT";
             var r = WebServiceLogic.Consume_WebService(sale);
             Assert.Equal(23, r.BonusEarn);
             Assert.Equal(53, r.CurrentBonus);
-            string ledger = Db.Value("select xf_salesgift_ledgerid from xf_salesgiftledger where xf_salesgiftid='PSG' and xf_vipcode='PV1' and xf_action='1'");
+            string ledger = Db.Value("select xf_salesgift_ledgerid from xf_salesgiftledger where xf_salesgiftid='PSG' and xf_vipcode='PV000001' and xf_action='1'");
             Assert.Equal("230", Db.Value("select cast(xf_amount as signed) from xf_salesgiftledger_salesdata where xf_docno='G1' and xf_salesgift_ledgerid=?", ledger));
             Assert.Equal("2", Db.Value("select count(*) from xf_salesgiftledger_gift where xf_salesgift_ledgerid=?", ledger));
-            string serial = Db.Value("select eb_serialid from xf_ticketledger where xf_vipcode='PV1' and xf_ticketid='PT1' and xf_salesgiftid='PSG'");
+            string serial = Db.Value("select eb_serialid from xf_ticketledger where xf_vipcode='PV000001' and xf_ticketid='PT1' and xf_salesgiftid='PSG'");
             Assert.Equal(ledger, Db.Value("select xf_salesgift_ledgerid from xf_ticketledger where eb_serialid=?", serial));
             Assert.Equal("1", Db.Value("select xf_active from xf_ticketserial where eb_serialid=?", serial));
             Assert.Equal("9", Db.Value("select cast(eb_qoh as signed) from xf_rulemain where xf_ruleid='PSG'"));
 
             // the return with its parent receipt takes the points, the gift points and the coupon back
-            var ret = WsSale("PV1", "G2", DateTime.Now, -200, -50);
+            var ret = WsSale("PV000001", "G2", DateTime.Now, -200, -50);
             ret.TenderList[1].TenderId = "TKT";
             ret.Parent_DocNo = "G1"; ret.Parent_StoreId = "PS1"; ret.Parent_TillId = "T1"; ret.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
             Assert.Equal(-23, WebServiceLogic.CheckConsume_WebService(ret).BonusEarn);
@@ -434,7 +436,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("0", Db.Value("select xf_active from xf_ticketserial where eb_serialid=?", serial));
             Assert.Equal("D", Db.Value("select xf_action from xf_ticketledger where eb_serialid=? and xf_action<>'B'", serial));
             // a second gift the same day (two allowed): 25 points and 30 gift points
-            Assert.Equal(55, WebServiceLogic.Consume_WebService(WsSale("PV1", "G3", DateTime.Now, 200, 50)).CurrentBonus);
+            Assert.Equal(55, WebServiceLogic.Consume_WebService(WsSale("PV000001", "G3", DateTime.Now, 200, 50)).CurrentBonus);
             Assert.Equal("0", Db.Value("select count(*) from eb_exception"));
             }
             finally { System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("WebUser"); }
@@ -449,17 +451,17 @@ namespace VIPCoreLibrary.Tests
             Assert.False(string.IsNullOrEmpty(r.QRCode));
             Assert.Equal("", Db.Value("select nvl(xf_vipcode, '') from xf_transsalestotal where xf_docno='Q1'"));
 
-            var q = WebServiceLogic.Consume_QRCode_WebService("PV1", r.QRCode);
+            var q = WebServiceLogic.Consume_QRCode_WebService("PV000001", r.QRCode);
             Assert.Equal(25, q.BonusEarn);
             Assert.Equal(25, q.CurrentBonus);
             Assert.Equal("Q1", q.Traceno);
-            Assert.Equal("PV1", Db.Value("select xf_vipcode from xf_transsalestotal where xf_docno='Q1'"));
+            Assert.Equal("PV000001", Db.Value("select xf_vipcode from xf_transsalestotal where xf_docno='Q1'"));
             Assert.Equal("1", Db.Value("select count(*) from xf_transsalestotal"));
 
             // the code is used up; a code that is not one of ours; no member
-            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("PV1", r.QRCode));
+            var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("PV000001", r.QRCode));
             Assert.Equal("4007", ex.Code);
-            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("PV1", AESEncryption.AESEncrypt("20200101|PS1")));
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("PV000001", AESEncryption.AESEncrypt("20200101|PS1")));
             Assert.Equal("1013", ex.Code);
             ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("", r.QRCode));
             Assert.Equal("1009", ex.Code);
@@ -470,7 +472,7 @@ namespace VIPCoreLibrary.Tests
             Setup();
             AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);
             Db.ReloadRules();
-            var c = WebServiceLogic.CheckConsume_WebService(WsSale("PV1", "C1", DateTime.Now, 200, 50));
+            var c = WebServiceLogic.CheckConsume_WebService(WsSale("PV000001", "C1", DateTime.Now, 200, 50));
             Assert.Equal(50, c.BonusEarn);
             Assert.Equal(0, c.CurrentBonus);
             Assert.Equal("C1", c.Traceno);
@@ -516,16 +518,16 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(2, data.ItemList.Count);
             Assert.Equal(350, data.TenderList.Sum(a => a.TenderAmount));
 
-            Assert.True(RewardOperationLogic.VipSalesBonusMakeup("INV1", "PV1"));
+            Assert.True(RewardOperationLogic.VipSalesBonusMakeup("INV1", "PV000001"));
             Assert.Equal(35, Pool());
-            Assert.Equal("PV1", Db.Value("select xf_vipcode from xf_transsalestotal where xf_invoiceid='INV1'"));
+            Assert.Equal("PV000001", Db.Value("select xf_vipcode from xf_transsalestotal where xf_invoiceid='INV1'"));
             Assert.Equal("S", Db.Value("select xf_action from xf_bonusledger where xf_docno='M1'"));
 
             var ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.GetNoVipSalesData_InvoiceId("INV1"));
             Assert.Equal("4013", ex.Code);
-            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.VipSalesBonusMakeup("INV1", "PV1"));
+            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.VipSalesBonusMakeup("INV1", "PV000001"));
             Assert.Equal("4007", ex.Code);
-            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.VipSalesBonusMakeup("NOPE", "PV1"));
+            ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.VipSalesBonusMakeup("NOPE", "PV000001"));
             Assert.Equal("4002", ex.Code);
             ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.GetNoVipSalesData_InvoiceId(""));
             Assert.Equal("1009", ex.Code);
@@ -538,17 +540,17 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into xf_bonusworth (xf_bonusworthid, eb_effect_datetime, eb_expirydate, eb_circleid, xf_isreview, eb_isdelete, xf_seq, eb_basebonus, eb_basebonus_to_amount, eb_basebonus_singlemax_amount) values ('W1', ?, ?, 'PC1', '1', '0', 1, 100, 10, 50)", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(9));
             Db.Exec("insert into xf_bonusworth (xf_bonusworthid, eb_effect_datetime, eb_expirydate, eb_circleid, xf_isreview, eb_isdelete, xf_seq, xf_grade, eb_basebonus, eb_basebonus_to_amount) values ('W2', ?, ?, 'PC1', '1', '0', 9, 'PG9', 1, 1)", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(9));
             Db.Exec("insert into xf_bonusworthstore (xf_bonusworthid, eb_storeid, eb_basebonus, eb_basebonus_to_amount) values ('W1', 'PS2', 200, 10)");
-            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 500);
+            BonusLogic.System_AdjustmentBonus("PV000001", "PM1", 500);
 
-            var q = WebServiceLogic.BonusWorth_Query_WebService("PS1", "PV1");
+            var q = WebServiceLogic.BonusWorth_Query_WebService("PS1", "PV000001");
             Assert.Equal(100, q.BaseBonus);
             Assert.Equal(10, q.BaseBonus_To_Amount);
             Assert.Equal(50, q.BaseBonus_SingleMAX_Amount);
-            Assert.Equal(200, WebServiceLogic.BonusWorth_Query_WebService("PS2", "PV1").BaseBonus);
+            Assert.Equal(200, WebServiceLogic.BonusWorth_Query_WebService("PS2", "PV000001").BaseBonus);
 
             var pay = new Vip_SalesData_BonusWorth_WebService
             {
-                VipCode = "PV1", MallId = "PM1", StoreId = "PS1", TillId = "T1", DocNo = "W1", TxDateTime = DateTime.Now.ToString("yyyyMMddHHmmss"),
+                VipCode = "PV000001", MallId = "PM1", StoreId = "PS1", TillId = "T1", DocNo = "W1", TxDateTime = DateTime.Now.ToString("yyyyMMddHHmmss"),
                 TenderList = new List<Tender_SalesData_BonusWorth_WedService>
                 {
                     new Tender_SalesData_BonusWorth_WedService { TenderId = "PTS", TenderAmount = 30, IsBonusWorth = "1" },
@@ -572,7 +574,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("3007", ex.Code);
             ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.CheckBonusWorth_WebService("PS1", "NOPE"));
             Assert.Equal("3018", ex.Code);
-            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.BonusWorth_Query_WebService("NOPE", "PV1"));
+            ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.BonusWorth_Query_WebService("NOPE", "PV000001"));
             Assert.Equal("9001", ex.Code);
         }
 
@@ -583,16 +585,16 @@ namespace VIPCoreLibrary.Tests
             Db.Clear("xf_bonusworth", "xf_bonusworthstore");
             Db.Exec("insert into xf_bonusworth (xf_bonusworthid, eb_effect_datetime, eb_expirydate, eb_circleid, xf_isreview, eb_isdelete, xf_seq, eb_basebonus, eb_basebonus_to_amount) values ('W1', ?, ?, 'PC1', '1', '0', 1, 100, 10)", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(9));
             Db.ReloadRules();
-            BonusLogic.System_AdjustmentBonus("PV1", "PM1", 300);
+            BonusLogic.System_AdjustmentBonus("PV000001", "PM1", 300);
             DateTime at = DateTime.Now.AddMinutes(-5);
-            var sale = WsSale("PV1", "P1", at, 80, 20);
+            var sale = WsSale("PV000001", "P1", at, 80, 20);
             sale.TenderList[1].IsBonusWorth = true;   // 20 paid with 200 points
             var r = WebServiceLogic.Consume_WebService(sale);
             Assert.Equal(10, r.BonusEarn);
             Assert.Equal(110, r.CurrentBonus);
             Assert.Equal("-200", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='N' and xf_docno='P1'"));
 
-            var ret = WsSale("PV1", "P2", DateTime.Now, -80, -20);
+            var ret = WsSale("PV000001", "P2", DateTime.Now, -80, -20);
             ret.Parent_DocNo = "P1"; ret.Parent_StoreId = "PS1"; ret.Parent_TillId = "T1"; ret.Parent_TxDateTime = at.ToString("yyyyMMddHHmmss");
             r = WebServiceLogic.Consume_WebService(ret);
             // the return gives back the points paid and takes back the points earned
@@ -603,7 +605,7 @@ namespace VIPCoreLibrary.Tests
         {
             return new Vip_SalesData
             {
-                VipCode = "PV1", MallId = "PM1", StoreId = "PS1", TillId = "T1", DocNo = "PR1", TxDateTime = DateTime.Now, TotalAmount = 150,
+                VipCode = "PV000001", MallId = "PM1", StoreId = "PS1", TillId = "T1", DocNo = "PR1", TxDateTime = DateTime.Now, TotalAmount = 150,
                 ItemList = new List<Item_SalesData>
                 {
                     new Item_SalesData { ItemNo = "A", ItemQty = 2, ItemUnitAmount = 50, ItemTotalAmount = 100 },
