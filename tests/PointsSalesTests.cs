@@ -172,9 +172,8 @@ namespace VIPCoreLibrary.Tests
         public void SetUpPointRules_J13()
         {
             Setup();
-            Db.Clear("eb_userinfo", "eb_data_role_detail", "eb_catalog", "eb_category");
+            Db.Clear("eb_userinfo", "eb_data_role_detail");
             Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('admin', 1, 'R0')");
-            Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('PCA', 'Fashion')");
             Public.GetMallCompleteData();
             var stores = new List<XF_VIPBONUSRULESTORE_HASPERMIT>
             {
@@ -222,7 +221,8 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("1003", ex.Code);
 
             // deleting a rule that points were given under is refused; an unused one is marked deleted
-            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, eb_rulecode) values ('L1', 'BR1')");
+            Db.ReloadRules();
+            WebServiceLogic.Consume_WebService(WsSale("PV000001", "L1", DateTime.Now, 100));
             ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 1, "B0"), OperationEnum.Delete, null, null, null)));
             Assert.Equal("6012", ex.Code);
             Db.Exec("delete from xf_bonusledger");
