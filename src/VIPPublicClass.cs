@@ -1146,23 +1146,26 @@ desc");
 
                             // Cached rules are matched by the XF_RULEID of their ruleData, reached
                             // through dynamic. Lookup and add hold the cache lock: reloads of two
-                            // rules (TicketModify) run on two threads at once.
-                            lock (RuleLogic.RuleCache)
+                            // rules (TicketModify) run on two threads at once. The list is taken
+                            // once: a full reload (InitRuleCache) may put a new list in its place
+                            // meanwhile, and the rule is then looked up and added in the same list.
+                            var cache = RuleLogic.RuleCache;
+                            lock (cache)
                             {
-                            var r = RuleLogic.RuleCache.Where(o => ((RuleData)((dynamic)o).ruleData).XF_RULEID == XF_RULEID).FirstOrDefault();
+                            var r = cache.Where(o => ((RuleData)((dynamic)o).ruleData).XF_RULEID == XF_RULEID).FirstOrDefault();
 
                             if (r == null)
                             {
-                                RuleLogic.RuleCache.Add(newRule);
+                                cache.Add(newRule);
                             }
                             else
                             {
                                 // Remove and Add run under one lock on the cache list, so other
                                 // threads that lock on it never see the rule missing.
-                                lock (RuleLogic.RuleCache)
+                                lock (cache)
                                 {
-                                    RuleLogic.RuleCache.Remove(r);
-                                    RuleLogic.RuleCache.Add(newRule);
+                                    cache.Remove(r);
+                                    cache.Add(newRule);
                                 }
 
                             }

@@ -402,6 +402,9 @@ namespace VIPCoreLibrary.Tests
                 new List<XF_SALESGIFTLEVEL_HASPERMIT> { new XF_SALESGIFTLEVEL_HASPERMIT { XF_SALESGIFTID = "PSG", XF_GIFTBAGID = "PGB", EB_QTY = 1, XF_FRMVALUE = 200, XF_TOVALUE = 1000 } }));
             GiftManage.SalesGiftLogic.ReviewBySalesGift("PSG", true, "u1");
             Db.ReloadRules();
+            // a second on, the late reloads of the coupon's and the gift's rules have left each rule once in the cache
+            System.Threading.Thread.Sleep(1000);
+            Assert.Equal(Db.Cached().Count, Db.Cached().Select(x => x.ruleData.XF_RULEID).Distinct().Count());
 
             // the web host names its POS user on the call context
             System.Runtime.Remoting.Messaging.CallContext.LogicalSetData("WebUser", new WebUser { EB_WEBUSER_ID = "pos", EB_MALLID = "PM1", XF_SOURCE_ID = "S0" });
