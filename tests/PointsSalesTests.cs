@@ -232,6 +232,7 @@ namespace VIPCoreLibrary.Tests
             // A BR rule of mall PM1 with one store or catalog value row, set up by BonusRuleLogic.BonusRuleModify.
         private static void AddRule(string id, string type, decimal seq, string collect, string code, decimal amount, decimal bonus, decimal rate, decimal add, string logic = "No", string grade = null)
         {
+            Public.GetMallCompleteData();   // loaded outside the request: under Mono the cache cannot store inside one
             var rule = BonusRule(id, seq, type);
             rule.EB_LOGIC = logic; rule.XF_GRADE = grade; rule.EB_EXPIRYDATE = DateTime.Today.AddMonths(6);
             var store = new XF_VIPBONUSRULESTORE_HASPERMIT { XF_RULEID = id, EB_STOREID = code, XF_AMOUNT = amount, XF_BONUS = bonus, EB_BONUSRATE = rate, EB_ADDBONUS = add };
