@@ -27,11 +27,11 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_name) values (?, ?, ?)", "S01", "M01", "Store");
             Db.Exec("insert into xf_vipprefix (eb_prefix, eb_serialno) values ('V', 1)");
             Db.Exec("insert into eb_params (str_key, str_value) values ('VIP_Expirydate', '')");
+            foreach (string key in new[] { "StoreCompleteData", "MallCompleteData", "VipGradeCompleteData", "GetGiftBagCompleteData" }) common.ClearCache(key);
             Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = "G1", XF_DESCI = "Grade G1", XF_SEQ = 1, XF_PERIOD = 1, EB_CIRCLEID = "C01", XF_EFFECTIVE_DATE = DateTime.Today },
                 OperationEnum.Add, new List<XF_VIPGRADESTORE>(), new List<XF_VIPGRADECATEGORY>(), new List<XF_VIPGRADECATALOG>()));
             Assert.Equal("V000001", new XF_VIP { XF_SEX = "M", EB_CREATEBY = "u1" }.VipCreate(new Vip_SocialMediaData { XF_VIPCARDLIST = new XF_VIPCARDLIST { EB_MALLID = "M01", EB_EXTEND_VIPCODE = "V" } }));
             Assert.True(BonusLogic.System_AdjustmentBonus("V000001", "M01", 1000));
-            foreach (string key in new[] { "StoreCompleteData", "MallCompleteData", "VipGradeCompleteData", "GetGiftBagCompleteData" }) common.ClearCache(key);
         }
 
         /// <summary>Gifts G01 (100 points) and G02 (50 points), 5 of each in store S01.</summary>
