@@ -22,7 +22,7 @@ namespace VIPCoreLibrary.Tests
         {
             Db.Clear("eb_mall", "xf_vipgrade", "xf_vipgradestore", "xf_vipgradecatalog", "xf_vipgradecategory", "xf_vipgrade_upgrade",
                 "xf_vipprefix", "eb_params", "xf_vip", "xf_vipcardlist", "xf_vipmobilelist", "xf_vipmedialist", "xf_vipgroup",
-                "xf_vipledger", "xf_vip_updataledger", "xf_vipmergelist", "xf_viplargess", "xf_bonusledger", "xf_bonuspool", "eb_dmtable_number", "eb_dmtable_date", "xf_tender");
+                "xf_vipledger", "xf_vip_updataledger", "xf_vipmergelist", "xf_viplargess", "xf_bonusledger", "xf_bonuspool", "eb_dmtable_number", "eb_dmtable_date", "xf_tender", "xf_transsalestotal", "xf_transsalesitem", "xf_transsalestender");
             Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "M01", "C01", "Mall one");
             Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values (?, ?, ?)", "M02", "C02", "Mall two");
             Grade("G1", 1, "C01", 0);
