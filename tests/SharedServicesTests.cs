@@ -5,7 +5,12 @@ using System.Linq;
 using CRM3_0.Model;
 using EB_CORE;
 using EBLibrary;
+using VIPCoreLibrary.ComboModel;
 using VIPCoreLibrary.Enum;
+using VIPCoreLibrary.GiftManage;
+using VIPCoreLibrary.IntegralManage;
+using VIPCoreLibrary.MemberManage;
+using VIPCoreLibrary.TicketManage;
 using VIPCoreLibrary.WebServiceManage;
 using Xunit;
 
@@ -18,11 +23,58 @@ namespace VIPCoreLibrary.Tests
             return (ex as EX)?.Code;
         }
 
+        /// <summary>
+        /// Malls M01 (circle CI1) and M02 (CI2), grade G1 of CI1 and G2 of CI2, member-code prefix V: members are then opened as the back office opens them.
+        /// </summary>
+        private static void Members()
+        {
+            Db.Clear("eb_mall", "eb_params", "xf_vipgrade", "xf_vipgradestore", "xf_vipgradecatalog", "xf_vipgradecategory", "xf_vipprefix", "xf_viplargess",
+                "xf_vip", "xf_vipcardlist", "xf_vipmobilelist", "xf_vipmedialist", "xf_vipgroup", "xf_vipledger");
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid) values (?, ?), (?, ?)", "M01", "CI1", "M02", "CI2");
+            Db.Exec("insert into eb_params (str_key, str_value) values (?, ?)", "VIP_Expirydate", "");
+            Db.Exec("insert into xf_vipprefix (eb_prefix, eb_serialno) values (?, ?)", "V", "1");
+            Db.InRequest(Public.ClearCompleteData);
+            foreach (var (grade, circle) in new[] { ("G1", "CI1"), ("G2", "CI2") })
+                Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = grade, XF_DESCI = grade, XF_SEQ = 1, XF_PERIOD = 1, EB_CIRCLEID = circle, XF_EFFECTIVE_DATE = DateTime.Today },
+                    OperationEnum.Add, new List<XF_VIPGRADESTORE>(), new List<XF_VIPGRADECATEGORY>(), new List<XF_VIPGRADECATALOG>()));
+        }
+
+        /// <summary>A member opened at a mall with its mobiles, bound to an open id of app APP1 when one is given; returns its code.</summary>
+        private static string Member(string mall, string openId, params string[] mobiles)
+        {
+            return new XF_VIP { XF_SURNAME = "Li", EB_CREATEBY = "u1" }.VipCreate(new Vip_SocialMediaData
+            {
+                XF_VIPCARDLIST = new XF_VIPCARDLIST { EB_MALLID = mall, EB_EXTEND_VIPCODE = "V" },
+                XF_VIPMOBILELIST = mobiles.Select(m => new XF_VIPMOBILELIST { EB_MOBILE = m, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }).ToList(),
+                XF_VIPIDLIST = openId == null ? null : new XF_VIPMEDIALIST { EB_MEDIAID = openId, XF_MEDIABUSINESSID = "APP1", XF_TYPE = "WX" }
+            });
+        }
+
+        /// <summary>
+        /// A member ticket as the back office adds it (reviewed on adding), usable in every store, issued to grade G1.
+        /// A deleted one is taken off review first, as a reviewed ticket cannot be deleted.
+        /// </summary>
+        private static void Ticket(string id, string type, bool deleted = false, string item = null)
+        {
+            DateTime now = DateTime.Now;
+            Func<string, XF_RULEMAIN> rule = r => new XF_RULEMAIN { XF_RULEID = r + id, EB_LOGIC = "No", XF_COUNT_DAY = 1, XF_COUNT_MONTH = 1, XF_COUNT_YEAR = 1, XF_COUNT_MAX = 1,
+                EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1", EB_CREATE_DATETIME = now, EB_LASTMODIFY_DATETIME = now };
+            XF_RULEMAIN send = rule("TS_"), use = rule("TU_");
+            var t = new XF_TICKET { XF_TICKETID = id, EB_MALLID = "M01", EB_CIRCLEID = "CI1", XF_VIPOWN = "1", XF_TYPE = type, XF_DESCI = id, XF_ISONSHELVES = "1", EB_ISCOMMON = "1",
+                XF_ITEMNO = item, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1", EB_CREATE_DATETIME = now, EB_LASTMODIFY_DATETIME = now };
+            var grades = new List<XF_TICKETVIPGRADE_HASPERMIT> { new XF_TICKETVIPGRADE_HASPERMIT { XF_RULEID = send.XF_RULEID, XF_GRADE = "G1" } };
+            Db.InRequest(() => Assert.True(TicketLogic.TicketModify(t, send, use, OperationEnum.Add, new List<XF_TICKETSTORE_HASPERMIT>(), new List<XF_TICKETCATALOG_HASPERMIT>(), grades, null)));
+            if (!deleted) return;
+            Assert.True(TicketLogic.ReviewByTicket(id, false, "u1"));
+            t.XF_ISREVIEW = "0";
+            Db.InRequest(() => Assert.True(TicketLogic.TicketModify(t, send, use, OperationEnum.Delete, null, null, null, null)));
+        }
+
         [Fact]
         public void BuffetBonus_J39()
         {
             Db.Clear("xf_vipmedialist", "eb_vipbuffetbonus");
-            Db.Exec("insert into xf_vipmedialist (xf_vipcode, eb_mediaid, xf_mediabusinessid, xf_type) values (?, ?, ?, ?)", "V001", "OPEN1", "APP1", "WX");
+            Assert.True(WebServiceLogic.VipBindMediaId_WebService(new VipBindMediaIdData_WebSrevice { VipCode = "V001", MediaId = "OPEN1", MediabusinessId = "APP1", User = "u1" }));
 
             Assert.True(WxServiceLogic.VipBuffetBonus("M01", "OPEN1", "APP1", "a.jpg", "b.jpg", "", "", "", "", "wx"));
             Assert.True(WxServiceLogic.VipBuffetBonus("M01", "OPEN1", "APP1", "c.jpg", "", "", "a.jpg", "", "", "wx"));
@@ -45,14 +97,9 @@ namespace VIPCoreLibrary.Tests
         [Fact]
         public void ActiveApply_J40()
         {
-            Db.Clear("xf_vipmedialist", "xf_vip", "xf_vipmobilelist", "eb_active", "eb_activeapply");
-            Db.Exec("insert into xf_vipmedialist (xf_vipcode, eb_mediaid, xf_mediabusinessid, xf_type) values (?, ?, ?, ?)", "V001", "OPEN1", "APP1", "WX");
-            Db.Exec("insert into xf_vipmedialist (xf_vipcode, eb_mediaid, xf_mediabusinessid, xf_type) values (?, ?, ?, ?)", "V002", "OPEN2", "APP1", "WX");
-            Db.Exec("insert into xf_vip (xf_vipcode, xf_active) values (?, ?)", "V001", "1");
-            Db.Exec("insert into xf_vip (xf_vipcode, xf_active) values (?, ?)", "V002", "1");
-            Db.Exec("insert into xf_vipmobilelist (xf_vipcode, eb_mobile) values (?, ?)", "V001", "13800000001");
-            Db.Exec("insert into xf_vipmobilelist (xf_vipcode, eb_mobile) values (?, ?)", "V001", "13800000002");
-            Db.Exec("insert into xf_vipmobilelist (xf_vipcode, eb_mobile) values (?, ?)", "V002", "13800000003");
+            Members();
+            Db.Clear("eb_active", "eb_activeapply");
+            string v1 = Member("M01", "OPEN1", "13800000001", "13800000002"), v2 = Member("M01", "OPEN2", "13800000003");
             Db.Exec("insert into eb_active (eb_activeid, eb_starttime) values (?, ?)", "A1", DateTime.Now.AddDays(3));
             Db.Exec("insert into eb_active (eb_activeid, eb_starttime) values (?, ?)", "A0", DateTime.Now.AddDays(-1));
 
@@ -60,7 +107,7 @@ namespace VIPCoreLibrary.Tests
             Assert.True(WxServiceLogic.VipActiveApplyWx("A1", "M01", "13800000002", "OPEN1", "APP1", "wx"));
             DataTable rows = Db.Rows("select * from eb_activeapply order by eb_mobile");
             Assert.Equal(2, rows.Rows.Count);
-            Assert.Equal("V001", rows.Rows[0]["xf_vipcode"]);
+            Assert.Equal(v1, rows.Rows[0]["xf_vipcode"]);
             Assert.Equal("A1", rows.Rows[1]["eb_activeid"]);
             Assert.Equal("wx", rows.Rows[1]["eb_createby"]);
 
@@ -70,7 +117,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("2005", Code(Assert.ThrowsAny<Exception>(() => WxServiceLogic.VipActiveApplyWx("A1", "M01", "13800000003", "OPEN1", "APP1", "wx"))));
             Assert.Equal("2045", Code(Assert.ThrowsAny<Exception>(() => WxServiceLogic.VipActiveApplyWx("A1", "M01", "13800000001", "OPEN9", "APP1", "wx"))));
             Assert.Equal("1009", Code(Assert.ThrowsAny<Exception>(() => WxServiceLogic.VipActiveApplyWx("A1", "M01", "", "OPEN1", "APP1", "wx"))));
-            Db.Exec("update xf_vip set xf_active = '0' where xf_vipcode = 'V002'");
+            Db.Exec("update xf_vip set xf_active = '0' where xf_vipcode = ?", v2);
             Assert.Equal("2001", Code(Assert.ThrowsAny<Exception>(() => WxServiceLogic.VipActiveApplyWx("A1", "M01", "13800000003", "OPEN2", "APP1", "wx"))));
             Assert.Equal(2, Rows("select * from eb_activeapply").Count);
         }
@@ -83,15 +130,18 @@ namespace VIPCoreLibrary.Tests
         [Fact]
         public void Query_J41()
         {
-            Db.Clear("xf_bonusledger", "eb_store", "xf_reason", "xf_ticket", "xf_ticketserial", "eb_item");
+            Members();
+            Db.Clear("xf_bonusledger", "xf_bonuspool", "eb_store", "xf_reason", "xf_ticket", "xf_ticket_batch", "xf_ticketserial", "xf_ticketledger", "xf_rulemain", "xf_rulemain_ticket", "xf_rulecollection", "eb_item");
+            string v1 = Member("M01", null), v2 = Member("M02", null);
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_name) values (?, ?, ?)", "S01", "M01", "Store one");
             Db.Exec("insert into xf_reason (xf_reasoncode, xf_desci) values (?, ?)", "R1", "Reason one");
-            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, eb_storeid, xf_reasoncode, xf_bonus) values (?, ?, ?, ?, ?)", "L1", "V001", "S01", "R1", 10);
-            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, eb_storeid, xf_reasoncode, xf_bonus) values (?, ?, ?, ?, ?)", "L2", "V001", "S09", "R1", 30);
-            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, eb_storeid, xf_reasoncode, xf_bonus) values (?, ?, ?, ?, ?)", "L3", "V002", "S01", "R1", 20);
+            // a sale's row, with its store (an adjustment has none, so its store name is null)
+            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, eb_storeid, xf_reasoncode, xf_bonus) values (?, ?, ?, ?, ?)", "L1", v1, "S01", "R1", 10);
+            Assert.True(BonusLogic.System_AdjustmentBonus(v1, "M01", 30, ReasonCode: "R1"));
+            Assert.True(BonusLogic.System_AdjustmentBonus(v2, "M02", 20, ReasonCode: "R1"));
 
             // fixed SQL: condition, sorting and the second page of one row each
-            QueryResult r = Public.Query(QueryModel.XF_BONUSLEDGER, Where("XF_VIPCODE", "V001"), pagesize: 1, pageno: 2, isPager: true, sp: new SortParam { Field = "XF_BONUS", Desc = true });
+            QueryResult r = Public.Query(QueryModel.XF_BONUSLEDGER, Where("XF_VIPCODE", v1), pagesize: 1, pageno: 2, isPager: true, sp: new SortParam { Field = "XF_BONUS", Desc = true });
             Assert.Equal(2, r.recordcount);
             Assert.Equal(2, r.pagecount);
             Assert.Single(r.result.Rows.Cast<DataRow>());
@@ -99,23 +149,26 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("Store one", r.result.Rows[0]["xf_storename"]);
             Assert.Equal("Reason one", r.result.Rows[0]["xf_reasondesci"]);
             r = Public.Query(QueryModel.XF_BONUSLEDGER, null, size: 2, sp: new SortParam { Field = "XF_BONUS" });
-            Assert.Equal(new[] { "L1", "L3" }, r.result.Rows.Cast<DataRow>().Select(d => (string)d["xf_bonusledgerid"]));
+            Assert.Equal(new[] { 10m, 20m }, r.result.Rows.Cast<DataRow>().Select(d => (decimal)d["xf_bonus"]));
             Assert.Equal(3, r.recordcount);
 
             // per table: a table with EB_ISDELETE lists only the rows not deleted
-            Db.Exec("insert into xf_ticket (xf_ticketid, xf_type, eb_isdelete, eb_use_effectdate, xf_itemno) values (?, ?, ?, ?, ?)", "T1", "A", "0", new DateTime(2024, 1, 1), "I1");
-            Db.Exec("insert into xf_ticket (xf_ticketid, xf_type, eb_isdelete) values (?, ?, ?)", "T2", "A", "1");
-            Db.Exec("insert into xf_ticket (xf_ticketid, xf_type, eb_isdelete) values (?, ?, ?)", "T3", "B", "0");
+            Ticket("T1", "A", item: "I1");
+            Ticket("T2", "A", deleted: true);
+            Ticket("T3", "B");
             r = Public.Query(QueryModel.XF_TICKET, Where("XF_TYPE", "A"));
             Assert.Equal(1, r.recordcount);
             Assert.Equal("T1", r.result.Rows[0]["xf_ticketid"]);
 
-            // a select list naming a column twice (ts.* and t.eb_use_effectdate)
+            // a select list naming a column twice (ts.* and t.eb_use_effectdate, which no set-up call writes): v1 gets a code of a batch valid from 2024-02-01
             Db.Exec("insert into eb_item (xf_itemno, xf_itemdesci) values (?, ?)", "I1", "Item one");
-            Db.Exec("insert into xf_ticketserial (eb_serialid, xf_ticketid, xf_vipcode, eb_use_effectdate) values (?, ?, ?, ?)", "SN1", "T1", "V001", new DateTime(2024, 2, 1));
-            r = Public.Query(QueryModel.XF_TICKETSERIAL, Where("XF_VIPCODE", "V001"));
-            Assert.Equal(new DateTime(2024, 2, 1), r.result.Rows[0]["eb_use_effectdate"]);
-            Assert.Equal(new DateTime(2024, 1, 1), r.result.Rows[0]["eb_use_effectdate1"]);
+            DateTime from = new DateTime(2024, 2, 1);
+            Assert.True(TicketLogic.TicketBatchModify(new XF_TICKET_BATCH { XF_BATCHID = "B1", XF_TICKETID = "T1", XF_BATCHNAME = "b", EB_EFFECTMODE = "0", EB_QTY = 1, EB_LENGTH = 12, EB_FROMDATE = from,
+                EB_TODATE = DateTime.Today.AddDays(1), EB_USE_EFFECTDATE = from, EB_USE_EXPIRATIONDATE = from.AddYears(1), EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }, OperationEnum.Add));
+            Assert.True(TicketLogic.System_GiveTicket(v1, "M01", "T1", "u1", IsCheckTicketRule: false));
+            r = Public.Query(QueryModel.XF_TICKETSERIAL, Where("XF_VIPCODE", v1));
+            Assert.Equal(from, r.result.Rows[0]["eb_use_effectdate"]);
+            Assert.Equal(DBNull.Value, r.result.Rows[0]["eb_use_effectdate1"]);
             Assert.Equal("Item one", r.result.Rows[0]["xf_itemdesci"]);
 
             // each item with its latest tax rate
@@ -134,10 +187,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("P1:6.0000", Public.Query(QueryModel.GetSUP, null).result.Rows.Cast<DataRow>().Select(d => d["eb_supplier_id"] + ":" + d["xf_inputvat"]).Single());
 
             // conditions on columns that the statement filters on but does not list
-            Db.Clear("xf_vip", "xf_vipcardlist");
-            Db.Exec("insert into xf_vip (xf_vipcode) values (?), (?)", "V001", "V002");
-            Db.Exec("insert into xf_vipcardlist (xf_vipcardno, xf_vipcode, eb_circleid) values (?, ?, ?), (?, ?, ?)", "C1", "V001", "CI1", "C2", "V002", "CI2");
-            Assert.Equal("V002", Public.Query(QueryModel.VipFilterCodeList, Where("EB_CIRCLEID", "CI2")).result.Rows.Cast<DataRow>().Single()["xf_vipcode"]);
+            Assert.Equal(v2, Public.Query(QueryModel.VipFilterCodeList, Where("EB_CIRCLEID", "CI2")).result.Rows.Cast<DataRow>().Single()["xf_vipcode"]);
 
             // every model the switch handles runs against the schema; its page agrees with its count
             foreach (QueryModel m in System.Enum.GetValues(typeof(QueryModel)))
