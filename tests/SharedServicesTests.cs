@@ -431,21 +431,22 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into eb_catalog (eb_catalogid) values (?)", "C1");
             Db.Exec("insert into eb_category (eb_categoryid) values (?)", "G1");
             Db.Exec("insert into eb_category (eb_categoryid) values (?)", "G2");
+            // grades and tickets by hand: their set-up calls clear these caches themselves, and the empty lists above must be seen not cached
             Db.Exec("insert into xf_vipgrade (xf_grade, xf_seq, xf_effective_date) values (?, ?, ?)", "G1", 1, DateTime.Today);
             Db.Exec("insert into xf_vipgrade (xf_grade, xf_seq, xf_effective_date) values (?, ?, ?)", "G2", 2, DateTime.Today.AddDays(-10));
             Db.Exec("insert into xf_vipgrade (xf_grade, xf_seq, xf_effective_date) values (?, ?, ?)", "G3", 3, DateTime.Today.AddDays(1));
             Db.Exec("insert into xf_vipgradestore (xf_grade, eb_storeid) values (?, ?)", "G2", "S01");
-            Db.Exec("insert into xf_vipgrade_upgrade (xf_upgrade_id, xf_grade, xf_seq) values (?, ?, ?)", "U1", "G1", 2);
-            Db.Exec("insert into xf_vipgrade_upgrade (xf_upgrade_id, xf_grade, xf_seq) values (?, ?, ?)", "U2", "G2", 1);
-            Db.Exec("insert into xf_vipgrade_upgrade (xf_upgrade_id, xf_grade, xf_seq) values (?, ?, ?)", "U3", "G2", 5);
             Db.Exec("insert into xf_ticket (xf_ticketid, eb_isdelete, xf_isreview) values (?, ?, ?)", "T2", "0", "1");
             Db.Exec("insert into xf_ticket (xf_ticketid, eb_isdelete, xf_isreview) values (?, ?, ?)", "T1", "0", "1");
             Db.Exec("insert into xf_ticket (xf_ticketid, eb_isdelete, xf_isreview) values (?, ?, ?)", "T3", "0", "0");
             Db.Exec("insert into xf_ticket (xf_ticketid, eb_isdelete, xf_isreview) values (?, ?, ?)", "T4", "1", "1");
-            Db.Exec("insert into xf_giftbag (xf_giftbagid, eb_isdelete) values (?, ?)", "B1", "0");
-            Db.Exec("insert into xf_giftbag (xf_giftbagid, eb_isdelete) values (?, ?)", "B2", "1");
-            Db.Exec("insert into xf_giftbag_ext (xf_giftbagid, xf_type, xf_ticketid) values (?, ?, ?)", "B1", "T", "T1");
-            Db.Exec("insert into xf_giftbag_ext (xf_giftbagid, xf_type, xf_ticketid) values (?, ?, ?)", "B1", "T", "T2");
+            foreach (var (id, grade, seq) in new[] { ("U1", "G1", 2), ("U2", "G2", 1), ("U3", "G2", 5) })
+                Assert.True(GradeLogic.VipGrade_UpGradeModify(new XF_VIPGRADE_UPGRADE { XF_UPGRADE_ID = id, XF_DESCI = id, XF_UPGRADE_TYPE = "0", XF_QTY = 1, XF_DATA_FORMAT = "Y",
+                    EB_CIRCLEID = "CI1", XF_GRADE = grade, XF_UPGRADE_ORDER = id, XF_SEQ = seq }, OperationEnum.Add));
+            Assert.True(GiftBagLogic.GiftBagModify(new List<XF_GIFTBAG> { new XF_GIFTBAG { XF_GIFTBAGID = "B1", XF_DESCI = "B1" } }, OperationEnum.Create,
+                new[] { "T1", "T2" }.Select(t => new XF_GIFTBAG_EXT { XF_GIFTBAGID = "B1", XF_TYPE = "0", XF_TICKETID = t, XF_VALUE = 1 }).ToList()));
+            foreach (var op in new[] { OperationEnum.Create, OperationEnum.Delete })
+                Assert.True(GiftBagLogic.GiftBagModify(new List<XF_GIFTBAG> { new XF_GIFTBAG { XF_GIFTBAGID = "B2", XF_DESCI = "B2" } }, op, null));
 
             // the empty lists were not cached: they load now
             var grades = Public.GetVipGradeCompleteData().VipGradeInfo;
