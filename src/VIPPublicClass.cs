@@ -743,14 +743,22 @@ ON s.eb_storeid =ebext1.xf_storecode",
         /// <param name="VipCode"></param>
         /// <param name="Start"></param>
         /// <param name="End"></param>
+        /// <param name="CircleId">给出时只计该圈的积分</param>
         /// <returns></returns>
-        public static decimal GetRangeBonus(string VipCode, DateTime Start, DateTime End)
+        public static decimal GetRangeBonus(string VipCode, DateTime Start, DateTime End, string CircleId = null)
         {
             // Sums bonus created between Start and End, both inclusive by date: the upper bound is
             // the day after End, compared with <. Only rows that are currently effective and not
             // expired are counted.
             DataAccess ds = DBHelper.dataaccess;
-            string list = ds.GetStringValue("select sum(xf_bonus) from xf_bonuspool where  eb_create_datetime >= ? and eb_create_datetime< ? and  eb_expirydate>=? and EB_EFFECTDATE<=?  and  xf_vipcode=?", new List<dsParams>() { new dsParams("", Start.Date), new dsParams("", End.Date.AddDays(1)), new dsParams("", DateTime.Today.Date), new dsParams("", DateTime.Today.Date), new dsParams("", VipCode) });
+            string sql = "select sum(xf_bonus) from xf_bonuspool where  eb_create_datetime >= ? and eb_create_datetime< ? and  eb_expirydate>=? and EB_EFFECTDATE<=?  and  xf_vipcode=?";
+            List<dsParams> dspara = new List<dsParams>() { new dsParams("", Start.Date), new dsParams("", End.Date.AddDays(1)), new dsParams("", DateTime.Today.Date), new dsParams("", DateTime.Today.Date), new dsParams("", VipCode) };
+            if (CircleId != null)
+            {
+                sql += " and eb_circleid=?";
+                dspara.Add(new dsParams("", CircleId));
+            }
+            string list = ds.GetStringValue(sql, dspara);
             // No matching rows makes SUM return null, which is reported as 0.
             if (string.IsNullOrEmpty(list))
             {

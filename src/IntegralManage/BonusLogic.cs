@@ -636,7 +636,7 @@ namespace VIPCoreLibrary.IntegralManage
 
             // The points to clear are what the member earned between start and end on the card's
             // circle, the only pools the deduction draws from. Nothing to clear throws 3009.
-            decimal _Bonus = XF_BONUSPOOL.GetList("EB_CREATE_DATETIME>=? and EB_CREATE_DATETIME<? and EB_EXPIRYDATE>=? and EB_EFFECTDATE<=? and XF_VIPCODE=? and EB_CIRCLEID=?", NH.getParam(Request.start.Date, Request.end.Date.AddDays(1), DateTime.Today, DateTime.Today, Request.vipcode, Vip.XF_VIPCARD.EB_CIRCLEID)).Sum(a => a.XF_BONUS);
+            decimal _Bonus = Public.GetRangeBonus(Request.vipcode, Request.start, Request.end, Vip.XF_VIPCARD.EB_CIRCLEID);
             Validation.CheckExp(_Bonus <= 0, "这个时间段内没有有效的积分", "3009");
             XF_BONUSLEDGER tenderLedger = new XF_BONUSLEDGER
             {
