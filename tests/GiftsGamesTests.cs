@@ -291,17 +291,9 @@ namespace VIPCoreLibrary.Tests
         private static void Ticket()
         {
             Db.Clear("xf_ticket", "xf_ticket_batch", "xf_ticketledger", "xf_ticketserial", "xf_ticketserial_log", "xf_ticket_batch_ledger", "xf_rulemain_ticket");
-            Db.Exec("delete from xf_rulecollection where xf_ruleid in ('TS1', 'TU1')");
-            Db.Exec("delete from xf_rulemain where xf_ruleid in ('TS1', 'TU1')");
-            DateTime now = DateTime.Now;
-            Func<string, XF_RULEMAIN> rule = id => new XF_RULEMAIN { XF_RULEID = id, EB_LOGIC = "No", XF_COUNT_DAY = 10, XF_COUNT_MONTH = 10, XF_COUNT_YEAR = 10, XF_COUNT_MAX = 10,
-                EB_CREATEBY = "admin", EB_LASTMODIFYBY = "admin", EB_CREATE_DATETIME = now, EB_LASTMODIFY_DATETIME = now };
-            Db.InRequest(() => Assert.True(TicketLogic.TicketModify(new XF_TICKET { XF_TICKETID = "T01", EB_MALLID = "M01", XF_VIPOWN = "0", XF_TYPE = "0", XF_DESCI = "Coupon", XF_ISONSHELVES = "1",
-                XF_AMOUNT = 20, EB_ISCOMMON = "0", EB_ISDELETE = "0", EB_CREATEBY = "admin", EB_LASTMODIFYBY = "admin", EB_CREATE_DATETIME = now, EB_LASTMODIFY_DATETIME = now }, rule("TS1"), rule("TU1"), OperationEnum.Add,
-                new List<XF_TICKETSTORE_HASPERMIT> { new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TU1", EB_STOREID = "S01", XF_ACTIVE = "1" } }, new List<XF_TICKETCATALOG_HASPERMIT>(),
-                new List<XF_TICKETVIPGRADE_HASPERMIT>(), new List<XF_TICKETAMOUNT_HASPERMIT> { new XF_TICKETAMOUNT_HASPERMIT { XF_RULEID = "TU1", XF_COUNT = 1 } })));
-            Assert.True(TicketLogic.TicketBatchModify(new XF_TICKET_BATCH { XF_BATCHID = "TB1", XF_TICKETID = "T01", XF_BATCHNAME = "First", EB_EFFECTMODE = "1", EB_EFFECTPERIOD = 30, EB_QTY = 10,
-                EB_LENGTH = 12, EB_FROMDATE = now.AddDays(-1), EB_TODATE = now.AddDays(30), EB_CREATEBY = "admin", EB_LASTMODIFYBY = "admin" }, OperationEnum.Add));
+            Db.Exec("delete from xf_rulecollection where xf_ruleid in ('TS_T01', 'TU_T01')");
+            Db.Exec("delete from xf_rulemain where xf_ruleid in ('TS_T01', 'TU_T01')");
+            Db.Coupon("T01", "M01", "S01", "TB1");
             Db.ReloadRules();
             common.ClearCache("TicketCompleteData");
         }

@@ -376,15 +376,8 @@ namespace VIPCoreLibrary.Tests
             Db.Clear("xf_ticket", "xf_ticket_batch", "xf_ticketledger", "xf_ticketserial", "xf_giftbag", "xf_giftbag_ext", "xf_salesgiftledger",
                 "xf_salesgiftledger_gift", "xf_salesgiftledger_salesdata", "xf_salesgiftledger_ticketcost", "eb_exception");
             // coupon PT1 of 20, for anyone, used at PS1, with its batch PB1 of 10, as the back office makes them
-            DateTime now = DateTime.Now;
-            Func<string, XF_RULEMAIN> rule = id => new XF_RULEMAIN { XF_RULEID = id, EB_LOGIC = "No", XF_COUNT_DAY = 5, XF_COUNT_MONTH = 5, XF_COUNT_YEAR = 5, XF_COUNT_MAX = 5, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1", EB_CREATE_DATETIME = now, EB_LASTMODIFY_DATETIME = now };
             Public.GetMallCompleteData();
-            Db.InRequest(() => Assert.True(TicketLogic.TicketModify(new XF_TICKET { XF_TICKETID = "PT1", EB_MALLID = "PM1", XF_VIPOWN = "0", XF_TYPE = "0", XF_DESCI = "Coupon", XF_ISONSHELVES = "1", XF_AMOUNT = 20, EB_ISCOMMON = "0",
-                EB_ISDELETE = "0", EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1", EB_CREATE_DATETIME = now, EB_LASTMODIFY_DATETIME = now }, rule("TS_PT1"), rule("TU_PT1"), OperationEnum.Add,
-                new List<XF_TICKETSTORE_HASPERMIT> { new XF_TICKETSTORE_HASPERMIT { XF_RULEID = "TU_PT1", EB_STOREID = "PS1", XF_ACTIVE = "1" } }, new List<XF_TICKETCATALOG_HASPERMIT>(),
-                new List<XF_TICKETVIPGRADE_HASPERMIT>(), new List<XF_TICKETAMOUNT_HASPERMIT> { new XF_TICKETAMOUNT_HASPERMIT { XF_RULEID = "TU_PT1", XF_COUNT = 1 } })));
-            Assert.True(TicketLogic.TicketBatchModify(new XF_TICKET_BATCH { XF_BATCHID = "PB1", XF_TICKETID = "PT1", XF_BATCHNAME = "b", EB_EFFECTMODE = "1", EB_EFFECTPERIOD = 30, EB_QTY = 10,
-                EB_FROMDATE = now.AddDays(-1), EB_TODATE = now.AddDays(30), EB_LENGTH = 12, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }, OperationEnum.Add));
+            Db.Coupon("PT1", "PM1", "PS1", "PB1");
             // a coupon tender: earns no points and does not count toward spend gifts
             Db.Exec("insert into xf_tender (xf_tenderid, eb_isbonus, xf_issalesgift_ticket) values ('TKT', '0', '0')");
             Db.InRequest(Public.ClearCompleteData);
