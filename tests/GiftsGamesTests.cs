@@ -79,11 +79,20 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(750m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
             Assert.Equal(-250m, Dec("select xf_bonus from xf_bonusledger where xf_docno = ? and xf_action = 'G'", result.GiftUseh_DocNo));
 
-            // returning one G01 of the two gives its 100 points back; returning 3 more is refused
+            // returning one G01 of the two gives its 100 points back; returning 2 more is refused
             string line = Db.Value("select eb_id from eb_item_giftuseitem where xf_docno = ? and xf_itemno = 'G01'", result.GiftUseh_DocNo);
             Assert.True(GiveBack(result.GiftUseh_DocNo, line, 1));
             Assert.Equal(850m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
-            Assert.Equal("11023", Assert.ThrowsAny<EX>(() => GiveBack(result.GiftUseh_DocNo, line, 3)).Code);
+            Assert.Equal("11023", Assert.ThrowsAny<EX>(() => GiveBack(result.GiftUseh_DocNo, line, 2)).Code);
+            // the web service returns its one G02 by item number, once
+            var back = new VipGiftUsehData_WebService
+            {
+                VipCode = "V000001", StoreId = "S01", TxDateTime = DateTime.Now.ToString("yyyyMMddHHmmss"), User = "u1", ParentDocNo = result.GiftUseh_DocNo,
+                VipGiftUsehItem = new List<VipGiftUsehItemData_WebService> { new VipGiftUsehItemData_WebService { ItemNo = "G02", QTY = -1, Bonus = 50 } }
+            };
+            WebServiceLogic.GiftUseh_WebService(back);
+            Assert.Equal(900m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
+            Assert.Equal("11023", Assert.ThrowsAny<EX>(() => WebServiceLogic.GiftUseh_WebService(back)).Code);
             // a rule line of -5 points is refused when checked
             Users();
             SaveRule("R1", "I0", OperationEnum.ADD, -5, 0);

@@ -176,9 +176,9 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("13800000202", Db.Value("select eb_mobile from xf_vipmobilelist where xf_vipcode = ?", code));
             Assert.Equal("13800000202", Vip("eb_defaultmobile", code));
 
-            Assert.True(VIPLogic.VipDataModify(Request(code, stamp), VipDataModifyEnum.Modify_Action_ON));
-            Assert.Equal("0", Vip("xf_active", code));
             Assert.True(VIPLogic.VipDataModify(Request(code, stamp), VipDataModifyEnum.Modify_Action_OFF));
+            Assert.Equal("0", Vip("xf_active", code));
+            Assert.True(VIPLogic.VipDataModify(Request(code, stamp), VipDataModifyEnum.Modify_Action_ON));
             Assert.Equal("1", Vip("xf_active", code));
 
             r = Request(code, stamp); r.cardno = card;
@@ -206,7 +206,7 @@ namespace VIPCoreLibrary.Tests
             Setup();
             string code = Create("13800000211");
             Assert.Equal("2001", Code(() => VIPLogic.VipDataModify(Request("NOSUCH", "2024-01-01"), VipDataModifyEnum.Modify_Action_ON)));
-            Assert.Equal("2028", Code(() => VIPLogic.VipDataModify(Request(code, "2024-01-01"), VipDataModifyEnum.Modify_Action_OFF)));
+            Assert.Equal("2028", Code(() => VIPLogic.VipDataModify(Request(code, "2024-01-01"), VipDataModifyEnum.Modify_Action_ON)));
             var r = Request(code, "2024-01-01"); r.oldmobile = "13800000211"; r.newmobile = "13800000212";
             Assert.Equal("1007", Code(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Mobile)));
             Assert.Equal("2016", Code(() => VIPLogic.VipDataModify(Request(code, "2024-01-01"), VipDataModifyEnum.Modify_FREEZE_ON)));

@@ -163,7 +163,7 @@ namespace VIPCoreLibrary.GiftManage
                         //匹配退货
                         for (int i = 0; i < table.Rows.Count; i++)
                         {
-                            if ((string)table.Rows[i]["EB_ID"] == item.EB_ID)
+                            if ((string)table.Rows[i]["EB_ID"] == item.EB_ID || (table.Rows[i]["XF_ITEMNO"].ToString() == item.XF_ITEMNO && (!string.IsNullOrEmpty(table.Rows[i]["XF_PARENTNO"].ToString()) || string.IsNullOrEmpty(item.EB_ID))))
                             {
                                 itemQty += (decimal)table.Rows[i]["XF_QTY"];
                                 if (string.IsNullOrEmpty(table.Rows[i]["XF_PARENTNO"].ToString()))

@@ -897,15 +897,15 @@ namespace VIPCoreLibrary.MemberManage
                     case VipDataModifyEnum.Modify_Action_ON:
                     case VipDataModifyEnum.Modify_Action_OFF:
                         var Action = CheckVip.XF_ACTIVE;
-                        var Action_Type = VipDataModify == VipDataModifyEnum.Modify_Action_ON ? "0" : "1";
+                        var Action_Type = VipDataModify == VipDataModifyEnum.Modify_Action_ON ? "1" : "0";
                         Validation.CheckExp(Action == Action_Type, "该会员已是要修改的是否有效化状态", "2028");
                         CheckVip.XF_ACTIVE = Action_Type;
                         CheckVip.EB_LASTMODIFY_DATETIME = Convert.ToDateTime(Request.LastModify_Datetime);
                         CheckVip.EB_LASTMODIFYBY = Request.user;
                         TransParams_List.AddRange(CRMCommon.OperationSQLTrans(CheckVip, OperationEnum.修改));
                         vipledger.XF_TXTYPE = Convert.ToString((int)TransType.修改有效无效状态);
-                        vipledger.XF_ORIGINAL = VipDataModify == VipDataModifyEnum.Modify_Action_ON ? "1" : "0";
-                        vipledger.XF_TARGET = VipDataModify == VipDataModifyEnum.Modify_Action_ON ? "0" : "1";
+                        vipledger.XF_ORIGINAL = VipDataModify == VipDataModifyEnum.Modify_Action_ON ? "0" : "1";
+                        vipledger.XF_TARGET = VipDataModify == VipDataModifyEnum.Modify_Action_ON ? "1" : "0";
                         break;
 
                     //修改冻结会员卡的冻结状态（EB_ISFREEZE）。（修改冻结Modify_FREEZE_ON；取消冻结Modify_FREEZE_OFF）
