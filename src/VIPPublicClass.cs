@@ -148,8 +148,7 @@ namespace VIPCoreLibrary
                         "case when ebext1.xf_status='10' then '10:新增' else case when ebext1.xf_status='20' then '20:编辑' else '30:已确认' end end as status, ebext2.eb_name,  " +
                   "ebext3.EB_NAME AS SUPPER_NAME,  " +
                   SqlParse.IsNull("(select sum(xf_suppqty) from eb_item_gritem where xf_grstorecode=ebext1.xf_grstorecode and xf_grno=ebext1.xf_grno)") + " XF_QTY, " +
-                  SqlParse.IsNull("(select sum(XF_ITEMTTLCOST) from eb_item_gritem where xf_grstorecode=ebext1.xf_grstorecode and xf_grno=ebext1.xf_grno)") + "*" +
-                  SqlParse.IsNull("(select sum(xf_suppqty) from eb_item_gritem where xf_grstorecode=ebext1.xf_grstorecode and xf_grno=ebext1.xf_grno)") + " XF_TTCOST" +
+                  SqlParse.IsNull("(select sum(XF_ITEMTTLCOST*xf_suppqty) from eb_item_gritem where xf_grstorecode=ebext1.xf_grstorecode and xf_grno=ebext1.xf_grno)") + " XF_TTCOST" +
                 "    FROM eb_item_grh ebext1" +
                 " INNER JOIN eb_store ebext2" +
                 "  ON ebext1.xf_grstorecode = ebext2.eb_storeid" +

@@ -185,6 +185,11 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into eb_supplier (eb_supplier_id) values (?)", "P1");
             Db.Exec("insert into eb_item_supptaskrate (xf_suppcode, xf_effectdate, xf_inputvat) values (?, ?, ?), (?, ?, ?)", "P1", new DateTime(2024, 4, 1), 6, "P1", DateTime.Today.AddMonths(1), 9);
             Assert.Equal("P1:6.0000", Public.Query(QueryModel.GetSUP, null).result.Rows.Cast<DataRow>().Select(d => d["eb_supplier_id"] + ":" + d["xf_inputvat"]).Single());
+            // a receipt note's cost is each line's cost times its quantity: 2 x 100 + 3 x 10
+            Db.Clear("eb_item_grh", "eb_item_gritem");
+            Db.Exec("insert into eb_item_grh (xf_grno, xf_grstorecode, xf_suppcode, xf_status) values (?, ?, ?, ?)", "GR1", "S01", "P1", "10");
+            Db.Exec("insert into eb_item_gritem (xf_grno, xf_grstorecode, xf_plu, xf_suppqty, xf_itemttlcost) values (?, ?, ?, ?, ?), (?, ?, ?, ?, ?)", "GR1", "S01", "I1", 2, 100, "GR1", "S01", "I2", 3, 10);
+            Assert.Equal(230m, Convert.ToDecimal(Public.Query(QueryModel.GetGRH, null).result.Rows.Cast<DataRow>().Single()["xf_ttcost"]));
 
             // conditions on columns that the statement filters on but does not list
             Assert.Equal(v2, Public.Query(QueryModel.VipFilterCodeList, Where("EB_CIRCLEID", "CI2")).result.Rows.Cast<DataRow>().Single()["xf_vipcode"]);
