@@ -232,6 +232,12 @@ namespace VIPCoreLibrary.Tests
             Assert.True(WebServiceManage.WebServiceLogic.TicketLedgerByMediaBusiness(given, "MB1"));
             Assert.True(WebServiceManage.WebServiceLogic.TicketLedgerByMediaBusiness(given, "MB1"));
             Assert.Equal("1", Db.Value("select count(*) from xf_ticketledger where eb_serialid = ? and xf_action = 'E' and xf_mediabusinessid = 'MB1'", given));
+            // A code used after its issue (a second later, as the ledger orders by time) cannot be handed out.
+            string spent = media.SerialId_List[1].SerialId;
+            System.Threading.Thread.Sleep(1100);
+            Assert.True(TicketLogic.TicketByUse(new XF_TICKETLEDGER { EB_SERIALID = spent, XF_QTY = -1, EB_MALLID = "M01", EB_STOREID = "S01", XF_TILLID = "01", XF_AMOUNT = 20, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }));
+            Assert.Equal("7069", Assert.ThrowsAny<EX>(() => WebServiceManage.WebServiceLogic.TicketLedgerByMediaBusiness(spent, "MB1")).Code);
+            Assert.Equal("0", Db.Value("select count(*) from xf_ticketledger where eb_serialid = ? and xf_action = 'E'", spent));
         }
 
         [Fact]

@@ -1098,6 +1098,7 @@ where 1=1 ";
             else
             {
                 XF_TICKETLEDGER ticket_ledger = lstledger.OrderByDescending(a => a.XF_TXDATETIME).ToList().FirstOrDefault();
+                Validation.CheckExp(ticket_ledger.XF_ACTION == "U", "该兑换码已被使用", "7069");
                 string action = "E";
 
                 XF_TICKETLEDGER ticketledger = new XF_TICKETLEDGER()
