@@ -103,7 +103,7 @@ namespace VIPCoreLibrary.ComboModel
         /// 优惠额度 单位：元
         /// </summary>
         [System.Runtime.Serialization.DataMember]
-        public int DiscountAmount { get; set; }
+        public decimal DiscountAmount { get; set; }
 
         /// <summary>
         /// 备注
