@@ -1186,8 +1186,9 @@ desc");
                 }
             };
             // Runs as a background thread, so an unfinished reload is abandoned when the process
-            // shuts down; exceptions inside are not caught here.
-            Thread thread = new Thread(new ThreadStart(doAction));
+            // shuts down. A reload that fails leaves the cache as it was: an exception left
+            // uncaught on this thread would end the whole process.
+            Thread thread = new Thread(new ThreadStart(() => { try { doAction(); } catch (Exception) { } }));
             thread.IsBackground = true;
             thread.Start();
         }
