@@ -702,8 +702,10 @@ ON s.eb_storeid =ebext1.xf_storecode",
                 {
                     // Period is cast to int, so fractions are dropped. Worked case: start on the
                     // 15th of March, Period 2 → same date two years on → back to the 1st → +1
-                    // month → −1 day gives the 31st of March.
-                    return StartTime.Value.AddYears((int)Period).Date.AddDays(1 - StartTime.Value.Day).AddMonths(1).AddDays(-1);
+                    // month → −1 day gives the 31st of March. The day is taken from the date
+                    // years on, which is the 28th for a 29th of February in a common year.
+                    DateTime end = StartTime.Value.AddYears((int)Period).Date;
+                    return end.AddDays(1 - end.Day).AddMonths(1).AddDays(-1);
                 }
                 else
                 {
@@ -1595,8 +1597,10 @@ desc");
             Transform.ObjectToJson(TList).ToList().ForEach(p =>
             {
                 // p[pro] must exist for every column; a property missing from an element or a key
-                // not in the JSON makes ToString fail on null.
-                strb.AppendLine(string.Join("\t,", (DisplayNameDic == null ? proList : DisplayNameDic.Keys.ToList()).Select(pro => p[pro].ToString()).ToList()));
+                // not in the JSON makes ToString fail on null. A value holding a comma, quote or
+                // line break is quoted, its quotes doubled, so it stays one field.
+                strb.AppendLine(string.Join("\t,", (DisplayNameDic == null ? proList : DisplayNameDic.Keys.ToList()).Select(pro => p[pro].ToString())
+                    .Select(v => v.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? v : "\"" + v.Replace("\"", "\"\"") + "\"").ToList()));
             });
 
             HttpContext.Current.Response.Write(strb.ToString());

@@ -236,7 +236,7 @@ where 1=1 ";
                 string circleid = Validation.ObjCheckNull(Public.GetMallCompleteData().Where(a => a.EB_MALLID == VipUpdateData.MallId).FirstOrDefault(), "不是有效的项目号", "10001").EB_CIRCLEID;
 
                 string keycode = Helper.GetSingleUniqueKey(true);
-                XF_VIP oldvip = XF_VIP.GetByPK(VipUpdateData.VipCode) as XF_VIP;
+                XF_VIP oldvip = Validation.ObjCheckNull(XF_VIP.GetByPK(VipUpdateData.VipCode) as XF_VIP, "不是有效会员", "2001");
 
                 //----------2018-09-26 后台会员资料编辑影响单表单字段---begin---
                 string comdtext = @"update xf_vip set ";
@@ -871,9 +871,9 @@ where 1=1 ";
         public static VIPCoreLibrary.ComboModel.TicketValueData_WbeService TicketPay(string VipCode, List<string> SerialId, decimal RedemptionAmount, VIPCoreLibrary.ComboModel.SalesData_Ticket_WebService SalesData_Ticket, bool IsWriteOff = true)
         {
             DateTime txdatetime = System.DateTime.Now;
+            Validation.CheckExp(SalesData_Ticket == null, string.Format("【{0}】传入参数：{1} 不能为空", System.Reflection.MethodBase.GetCurrentMethod().Name, "SalesData_Ticket"), "1009");
             SalesData_Ticket.TransactionId = string.IsNullOrEmpty(SalesData_Ticket.TransactionId) ? Helper.GetSingleUniqueKey(false) : SalesData_Ticket.TransactionId;
 
-            Validation.CheckExp(SalesData_Ticket == null, string.Format("【{0}】传入参数：{1} 不能为空", System.Reflection.MethodBase.GetCurrentMethod().Name, "SalesData_Ticket"), "1009");
             Validation.CheckClassEmpty(SalesData_Ticket);
 
             string source_id = "";
@@ -1004,7 +1004,7 @@ where 1=1 ";
             if (maxqqty != null) { maxQty = Convert.ToInt32(maxqqty.STR_VALUE); }
             Validation.CheckExp(maxQty < Qty, string.Format("超过一次过最大发电子券数量，一次过最多只能发{0}张", maxQty), "7037");
 
-            lock (common.GetLocker("Ticket_GetTicketByNoVip_" + MediaBusinessId + Qty.ToString()))
+            lock (common.GetLocker("Ticket_GetTicketByNoVip_" + TicketId))
             {
                 string source_id = "";
                 string webuser = "";
@@ -1611,6 +1611,7 @@ where 1=1 ";
         {
             DataAccess _dataaccess = DBHelper.dataaccess;
             string source_id = "";
+            Validation.CheckExp(VipGiftUsehData == null, string.Format("【{0}】传入参数：{1} 不能为空", System.Reflection.MethodBase.GetCurrentMethod().Name, "VipGiftUsehData"), "1009");
             if (common.CheckTHitem("WebUser"))
             {
                 var webuser = common.GetTHitem<WebUser>("WebUser");
@@ -1618,7 +1619,6 @@ where 1=1 ";
                 source_id = webuser.XF_SOURCE_ID;
             }
             VIPCoreLibrary.ComboModel.GiftUsehResult_WebService Returnvalue = new VIPCoreLibrary.ComboModel.GiftUsehResult_WebService();
-            Validation.CheckExp(VipGiftUsehData == null, string.Format("【{0}】传入参数：{1} 不能为空", System.Reflection.MethodBase.GetCurrentMethod().Name, "VipGiftUsehData"), "1009");
             Validation.CheckClassEmpty(VipGiftUsehData);
             CRM3_0.Model.EB_ITEM_GIFTUSEH GiftUseHeader = new EB_ITEM_GIFTUSEH()
             {
