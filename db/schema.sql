@@ -938,7 +938,7 @@ CREATE TABLE eb_item_movstatloc (
   xf_costballastmodify datetime,
   xf_qohballastupdate datetime,
   xf_costballastupdate datetime,
-  xf_costcenter decimal(18,4),
+  xf_costcenter varchar(200),
   xf_lastaucostdate datetime,
   xf_qohballastmodify datetime,
   xf_storecode varchar(200)

@@ -210,6 +210,8 @@ namespace VIPCoreLibrary.Tests
                 "eb_supplier", "eb_item_trfouth", "eb_item_trfoutd", "eb_item_trfind", "eb_item_grh", "eb_item_gritem", "eb_item_stkcnt", "eb_item_group");
             Db.Exec("update eb_item_library set xf_suppcode = 'SUP', xf_aucost = 10");
             Db.Exec("insert into eb_supplier (eb_supplier_id, eb_name) values ('SUP', 'Supplier')");
+            // the supplier's tax rate went from 6 to 13 ten days ago
+            Db.Exec("insert into eb_item_supptaskrate (xf_suppcode, xf_effectdate, xf_inputvat) values ('SUP', ?, 6)", DateTime.Today.AddDays(-100));
             Db.Exec("insert into eb_item_supptaskrate (xf_suppcode, xf_effectdate, xf_inputvat) values ('SUP', ?, 13)", DateTime.Today.AddDays(-10));
             Db.Exec("insert into eb_item_qtyadjh (xf_qtyadjno, xf_storecode, xf_status) values ('QA1', 'S01', '10')");
             Db.Exec("insert into eb_item_costadjh (xf_costadjno, xf_localstorecode, xf_status) values ('CA1', 'S01', '10')");
@@ -253,12 +255,16 @@ namespace VIPCoreLibrary.Tests
             var tree = GiftLogic.GetItemGroup();
             Assert.Equal("A1", tree.children.Single().children.Single().id);
 
-            // lending a gift out and taking it back moves the stock and writes the movements
+            // lending a gift out and taking it back moves the stock and writes the movements; being dated
+            // before S01's balance dates, it moves those back, and S02's stay
+            foreach (string store in new[] { "S01", "S02" })
+                Db.Exec("insert into eb_item_movstatloc (xf_costcenter, xf_storecode, xf_costballastmodify, xf_qohballastupdate) values ('C01', ?, ?, ?)", store, DateTime.Today.AddDays(5), DateTime.Today.AddDays(5));
             Assert.True(DBHelper.dataaccess.TransRunQuery(GiftLogic.Item_Loan("L1", "G01", "S01", "u1", true), CommandType.Text));
             Assert.Equal(4m, Dec("select xf_qoh from eb_item_itemext where xf_plu = 'G01'"));
             Assert.True(DBHelper.dataaccess.TransRunQuery(GiftLogic.Item_Loan("L1", "G01", "S01", "u1", false), CommandType.Text));
             Assert.Equal(5m, Dec("select xf_qoh from eb_item_itemext where xf_plu = 'G01'"));
             Assert.Equal("SA,SR", Db.Value("select group_concat(xf_txtype order by xf_txtype) from eb_item_itemdm where xf_docno = 'L1'"));
+            Assert.Equal("S01", Db.Value("select group_concat(xf_storecode) from eb_item_movstatloc where xf_qohballastupdate < ?", DateTime.Today));
             // a gift new to a store gets its stock rows; taking out more than there is fails
             GiftLogic.GPool(new EB_ITEM_ITEMDM { XF_DOCNO = "D1", XF_TXTYPE = "GR", XF_PLU = "G02", XF_STYLE = "G02", XF_STORECODE = "S02", XF_QTY = 3, XF_COST = 30, XF_COSTCENTER = "C01", XF_TXDATE = DateTime.Now });
             Assert.Equal("11007", Assert.ThrowsAny<EX>(() => GiftLogic.GPool(new EB_ITEM_ITEMDM { XF_TXTYPE = "SA", XF_PLU = "G02", XF_STORECODE = "S01", XF_QTY = -6, XF_TXDATE = DateTime.Now })).Code);
@@ -275,6 +281,9 @@ namespace VIPCoreLibrary.Tests
             GiftLogic.CheckVIP(DBHelper.dataaccess, "V000001", "M01");
             Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('M02', 'C01', 'Mall two')");
             GiftLogic.CheckVIP(DBHelper.dataaccess, "V000001", "M02");
+            // a mall of another circle, where the member has no card
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('M03', 'C02', 'Mall three')");
+            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => GiftLogic.CheckVIP(DBHelper.dataaccess, "V000001", "M03")).Code);
             Db.Exec("update xf_vip set xf_active = '0'");
             Assert.Equal("2001", Assert.ThrowsAny<EX>(() => GiftLogic.CheckVIP(DBHelper.dataaccess, "V000001", "M01")).Code);
         }

@@ -249,12 +249,12 @@ namespace VIPCoreLibrary.GiftManage
                         itemH.XF_TXDATE = GiftUseh.XF_TXDATE;
                         itemH.EB_ID = EB_CORE.Helper.GetSingleUniqueKey(false);
                         var libitems = Transform.ToList<EB_ITEM_LIBRARY>(ds.GetTable(@"select * from EB_ITEM_LIBRARY where xf_itemno = ? or eb_barcode = ?", new List<dsParams> { new dsParams("XF_ITEMNO", itemH.XF_ITEMNO), new dsParams("EB_BARCODE", itemH.XF_ITEMNO) }), null).FirstOrDefault();
-                        if (libitems == null) continue;
+                        Validation.CheckExp(libitems == null, string.Format("不存在编号为 {0} 的物品", itemH.XF_ITEMNO), "11022");
                         itemH.XF_ITEMNO = libitems.XF_ITEMNO;
                         if (itemH.XF_QTY > 0)
                         {
                             decimal qty = 0;
-                            decimal.TryParse(ds.GetStringValue(@"select sum(t.xf_qty) QTY from EB_ITEM_GIFTUSEH v left join xf_vipgiftuseitem t on v.xf_docno = t.xf_docno and v.xf_storecode = t.xf_storecode and v.xf_txdate = t.xf_txdate where v.xf_vipcode= ? and t.xf_itemno=? and v.xf_storecode = ?",
+                            decimal.TryParse(ds.GetStringValue(@"select sum(t.xf_qty) QTY from EB_ITEM_GIFTUSEH v left join eb_item_giftuseitem t on v.xf_docno = t.xf_docno and v.xf_storecode = t.xf_storecode and v.xf_txdate = t.xf_txdate where v.xf_vipcode= ? and t.xf_itemno=? and v.xf_storecode = ?",
                                new List<dsParams> { new dsParams("XF_VIPCODE", GiftUseh.XF_VIPCODE), new dsParams("XF_ITEMNO", itemH.XF_ITEMNO), new dsParams("XF_STORECODE", GiftUseh.XF_STORECODE) }), out qty);
                             Validation.CheckExp((libitems.XF_MAXEXCHANGE - qty - itemH.XF_QTY < 0), string.Format("编号为 {0} 的物品还可以兑换 {1} 个，已超过最大兑换次数\r\n", itemH.XF_ITEMNO, (libitems.XF_MAXEXCHANGE - qty).ToString("N")), "11019");
                             Validation.CheckExp(itemH.XF_TYPE == "0" && itemH.XF_BONUS < libitems.XF_BONUS * itemH.XF_QTY, "兑换积分不足", "11020");
@@ -433,12 +433,14 @@ namespace VIPCoreLibrary.GiftManage
                   tx_stkh.XF_QOHBALLASTUPDATE > DM.XF_TXDATE.Date
                   )
                 {
-                    sqls.Add(new TransParams("update EB_ITEM_MOVSTATLOC set XF_COSTBALLASTMODIFY = ?, XF_COSTBALLASTUPDATE = ?, XF_QOHBALLASTMODIFY = ?, XF_QOHBALLASTUPDATE = ?, XF_LASTAUCOSTDATE = ?",
+                    sqls.Add(new TransParams("update EB_ITEM_MOVSTATLOC set XF_COSTBALLASTMODIFY = ?, XF_COSTBALLASTUPDATE = ?, XF_QOHBALLASTMODIFY = ?, XF_QOHBALLASTUPDATE = ?, XF_LASTAUCOSTDATE = ? where xf_costcenter = ? and xf_storecode = ?",
                         new List<dsParams> { new dsParams("XF_COSTBALLASTMODIFY", DM.XF_TXDATE.Date),
                             new dsParams("XF_COSTBALLASTUPDATE", DM.XF_TXDATE.AddDays(-1).Date),
                             new dsParams("XF_QOHBALLASTMODIFY", DM.XF_TXDATE.Date),
                             new dsParams("XF_QOHBALLASTUPDATE", DM.XF_TXDATE.AddDays(-1).Date),
-                            new dsParams("XF_LASTAUCOSTDATE", DM.XF_TXDATE.AddDays(-1).Date)
+                            new dsParams("XF_LASTAUCOSTDATE", DM.XF_TXDATE.AddDays(-1).Date),
+                            new dsParams("XF_COSTCENTER", DM.XF_COSTCENTER),
+                            new dsParams("XF_STORECODE", DM.XF_STORECODE)
                         }, false, "数据已在其它操作员处编辑，请刷新数据后重试", CommandType.Text));
                 }
             }
@@ -485,6 +487,7 @@ namespace VIPCoreLibrary.GiftManage
             Validation.CheckExp(vip == null, "不是有效会员", "2001");
             Validation.CheckExp(vip.XF_ACTIVE != "1", "不是有效会员", "2001");
             XF_VIPCARDLIST card = Transform.ToList<XF_VIPCARDLIST>(Ds.GetTable(@"select * from XF_VIPCARDLIST where xf_vipcode=? and EB_CIRCLEID=(select eb_circleid from eb_mall where eb_mallid=?)", new List<dsParams> { new dsParams("XF_VIPCODE", vip.XF_VIPCODE), new dsParams("XF_MALLID", MallId)}), null).FirstOrDefault();
+            Validation.CheckExp(card == null, "不是有效会员", "2001");
             XF_VIPGRADE grade = Transform.ToList<XF_VIPGRADE>(Ds.GetTable(@"select * from xf_vipgrade where xf_grade = ?", new List<dsParams> { new dsParams("XF_GRADE", card.XF_GRADE) }), null).FirstOrDefault();
             Validation.CheckExp(grade != null && string.Equals(grade.XF_STANDARDAMT.ToString(), "InternalStaff", StringComparison.CurrentCultureIgnoreCase), "内部员工不可兑换礼品", "11015");
         }
@@ -652,7 +655,7 @@ namespace VIPCoreLibrary.GiftManage
                     left join eb_item_library l on l.xf_itemno=gm.xf_plu
                     left join eb_item_grh gh on gh.xf_grno=gm.xf_grno
                     left join " + (DBHelper.dataaccess.DBType == "MYSQL" ?
-                "(select * from eb_item_supptaskrate skt where concat(xf_suppcode,'|',XF_EFFECTDATE)=(select concat(xf_suppcode,'|',XF_EFFECTDATE) from eb_item_supptaskrate where xf_suppcode=skt.xf_suppcode limit 0,1)) sk " :
+                "(select * from eb_item_supptaskrate skt where concat(xf_suppcode,'|',XF_EFFECTDATE)=(select concat(xf_suppcode,'|',XF_EFFECTDATE) from eb_item_supptaskrate where xf_effectdate<=now() and xf_suppcode=skt.xf_suppcode order by xf_effectdate desc limit 0,1)) sk " :
                 "(select * from ( select row_number()over(partition by sk.xf_suppcode order by sk.xf_effectdate desc) as row_index,sk.*  from eb_item_supptaskrate sk) sk where row_index=1) sk ") + " on  sk.xf_suppcode=gh.xf_suppcode  where gm.XF_GRNO=?", new List<dsParams> { new dsParams("", GrNo) });
             }
             return MyResult;
