@@ -150,10 +150,13 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(new[] { "M01", "M02" }, info.EB_ITEM_RULE_MALL_List.Select(m => m.EB_MALLID).OrderBy(m => m).ToArray());
             Assert.Equal(40m, info.EB_ITEM_RULE_INVOLVEDITEM_List.First(i => i.XF_ITEMNO == "G01").XF_BONUS);
 
-            // a clerk who sees only M01 gets the rule without full permission
+            // a clerk who sees only M01 gets the rule without full permission, and M01 as his
             var clerk = GiftRuleLogic.GetGiftRuleInfo("R1", "clerk", "C01");
             Assert.Equal("0", clerk.EB_ITEM_RULE.XF_HASPERMIT);
-            Assert.All(clerk.EB_ITEM_RULE_MALL_List, m => Assert.Equal("0", m.XF_HASPERMIT));
+            Assert.Equal("M01:1,M02:0", string.Join(",", clerk.EB_ITEM_RULE_MALL_List.OrderBy(m => m.EB_MALLID).Select(m => m.EB_MALLID + ":" + m.XF_HASPERMIT)));
+            // seeing M02 as well, he has full permission (the rule's item rows do not count against it)
+            Db.Exec("insert into eb_data_role_detail (eb_role_code, eb_circleid, eb_mallid) values ('R1', 'C01', 'M02')");
+            Assert.Equal("1", Assert.Single(GiftRuleLogic.GetGiftRuleList("clerk", "C01", ref level)).XF_HASPERMIT);
 
             var dup = Assert.ThrowsAny<EX>(() => SaveRule("R1", "I0", OperationEnum.ADD, 40, 0));
             Assert.Equal("18001", dup.Code);

@@ -150,21 +150,19 @@ namespace VIPCoreLibrary.GiftManage
             }
             else
             {
-                // For each rule, cnt counts all its collection rows. scnt counts the rows with no
-                // permitted mall: item rows never match the join, so they are counted too, along
-                // with mall rows outside the user's data role. A rule is listed only if at least
-                // one of its malls is permitted. XF_HASPERMIT is '1' only when scnt is 0. For
-                // example, 3 malls, 2 items and 1 permitted mall give cnt 5 and scnt 4, so the
-                // rule is listed with '0'. Rules with no collection rows drop out through the
-                // inner join.
+                // For each rule, cnt counts its mall rows and scnt those outside the user's data
+                // role; item rows are left out. A rule is listed only if at least one of its malls
+                // is permitted. XF_HASPERMIT is '1' only when scnt is 0. For example, 3 malls with
+                // 1 permitted give cnt 3 and scnt 2, so the rule is listed with '0'. Rules with no
+                // mall rows drop out through the inner join.
                 sql = @"SELECT H.XF_RULEID EB_ITEMRULEID,H.XF_RULEDESCI EB_ITEMRULEDESCI,'0' EB_ISDELETE,H.EB_CREATE_DATETIME,H.EB_CREATEBY,H.EB_LASTMODIFY_DATETIME,H.EB_LASTMODIFYBY,
                         '' XF_REMARK,H.EB_TYPE,H.XF_FROMDATE,H.XF_TODATE,H.EB_BIRTHFLAG,H.EB_WEEK,H.EB_DAYNUM,H.EB_LOGIC,H.EB_BIRTHMMFLAG,H.XF_SHIPPINGTIME,H.XF_VIPCONDITION,H.XF_GRADE,
                         H.XF_FROMVIPCARDNO,H.XF_TOVIPCARDNO,H.XF_SEX,H.EB_CIRCLEID,H.EB_MALLID,H.XF_SEQ,EB_BIRTHWEEKFLAG,CASE WHEN SCNT >= 1 THEN '0' ELSE '1' END XF_HASPERMIT FROM XF_RULEMAIN H
                         inner join (SELECT XF_RULEID, count(1) cnt, sum(case when S.EB_MALLID is null then 1 else 0 end) scnt  FROM XF_RULECOLLECTION D
                         LEFT JOIN (SELECT DISTINCT M.EB_MALLID FROM  EB_MALL M, EB_DATA_ROLE_DETAIL D, EB_USERINFO U
                         WHERE ((INT_LEVEL = 1) OR ((M.EB_CIRCLEID = D.EB_CIRCLEID OR D.EB_CIRCLEID = '*')
-                        AND (M.EB_MALLID = D.EB_MALLID OR D.EB_MALLID = '*')  AND D.EB_ROLE_CODE = U.EB_DATAPERMIT)) AND U.STR_USER_CODE = ?) S ON D.XF_NCODE = S.EB_MALLID and D.XF_COLLECTTYPE='Mall'
-                        GROUP BY XF_RULEID) D ON H.XF_RULEID = D.XF_RULEID
+                        AND (M.EB_MALLID = D.EB_MALLID OR D.EB_MALLID = '*')  AND D.EB_ROLE_CODE = U.EB_DATAPERMIT)) AND U.STR_USER_CODE = ?) S ON D.XF_NCODE = S.EB_MALLID
+                        where D.XF_COLLECTTYPE='Mall' GROUP BY XF_RULEID) D ON H.XF_RULEID = D.XF_RULEID
                         where cnt > scnt and H.EB_CIRCLEID=? and H.EB_PERFORMTYPE='IT'";
                 // The parameters are positional and follow the order of the ? marks: user first,
                 // then circle.
@@ -199,22 +197,22 @@ namespace VIPCoreLibrary.GiftManage
             }
             else
             {
-                // Every mall of the rule is returned exactly once. The flag is '1' only when the
-                // user's data role has a row with a '*' mall or circle; otherwise every mall is
-                // '0'.
+                // Every mall of the rule is returned exactly once. The flag is '1' when the user's
+                // data role has a row that covers that mall (its circle or '*', and the mall or
+                // '*'); otherwise the mall is '0'.
                 Item_Rule_Mall_List = dataaccess.GetTable(@"select rm.XF_RULEID EB_ITEMRULEID,rm.XF_NCODE EB_MALLID,m.EB_NAME eb_mallname, '1' XF_HASPERMIT from XF_RULECOLLECTION rm inner join eb_mall m on m.eb_mallid=rm.XF_NCODE  where rm.XF_RULEID=? and rm.XF_COLLECTTYPE='Mall' and
                       exists 
                       (
                           select 1 from EB_DATA_ROLE_DETAIL 
                           where eb_role_code = (select eb_datapermit from eb_userinfo where str_user_code = ?)
-                          and ( eb_mallid = '*' or eb_circleid = '*'))
+                          and (eb_circleid = '*' or eb_circleid = m.eb_circleid) and (eb_mallid = '*' or eb_mallid = m.eb_mallid))
                       union all
                       select rm.XF_RULEID EB_ITEMRULEID,rm.XF_NCODE EB_MALLID,m.EB_NAME eb_mallname, '0' XF_HASPERMIT from XF_RULECOLLECTION rm inner join eb_mall m on m.eb_mallid=rm.XF_NCODE where rm.XF_RULEID=? and rm.XF_COLLECTTYPE='Mall' and
                       not exists 
                       (
                           select 1 from EB_DATA_ROLE_DETAIL 
                           where eb_role_code = (select eb_datapermit from eb_userinfo where str_user_code = ?)
-                          and (eb_mallid = '*' or eb_circleid = '*'))
+                          and (eb_circleid = '*' or eb_circleid = m.eb_circleid) and (eb_mallid = '*' or eb_mallid = m.eb_mallid))
                 ",
                 new List<dsParams> { new dsParams("EB_ITEMRULEID1", GiftruleId), new dsParams("str_user_code1", User), new dsParams("EB_ITEMRULEID2", GiftruleId), new dsParams("str_user_code2", User) }, null, CommandType.Text)
                 .ToList<EB_ITEM_RULE_MALL_HASPERMIT>();
@@ -280,7 +278,7 @@ namespace VIPCoreLibrary.GiftManage
                                         Validation.CheckExp(item_rule_involveditem.XF_BONUS < 0, "礼品兑换规则的积分覆盖（纯积分）不能小于零", "18002");
                                         break;
                                     case "I1":
-                                        Validation.CheckExp(item_rule_involveditem.XF_BONUS < 0, "礼品兑换规则的折扣比例（纯积分）不能小于零", "18003");
+                                        Validation.CheckExp(item_rule_involveditem.XF_DISCOUNT < 0, "礼品兑换规则的折扣比例（纯积分）不能小于零", "18003");
                                         break;
                                     case "I2":
                                         Validation.CheckExp(item_rule_involveditem.XF_AMOUNT < 0, "礼品兑换规则的积分覆盖（积分+金额）的金额不能小于零", "18004");
