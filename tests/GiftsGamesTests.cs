@@ -396,6 +396,9 @@ namespace VIPCoreLibrary.Tests
 
             Assert.Equal("8002", Assert.ThrowsAny<EX>(() => LargessLogic.LargessModify(Largess("L1", "Birthday", 50), null, OperationEnum.Create)).Code);
             Assert.Equal("8003", Assert.ThrowsAny<EX>(() => LargessLogic.LargessModify(Largess("L4", "Birthday", 0), null, OperationEnum.Create)).Code);
+            var unset = Largess("L6", "Welcome", 10);
+            unset.EB_EXPIRATIONDATE = DateTime.MinValue;
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => LargessLogic.LargessModify(unset, null, OperationEnum.Create)).Code);
             Assert.Equal("1009", Assert.ThrowsAny<EX>(() => LargessLogic.GetVIPLargess("C01", "")).Code);
         }
     

@@ -28,8 +28,9 @@ namespace VIPCoreLibrary.GiftManage
             Validation.ObjCheckNull(Largess, string.Format("【{0}】传入参数：{1} 不能为空", System.Reflection.MethodBase.GetCurrentMethod().Name, "Largess"), "1009");
             // The expiry date is pushed to the last second of its own day, so a campaign set to
             // end on day D stays valid through 23:59:59 of D. This runs before the branch split,
-            // so deletes also get the shifted value.
-            Largess.EB_EXPIRATIONDATE = Largess.EB_EXPIRATIONDATE.AddDays(1).AddSeconds(-1);
+            // so deletes also get the shifted value. An unset date (minimum value) is left as it
+            // is, so the check below still refuses it.
+            if (Largess.EB_EXPIRATIONDATE != DateTime.MinValue) Largess.EB_EXPIRATIONDATE = Largess.EB_EXPIRATIONDATE.AddDays(1).AddSeconds(-1);
 
             //需要事务处理的可以自行修改，这样可以放到一个事务中
             if (Type == OperationEnum.Delete)
