@@ -470,6 +470,19 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(2m, Dec("select count(*) from xf_ticketserial where xf_active = '0'"));
             Assert.Equal("-1", Db.Value("select xf_action from xf_salesgiftledger where xf_parent_id = ?", have.SalesGiftLedgerId));
             Assert.Equal("0", SalesGiftLogic.CheckHaveSalesGift(key).IsHaveSalesGift_Status);
+            // returning a sale that earned no gift has nothing to take back
+            Assert.True(SalesGiftLogic.ReutnSalesGift(new SalesData_PK { TxDateTime = sale.TxDateTime, StoreId = "S01", TillId = "01", DocNo = "D999" }, "u1"));
+
+            // a second sale's gift, its coupons since voided and the member's points spent, is short ("2")
+            sale.DocNo = "D101";
+            sql = new List<TransParams>();
+            SalesGiftLogic.GetSalesGift(rule.ruleData, rule.ruleCollection.Single(c => c.XF_COLLECTTYPE == "Range"), pd, sql, "S1");
+            Assert.True(DBHelper.dataaccess.TransRunQuery(sql, CommandType.Text));
+            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, xf_action, xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_bonus) values ('BL2', 'V000001', 'S', ?, 'S01', '01', 'D101', 300)", DateTime.Today);
+            foreach (DataRow serial in Db.Rows("select eb_serialid from xf_ticketserial where xf_active = '1'").Rows)
+                Assert.True(TicketLogic.InvalidTicketSerialId("V000001", serial[0].ToString(), "u1", "M01"));
+            Assert.True(BonusLogic.System_AdjustmentBonus("V000001", "M01", -1000));
+            Assert.Equal("2", SalesGiftLogic.CheckHaveSalesGift(new SalesData_PK { TxDateTime = sale.TxDateTime, StoreId = "S01", TillId = "01", DocNo = "D101" }).IsHaveSalesGift_Status);
 
             Assert.Equal("1003", Assert.ThrowsAny<EX>(() => SalesGiftLogic.SelectSalesGift("SG9", "admin")).Code);
             Assert.Equal("14001", Assert.ThrowsAny<EX>(() => SaveSalesGift("SG2", OperationEnum.ADD, 6)).Code);

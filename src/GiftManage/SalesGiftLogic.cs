@@ -776,7 +776,7 @@ namespace VIPCoreLibrary.GiftManage
                     {
                         result.HaveSalesGift.SalesGift_Ticket = HaveSalesGift_Ticket;
                     }
-                    else
+                    else if (result.IsHaveSalesGift_Status != "2")
                     {
                         result.IsHaveSalesGift_Status = "1";
                     }
@@ -818,7 +818,7 @@ namespace VIPCoreLibrary.GiftManage
             string XF_REASONCODE = "B";//退积分类别
             string XF_SALESGIFT_LEDGERID =  Helper.GetSingleUniqueKey();//退货后获取满赠信息
 
-            if (CheckHaveSalesGiftResult != null)
+            if (CheckHaveSalesGiftResult != null && CheckHaveSalesGiftResult.IsHaveSalesGift_Status != "0")
             {
                 Validation.CheckExp(string.IsNullOrEmpty(CheckHaveSalesGiftResult.VipCode) || string.IsNullOrEmpty(CheckHaveSalesGiftResult.MallId) || string.IsNullOrEmpty(CheckHaveSalesGiftResult.CircleId), "系统参数异常", "1002");
                 Vip_BaseData Vip = VIPLogic.GetVipBaseInfo(CheckHaveSalesGiftResult.VipCode, CheckHaveSalesGiftResult.MallId, CheckHaveSalesGiftResult.CircleId, true);
