@@ -525,14 +525,28 @@ namespace VIPCoreLibrary.Tests
             var one = new List<VIP_SalesOfGift_SalesData> { list.First(r => r.DocNo == "D1") };
             SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref one, ref levels, ref sum);
             Assert.Equal(100m, Assert.Single(levels).XF_AMOUNT);
+            // 150 + 60 + 40 covers the 100 level twice: the receipts kept for it cover 200, only the 40 is left
+            foreach (var sale in new[] { new object[] { "D4", 60m }, new object[] { "D5", 40m } })
+                Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, xf_action, xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_amount, xf_bonus) values (?, 'V000001', 'S', ?, 'S01', '01', ?, ?, 0)",
+                    "BL" + sale[0], DateTime.Today, sale[0], sale[1]);
+            var three = new[] { "D1", "D4", "D5" }.Select(d => new VIP_SalesOfGift_SalesData { TxDateTime = DateTime.Now, StoreId = "S01", TillId = "01", DocNo = d }).ToList();
+            Assert.Equal(2m, SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref three, ref levels, ref sum));
+            Assert.Equal(new[] { "D1", "D4" }, three.Select(r => r.DocNo).OrderBy(d => d).ToArray());
+            // 200 alone covers the 100 level twice, more than the 1 left in stock
+            Db.Exec("update xf_salesofgiftlevel set eb_qoh = 1 where xf_amount = 100");
+            var two = new List<VIP_SalesOfGift_SalesData> { list.First(r => r.DocNo == "D2") };
+            Assert.Equal("14034", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref two, ref levels, ref sum)).Code);
 
             Db.Exec("insert into xf_salesofgiftledger (eb_id, xf_salesofgiftid, xf_salesofgifttypeid, xf_vipcode, xf_exchange_datetime, eb_count, xf_action) values ('L1', 'SO1', 'TY', 'V000001', ?, 1, '1')", DateTime.Now);
             var count = SalesOfGift_30_Logic.GetVip_SalesOfGift_CountData("V000001", "SO1");
             Assert.Equal(1m, count.Vip_Day_Over_Count);
             Assert.Equal(1m, count.Vip_Day_HasBeen_Count);
 
-            // two more today pass the rule's daily limit of 2; a receipt already used; an unknown rule
+            // 4 redeemed a year ago to the day count in neither today's nor this month's limits
+            Db.Exec("insert into xf_salesofgiftledger (eb_id, xf_salesofgiftid, xf_salesofgifttypeid, xf_vipcode, xf_exchange_datetime, eb_count, xf_action) values ('L0', 'SO1', 'TY', 'V000001', ?, 4, '1')", DateTime.Now.AddYears(-1));
             var again = receipts.Select(r => new VIP_SalesOfGift_SalesData { TxDateTime = r.XF_TXDATETIME, StoreId = r.EB_STOREID, TillId = r.XF_TILLID, DocNo = r.XF_DOCNO }).ToList();
+            Assert.Equal(1m, SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref again, ref levels, ref sum, 1, false));
+            // two more today pass the rule's daily limit of 2; a receipt already used; an unknown rule
             Assert.Equal("14022", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref again, ref levels, ref sum, 2, false)).Code);
             var used = new List<VIP_SalesOfGift_SalesData> { new VIP_SalesOfGift_SalesData { TxDateTime = DateTime.Now, StoreId = "S01", TillId = "01", DocNo = "D3" } };
             Assert.Equal("14006", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref used, ref levels, ref sum)).Code);

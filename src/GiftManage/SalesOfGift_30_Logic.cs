@@ -145,9 +145,9 @@ namespace VIPCoreLibrary.GiftManage
                             {
                                 // The count is how many times the spend covers the matched level,
                                 // with fractions dropped. For example, 250 against a level of 100
-                                // gives 2.5, which truncates to 2. qty is only set when the caller
-                                // passes a count.
-                                wantcount = Math.Truncate(totalamount / level.XF_AMOUNT * 10 / 10);
+                                // gives 2.5, which truncates to 2. qty, checked against the
+                                // level's stock, is the count either way.
+                                qty = wantcount = Math.Truncate(totalamount / level.XF_AMOUNT * 10 / 10);
                             }
                             else
                             {
@@ -177,8 +177,8 @@ namespace VIPCoreLibrary.GiftManage
                 // Trims the receipts when the leftover past the highest matched level could have
                 // paid for a whole receipt. For example, with a total of 250 and a top level of
                 // 100 the remainder is 50. If the smallest receipt is 40, receipts are taken
-                // largest first while the running sum is below 100. So receipts of 120, 90 and 40
-                // keep only the 120.
+                // largest first while the running sum is below the level times the count, 200.
+                // So receipts of 120, 90 and 40 keep the 120 and the 90.
                 var maxamount = levelid_list.Max(a => a.XF_AMOUNT);
                 var remainder = totalamount % maxamount;
 
@@ -187,7 +187,7 @@ namespace VIPCoreLibrary.GiftManage
                     var sum = 0.0m;
                     foreach (var item in salesdata_list.OrderByDescending(a => a.Amount))
                     {
-                        if (sum < maxamount)
+                        if (sum < maxamount * wantcount)
                         {
                             newsalesdatalist.Add(item);
                         }
@@ -245,15 +245,15 @@ namespace VIPCoreLibrary.GiftManage
                             {
                                 Validation.CheckExp((SalesOfGiftTypelist_year + wantcount) > salesofgifttype.XF_COUNT_YEAR, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠类别的每人每年可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14019", null);
                                 Validation.CheckExp((SalesOfGiftlist_year + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_YEAR, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每年可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14020", null);
-                                var SalesOfGiftTypelist_month = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTTYPEID == m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID && b.XF_EXCHANGE_DATETIME.Month == exdatetime.Month).Sum(b => b.EB_COUNT);
-                                var SalesOfGiftlist_month = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Month == exdatetime.Month).Sum(b => b.EB_COUNT);
+                                var SalesOfGiftTypelist_month = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTTYPEID == m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year && b.XF_EXCHANGE_DATETIME.Month == exdatetime.Month).Sum(b => b.EB_COUNT);
+                                var SalesOfGiftlist_month = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year && b.XF_EXCHANGE_DATETIME.Month == exdatetime.Month).Sum(b => b.EB_COUNT);
 
                                 if (SalesOfGiftTypelist_month > 0)
                                 {
                                     Validation.CheckExp((SalesOfGiftTypelist_month + wantcount) > salesofgifttype.XF_COUNT_MONTH, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠类别的每人每月可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14021", null);
                                     Validation.CheckExp((SalesOfGiftlist_month + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_MONTH, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每月可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14022", null);
-                                    var SalesOfGiftTypelist_day = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTTYPEID == m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID && b.XF_EXCHANGE_DATETIME.Day == exdatetime.Day).Sum(b => b.EB_COUNT);
-                                    var SalesOfGiftlist_day = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Day == exdatetime.Day).Sum(b => b.EB_COUNT);
+                                    var SalesOfGiftTypelist_day = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTTYPEID == m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID && b.XF_EXCHANGE_DATETIME.Date == exdatetime.Date).Sum(b => b.EB_COUNT);
+                                    var SalesOfGiftlist_day = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Date == exdatetime.Date).Sum(b => b.EB_COUNT);
 
                                     if (SalesOfGiftTypelist_day > 0)
                                     {
@@ -275,12 +275,12 @@ namespace VIPCoreLibrary.GiftManage
                             if (SalesOfGiftlist_year > 0)
                             {
                                 Validation.CheckExp((SalesOfGiftlist_year + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_YEAR, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每年可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14018", null);
-                                var SalesOfGiftlist_month = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Month == exdatetime.Month).Sum(b => b.EB_COUNT);
+                                var SalesOfGiftlist_month = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year && b.XF_EXCHANGE_DATETIME.Month == exdatetime.Month).Sum(b => b.EB_COUNT);
 
                                 if (SalesOfGiftlist_month > 0)
                                 {
                                     Validation.CheckExp((SalesOfGiftlist_month + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_MONTH, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每月可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14022", null);
-                                    var SalesOfGiftlist_day = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Day == exdatetime.Day).Sum(b => b.EB_COUNT);
+                                    var SalesOfGiftlist_day = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Date == exdatetime.Date).Sum(b => b.EB_COUNT);
                                     if (SalesOfGiftlist_day > 0)
                                         Validation.CheckExp((SalesOfGiftlist_day + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_DAY, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每日可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14022", null);
                                 }
