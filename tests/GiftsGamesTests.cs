@@ -559,10 +559,10 @@ namespace VIPCoreLibrary.Tests
             Member();
             Ticket();
             Db.Clear("xf_vipgame", "xf_vipgamegift", "xf_vipgamegift_ext", "xf_vipgamegrade", "xf_vipgametype", "xf_vipgameledger", "xf_vipgameledger_gift");
-            Assert.True(VIPGameLogic.VIPGameGiftModify(new List<XF_VIPGAMEGIFT> { new XF_VIPGAMEGIFT { XF_GAMEGIFTID = "GG1", XF_DESCI = "Coupon and 20 points" } }, OperationEnum.Add,
-                new List<XF_VIPGAMEGIFT_EXT> { new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG1", XF_TYPE = "0", XF_TICKETID = "T01", XF_VALUE = 1 }, new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG1", XF_TYPE = "1", XF_VALUE = 20 } }));
-            Assert.True(VIPGameLogic.VIPGameGiftModify(new List<XF_VIPGAMEGIFT> { new XF_VIPGAMEGIFT { XF_GAMEGIFTID = "GG2", XF_DESCI = "80 points" } }, OperationEnum.Add,
-                new List<XF_VIPGAMEGIFT_EXT> { new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG2", XF_TYPE = "1", XF_VALUE = 80 } }));
+            // both prizes saved in one call, each with its own contents
+            Assert.True(VIPGameLogic.VIPGameGiftModify(new List<XF_VIPGAMEGIFT> { new XF_VIPGAMEGIFT { XF_GAMEGIFTID = "GG1", XF_DESCI = "Coupon and 20 points" }, new XF_VIPGAMEGIFT { XF_GAMEGIFTID = "GG2", XF_DESCI = "80 points" } }, OperationEnum.Add,
+                new List<XF_VIPGAMEGIFT_EXT> { new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG1", XF_TYPE = "0", XF_TICKETID = "T01", XF_VALUE = 1 }, new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG1", XF_TYPE = "1", XF_VALUE = 20 },
+                    new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG2", XF_TYPE = "1", XF_VALUE = 80 } }));
             // a guess-the-number game: 50 or more wins GG1, 100 or more wins GG2; a play costs grade G1 10 points
             Assert.True(VIPGameLogic.VIPGameModify(new XF_VIPGAME
             {
@@ -583,6 +583,10 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(1010m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
             Assert.Equal("GG1", Db.Value("select xf_gamegiftid from xf_vipgameledger where eb_ledgerid = ?", won.LedgerId));
             Assert.Equal("GAME1", Db.Value("select xf_gameid from xf_ticketledger where xf_game_ledgerid = ?", won.LedgerId));
+            // with the prize coupon run out, a play that wins it fails and the member keeps his points
+            Db.Exec("update xf_ticket_batch set eb_qoh = 0 where xf_batchid = 'TB1'");
+            Assert.Equal("7058", Assert.ThrowsAny<EX>(() => VIPGameLogic.VIPGame_Play("V000001", "M01", "GAME1", 60)).Code);
+            Assert.Equal(1010m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
 
             var second = VIPGameLogic.VIPGame_Play("V000001", "M01", "GAME1", 120);
             Assert.Equal("GG2", second.XF_VIPGAME_GIFT.XF_GAMEGIFTID);

@@ -114,7 +114,7 @@ namespace VIPCoreLibrary.GiftManage
                         }, false, "数据已在其它操作员处编辑，请刷新数据后重试"));
                     if (VipGameGift_Ext_List.Count > 0)
                     {
-                        ListTP.AddRange(CRMCommon.OperationSQLTrans<XF_VIPGAMEGIFT_EXT>(VipGameGift_Ext_List, OperationEnum.Add));
+                        ListTP.AddRange(CRMCommon.OperationSQLTrans<XF_VIPGAMEGIFT_EXT>(VipGameGift_Ext_List.Where(a => a.XF_GAMEGIFTID == item.XF_GAMEGIFTID).ToList(), OperationEnum.Add));
                     }
                 }
             }
@@ -299,7 +299,6 @@ namespace VIPCoreLibrary.GiftManage
 
             DataAccess dataaccess = DBHelper.dataaccess;
             List<TransParams> ListTP = new List<TransParams>();
-            List<TransParams> ListExpandsionTP = new List<TransParams>();
             Validation.CheckExp(string.IsNullOrEmpty(VipCode), string.Format("【{0}】传入参数：{1} 不能为空", MethodBase.GetCurrentMethod().Name, "vipcode"));
             Validation.CheckExp(string.IsNullOrEmpty(MallId), string.Format("【{0}】传入参数：{1} 不能为空", MethodBase.GetCurrentMethod().Name, "mallid"));
             Validation.CheckExp(string.IsNullOrEmpty(GameId), string.Format("【{0}】传入参数：{1} 不能为空", MethodBase.GetCurrentMethod().Name, "gameid"));
@@ -365,11 +364,7 @@ namespace VIPCoreLibrary.GiftManage
                             XF_SOURCE_ID=SourceId
                         };
                         //生成积分池消费
-                        ListExpandsionTP.AddRange(BonusLogic.BonusPool_Manage(XF_BONUSLEDGER, Vip,null));
-                        if (!dataaccess.TransRunQuery(ListExpandsionTP))
-                        {
-                            return GameResult;
-                        }
+                        ListTP.AddRange(BonusLogic.BonusPool_Manage(XF_BONUSLEDGER, Vip,null));
                     }
                     #region 活动判定
                     if (VIPGame_Detail.VipGameInfo.FirstOrDefault().XF_VIPGAME.XF_TYPE == "0")//刮奖游戏
@@ -475,7 +470,7 @@ namespace VIPCoreLibrary.GiftManage
                                         {
                                             XF_LEDGERID =SerialId ,
                                             XF_KEY = item.XF_TICKETID,
-                                            XF_QTY = item.XF_VALUE,
+                                            XF_QTY = 1,
                                             XF_TYPE = "0",
                                             XF_VALUE = ticketserialresult.FirstOrDefault().SerialId,
                                             XF_REMARK="送券"
