@@ -57,15 +57,15 @@ namespace VIPCoreLibrary.GiftManage
 
                 if (VipGameGift_Ext_List != null)
                 {
-                    // The same contents list is applied to every bag in GiftBag_List: each bag's
-                    // existing contents are deleted and VipGameGift_Ext_List is inserted again. A
-                    // null list leaves the contents untouched, while an empty list clears them.
+                    // Each bag's existing contents are deleted and its own rows of
+                    // VipGameGift_Ext_List are inserted again. A null list leaves the contents
+                    // untouched, while an empty list clears them.
                     _tp.Add(new TransParams("delete from XF_GIFTBAG_EXT where XF_GIFTBAGID = ? ", new List<dsParams> { new dsParams("XF_GIFTBAGID", GiftBag.XF_GIFTBAGID) }, false, "数据已在其它操作员处编辑，请刷新数据后重试"));//修改的时候先删除详情然后重新新增
                     if (VipGameGift_Ext_List.Count > 0)
                     {
                         // The rows are always inserted as new rows, which relies on the delete
                         // step above having already removed the old rows for this bag.
-                        _tp.AddRange(CRMCommon.OperationSQLTrans<XF_GIFTBAG_EXT>(VipGameGift_Ext_List, OperationEnum.Create));//确定传进来的值是新数据
+                        _tp.AddRange(CRMCommon.OperationSQLTrans<XF_GIFTBAG_EXT>(VipGameGift_Ext_List.Where(a => a.XF_GIFTBAGID == GiftBag.XF_GIFTBAGID).ToList(), OperationEnum.Create));//确定传进来的值是新数据
                     }
                 }
             }
