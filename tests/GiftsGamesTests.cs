@@ -150,10 +150,13 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(new[] { "M01", "M02" }, info.EB_ITEM_RULE_MALL_List.Select(m => m.EB_MALLID).OrderBy(m => m).ToArray());
             Assert.Equal(40m, info.EB_ITEM_RULE_INVOLVEDITEM_List.First(i => i.XF_ITEMNO == "G01").XF_BONUS);
 
-            // a clerk who sees only M01 gets the rule without full permission
+            // a clerk who sees only M01 gets the rule without full permission, and M01 as his
             var clerk = GiftRuleLogic.GetGiftRuleInfo("R1", "clerk", "C01");
             Assert.Equal("0", clerk.EB_ITEM_RULE.XF_HASPERMIT);
-            Assert.All(clerk.EB_ITEM_RULE_MALL_List, m => Assert.Equal("0", m.XF_HASPERMIT));
+            Assert.Equal("M01:1,M02:0", string.Join(",", clerk.EB_ITEM_RULE_MALL_List.OrderBy(m => m.EB_MALLID).Select(m => m.EB_MALLID + ":" + m.XF_HASPERMIT)));
+            // seeing M02 as well, he has full permission (the rule's item rows do not count against it)
+            Db.Exec("insert into eb_data_role_detail (eb_role_code, eb_circleid, eb_mallid) values ('R1', 'C01', 'M02')");
+            Assert.Equal("1", Assert.Single(GiftRuleLogic.GetGiftRuleList("clerk", "C01", ref level)).XF_HASPERMIT);
 
             var dup = Assert.ThrowsAny<EX>(() => SaveRule("R1", "I0", OperationEnum.ADD, 40, 0));
             Assert.Equal("18001", dup.Code);
@@ -210,6 +213,8 @@ namespace VIPCoreLibrary.Tests
                 "eb_supplier", "eb_item_trfouth", "eb_item_trfoutd", "eb_item_trfind", "eb_item_grh", "eb_item_gritem", "eb_item_stkcnt", "eb_item_group");
             Db.Exec("update eb_item_library set xf_suppcode = 'SUP', xf_aucost = 10");
             Db.Exec("insert into eb_supplier (eb_supplier_id, eb_name) values ('SUP', 'Supplier')");
+            // the supplier's tax rate went from 6 to 13 ten days ago
+            Db.Exec("insert into eb_item_supptaskrate (xf_suppcode, xf_effectdate, xf_inputvat) values ('SUP', ?, 6)", DateTime.Today.AddDays(-100));
             Db.Exec("insert into eb_item_supptaskrate (xf_suppcode, xf_effectdate, xf_inputvat) values ('SUP', ?, 13)", DateTime.Today.AddDays(-10));
             Db.Exec("insert into eb_item_qtyadjh (xf_qtyadjno, xf_storecode, xf_status) values ('QA1', 'S01', '10')");
             Db.Exec("insert into eb_item_costadjh (xf_costadjno, xf_localstorecode, xf_status) values ('CA1', 'S01', '10')");
@@ -253,12 +258,16 @@ namespace VIPCoreLibrary.Tests
             var tree = GiftLogic.GetItemGroup();
             Assert.Equal("A1", tree.children.Single().children.Single().id);
 
-            // lending a gift out and taking it back moves the stock and writes the movements
+            // lending a gift out and taking it back moves the stock and writes the movements; being dated
+            // before S01's balance dates, it moves those back, and S02's stay
+            foreach (string store in new[] { "S01", "S02" })
+                Db.Exec("insert into eb_item_movstatloc (xf_costcenter, xf_storecode, xf_costballastmodify, xf_qohballastupdate) values ('C01', ?, ?, ?)", store, DateTime.Today.AddDays(5), DateTime.Today.AddDays(5));
             Assert.True(DBHelper.dataaccess.TransRunQuery(GiftLogic.Item_Loan("L1", "G01", "S01", "u1", true), CommandType.Text));
             Assert.Equal(4m, Dec("select xf_qoh from eb_item_itemext where xf_plu = 'G01'"));
             Assert.True(DBHelper.dataaccess.TransRunQuery(GiftLogic.Item_Loan("L1", "G01", "S01", "u1", false), CommandType.Text));
             Assert.Equal(5m, Dec("select xf_qoh from eb_item_itemext where xf_plu = 'G01'"));
             Assert.Equal("SA,SR", Db.Value("select group_concat(xf_txtype order by xf_txtype) from eb_item_itemdm where xf_docno = 'L1'"));
+            Assert.Equal("S01", Db.Value("select group_concat(xf_storecode) from eb_item_movstatloc where xf_qohballastupdate < ?", DateTime.Today));
             // a gift new to a store gets its stock rows; taking out more than there is fails
             GiftLogic.GPool(new EB_ITEM_ITEMDM { XF_DOCNO = "D1", XF_TXTYPE = "GR", XF_PLU = "G02", XF_STYLE = "G02", XF_STORECODE = "S02", XF_QTY = 3, XF_COST = 30, XF_COSTCENTER = "C01", XF_TXDATE = DateTime.Now });
             Assert.Equal("11007", Assert.ThrowsAny<EX>(() => GiftLogic.GPool(new EB_ITEM_ITEMDM { XF_TXTYPE = "SA", XF_PLU = "G02", XF_STORECODE = "S01", XF_QTY = -6, XF_TXDATE = DateTime.Now })).Code);
@@ -275,6 +284,9 @@ namespace VIPCoreLibrary.Tests
             GiftLogic.CheckVIP(DBHelper.dataaccess, "V000001", "M01");
             Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('M02', 'C01', 'Mall two')");
             GiftLogic.CheckVIP(DBHelper.dataaccess, "V000001", "M02");
+            // a mall of another circle, where the member has no card
+            Db.Exec("insert into eb_mall (eb_mallid, eb_circleid, eb_name) values ('M03', 'C02', 'Mall three')");
+            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => GiftLogic.CheckVIP(DBHelper.dataaccess, "V000001", "M03")).Code);
             Db.Exec("update xf_vip set xf_active = '0'");
             Assert.Equal("2001", Assert.ThrowsAny<EX>(() => GiftLogic.CheckVIP(DBHelper.dataaccess, "V000001", "M01")).Code);
         }
@@ -384,6 +396,9 @@ namespace VIPCoreLibrary.Tests
 
             Assert.Equal("8002", Assert.ThrowsAny<EX>(() => LargessLogic.LargessModify(Largess("L1", "Birthday", 50), null, OperationEnum.Create)).Code);
             Assert.Equal("8003", Assert.ThrowsAny<EX>(() => LargessLogic.LargessModify(Largess("L4", "Birthday", 0), null, OperationEnum.Create)).Code);
+            var unset = Largess("L6", "Welcome", 10);
+            unset.EB_EXPIRATIONDATE = DateTime.MinValue;
+            Assert.Equal("1009", Assert.ThrowsAny<EX>(() => LargessLogic.LargessModify(unset, null, OperationEnum.Create)).Code);
             Assert.Equal("1009", Assert.ThrowsAny<EX>(() => LargessLogic.GetVIPLargess("C01", "")).Code);
         }
     
@@ -455,6 +470,19 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(2m, Dec("select count(*) from xf_ticketserial where xf_active = '0'"));
             Assert.Equal("-1", Db.Value("select xf_action from xf_salesgiftledger where xf_parent_id = ?", have.SalesGiftLedgerId));
             Assert.Equal("0", SalesGiftLogic.CheckHaveSalesGift(key).IsHaveSalesGift_Status);
+            // returning a sale that earned no gift has nothing to take back
+            Assert.True(SalesGiftLogic.ReutnSalesGift(new SalesData_PK { TxDateTime = sale.TxDateTime, StoreId = "S01", TillId = "01", DocNo = "D999" }, "u1"));
+
+            // a second sale's gift, its coupons since voided and the member's points spent, is short ("2")
+            sale.DocNo = "D101";
+            sql = new List<TransParams>();
+            SalesGiftLogic.GetSalesGift(rule.ruleData, rule.ruleCollection.Single(c => c.XF_COLLECTTYPE == "Range"), pd, sql, "S1");
+            Assert.True(DBHelper.dataaccess.TransRunQuery(sql, CommandType.Text));
+            Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, xf_action, xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_bonus) values ('BL2', 'V000001', 'S', ?, 'S01', '01', 'D101', 300)", DateTime.Today);
+            foreach (DataRow serial in Db.Rows("select eb_serialid from xf_ticketserial where xf_active = '1'").Rows)
+                Assert.True(TicketLogic.InvalidTicketSerialId("V000001", serial[0].ToString(), "u1", "M01"));
+            Assert.True(BonusLogic.System_AdjustmentBonus("V000001", "M01", -1000));
+            Assert.Equal("2", SalesGiftLogic.CheckHaveSalesGift(new SalesData_PK { TxDateTime = sale.TxDateTime, StoreId = "S01", TillId = "01", DocNo = "D101" }).IsHaveSalesGift_Status);
 
             Assert.Equal("1003", Assert.ThrowsAny<EX>(() => SalesGiftLogic.SelectSalesGift("SG9", "admin")).Code);
             Assert.Equal("14001", Assert.ThrowsAny<EX>(() => SaveSalesGift("SG2", OperationEnum.ADD, 6)).Code);
@@ -497,14 +525,28 @@ namespace VIPCoreLibrary.Tests
             var one = new List<VIP_SalesOfGift_SalesData> { list.First(r => r.DocNo == "D1") };
             SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref one, ref levels, ref sum);
             Assert.Equal(100m, Assert.Single(levels).XF_AMOUNT);
+            // 150 + 60 + 40 covers the 100 level twice: the receipts kept for it cover 200, only the 40 is left
+            foreach (var sale in new[] { new object[] { "D4", 60m }, new object[] { "D5", 40m } })
+                Db.Exec("insert into xf_bonusledger (xf_bonusledgerid, xf_vipcode, xf_action, xf_txdate, eb_storeid, xf_tillid, xf_docno, xf_amount, xf_bonus) values (?, 'V000001', 'S', ?, 'S01', '01', ?, ?, 0)",
+                    "BL" + sale[0], DateTime.Today, sale[0], sale[1]);
+            var three = new[] { "D1", "D4", "D5" }.Select(d => new VIP_SalesOfGift_SalesData { TxDateTime = DateTime.Now, StoreId = "S01", TillId = "01", DocNo = d }).ToList();
+            Assert.Equal(2m, SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref three, ref levels, ref sum));
+            Assert.Equal(new[] { "D1", "D4" }, three.Select(r => r.DocNo).OrderBy(d => d).ToArray());
+            // 200 alone covers the 100 level twice, more than the 1 left in stock
+            Db.Exec("update xf_salesofgiftlevel set eb_qoh = 1 where xf_amount = 100");
+            var two = new List<VIP_SalesOfGift_SalesData> { list.First(r => r.DocNo == "D2") };
+            Assert.Equal("14034", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref two, ref levels, ref sum)).Code);
 
             Db.Exec("insert into xf_salesofgiftledger (eb_id, xf_salesofgiftid, xf_salesofgifttypeid, xf_vipcode, xf_exchange_datetime, eb_count, xf_action) values ('L1', 'SO1', 'TY', 'V000001', ?, 1, '1')", DateTime.Now);
             var count = SalesOfGift_30_Logic.GetVip_SalesOfGift_CountData("V000001", "SO1");
             Assert.Equal(1m, count.Vip_Day_Over_Count);
             Assert.Equal(1m, count.Vip_Day_HasBeen_Count);
 
-            // two more today pass the rule's daily limit of 2; a receipt already used; an unknown rule
+            // 4 redeemed a year ago to the day count in neither today's nor this month's limits
+            Db.Exec("insert into xf_salesofgiftledger (eb_id, xf_salesofgiftid, xf_salesofgifttypeid, xf_vipcode, xf_exchange_datetime, eb_count, xf_action) values ('L0', 'SO1', 'TY', 'V000001', ?, 4, '1')", DateTime.Now.AddYears(-1));
             var again = receipts.Select(r => new VIP_SalesOfGift_SalesData { TxDateTime = r.XF_TXDATETIME, StoreId = r.EB_STOREID, TillId = r.XF_TILLID, DocNo = r.XF_DOCNO }).ToList();
+            Assert.Equal(1m, SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref again, ref levels, ref sum, 1, false));
+            // two more today pass the rule's daily limit of 2; a receipt already used; an unknown rule
             Assert.Equal("14022", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref again, ref levels, ref sum, 2, false)).Code);
             var used = new List<VIP_SalesOfGift_SalesData> { new VIP_SalesOfGift_SalesData { TxDateTime = DateTime.Now, StoreId = "S01", TillId = "01", DocNo = "D3" } };
             Assert.Equal("14006", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref used, ref levels, ref sum)).Code);
@@ -517,10 +559,10 @@ namespace VIPCoreLibrary.Tests
             Member();
             Ticket();
             Db.Clear("xf_vipgame", "xf_vipgamegift", "xf_vipgamegift_ext", "xf_vipgamegrade", "xf_vipgametype", "xf_vipgameledger", "xf_vipgameledger_gift");
-            Assert.True(VIPGameLogic.VIPGameGiftModify(new List<XF_VIPGAMEGIFT> { new XF_VIPGAMEGIFT { XF_GAMEGIFTID = "GG1", XF_DESCI = "Coupon and 20 points" } }, OperationEnum.Add,
-                new List<XF_VIPGAMEGIFT_EXT> { new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG1", XF_TYPE = "0", XF_TICKETID = "T01", XF_VALUE = 1 }, new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG1", XF_TYPE = "1", XF_VALUE = 20 } }));
-            Assert.True(VIPGameLogic.VIPGameGiftModify(new List<XF_VIPGAMEGIFT> { new XF_VIPGAMEGIFT { XF_GAMEGIFTID = "GG2", XF_DESCI = "80 points" } }, OperationEnum.Add,
-                new List<XF_VIPGAMEGIFT_EXT> { new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG2", XF_TYPE = "1", XF_VALUE = 80 } }));
+            // both prizes saved in one call, each with its own contents
+            Assert.True(VIPGameLogic.VIPGameGiftModify(new List<XF_VIPGAMEGIFT> { new XF_VIPGAMEGIFT { XF_GAMEGIFTID = "GG1", XF_DESCI = "Coupon and 20 points" }, new XF_VIPGAMEGIFT { XF_GAMEGIFTID = "GG2", XF_DESCI = "80 points" } }, OperationEnum.Add,
+                new List<XF_VIPGAMEGIFT_EXT> { new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG1", XF_TYPE = "0", XF_TICKETID = "T01", XF_VALUE = 1 }, new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG1", XF_TYPE = "1", XF_VALUE = 20 },
+                    new XF_VIPGAMEGIFT_EXT { XF_GAMEGIFTID = "GG2", XF_TYPE = "1", XF_VALUE = 80 } }));
             // a guess-the-number game: 50 or more wins GG1, 100 or more wins GG2; a play costs grade G1 10 points
             Assert.True(VIPGameLogic.VIPGameModify(new XF_VIPGAME
             {
@@ -541,6 +583,10 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(1010m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
             Assert.Equal("GG1", Db.Value("select xf_gamegiftid from xf_vipgameledger where eb_ledgerid = ?", won.LedgerId));
             Assert.Equal("GAME1", Db.Value("select xf_gameid from xf_ticketledger where xf_game_ledgerid = ?", won.LedgerId));
+            // with the prize coupon run out, a play that wins it fails and the member keeps his points
+            Db.Exec("update xf_ticket_batch set eb_qoh = 0 where xf_batchid = 'TB1'");
+            Assert.Equal("7058", Assert.ThrowsAny<EX>(() => VIPGameLogic.VIPGame_Play("V000001", "M01", "GAME1", 60)).Code);
+            Assert.Equal(1010m, Dec("select sum(xf_bonus) from xf_bonuspool where xf_vipcode = 'V000001'"));
 
             var second = VIPGameLogic.VIPGame_Play("V000001", "M01", "GAME1", 120);
             Assert.Equal("GG2", second.XF_VIPGAME_GIFT.XF_GAMEGIFTID);
