@@ -367,6 +367,19 @@ namespace VIPCoreLibrary.Tests
             empty.ItemList[0].ItemNo = "";
             ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(empty));
             Assert.Equal("4014", ex.Code);
+
+            // negative points allowed: a sale paid with more points than the member has; its return cancels the debt
+            Db.Clear("xf_bonusworth");
+            Db.Exec("insert into xf_bonusworth (xf_bonusworthid, eb_effect_datetime, eb_expirydate, eb_circleid, xf_isreview, eb_isdelete, xf_seq, eb_basebonus, eb_basebonus_to_amount) values ('W1', ?, ?, 'PC1', '1', '0', 1, 100, 10)", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(9));
+            Db.Exec("insert into eb_params (str_key, str_value) values ('LessBonus', '1')");
+            BonusLogic.System_AdjustmentBonus("PV000001", "PM1", 100);
+            DateTime owedAt = DateTime.Now.AddMinutes(-2);
+            var owe = WsSale("PV000001", "D6", owedAt, 80, 20);
+            owe.TenderList[1].IsBonusWorth = true;   // 20 paid with 200 points
+            Assert.Equal(100 - 200 + 40, WebServiceLogic.Consume_WebService(owe).CurrentBonus);
+            ret = WsSale("PV000001", "D7", DateTime.Now, -80, -20);
+            ret.Parent_DocNo = "D6"; ret.Parent_StoreId = "PS1"; ret.Parent_TillId = "T1"; ret.Parent_TxDateTime = owedAt.ToString("yyyyMMddHHmmss");
+            Assert.Equal(100, WebServiceLogic.Consume_WebService(ret).CurrentBonus);
         }
 
         [Fact]

@@ -201,8 +201,8 @@ namespace VIPCoreLibrary.IntegralManage
                                     FinalBonus += Math.Abs(l.XF_BONUS);
                                     // A detail with no pool id is the shortfall row that UseBonus
                                     // wrote when the member went negative. No pool row exists to
-                                    // credit, so a new pool row is made with the negated amount,
-                                    // which keeps the debt on the books.
+                                    // credit, so a new pool row gives the amount back, which
+                                    // cancels the negative pool row of that debt.
                                     if (string.IsNullOrEmpty(l.XF_BONUSPOOL_ID))
                                     {
                                         XF_BONUSPOOL B = new XF_BONUSPOOL
@@ -210,12 +210,12 @@ namespace VIPCoreLibrary.IntegralManage
                                             EB_EFFECTDATE = DateTime.MinValue,
                                             EB_EXPIRYDATE = l.EB_EXPIRYDATE,
                                             EB_LASTMODIFY_DATETIME = DateTime.Now,
-                                            XF_BONUS = -l.XF_BONUS,
+                                            XF_BONUS = l.XF_BONUS,
                                             EB_MALLID = l.EB_ORIGINMALLID,
                                             XF_VIPCODE = Ledger.XF_VIPCODE,
                                             EB_CIRCLEID = l.EB_CIRCLEID,
                                             XF_REASONCODE = l.XF_REASONCODE,
-                                            XF_BONUS_ORI = -l.XF_BONUS,
+                                            XF_BONUS_ORI = l.XF_BONUS,
                                             EB_CREATE_DATETIME = DateTime.Now,
                                             EB_ID = Helper.GetSingleUniqueKey(false)
                                         };
