@@ -172,7 +172,7 @@ namespace VIPCoreLibrary.Tests
         public void SetUpPointRules_J13()
         {
             Setup();
-            Db.Clear("eb_userinfo", "eb_data_role_detail");
+            Db.Clear("eb_userinfo", "eb_data_role_detail", "eb_floor");
             Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('admin', 1, 'R0')");
             Public.GetMallCompleteData();
             var stores = new List<XF_VIPBONUSRULESTORE_HASPERMIT>
@@ -204,6 +204,13 @@ namespace VIPCoreLibrary.Tests
             // a user below level 1 sees the rule only with the rights to its stores
             Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('clerk', 0, 'R1')");
             Assert.Equal("0", BonusRuleLogic.GetBonusRuleList("clerk", ref level).Single().XF_HASPERMIT);
+            // ... and sees it, with its expiry date, once a role grants the mall of those stores
+            Db.Exec("insert into eb_floor (eb_floorid, eb_buildingid) values ('PF1', 'PB1')");
+            Db.Exec("update eb_store set eb_floorid='PF1'");
+            Db.Exec("insert into eb_data_role_detail (eb_role_code, eb_storeid, eb_floorid, eb_buildingid, eb_mallid, eb_circleid) values ('R1', '-', '*', '*', 'PM1', 'PC1')");
+            var granted = BonusRuleLogic.GetBonusRuleList("clerk", ref level).Single();
+            Assert.Equal("1", granted.XF_HASPERMIT);
+            Assert.Equal(DateTime.Today.AddYears(1), granted.EB_EXPIRYDATE);
 
             var ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 2, "B0"), OperationEnum.Add, stores, null, null)));
             Assert.Equal("6002", ex.Code);

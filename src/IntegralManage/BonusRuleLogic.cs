@@ -163,7 +163,7 @@ namespace VIPCoreLibrary.IntegralManage
             {
                 Sql = @"SELECT H.XF_RULEID,H.XF_SEQ,H.XF_RULEDESCI,H.EB_TYPE,H.EB_LASTMODIFY_DATETIME,H.EB_LASTMODIFYBY,H.EB_CREATE_DATETIME,H.EB_CREATEBY,H.XF_FROMDATE,H.XF_TODATE,
                         H.EB_BIRTHFLAG,H.EB_WEEK,H.EB_DAYNUM,H.EB_LOGIC,H.EB_BIRTHMMFLAG,H.XF_SHIPPINGTIME,H.XF_VIPCONDITION,H.XF_GRADE,H.XF_FROMVIPCARDNO,H.XF_TOVIPCARDNO,H.XF_SEX,
-                        H.EB_CIRCLEID,H.EB_MALLID,H.EB_INVOLVEMALLID,H.EB_BIRTHWEEKFLAG, CASE WHEN SCNT >= 1 THEN '0' ELSE '1' END XF_HASPERMIT FROM XF_RULEMAIN H
+                        H.EB_CIRCLEID,H.EB_MALLID,H.EB_INVOLVEMALLID,H.EB_BIRTHWEEKFLAG,H.EB_EXPIRYDATE, CASE WHEN SCNT >= 1 THEN '0' ELSE '1' END XF_HASPERMIT FROM XF_RULEMAIN H
                         left join (SELECT XF_RULEID, count(1) cnt, sum(case when S.EB_STOREID is null then 1 else 0 end) scnt  FROM XF_RULECOLLECTION D
                         LEFT JOIN 
                         (
@@ -176,7 +176,7 @@ namespace VIPCoreLibrary.IntegralManage
                               (eb_storeid = '*' or eb_storeid=s.eb_storeid) or 
                               (
                                 (eb_floorid = '*' or eb_floorid = f.eb_floorid) and (eb_buildingid = '*' or eb_buildingid = f.eb_buildingid) 
-                                and (eb_mallid = '*' and eb_circleid = m.eb_circleid) and (eb_circleid = '*' or eb_circleid = m.eb_circleid)
+                                and (eb_mallid = '*' or eb_mallid = m.eb_mallid) and (eb_circleid = '*' or eb_circleid = m.eb_circleid)
                               )
                             )
                           ))
