@@ -301,6 +301,15 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("Store", cfg.BonusRuleStyle);
             Assert.Equal(15, cfg.BonusRuleBonus);
             Assert.Equal("Catalog", BonusRuleLogic.GetGradeBonusConfig(vip, Sale("PS3", "D5", 10)).BonusRuleStyle);
+            // a rule of the 11th and 12th of a month is not the rule of the 1st
+            var days = BonusRule("RD", 8, "B2");
+            days.EB_LOGIC = "And"; days.EB_DAYNUM = "11,12"; days.XF_FROMDATE = new DateTime(2020, 1, 1); days.XF_TODATE = new DateTime(2020, 1, 31);
+            Db.InRequest(() => BonusRuleLogic.BonusRuleModify(days, OperationEnum.Add, new List<XF_VIPBONUSRULESTORE_HASPERMIT> { new XF_VIPBONUSRULESTORE_HASPERMIT { XF_RULEID = "RD", EB_STOREID = "PS2", EB_ADDBONUS = 5 } }, null, null));
+            var day = Sale("PS2", "D8", 10);
+            day.TxDateTime = new DateTime(2020, 1, 11);
+            Assert.Equal("RD", BonusRuleLogic.GetGradeBonusConfig(vip, day).BonusRuleID);
+            day.TxDateTime = new DateTime(2020, 1, 1);
+            Assert.Null(BonusRuleLogic.GetGradeBonusConfig(vip, day).BonusRuleID);
 
             // no points for a frozen card
             Db.Exec("update xf_vipcardlist set eb_isfreeze='1'");

@@ -444,7 +444,7 @@ namespace VIPCoreLibrary.IntegralManage
 
                     if (!string.IsNullOrEmpty(Rule.EB_DAYNUM))
                     {
-                        if (!Rule.EB_DAYNUM.Contains(SalesData.TxDateTime.Day.ToString()))
+                        if (!Rule.EB_DAYNUM.Split(',').Contains(SalesData.TxDateTime.Day.ToString()))
                         {
                             continue;
                         }
@@ -556,7 +556,7 @@ namespace VIPCoreLibrary.IntegralManage
 
                 if (!string.IsNullOrEmpty(Rule.EB_DAYNUM))
                 {
-                    if (Rule.EB_DAYNUM.Contains(SalesData.TxDateTime.Day.ToString()))
+                    if (Rule.EB_DAYNUM.Split(',').Contains(SalesData.TxDateTime.Day.ToString()))
                     {
                         BonusRuleInfo = BonusRule;
                         break;
