@@ -414,8 +414,9 @@ namespace VIPCoreLibrary.IntegralManage
                     {
                         if (Rule.EB_BIRTHWEEKFLAG == "1")//生日前后3天
                         {
-                            if (!(SalesData.TxDateTime.Date >= Convert.ToDateTime(DateTime.Now.Year + "-" + BaseData.XF_VIP.EB_BIRTHDAY.AddDays(-3).ToString("MM-dd"))
-                                && SalesData.TxDateTime.Date <= Convert.ToDateTime(DateTime.Now.Year + "-" + BaseData.XF_VIP.EB_BIRTHDAY.AddDays(3).ToString("MM-dd"))))
+                            // A window across the new year (birthday near 1 January) starts after it ends in the same year.
+                            DateTime BirthFrom = Convert.ToDateTime(DateTime.Now.Year + "-" + BaseData.XF_VIP.EB_BIRTHDAY.AddDays(-3).ToString("MM-dd")), BirthTo = Convert.ToDateTime(DateTime.Now.Year + "-" + BaseData.XF_VIP.EB_BIRTHDAY.AddDays(3).ToString("MM-dd"));
+                            if (!(SalesData.TxDateTime.Date >= BirthFrom && SalesData.TxDateTime.Date <= BirthTo || BirthFrom > BirthTo && (SalesData.TxDateTime.Date >= BirthFrom || SalesData.TxDateTime.Date <= BirthTo)))
                             {
                                 continue;
                             }
@@ -524,8 +525,8 @@ namespace VIPCoreLibrary.IntegralManage
                 {
                     if (Rule.EB_BIRTHWEEKFLAG == "1")//生日前后3天
                     {
-                        if (SalesData.TxDateTime.Date >= Convert.ToDateTime(DateTime.Now.Year + "-" + BaseData.XF_VIP.EB_BIRTHDAY.AddDays(-3).ToString("MM-dd"))
-                            && SalesData.TxDateTime.Date <= Convert.ToDateTime(DateTime.Now.Year + "-" + BaseData.XF_VIP.EB_BIRTHDAY.AddDays(3).ToString("MM-dd")))
+                        DateTime BirthFrom = Convert.ToDateTime(DateTime.Now.Year + "-" + BaseData.XF_VIP.EB_BIRTHDAY.AddDays(-3).ToString("MM-dd")), BirthTo = Convert.ToDateTime(DateTime.Now.Year + "-" + BaseData.XF_VIP.EB_BIRTHDAY.AddDays(3).ToString("MM-dd"));
+                        if (SalesData.TxDateTime.Date >= BirthFrom && SalesData.TxDateTime.Date <= BirthTo || BirthFrom > BirthTo && (SalesData.TxDateTime.Date >= BirthFrom || SalesData.TxDateTime.Date <= BirthTo))
                         {
                             BonusRuleInfo = BonusRule;
                             break;
