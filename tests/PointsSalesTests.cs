@@ -662,6 +662,10 @@ namespace VIPCoreLibrary.Tests
                 Assert.Equal(122, r.TenderList.Sum(a => a.TenderAmount));
                 Assert.Equal(122, r.ItemList.Sum(a => a.ItemTotalAmount));
                 Assert.Equal(43.85m, r.ItemList[1].ItemTotalAmount);
+                // a free item of two units takes no share
+                var free = PromoSale();
+                free.ItemList.Add(new Item_SalesData { ItemNo = "C", ItemQty = 2, ItemUnitAmount = 0, ItemTotalAmount = 0 });
+                Assert.Equal(122, new SalesManage.PromoLogic(free).RunPromo().TotalAmount);
 
                 // each promotion on its own, the cheapest kept: the whole order 150 - 40
                 AddPromo("P4", "0", 0, "TotalAmount >= 100", "TotalAmount - 40");
@@ -682,6 +686,16 @@ namespace VIPCoreLibrary.Tests
                 bad = PromoSale();
                 bad.TenderList[0].TenderAmount = 90;
                 Assert.Equal("付款方式总计与传入整单价格不符", Assert.ThrowsAny<Exception>(() => new SalesManage.PromoLogic(bad)).Message);
+
+                // a name within a longer one (DocNo in Parent_DocNo) is left to the longer one
+                Db.Clear("eb_promo_detail");
+                AddPromo("P5", "0", 0, "TotalAmount > 0", "case when Parent_DocNo is null then TotalAmount - 10 else TotalAmount end");
+                SalesManage.PromoLogic.li = null;
+                Assert.Equal(140, new SalesManage.PromoLogic(PromoSale()).RunPromo().TotalAmount);
+                // no promotion at all: the order as it came
+                Db.Clear("eb_promo_detail");
+                SalesManage.PromoLogic.li = null;
+                Assert.Equal(150, new SalesManage.PromoLogic(PromoSale()) { TypeRelationShip = "0" }.RunPromo().TotalAmount);
             }
             finally
             {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using EB_CORE.Transform;
 using VIPCoreLibrary.ComboModel;
 namespace VIPCoreLibrary.SalesManage
@@ -156,14 +157,9 @@ namespace VIPCoreLibrary.SalesManage
         /// <returns></returns>
         static string ReplaceParam(string str, DataRow dr)
         {
-            // Replacement is plain substring text in column order, so a column name that is part
-            // of another name or of a SQL keyword also gets replaced. For columns AMT and AMT2,
-            // "AMT2*2" first becomes "(5)2*2". Longer names must not depend on coming later.
-            for (int i = 0; i < dr.Table.Columns.Count; i++)
-            {
-                str = str.Replace(dr.Table.Columns[i].ColumnName, ToSqlLiteral(dr[dr.Table.Columns[i].ColumnName]));
-            }
-            return str;            
+            // Each whole name that is a column is replaced in one pass, so a column name within a
+            // longer name (DocNo in Parent_DocNo) or within a value already put in stays as it is.
+            return Regex.Replace(str, @"\b[A-Za-z_]\w*\b", m => dr.Table.Columns.Cast<DataColumn>().Any(c => c.ColumnName == m.Value) ? ToSqlLiteral(dr[m.Value]) : m.Value);
         }
 
         /// <summary>

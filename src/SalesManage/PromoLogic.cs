@@ -110,7 +110,9 @@ namespace VIPCoreLibrary.SalesManage
                     });
                     // Each promotion ran on its own clone of the original order, so the result
                     // with the lowest TotalAmount is kept and the others are dropped.
-                    ReturnModel = Transform.JsonToObject<Vip_SalesData>(newSD.OrderBy(o => (decimal)o["TotalAmount"]).FirstOrDefault().ToString());
+                    // With no promotion of a known type there is no result, and the order stays as it came.
+                    if (newSD.Count > 0)
+                        ReturnModel = Transform.JsonToObject<Vip_SalesData>(newSD.OrderBy(o => (decimal)o["TotalAmount"]).FirstOrDefault().ToString());
                 }
                 else
                 {
@@ -222,7 +224,8 @@ namespace VIPCoreLibrary.SalesManage
                             // curPrice holds the item total from before the promotion, so each
                             // unit keeps its old share of the item. For example, units 10 and 20
                             // of an item cut from 30 to 24 become 8.00 and 24 - 8.00 = 16.00.
-                            var mult = Math.Round((decimal)unitArray[y]["CurUnitPrice"] / (decimal)curPrice * (decimal)itemArray[i]["ItemTotalAmount"], 2);
+                            // A free item (total 0) has no shares: its last unit takes the whole new total.
+                            var mult = curPrice == 0 ? 0 : Math.Round((decimal)unitArray[y]["CurUnitPrice"] / (decimal)curPrice * (decimal)itemArray[i]["ItemTotalAmount"], 2);
                             unitArray[y]["CurUnitPrice"] = mult;
                             curActual += mult;
                         }
@@ -374,7 +377,7 @@ namespace VIPCoreLibrary.SalesManage
                     {
                         var itemUnitMount = unitArray[y]["CurUnitPrice"];
                         var itemTotal = itemArray[i]["ItemTotalAmount"];
-                        var mult = Math.Round((decimal)unitArray[y]["CurUnitPrice"] / (decimal)curPrice * (decimal)itemArray[i]["ItemTotalAmount"], 2);
+                        var mult = curPrice == 0 ? 0 : Math.Round((decimal)unitArray[y]["CurUnitPrice"] / (decimal)curPrice * (decimal)itemArray[i]["ItemTotalAmount"], 2);
                         unitArray[y]["CurUnitPrice"] = mult;
                         curActual2 += mult;
                     }
