@@ -172,7 +172,7 @@ namespace VIPCoreLibrary.Tests
         public void SetUpPointRules_J13()
         {
             Setup();
-            Db.Clear("eb_userinfo", "eb_data_role_detail");
+            Db.Clear("eb_userinfo", "eb_data_role_detail", "eb_floor");
             Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('admin', 1, 'R0')");
             Public.GetMallCompleteData();
             var stores = new List<XF_VIPBONUSRULESTORE_HASPERMIT>
@@ -204,6 +204,13 @@ namespace VIPCoreLibrary.Tests
             // a user below level 1 sees the rule only with the rights to its stores
             Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('clerk', 0, 'R1')");
             Assert.Equal("0", BonusRuleLogic.GetBonusRuleList("clerk", ref level).Single().XF_HASPERMIT);
+            // ... and sees it, with its expiry date, once a role grants the mall of those stores
+            Db.Exec("insert into eb_floor (eb_floorid, eb_buildingid) values ('PF1', 'PB1')");
+            Db.Exec("update eb_store set eb_floorid='PF1'");
+            Db.Exec("insert into eb_data_role_detail (eb_role_code, eb_storeid, eb_floorid, eb_buildingid, eb_mallid, eb_circleid) values ('R1', '-', '*', '*', 'PM1', 'PC1')");
+            var granted = BonusRuleLogic.GetBonusRuleList("clerk", ref level).Single();
+            Assert.Equal("1", granted.XF_HASPERMIT);
+            Assert.Equal(DateTime.Today.AddYears(1), granted.EB_EXPIRYDATE);
 
             var ex = Assert.ThrowsAny<EX>(() => Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 2, "B0"), OperationEnum.Add, stores, null, null)));
             Assert.Equal("6002", ex.Code);
@@ -294,6 +301,15 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("Store", cfg.BonusRuleStyle);
             Assert.Equal(15, cfg.BonusRuleBonus);
             Assert.Equal("Catalog", BonusRuleLogic.GetGradeBonusConfig(vip, Sale("PS3", "D5", 10)).BonusRuleStyle);
+            // a rule of the 11th and 12th of a month is not the rule of the 1st
+            var days = BonusRule("RD", 8, "B2");
+            days.EB_LOGIC = "And"; days.EB_DAYNUM = "11,12"; days.XF_FROMDATE = new DateTime(2020, 1, 1); days.XF_TODATE = new DateTime(2020, 1, 31);
+            Db.InRequest(() => BonusRuleLogic.BonusRuleModify(days, OperationEnum.Add, new List<XF_VIPBONUSRULESTORE_HASPERMIT> { new XF_VIPBONUSRULESTORE_HASPERMIT { XF_RULEID = "RD", EB_STOREID = "PS2", EB_ADDBONUS = 5 } }, null, null));
+            var day = Sale("PS2", "D8", 10);
+            day.TxDateTime = new DateTime(2020, 1, 11);
+            Assert.Equal("RD", BonusRuleLogic.GetGradeBonusConfig(vip, day).BonusRuleID);
+            day.TxDateTime = new DateTime(2020, 1, 1);
+            Assert.Null(BonusRuleLogic.GetGradeBonusConfig(vip, day).BonusRuleID);
 
             // no points for a frozen card
             Db.Exec("update xf_vipcardlist set eb_isfreeze='1'");
@@ -367,6 +383,19 @@ namespace VIPCoreLibrary.Tests
             empty.ItemList[0].ItemNo = "";
             ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_WebService(empty));
             Assert.Equal("4014", ex.Code);
+
+            // negative points allowed: a sale paid with more points than the member has; its return cancels the debt
+            Db.Clear("xf_bonusworth");
+            Db.Exec("insert into xf_bonusworth (xf_bonusworthid, eb_effect_datetime, eb_expirydate, eb_circleid, xf_isreview, eb_isdelete, xf_seq, eb_basebonus, eb_basebonus_to_amount) values ('W1', ?, ?, 'PC1', '1', '0', 1, 100, 10)", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(9));
+            Db.Exec("insert into eb_params (str_key, str_value) values ('LessBonus', '1')");
+            BonusLogic.System_AdjustmentBonus("PV000001", "PM1", 100);
+            DateTime owedAt = DateTime.Now.AddMinutes(-2);
+            var owe = WsSale("PV000001", "D6", owedAt, 80, 20);
+            owe.TenderList[1].IsBonusWorth = true;   // 20 paid with 200 points
+            Assert.Equal(100 - 200 + 40, WebServiceLogic.Consume_WebService(owe).CurrentBonus);
+            ret = WsSale("PV000001", "D7", DateTime.Now, -80, -20);
+            ret.Parent_DocNo = "D6"; ret.Parent_StoreId = "PS1"; ret.Parent_TillId = "T1"; ret.Parent_TxDateTime = owedAt.ToString("yyyyMMddHHmmss");
+            Assert.Equal(100, WebServiceLogic.Consume_WebService(ret).CurrentBonus);
         }
 
         [Fact]
@@ -633,6 +662,10 @@ namespace VIPCoreLibrary.Tests
                 Assert.Equal(122, r.TenderList.Sum(a => a.TenderAmount));
                 Assert.Equal(122, r.ItemList.Sum(a => a.ItemTotalAmount));
                 Assert.Equal(43.85m, r.ItemList[1].ItemTotalAmount);
+                // a free item of two units takes no share
+                var free = PromoSale();
+                free.ItemList.Add(new Item_SalesData { ItemNo = "C", ItemQty = 2, ItemUnitAmount = 0, ItemTotalAmount = 0 });
+                Assert.Equal(122, new SalesManage.PromoLogic(free).RunPromo().TotalAmount);
 
                 // each promotion on its own, the cheapest kept: the whole order 150 - 40
                 AddPromo("P4", "0", 0, "TotalAmount >= 100", "TotalAmount - 40");
@@ -653,6 +686,16 @@ namespace VIPCoreLibrary.Tests
                 bad = PromoSale();
                 bad.TenderList[0].TenderAmount = 90;
                 Assert.Equal("付款方式总计与传入整单价格不符", Assert.ThrowsAny<Exception>(() => new SalesManage.PromoLogic(bad)).Message);
+
+                // a name within a longer one (DocNo in Parent_DocNo) is left to the longer one
+                Db.Clear("eb_promo_detail");
+                AddPromo("P5", "0", 0, "TotalAmount > 0", "case when Parent_DocNo is null then TotalAmount - 10 else TotalAmount end");
+                SalesManage.PromoLogic.li = null;
+                Assert.Equal(140, new SalesManage.PromoLogic(PromoSale()).RunPromo().TotalAmount);
+                // no promotion at all: the order as it came
+                Db.Clear("eb_promo_detail");
+                SalesManage.PromoLogic.li = null;
+                Assert.Equal(150, new SalesManage.PromoLogic(PromoSale()) { TypeRelationShip = "0" }.RunPromo().TotalAmount);
             }
             finally
             {
