@@ -210,6 +210,8 @@ namespace VIPCoreLibrary.Tests
             var r = Request(code, "2024-01-01"); r.oldmobile = "13800000211"; r.newmobile = "13800000212";
             Assert.Equal("1007", Code(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Mobile)));
             Assert.Equal("2016", Code(() => VIPLogic.VipDataModify(Request(code, "2024-01-01"), VipDataModifyEnum.Modify_FREEZE_ON)));
+            r = Request(code, "2024-01-01"); r.mallid = "M02";
+            Assert.Equal("2001", Code(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_Action_OFF)));
             r = Request(code, "2024-01-01"); r.cardno = "NOSUCH";
             Assert.Equal("1009", Code(() => VIPLogic.VipDataModify(r, VipDataModifyEnum.Modify_OpenCardMallId)));
             r.mallid = "M99";
@@ -501,8 +503,8 @@ namespace VIPCoreLibrary.Tests
             Db.Exec("insert into eb_floor (eb_floorid, eb_buildingid) values ('F1', 'B1'), ('F2', 'B2')");
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_name, eb_floorid) values ('S1', 'M01', 'Shop one', 'F1'), ('S2', 'M01', 'Shop two', 'F2')");
             Db.Exec("insert into eb_catalog (eb_catalogid, eb_desc) values ('CA', 'Food')");
-            Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('admin', 1, null), ('clerk', 2, 'R1')");
-            Db.Exec("insert into eb_data_role_detail (eb_role_code, eb_storeid, eb_floorid, eb_buildingid, eb_mallid, eb_circleid) values ('R1', 'S1', '-', '-', '-', '-')");
+            Db.Exec("insert into eb_userinfo (str_user_code, int_level, eb_datapermit) values ('admin', 1, null), ('clerk', 2, 'R1'), ('mgr', 2, 'R2')");
+            Db.Exec("insert into eb_data_role_detail (eb_role_code, eb_storeid, eb_floorid, eb_buildingid, eb_mallid, eb_circleid) values ('R1', 'S1', '-', '-', '-', '-'), ('R2', '-', '*', '*', 'M01', 'C01')");
 
             var stores = new List<XF_VIPGRADESTORE> { new XF_VIPGRADESTORE { XF_GRADE = "G3", EB_STOREID = "S1", XF_AMOUNT = 10, XF_BONUS = 2 }, new XF_VIPGRADESTORE { XF_GRADE = "G3", EB_STOREID = "S2", XF_AMOUNT = 20, XF_BONUS = 1 } };
             var catalogs = new List<XF_VIPGRADECATALOG> { new XF_VIPGRADECATALOG { XF_GRADE = "G3", XF_CATALOGCODE = "CA", XF_AMOUNT = 5, XF_BONUS = 1 } };
@@ -510,6 +512,8 @@ namespace VIPCoreLibrary.Tests
             Assert.True(GradeLogic.VipGradeModify(NewGrade("G3", 3), OperationEnum.Add, stores, categories, catalogs));
             var clerk = GradeLogic.GetVipGradeInfo("G3", "clerk");
             Assert.Equal("S1|1,S2|0", string.Join(",", clerk.XF_VIPGRADESTORE_List.OrderBy(x => x.EB_STOREID).Select(x => x.EB_STOREID + "|" + x.XF_HASPERMIT)));
+            // A rule naming mall M01 (any floor) grants each of its stores.
+            Assert.Equal("S1|1,S2|1", string.Join(",", GradeLogic.GetVipGradeInfo("G3", "mgr").XF_VIPGRADESTORE_List.OrderBy(x => x.EB_STOREID).Select(x => x.EB_STOREID + "|" + x.XF_HASPERMIT)));
             // An edit writes only the fields it is given and replaces the ratio lists.
             Assert.True(GradeLogic.VipGradeModify(new XF_VIPGRADE { XF_GRADE = "G3", XF_DESCI = "Gold", XF_EFFECTIVE_DATE = DateTime.Today }, OperationEnum.Edit, stores.Take(1).ToList(), new List<XF_VIPGRADECATEGORY>(), catalogs));
             var admin = GradeLogic.GetVipGradeInfo("G3", "admin");

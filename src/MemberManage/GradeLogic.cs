@@ -179,7 +179,7 @@ namespace VIPCoreLibrary.MemberManage
                         select 1 from EB_DATA_ROLE_DETAIL 
                         where eb_role_code = (select eb_datapermit from eb_userinfo where str_user_code = ?)
                         and ((eb_storeid = '*' or eb_storeid=bs.eb_storeid) or ((eb_floorid = '*' or eb_floorid = f.eb_floorid) and 
-                        (eb_buildingid = '*' or eb_buildingid = f.eb_buildingid) and (eb_mallid = '*' and eb_circleid = m.eb_circleid) 
+                        (eb_buildingid = '*' or eb_buildingid = f.eb_buildingid) and (eb_mallid = '*' or eb_mallid = m.eb_mallid) 
                         and (eb_circleid = '*' or eb_circleid = m.eb_circleid)))
                     )
                     union all
@@ -193,7 +193,7 @@ namespace VIPCoreLibrary.MemberManage
                         select 1 from EB_DATA_ROLE_DETAIL 
                         where eb_role_code = (select eb_datapermit from eb_userinfo where str_user_code = ?)
                         and ((eb_storeid = '*' or eb_storeid=bs.eb_storeid) or ((eb_floorid = '*' or eb_floorid = f.eb_floorid) and 
-                        (eb_buildingid = '*' or eb_buildingid = f.eb_buildingid) and (eb_mallid = '*' and eb_circleid = m.eb_circleid) 
+                        (eb_buildingid = '*' or eb_buildingid = f.eb_buildingid) and (eb_mallid = '*' or eb_mallid = m.eb_mallid) 
                         and (eb_circleid = '*' or eb_circleid = m.eb_circleid)))
                     )", new List<dsParams>() { new dsParams("xf_grade1", GradeId), new dsParams("str_user_code1", User), new dsParams("xf_grade2", GradeId), new dsParams("str_user_code2", User) }, null, CommandType.Text).ToList<XF_VIPGRADESTORE_Info>(a => a);
 

@@ -972,7 +972,7 @@ namespace VIPCoreLibrary.MemberManage
                 }
                 if (VipDataModify != VipDataModifyEnum.Modify_VIPCardNo && VipDataModify != VipDataModifyEnum.Modify_OpenCardMallId)
                 {
-                    vipcard = SysbaseModel<XF_VIPCARDLIST>.Get("XF_VIPCODE=? and EB_CIRCLEID=?", NH.getParam(Request.vipcode, CheckMall.EB_CIRCLEID));
+                    vipcard = Validation.ObjCheckNull(SysbaseModel<XF_VIPCARDLIST>.Get("XF_VIPCODE=? and EB_CIRCLEID=?", NH.getParam(Request.vipcode, CheckMall.EB_CIRCLEID)), "不是有效会员", "2001");
                     vipledger.XF_ORIGINAL_CARDNO = vipcard.XF_VIPCARDNO;
                     vipledger.XF_TARGET_CARDNO = vipcard.XF_VIPCARDNO;
                 }
