@@ -43,7 +43,7 @@ namespace VIPCoreLibrary.MemberManage
                 Validation.CheckExp(Grade.XF_STANDARDBONUS <= 0 || Grade.XF_DAYSTANDARDBONUS <= 0 || Grade.XF_MONTHSTANDARDBONUS <= 0, "等级的升级标准的积分不能小于等于零", "5003");
             }
             Validation.CheckExp(Grade.XF_CONTINUEDAMT < 0, "等级的续卡金额不能小于零", "5005");
-            Validation.CheckExp(Grade.XF_DEFAULTAMT < 0 && Grade.XF_DEFAULTBONUS < 0, "等级的默认积分比例有误", "5012");
+            Validation.CheckExp(Grade.XF_DEFAULTAMT < 0 || Grade.XF_DEFAULTBONUS < 0, "等级的默认积分比例有误", "5012");
             if (Type == OperationEnum.Add)
             {
                 Validation.CheckExp(XF_VIPGRADE.ExistByPK(Grade.XF_GRADE), "该等级ID已存在", "5008");

@@ -79,7 +79,7 @@ namespace VIPCoreLibrary.MemberManage
             {
                 if (!string.IsNullOrEmpty(VipMobile.EB_MOBILE))
                 {
-                    if (VipMobile.EB_MOBILE.Substring(0, 2)!="09")
+                    if (!VipMobile.EB_MOBILE.StartsWith("09"))
                     {
                         Validation.CheckExp(!Regex.IsMatch(VipMobile.EB_MOBILE, @"^1[3456789]\d{9}$"), "手机号格式有误", "2010");
                     }
