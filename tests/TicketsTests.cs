@@ -275,6 +275,11 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("7029", Assert.ThrowsAny<EX>(() => WebServiceManage.WebServiceLogic.SelectTicketInfo_Store("V001", "", sale)).Code);
             Assert.Equal("7040", Assert.ThrowsAny<EX>(() => TicketLogic.CheckTicketInfo("V001", "A1", "S01")).Code);
             Assert.Equal("7013", Assert.ThrowsAny<EX>(() => TicketLogic.CheckTenderID("A2")).Code);
+
+            // The till finds the member by mobile too, but not once its card is frozen.
+            Assert.Equal("A1", Assert.Single(TicketLogic.GetCRMTicker("13800000001", "S01", 200, "0")).TenderID);
+            Assert.True(MemberManage.VIPLogic.VipDataModify(new VipDataModifyRequest { vipcode = "V001", user = "u1", mallid = "M01", LastModify_Datetime = "2024-01-02", cardno = "CARD1" }, VipDataModifyEnum.Modify_FREEZE_ON));
+            Assert.Equal("2001", Assert.ThrowsAny<EX>(() => TicketLogic.GetCRMTicker("13800000001", "S01", 200, "0")).Code);
         }
 
         [Fact]
@@ -361,6 +366,9 @@ namespace VIPCoreLibrary.Tests
             Assert.True(TicketLogic.TicketReturn("V001", wrong.EB_LEDGERID, "u1"));
             Assert.Equal("1", Db.Value("select xf_active from xf_ticketserial where eb_serialid = 'A4'"));
             Assert.Equal("-50.0000", Db.Value("select xf_amount from xf_ticketledger where eb_serialid = 'A4' and xf_action = 'R'"));
+            // A use is reversed once only, and only a use: not again, nor the serial's issue row.
+            foreach (string id in new[] { wrong.EB_LEDGERID, Db.Value("select eb_ledgerid from xf_ticketledger where eb_serialid = 'A4' and xf_action = 'I'") })
+                Assert.Equal("无效的核销记录", Assert.ThrowsAny<Exception>(() => TicketLogic.TicketReturn("V001", id, "u1")).Message);
             Assert.Empty(TicketLogic.QueryTicketUsedError("V001"));
 
             // A ticket given for points is taken back: serial gone, stock and points restored.

@@ -37,11 +37,10 @@ namespace VIPCoreLibrary.TicketManage
 			var MallId = Validation.ObjCheckNull(Public.GetStoreCompleteData().Where(s => s.EB_STOREID == StoreId).FirstOrDefault(), "没有有效的店铺信息", "9001", null).EB_MALLID;
 			var circleid = Validation.ObjCheckNull(Public.GetMallCompleteData().Where(m => m.EB_MALLID == MallId).FirstOrDefault(), "不是有效的项目号", "10001", null).EB_CIRCLEID;
 
-			// In SQL, AND binds tighter than OR. Only the vip-code branch is checked for active,
-			// not frozen and not expired, and only the card-number branch is limited to the
-			// circle. A match by mobile skips both checks.
+			// The member may be given by code, mobile or card number. Whichever matches, the
+			// member must be active with a card that is not frozen, not expired and in the circle.
 			var vipinfo = dataaccess.GetStringValue(@"select distinct v.xf_vipcode from xf_vip v inner join xf_vipcardlist c on v.xf_vipcode=c.xf_vipcode inner join XF_VIPMOBILELIST m on c.xf_vipcode=m.xf_vipcode
-                                                where v.xf_active='1' and c.eb_isfreeze='0' and c.XF_EXPIRYDATE>=? and v.xf_vipcode=? or m.eb_mobile=? or c.xf_vipcardno=? and c.eb_circleid=?",
+                                                where v.xf_active='1' and c.eb_isfreeze='0' and c.XF_EXPIRYDATE>=? and (v.xf_vipcode=? or m.eb_mobile=? or c.xf_vipcardno=?) and c.eb_circleid=?",
 																   new List<dsParams>() {
 						new dsParams("XF_EXPIRYDATE",DateTime.Now),
 						new dsParams("xf_vipcode", VipCode),
@@ -320,7 +319,9 @@ where xf_vipcode = ?";
 		{
 			using (DataAccess dataaccess = new DataAccess(transcationOn: false))
 			{
-				var ledger = dataaccess.GetTable("select l.* from xf_ticketledger l where eb_ledgerid = ? and xf_vipcode = ?", new List<dsParams> { new dsParams { Value = ledgerid }, new dsParams { Value = vipcode } }, null, CommandType.Text).ToList<XF_TICKETLEDGER>().FirstOrDefault();
+				// Only a use that still carries its transaction id can be reversed: a reversed one
+				// has it cleared below, so a second call finds nothing.
+				var ledger = dataaccess.GetTable("select l.* from xf_ticketledger l where eb_ledgerid = ? and xf_vipcode = ? and xf_action = 'U' and xf_transactionid is not null", new List<dsParams> { new dsParams { Value = ledgerid }, new dsParams { Value = vipcode } }, null, CommandType.Text).ToList<XF_TICKETLEDGER>().FirstOrDefault();
 				if (ledger != null)
 				{
 					List<TransParams> list = new List<TransParams>();
