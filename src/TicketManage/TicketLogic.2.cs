@@ -97,9 +97,8 @@ namespace VIPCoreLibrary.TicketManage
                 {
                     //如果审核状态为已审核   就直接插入 审核人 与审核日期
                     Batch.XF_REVIEWBY = Batch.EB_CREATEBY;
-                    // This copies EB_CREATE_DATETIME before the next line sets it. The review time
-                    // therefore comes from the incoming object, not from the moment of insertion.
-                    Batch.XF_REVIEWBY_DATETIME = Batch.EB_CREATE_DATETIME;
+                    // The review time is the moment of insertion, as the creation time set below.
+                    Batch.XF_REVIEWBY_DATETIME = DateTime.Now;
                 }
 
                 Batch.EB_CREATE_DATETIME = DateTime.Now;
@@ -138,10 +137,10 @@ namespace VIPCoreLibrary.TicketManage
 
                 xtb.XF_BATCHNAME = Batch.XF_BATCHNAME;
                 xtb.EB_LASTMODIFYBY = Batch.EB_LASTMODIFYBY;
-                // Only the name, stock, date and effect-mode fields are copied from the input.
-                // Other columns keep the values just read, so a Modify call cannot change
-                // XF_TICKETID, review state or EB_QTY through this path.
-                xtb.EB_LASTMODIFY_DATETIME = xtb.EB_LASTMODIFY_DATETIME;
+                // Only the name, stock, date and effect-mode fields are copied from the input, and
+                // the modify time is now. Other columns keep the values just read, so a Modify call
+                // cannot change XF_TICKETID, review state or EB_QTY through this path.
+                xtb.EB_LASTMODIFY_DATETIME = DateTime.Now;
                 xtb.EB_QOH = Batch.EB_QOH;
                 xtb.EB_FROMDATE = Batch.EB_FROMDATE;
                 xtb.EB_TODATE = Batch.EB_TODATE;

@@ -179,7 +179,7 @@ namespace VIPCoreLibrary.TicketManage
             TicketLedger.XF_DISCOUNT = Ticket.XF_DISCOUNT;
 
             //发券的相关验证
-            Validation.CheckExp(TicketLedger.XF_ACTION == "U" && TicketLedger.XF_ACTION == "R" && TicketLedger.XF_ACTION == "D" && TicketLedger.XF_ACTION == "T", "该电子券的操作类型有误", "7051");
+            Validation.CheckExp(TicketLedger.XF_ACTION == "U" || TicketLedger.XF_ACTION == "R" || TicketLedger.XF_ACTION == "D" || TicketLedger.XF_ACTION == "T", "该电子券的操作类型有误", "7051");
             //对发券的有效性验证由其它Public方法实现
             Validation.CheckExp(Ticket.XF_VIPOWN == "1" && string.IsNullOrEmpty(TicketLedger.XF_VIPCODE), string.Format("派发的券：{0} 是对应会员的，非会员不可兑换", TicketLedger.XF_TICKETID), "7006");
 

@@ -261,9 +261,9 @@ where xf_vipcode = ?";
 			}
 			using (DataAccess dataaccess = new DataAccess(transcationOn: false))
 			{
-				// No check for an empty result is made here. An unmatched member runs the ledger
-				// query with an empty vip code, where the other list method throws instead.
+				// An unmatched member is refused, as in the other list method.
 				vipcode = dataaccess.GetStringValue(sql, p, CommandType.Text);
+				if (string.IsNullOrEmpty(vipcode)) throw new Exception("无效会员");
 				p = new List<dsParams> { new dsParams { Value = vipcode } };
 				sql = @"select to_char(l.XF_TXDATETIME,'yyyy-mm-dd hh24:mi:ss') txdate, T.XF_DESCI TICKETDESC, EB_SERIALID serialno, l.xf_action type from XF_ticketledger l
 inner join xf_ticket t on t.XF_TICKETID = l.XF_TICKETID

@@ -335,9 +335,9 @@ namespace VIPCoreLibrary.TicketManage
 
             }
 
-            // This block sits outside the EB_ISDELETE guard. It queues amount-tier inserts
-            // whenever a non-empty list is passed, including on a delete.
-            if (TicketAmountList != null && TicketAmountList.Count > 0)   //券的一次性赠券
+            // Amount tiers are written like the other collections, for live tickets only: on a
+            // delete the old rows stay and none are added.
+            if (Ticket.EB_ISDELETE != "1" && TicketAmountList != null && TicketAmountList.Count > 0)   //券的一次性赠券
             {
                 Validation.CheckExp(TicketAmountList.Count(a => string.IsNullOrEmpty(a.XF_RULEID)) > 0, string.Format("【{0}】传入参数：{1} 不能为空", MethodBase.GetCurrentMethod().Name, "TicketAmountList.XF_RULEID"), "1009");
                 // Start and end amounts are only checked for being non-negative. Their order is
