@@ -438,6 +438,8 @@ namespace VIPCoreLibrary.Tests
             var info = SalesGiftLogic.SelectSalesGift("SG1", "admin");
             Assert.Equal(2, info.XF_SALESGIFTMALL_List.Count);
             Assert.Equal("GB1", Assert.Single(info.XF_SALESGIFTLEVEL_List).XF_GIFTBAGID);
+            // a clerk whose role names mall M01 has the rights to M01 alone
+            Assert.Equal("M01:1,M02:0", string.Join(",", SalesGiftLogic.SelectSalesGift("SG1", "clerk").XF_SALESGIFTMALL_List.OrderBy(m => m.EB_MALLID).Select(m => m.EB_MALLID + ":" + m.XF_HASPERMIT)));
             Assert.True(SalesGiftLogic.ReviewBySalesGift("SG1", false, "admin"));
             Assert.Equal("0", Db.Value("select xf_isreview from xf_rulemain where xf_ruleid = 'SG1'"));
             Assert.True(SalesGiftLogic.ReviewBySalesGift("SG1", true, "admin"));

@@ -310,6 +310,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("RD", BonusRuleLogic.GetGradeBonusConfig(vip, day).BonusRuleID);
             day.TxDateTime = new DateTime(2020, 1, 1);
             Assert.Null(BonusRuleLogic.GetGradeBonusConfig(vip, day).BonusRuleID);
+            Assert.False(RuleFlowManage.RuleLogic.CheckCondition(vip, day.TxDateTime, "And", null, null, null, null, null, null, null, null, "11,12", null));   // the sale's rule check
 
             // no points for a frozen card
             Db.Exec("update xf_vipcardlist set eb_isfreeze='1'");

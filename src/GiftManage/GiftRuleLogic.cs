@@ -409,9 +409,7 @@ namespace VIPCoreLibrary.GiftManage
                             //天数条件
                             if (!string.IsNullOrEmpty(Entity.EB_DAYNUM))
                             {
-                                // A substring search, so a day list "15" also accepts days 1 and
-                                // 5.
-                                if (!Entity.EB_DAYNUM.Contains(TxDateTime.Day.ToString()))
+                                if (!Entity.EB_DAYNUM.Split(',').Contains(TxDateTime.Day.ToString()))
                                 {
                                     continue;
                                 }
@@ -507,7 +505,7 @@ namespace VIPCoreLibrary.GiftManage
                             }
                             if (!string.IsNullOrEmpty(Entity.EB_DAYNUM))
                             {
-                                if (Entity.EB_DAYNUM.Contains(TxDateTime.Day.ToString()))
+                                if (Entity.EB_DAYNUM.Split(',').Contains(TxDateTime.Day.ToString()))
                                 {
                                     return Gift;
                                 }

@@ -248,7 +248,7 @@ namespace VIPCoreLibrary.GiftManage
                               (eb_storeid = '*' or eb_storeid=s.eb_storeid) or 
                               (
                                 (eb_floorid = '*' or eb_floorid = f.eb_floorid) and (eb_buildingid = '*' or eb_buildingid = f.eb_buildingid) 
-                                and (eb_mallid = '*' and eb_circleid = m.eb_circleid) and (eb_circleid = '*' or eb_circleid = m.eb_circleid)
+                                and (eb_mallid = '*' or eb_mallid = m.eb_mallid) and (eb_circleid = '*' or eb_circleid = m.eb_circleid)
                               )
                             )
                           ))
@@ -302,7 +302,7 @@ namespace VIPCoreLibrary.GiftManage
                     (
                         select 1 from EB_DATA_ROLE_DETAIL 
                         where eb_role_code = (select eb_datapermit from eb_userinfo where str_user_code = ?)
-                        and (((eb_mallid = '*' and eb_circleid = m.eb_circleid) 
+                        and (((eb_mallid = '*' or eb_mallid = m.eb_mallid) 
                         and (eb_circleid = '*' or eb_circleid = m.eb_circleid)))
                     )
                     union all
@@ -313,7 +313,7 @@ namespace VIPCoreLibrary.GiftManage
                     (
                         select 1 from EB_DATA_ROLE_DETAIL 
                         where eb_role_code = (select eb_datapermit from eb_userinfo where str_user_code = ?)
-                        and (((eb_mallid = '*' and eb_circleid = m.eb_circleid) 
+                        and (((eb_mallid = '*' or eb_mallid = m.eb_mallid) 
                         and (eb_circleid = '*' or eb_circleid = m.eb_circleid)))
                     )
                 ",
@@ -335,7 +335,7 @@ namespace VIPCoreLibrary.GiftManage
                         select 1 from EB_DATA_ROLE_DETAIL 
                         where eb_role_code = (select eb_datapermit from eb_userinfo where str_user_code = ?)
                         and ((eb_storeid = '*' or eb_storeid=s.eb_storeid) or ((eb_floorid = '*' or eb_floorid = f.eb_floorid) and 
-                        (eb_buildingid = '*' or eb_buildingid = f.eb_buildingid) and (eb_mallid = '*' and eb_circleid = m.eb_circleid) 
+                        (eb_buildingid = '*' or eb_buildingid = f.eb_buildingid) and (eb_mallid = '*' or eb_mallid = m.eb_mallid) 
                         and (eb_circleid = '*' or eb_circleid = m.eb_circleid)))
                     )
                     union all
@@ -349,7 +349,7 @@ namespace VIPCoreLibrary.GiftManage
                         select 1 from EB_DATA_ROLE_DETAIL 
                         where eb_role_code = (select eb_datapermit from eb_userinfo where str_user_code = ?)
                         and ((eb_storeid = '*' or eb_storeid=s.eb_storeid) or ((eb_floorid = '*' or eb_floorid = f.eb_floorid) and 
-                        (eb_buildingid = '*' or eb_buildingid = f.eb_buildingid) and (eb_mallid = '*' and eb_circleid = m.eb_circleid) 
+                        (eb_buildingid = '*' or eb_buildingid = f.eb_buildingid) and (eb_mallid = '*' or eb_mallid = m.eb_mallid) 
                         and (eb_circleid = '*' or eb_circleid = m.eb_circleid)))
                     )
                 ",

@@ -124,8 +124,9 @@ namespace VIPCoreLibrary.RuleFlowManage
             }
             if (BirthWeekFlag == "1")//生日前后3天
             {
-                results.Add(TxDateTime.Date >= Convert.ToDateTime(DateTime.Now.Year + "-" + Vip.XF_VIP.EB_BIRTHDAY.AddDays(-3).ToString("MM-dd"))
-                    && TxDateTime.Date <= Convert.ToDateTime(DateTime.Now.Year + "-" + Vip.XF_VIP.EB_BIRTHDAY.AddDays(3).ToString("MM-dd")));
+                // A window across the new year (birthday near 1 January) starts after it ends in the same year.
+                DateTime BirthFrom = Convert.ToDateTime(DateTime.Now.Year + "-" + Vip.XF_VIP.EB_BIRTHDAY.AddDays(-3).ToString("MM-dd")), BirthTo = Convert.ToDateTime(DateTime.Now.Year + "-" + Vip.XF_VIP.EB_BIRTHDAY.AddDays(3).ToString("MM-dd"));
+                results.Add(TxDateTime.Date >= BirthFrom && TxDateTime.Date <= BirthTo || BirthFrom > BirthTo && (TxDateTime.Date >= BirthFrom || TxDateTime.Date <= BirthTo));
             }
             if (BirthMMFlag == "1")
             {
@@ -137,7 +138,7 @@ namespace VIPCoreLibrary.RuleFlowManage
             }
             if (!string.IsNullOrEmpty(DayNum))
             {
-                results.Add(DayNum.Contains(TxDateTime.Day.ToString()));
+                results.Add(DayNum.Split(',').Contains(TxDateTime.Day.ToString()));
             }
             if (!string.IsNullOrEmpty(ShippingTime))
             {

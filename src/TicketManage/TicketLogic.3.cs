@@ -92,10 +92,9 @@ namespace VIPCoreLibrary.TicketManage
 			DataAccess dac = DBHelper.dataaccess;
 			List<TransParams> TempParams = new List<TransParams>();
 
-			// The lock key is built from the operator and quantity, so it serializes only repeat
-			// calls with the same pair; calls from different operators can still read the same
-			// stock at the same time.
-			lock (common.GetLocker("Ticket_GetTicketByNoVip_" + User + Qty.ToString()))
+			// The lock key is the ticket, as in the web service's issue: calls on the same stock
+			// run one at a time.
+			lock (common.GetLocker("Ticket_GetTicketByNoVip_" + TicketId))
 			{
 				List<TicketInfo> templist = Public.GetTicketCompleteData().TicketInfo;
 				XF_TICKET TicketInfo = Validation.ObjCheckNull((from t in templist where t.XF_TICKET.XF_TICKETID == TicketId select t).FirstOrDefault(), "没有有效的券的主档信息", "7001").XF_TICKET;
