@@ -854,7 +854,7 @@ namespace VIPCoreLibrary.MemberManage
                     }
                     if (QueryList != null && QueryList.Count > 0)
                     {
-                        // The pick follows cache order because QueryList is not sorted.
+                        // The pick follows cache order: the grade cache lists grades by sequence, highest first.
                         Grade = QueryList.FirstOrDefault().XF_VIPGRADE.XF_GRADE;
                     }
                     else
