@@ -759,15 +759,15 @@ ON s.eb_storeid =ebext1.xf_storecode",
                 sql += " and eb_circleid=?";
                 dspara.Add(new dsParams("", CircleId));
             }
-            string list = ds.GetStringValue(sql, dspara);
+            string bonus = ds.GetStringValue(sql, dspara);
             // No matching rows makes SUM return null, which is reported as 0.
-            if (string.IsNullOrEmpty(list))
+            if (string.IsNullOrEmpty(bonus))
             {
                 return new decimal(0);
             }
             else
             {
-                return Convert.ToDecimal(list);
+                return Convert.ToDecimal(bonus);
             }
         }
         #region 月结

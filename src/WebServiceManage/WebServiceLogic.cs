@@ -41,7 +41,7 @@ namespace VIPCoreLibrary.WebServiceManage
 
             Validation.CheckExp(string.IsNullOrEmpty(CardNo) && string.IsNullOrEmpty(VipCode) && string.IsNullOrEmpty(Mobile) && string.IsNullOrEmpty(VipId), string.Format("【{0}】传入参数：{1} 不能为空", System.Reflection.MethodBase.GetCurrentMethod().Name, "CardNo或VipCode或Mobile或VipId"), "1009");
 
-            string crmsalesrcode = Validation.ObjCheckNull(Public.GetMallCompleteData().Where(a => a.EB_MALLID == MallId).FirstOrDefault(), "不是有效的项目号", "10001").EB_CIRCLEID;
+            string circleid = Validation.ObjCheckNull(Public.GetMallCompleteData().Where(a => a.EB_MALLID == MallId).FirstOrDefault(), "不是有效的项目号", "10001").EB_CIRCLEID;
 
             string sql = DBHelper.dataaccess.DBType == "MYSQL" ?
                 @"select distinct c.XF_VIPCODE VipCode,c.XF_VIPCARDNO VipCardNo,v.XF_SURNAME SurName,v.XF_ADDRESS1 Address1,v.XF_ADDRESS2 Address2,v.EB_DEFAULTMOBILE Mobile,v.XF_TELEPHONE Telephone,v.XF_BIRTHDAYYYYY BirthdayYYYY,v.XF_BIRTHDAYMM BirthdayMM,v.XF_BIRTHDAYDD BirthdayDD,v.XF_SEX Sex,DATE_FORMAT(c.XF_JOINTDATE,'%Y/%m/%d %H:%i:%s') JoinDate,DATE_FORMAT(c.XF_EFFECTDATE,'%Y/%m/%d %H:%i:%s') EffectDate,DATE_FORMAT(c.XF_EXPIRYDATE,'%Y/%m/%d %H:%i:%s') ExpiryDate,c.XF_GRADE Grade,v.XF_ACTIVE Active,v.XF_POSTAL Postal,v.XF_VIPEMAIL VipEmail,v.XF_VIPID VipId,v.XF_REMARK Remark,v.EB_CARDTYPE IdCardType,c.EB_ISFREEZE IsFreeze,c.eb_mallid OpenCardMallId,c.eb_circleid CircleId,g.xf_discount Discount, 
@@ -60,7 +60,7 @@ inner join XF_VIPGRADE g on g.XF_GRADE=c.XF_GRADE
 where 1=1 ";
 
             List<dsParams> dspara = new List<dsParams>();
-            dspara.Add(new dsParams("eb_circleid", crmsalesrcode));
+            dspara.Add(new dsParams("eb_circleid", circleid));
 
             if (!string.IsNullOrEmpty(CardNo))
             {
@@ -90,7 +90,7 @@ where 1=1 ";
             if (IsThisCircle)
             {
                 sql += " and c.eb_circleid = ? ";
-                dspara.Add(new dsParams("CircleId", crmsalesrcode));
+                dspara.Add(new dsParams("CircleId", circleid));
             }
 
             ReturnVipList = _dataaccess.GetTable(sql, dspara, null, CommandType.Text).ToList<VIPCoreLibrary.ComboModel.Vip_ServiceData_WebService>();
@@ -950,7 +950,7 @@ where 1=1 ";
             Validation.CheckExp(string.IsNullOrEmpty(StoreId), string.Format("【{0}】传入参数：{1} 不能为空", System.Reflection.MethodBase.GetCurrentMethod().Name, "StoreId"), "1009");
             Validation.CheckExp(string.IsNullOrEmpty(TillId), string.Format("【{0}】传入参数：{1} 不能为空", System.Reflection.MethodBase.GetCurrentMethod().Name, "TillId"), "1009");
             Validation.CheckExp(string.IsNullOrEmpty(TransactionId), string.Format("【{0}】传入参数：{1} 不能为空", System.Reflection.MethodBase.GetCurrentMethod().Name, "TransactionId"), "1009");
-            string CircleId = Validation.ObjCheckNull(Public.GetStoreCompleteData().Where(a => a.EB_STOREID == StoreId).FirstOrDefault(), "没有有效的店铺信息", "9001").EB_MALLID;
+            string MallId = Validation.ObjCheckNull(Public.GetStoreCompleteData().Where(a => a.EB_STOREID == StoreId).FirstOrDefault(), "没有有效的店铺信息", "9001").EB_MALLID;
             string webuser = "";
             string source_id = "";
             if (common.CheckTHitem("WebUser"))
@@ -994,7 +994,7 @@ where 1=1 ";
         {
             DataAccess _dataaccess = DBHelper.dataaccess;
             List<TransParams> _translist = new List<TransParams>();
-            VIPCoreLibrary.ComboModel.TicketByNoVipInfo_WebSerivce lstTicketInfo = new ComboModel.TicketByNoVipInfo_WebSerivce();
+            VIPCoreLibrary.ComboModel.TicketByNoVipInfo_WebSerivce returnticket = new ComboModel.TicketByNoVipInfo_WebSerivce();
             Validation.CheckExp(string.IsNullOrEmpty(TicketId), string.Format("【{0}】传入参数：{1} 不能为空", System.Reflection.MethodBase.GetCurrentMethod().Name, "TicketId"), "1009");
             if (string.IsNullOrEmpty(MediaBusinessId)) { MediaBusinessId = "WX"; }
             Validation.CheckExp(Qty <= 0, string.Format("【{0}】传入参数：{1} 不能小于等于零", System.Reflection.MethodBase.GetCurrentMethod().Name, "Qty"), "1009");
@@ -1022,14 +1022,14 @@ where 1=1 ";
                 Validation.CheckExp(qoh < (decimal)Qty, string.Format("超过该电子券剩余库存数量，一次过最多只能发{0}张", qoh), "7043");
                 Validation.CheckExp(xf_ticket.XF_VIPOWN == "1", "不能派发对应会员的电子券", "7038");
 
-                lstTicketInfo.TicketId = TicketId;
-                lstTicketInfo.TicketType = xf_ticket.XF_TYPE;
-                lstTicketInfo.TicketDesci = xf_ticket.XF_DESCI;
-                lstTicketInfo.ExpiryDate = xf_ticket.EB_USE_EXPIRATIONDATE.ToString();
-                lstTicketInfo.Discount = xf_ticket.XF_DISCOUNT;
-                lstTicketInfo.MaxAmt = xf_ticket.XF_AMOUNT;
-                lstTicketInfo.MinAmt = xf_ticket.XF_AMOUNT;
-                lstTicketInfo.IncreaseAmt = 0;
+                returnticket.TicketId = TicketId;
+                returnticket.TicketType = xf_ticket.XF_TYPE;
+                returnticket.TicketDesci = xf_ticket.XF_DESCI;
+                returnticket.ExpiryDate = xf_ticket.EB_USE_EXPIRATIONDATE.ToString();
+                returnticket.Discount = xf_ticket.XF_DISCOUNT;
+                returnticket.MaxAmt = xf_ticket.XF_AMOUNT;
+                returnticket.MinAmt = xf_ticket.XF_AMOUNT;
+                returnticket.IncreaseAmt = 0;
 
                 List<TicketSerialResult> lstserialresult = new List<TicketSerialResult>();
 
@@ -1040,11 +1040,11 @@ where 1=1 ";
                         XF_AMOUNT = xf_ticket.XF_AMOUNT,
                         XF_BONUS = 0,
                         XF_ACTION = "I",
-                        XF_DISCOUNT = lstTicketInfo.Discount,
+                        XF_DISCOUNT = returnticket.Discount,
                         XF_QTY = 1,
                         XF_SERIAL_TYPE = "0",
                         XF_REMARK = "批量派发非会员券（对应媒体商）",
-                        XF_TICKETID = lstTicketInfo.TicketId,
+                        XF_TICKETID = returnticket.TicketId,
                         XF_TXDATETIME = System.DateTime.Now,
                         EB_MALLID = xf_ticket.EB_MALLID,
                         EB_CIRCLEID = xf_ticket.EB_CIRCLEID,
@@ -1060,10 +1060,10 @@ where 1=1 ";
 
                 if (_dataaccess.TransRunQuery(_translist, CommandType.Text))
                 {
-                    lstTicketInfo.SerialId_List = lstserialresult;
+                    returnticket.SerialId_List = lstserialresult;
                 }
 
-                return lstTicketInfo;
+                return returnticket;
 
             }
         }
@@ -1307,9 +1307,9 @@ where 1=1 ";
         /// <returns></returns>
         public static VIPCoreLibrary.ComboModel.Vip_BonusWorthResult_WebService BonusWorth_Query_WebService(string StoreId, string VipCode)
         {
-            string CircleId = Validation.ObjCheckNull(Public.GetStoreCompleteData().Where(a => a.EB_STOREID == StoreId).FirstOrDefault(), "没有有效的店铺信息", "9001").EB_MALLID;
+            string MallId = Validation.ObjCheckNull(Public.GetStoreCompleteData().Where(a => a.EB_STOREID == StoreId).FirstOrDefault(), "没有有效的店铺信息", "9001").EB_MALLID;
             VIPCoreLibrary.ComboModel.Vip_BonusWorthResult_WebService returnvipbonusworth = new ComboModel.Vip_BonusWorthResult_WebService();
-            VIPCoreLibrary.ComboModel.Vip_BonusWorthResult vipbonusworth = VIPCoreLibrary.IntegralManage.BonusWorthLogic.BonusWorth_Query(StoreId, VipCode, CircleId);
+            VIPCoreLibrary.ComboModel.Vip_BonusWorthResult vipbonusworth = VIPCoreLibrary.IntegralManage.BonusWorthLogic.BonusWorth_Query(StoreId, VipCode, MallId);
             returnvipbonusworth.BaseBonus = vipbonusworth.EB_BASEBONUS;
             returnvipbonusworth.BaseBonus_SingleMAX_Amount = vipbonusworth.EB_BASEBONUS_SINGLEMAX_AMOUNT;
             returnvipbonusworth.BaseBonus_To_Amount = vipbonusworth.EB_BASEBONUS_TO_AMOUNT;
