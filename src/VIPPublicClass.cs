@@ -1161,23 +1161,19 @@ desc");
                             var cache = RuleLogic.RuleCache;
                             lock (cache)
                             {
-                            var r = cache.Where(o => ((RuleData)((dynamic)o).ruleData).XF_RULEID == XF_RULEID).FirstOrDefault();
+                                var r = cache.Where(o => ((RuleData)((dynamic)o).ruleData).XF_RULEID == XF_RULEID).FirstOrDefault();
 
-                            if (r == null)
-                            {
-                                cache.Add(newRule);
-                            }
-                            else
-                            {
-                                // Remove and Add run under one lock on the cache list, so other
-                                // threads that lock on it never see the rule missing.
-                                lock (cache)
+                                if (r == null)
                                 {
+                                    cache.Add(newRule);
+                                }
+                                else
+                                {
+                                    // Remove and Add run under one lock on the cache list, so other
+                                    // threads that lock on it never see the rule missing.
                                     cache.Remove(r);
                                     cache.Add(newRule);
                                 }
-
-                            }
                             }
                         }
                     }
