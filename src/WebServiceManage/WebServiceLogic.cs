@@ -1375,9 +1375,7 @@ where 1=1 ";
         /// <returns></returns>
         public static string GetTransactionId_WebService()
         {
-            string ReturnValue = "";
-            ReturnValue = EB_CORE.Helper.GetSingleUniqueKey(false);
-            return ReturnValue;
+            return EB_CORE.Helper.GetSingleUniqueKey(false);
         }
         #endregion
 
