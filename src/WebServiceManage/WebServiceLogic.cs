@@ -114,7 +114,7 @@ where 1=1 ";
             Validation.CheckExp(string.IsNullOrEmpty(Mobile) || Mobile.Length != 11, "手机号格式有误", "2010");
             Validation.CheckExp(string.IsNullOrEmpty(MACAddress), string.Format("【{0}】传入参数：{1} 不能为空", System.Reflection.MethodBase.GetCurrentMethod().Name, "MACAddress"), "1009");
             Validation.CheckExp(string.IsNullOrEmpty(MallId), string.Format("【{0}】传入参数：{1} 不能为空", System.Reflection.MethodBase.GetCurrentMethod().Name, "MallId"), "1009");
-            XF_VIPMACADDRESS macaddress = new XF_VIPMACADDRESS() { XF_MACADDRESS = MACAddress }.GetRecordByField() as XF_VIPMACADDRESS;
+            XF_VIPMACADDRESS macaddress = new XF_VIPMACADDRESS() { XF_MACADDRESS = MACAddress }.GetRecordByField();
             if (macaddress != null)
             {
                 Validation.CheckExp(macaddress.XF_MOBILE != Mobile, "不支持MACAddress对应多个手机!");
@@ -162,12 +162,12 @@ where 1=1 ";
                 _dataaccess.TransRunQuery(_translist, CommandType.Text);
 
                 //返回值
-                XF_VIPGRADE viptype = new XF_VIPGRADE() { XF_GRADE = cardinfo.XF_GRADE }.GetRecordByField() as XF_VIPGRADE;
+                XF_VIPGRADE viptype = new XF_VIPGRADE() { XF_GRADE = cardinfo.XF_GRADE }.GetRecordByField();
                 return new { GradeCode = cardinfo.XF_GRADE, SurName = xfvip.XF_SURNAME, CardNo = cardinfo.XF_VIPCARDNO, VIPCode = xfvip.XF_VIPCODE, GradeInfo = viptype.XF_DESCI, MacAddress = mac.XF_MACADDRESS };
             }
             else
             {
-                XF_VIPMACADDRESS mac = new XF_VIPMACADDRESS() { XF_MOBILE = Mobile }.GetRecordByField() as XF_VIPMACADDRESS;
+                XF_VIPMACADDRESS mac = new XF_VIPMACADDRESS() { XF_MOBILE = Mobile }.GetRecordByField();
                 if (mac == null)
                 {
                     XF_VIPMACADDRESS macaddrss = new XF_VIPMACADDRESS();
@@ -189,8 +189,8 @@ where 1=1 ";
                     _dataaccess.TransRunQuery(_translist, CommandType.Text);
                 }
 
-                var XF_VIPCARDLIST = new XF_VIPCARDLIST() { XF_VIPCODE = vip.XF_VIPCODE }.GetRecordByField() as XF_VIPCARDLIST;
-                XF_VIPGRADE viptype = new XF_VIPGRADE() { XF_GRADE = XF_VIPCARDLIST.XF_GRADE }.GetRecordByField() as XF_VIPGRADE;
+                var XF_VIPCARDLIST = new XF_VIPCARDLIST() { XF_VIPCODE = vip.XF_VIPCODE }.GetRecordByField();
+                XF_VIPGRADE viptype = new XF_VIPGRADE() { XF_GRADE = XF_VIPCARDLIST.XF_GRADE }.GetRecordByField();
                 //返回值
                 return new { GradeCode = XF_VIPCARDLIST.XF_GRADE, CardNo = XF_VIPCARDLIST.XF_VIPCARDNO, SurName = vip.XF_SURNAME, VIPCode = vip.XF_VIPCODE, GradeInfo = viptype.XF_DESCI, MacAddress = MACAddress };
 
@@ -205,7 +205,7 @@ where 1=1 ";
         public static void VipMACRecord(string MACAddress, string MallId, decimal Times)
         {
             DataAccess _dataaccess = DBHelper.dataaccess;
-            var macrecord = new XF_VIPMACADDRESS() { XF_MACADDRESS = MACAddress }.GetRecordByField() as XF_VIPMACADDRESS;
+            var macrecord = new XF_VIPMACADDRESS() { XF_MACADDRESS = MACAddress }.GetRecordByField();
             if (macrecord != null)
             {
                 XF_VIPMACTIMES x = new XF_VIPMACTIMES() { XF_VIPCODE = macrecord.XF_VIPCODE, XF_MALLID = MallId, XF_TXDATE = DateTime.Now, XF_MACADDRESS = MACAddress, XF_TIMES = Times };
@@ -236,7 +236,7 @@ where 1=1 ";
                 string circleid = Validation.ObjCheckNull(Public.GetMallCompleteData().Where(a => a.EB_MALLID == VipUpdateData.MallId).FirstOrDefault(), "不是有效的项目号", "10001").EB_CIRCLEID;
 
                 string keycode = Helper.GetSingleUniqueKey(true);
-                XF_VIP oldvip = Validation.ObjCheckNull(XF_VIP.GetByPK(VipUpdateData.VipCode) as XF_VIP, "不是有效会员", "2001");
+                XF_VIP oldvip = Validation.ObjCheckNull(XF_VIP.GetByPK(VipUpdateData.VipCode), "不是有效会员", "2001");
 
                 //----------2018-09-26 后台会员资料编辑影响单表单字段---begin---
                 string comdtext = @"update xf_vip set ";
