@@ -759,15 +759,15 @@ ON s.eb_storeid =ebext1.xf_storecode",
                 sql += " and eb_circleid=?";
                 dspara.Add(new dsParams("", CircleId));
             }
-            string list = ds.GetStringValue(sql, dspara);
+            string bonus = ds.GetStringValue(sql, dspara);
             // No matching rows makes SUM return null, which is reported as 0.
-            if (string.IsNullOrEmpty(list))
+            if (string.IsNullOrEmpty(bonus))
             {
                 return new decimal(0);
             }
             else
             {
-                return Convert.ToDecimal(list);
+                return Convert.ToDecimal(bonus);
             }
         }
         #region 月结
@@ -1161,23 +1161,19 @@ desc");
                             var cache = RuleLogic.RuleCache;
                             lock (cache)
                             {
-                            var r = cache.Where(o => ((RuleData)((dynamic)o).ruleData).XF_RULEID == XF_RULEID).FirstOrDefault();
+                                var r = cache.Where(o => ((RuleData)((dynamic)o).ruleData).XF_RULEID == XF_RULEID).FirstOrDefault();
 
-                            if (r == null)
-                            {
-                                cache.Add(newRule);
-                            }
-                            else
-                            {
-                                // Remove and Add run under one lock on the cache list, so other
-                                // threads that lock on it never see the rule missing.
-                                lock (cache)
+                                if (r == null)
                                 {
+                                    cache.Add(newRule);
+                                }
+                                else
+                                {
+                                    // Remove and Add run under one lock on the cache list, so other
+                                    // threads that lock on it never see the rule missing.
                                     cache.Remove(r);
                                     cache.Add(newRule);
                                 }
-
-                            }
                             }
                         }
                     }
