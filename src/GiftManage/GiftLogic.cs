@@ -307,8 +307,8 @@ namespace VIPCoreLibrary.GiftManage
                     };
                     Sql.AddRange(BonusLogic.BonusPool_Manage(BonusLedger, EntryInfo));
                 }
-                var promptly = ds.GetStringValue(@"select sum(xf_bonus) from XF_BONUSPOOL where  eb_expirydate>? and xf_vipcode=?", new List<dsParams>() { new dsParams("eb_expirydate", DateTime.Now), new dsParams("xf_vipcode", GiftUseh.XF_VIPCODE) });
-                decimal bonusPool = (string.IsNullOrEmpty(promptly)) ? 0 : Convert.ToDecimal(promptly);
+                var bonusPoolText = ds.GetStringValue(@"select sum(xf_bonus) from XF_BONUSPOOL where  eb_expirydate>? and xf_vipcode=?", new List<dsParams>() { new dsParams("eb_expirydate", DateTime.Now), new dsParams("xf_vipcode", GiftUseh.XF_VIPCODE) });
+                decimal bonusPool = (string.IsNullOrEmpty(bonusPoolText)) ? 0 : Convert.ToDecimal(bonusPoolText);
                 CBonus = (bonusPool + totalBonus).ToString();
             }
             return totalBonus;
@@ -460,11 +460,11 @@ namespace VIPCoreLibrary.GiftManage
             Items = Items.GroupBy(a => a.XF_ITEMNO).Select(s => { var first = s.FirstOrDefault(); first.XF_QTY = s.Sum(o => o.XF_QTY); return first; }).ToList();
             DataAccess ds = DBHelper.dataaccess;
             string intergral = "0";
-            string CBonus = "";
+            string docNo = "";
             List<TransParams> sqls = new List<TransParams>();
             lock (common.GetLocker("Gift_" + Gift.XF_VIPCODE))
             {
-                Gift_Operate(Gift, Items, ref CBonus, ref intergral, ref sqls);
+                Gift_Operate(Gift, Items, ref docNo, ref intergral, ref sqls);
                 Validation.CheckExp(!ds.TransRunQuery(sqls, CommandType.Text), "兑换失败", "110116");
             }
             return true;

@@ -114,13 +114,13 @@ namespace VIPCoreLibrary.GiftManage
             }
             // All statements above run as one transaction, so the rule, its malls and its items
             // change together.
-            bool boo = dataaccess.TransRunQuery(Entity_list, CommandType.Text);
+            bool saved = dataaccess.TransRunQuery(Entity_list, CommandType.Text);
 
             // The cached rule data is cleared after the write, so checkout lookups reload this
             // rule.
             Public.ClearRuleData(Entity.XF_RULEID);
 
-            return boo;
+            return saved;
         }
         #endregion
 

@@ -86,18 +86,18 @@ where XF_VIPCODE=? and XF_SALESOFGIFTTYPEID=? group by xf_vipcode) b1 on b1.xf_v
                 decimal typecounttonow = Convert.ToDecimal(salesofgifttype.XF_COUNT_MAX) - (jo == null ? 0 : jo["SOG_TYPE_NOWSUM"].Value<decimal>());//规则类型累计可消费次数（总账记录总数）
                 decimal countnow = Convert.ToDecimal(salesofgift.XF_COUNT_MAX) - (jo == null ? 0 : jo["SOG_NOWSUM"].Value<decimal>());//当规则累计可消费次数（总账记录总数）
 
-                decimal typecounttonowyear, counttonowyear;
+                decimal counttonowyear, counttonowmonth;
                 // Each limit is capped by the wider one before it: the year figure is the smallest
                 // of the rule total, type total, type-year and rule-year remainders. For example,
                 // totals 10 and 8 left with year remainders 5 and 6 give 5.
-                typecounttonowyear = new decimal[] { countnow, typecounttonow, Convert.ToDecimal(salesofgifttype.XF_COUNT_YEAR) - (jo == null ? 0 : jo["SOG_TYPE_NOWYEAR"].Value<decimal>()), Convert.ToDecimal(salesofgift.XF_COUNT_YEAR) - (jo == null ? 0 : jo["SOG_NOWYEAR"].Value<decimal>()) }.Min();//当年可消费次数
+                counttonowyear = new decimal[] { countnow, typecounttonow, Convert.ToDecimal(salesofgifttype.XF_COUNT_YEAR) - (jo == null ? 0 : jo["SOG_TYPE_NOWYEAR"].Value<decimal>()), Convert.ToDecimal(salesofgift.XF_COUNT_YEAR) - (jo == null ? 0 : jo["SOG_NOWYEAR"].Value<decimal>()) }.Min();//当年可消费次数
                 // The month figure is the year figure further capped by the type and rule month
                 // remainders, so it never exceeds the year figure.
-                counttonowyear = new decimal[] { typecounttonowyear, Convert.ToDecimal(salesofgifttype.XF_COUNT_MONTH) - (jo == null ? 0 : jo["SOG_TYPE_NOWMONTH"].Value<decimal>()), Convert.ToDecimal(salesofgift.XF_COUNT_MONTH) - (jo == null ? 0 : jo["SOG_NOWMONTH"].Value<decimal>()) }.Min();//当月可消费次数
+                counttonowmonth = new decimal[] { counttonowyear, Convert.ToDecimal(salesofgifttype.XF_COUNT_MONTH) - (jo == null ? 0 : jo["SOG_TYPE_NOWMONTH"].Value<decimal>()), Convert.ToDecimal(salesofgift.XF_COUNT_MONTH) - (jo == null ? 0 : jo["SOG_NOWMONTH"].Value<decimal>()) }.Min();//当月可消费次数
                 // The day figure is the month figure capped by the type and rule day remainders.
                 // It can go negative when a ledger count already exceeds a limit, because no floor
                 // at zero is applied.
-                Sales.Vip_Day_Over_Count = new decimal[] { counttonowyear, Convert.ToDecimal(salesofgifttype.XF_COUNT_DAY) - (jo == null ? 0 : jo["SOG_TYPE_NOWDAY"].Value<decimal>()), Convert.ToDecimal(salesofgift.XF_COUNT_DAY) - (jo == null ? 0 : jo["SOG_NOWDAY"].Value<decimal>()) }.Min();//当天可消费次数
+                Sales.Vip_Day_Over_Count = new decimal[] { counttonowmonth, Convert.ToDecimal(salesofgifttype.XF_COUNT_DAY) - (jo == null ? 0 : jo["SOG_TYPE_NOWDAY"].Value<decimal>()), Convert.ToDecimal(salesofgift.XF_COUNT_DAY) - (jo == null ? 0 : jo["SOG_NOWDAY"].Value<decimal>()) }.Min();//当天可消费次数
                 // Takes the smaller of the rule's and the type's counts for today. The type count
                 // covers every rule of that type, so the rule's own count is normally the smaller
                 // one.

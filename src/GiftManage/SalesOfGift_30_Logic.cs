@@ -31,7 +31,7 @@ namespace VIPCoreLibrary.GiftManage
             // Member details are loaded before the argument checks and are only used later by the
             // eligibility rule.
             var vip = VIPLogic.GetVipBaseInfo(vipcode, mallid);
-            var salessumamountlist = new List<VIP_SalesOfGift_SalesData>();
+            var excludedsalesdata = new List<VIP_SalesOfGift_SalesData>();
             Validation.CheckExp(String.IsNullOrEmpty(salesofgiftid), String.Format("【{0}】传入参数：{1} 不能为空", MethodInfo.GetCurrentMethod().Name, "salesofgiftid"), "1009", null);
             Validation.CheckExp(String.IsNullOrEmpty(vipcode), String.Format("【{0}】传入参数：{1} 不能为空", MethodInfo.GetCurrentMethod().Name, "vipcode"), "1009", null);
             Validation.CheckExp(String.IsNullOrEmpty(mallid), String.Format("【{0}】传入参数：{1} 不能为空", MethodInfo.GetCurrentMethod().Name, "mallid"), "1009", null);
@@ -86,14 +86,14 @@ namespace VIPCoreLibrary.GiftManage
                         // are not an error. They are only left out of the total. They are gathered
                         // here and removed after the loop, because the list cannot change while it
                         // is being enumerated.
-                        salessumamountlist.Add(salesdata);
+                        excludedsalesdata.Add(salesdata);
                         continue;
                     }
 
                     //检查门店是否属于该满赠活动的参与门店
                     if (m.XF_SALESOFGIFTSTORE_List.Where(a => a.EB_STOREID == salesdata.StoreId).Count() < 1)
                     {
-                        salessumamountlist.Add(salesdata);
+                        excludedsalesdata.Add(salesdata);
                         continue;
                     }
 
@@ -115,7 +115,7 @@ namespace VIPCoreLibrary.GiftManage
 
                 // After this point salesdata_list holds only the receipts that were added into
                 // totalamount.
-                foreach (var item in salessumamountlist)
+                foreach (var item in excludedsalesdata)
                 {
                     salesdata_list.Remove(item);
                 }

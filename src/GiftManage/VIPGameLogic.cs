@@ -159,26 +159,26 @@ namespace VIPCoreLibrary.GiftManage
                         {
                             foreach (XF_VIPGAMETYPE game in XF_VIPGAMETYPE_List)
                             {
-                                VIPGameType_Info info2 = new VIPGameType_Info();
-                                info2.XF_VALUE = game.XF_VALUE;
+                                VIPGameType_Info typeInfo = new VIPGameType_Info();
+                                typeInfo.XF_VALUE = game.XF_VALUE;
                                 if (!string.IsNullOrEmpty(game.XF_GAMEGIFTID))
                                 {
                                     XF_VIPGAMEGIFT game_gift = SysbaseModel<XF_VIPGAMEGIFT>.Get("XF_GAMEGIFTID=? and EB_ISDELETE=?", NH.getParam(game.XF_GAMEGIFTID, "0"));
                                     if (game_gift != null)
                                     {
-                                        VIPGameGift_Info info1 = new VIPGameGift_Info();
+                                        VIPGameGift_Info giftInfo = new VIPGameGift_Info();
                                         List<XF_VIPGAMEGIFT_EXT_Info> XF_VIPGAMEGIFT_EXT_List = Ds.GetTable("select vge.*,t.xf_desci XF_TICKETNAME from XF_VIPGAMEGIFT_EXT vge left join xf_ticket t on t.xf_ticketid=vge.xf_ticketid where vge.XF_GAMEGIFTID=?", NH.getParam(game.XF_GAMEGIFTID)).ToList<XF_VIPGAMEGIFT_EXT_Info>();
                                         Validation.CheckExp(XF_VIPGAMEGIFT_EXT_List == null || XF_VIPGAMEGIFT_EXT_List.Count < 1, "系统参数异常", "1002");
-                                        info1.XF_GAMEGIFTID = game_gift.XF_GAMEGIFTID;
-                                        info1.XF_DESCI = game_gift.XF_DESCI;
-                                        info1.XF_REMARK = game_gift.XF_REMARK;
-                                        info1.EB_CREATE_DATETIME = game_gift.EB_CREATE_DATETIME;
-                                        info1.EB_LASTMODIFY_DATETIME = game_gift.EB_LASTMODIFY_DATETIME;
-                                        info1.XF_VIPGAMEGIFT_EXT = XF_VIPGAMEGIFT_EXT_List;
-                                        info2.VIPGameGift = info1;
+                                        giftInfo.XF_GAMEGIFTID = game_gift.XF_GAMEGIFTID;
+                                        giftInfo.XF_DESCI = game_gift.XF_DESCI;
+                                        giftInfo.XF_REMARK = game_gift.XF_REMARK;
+                                        giftInfo.EB_CREATE_DATETIME = game_gift.EB_CREATE_DATETIME;
+                                        giftInfo.EB_LASTMODIFY_DATETIME = game_gift.EB_LASTMODIFY_DATETIME;
+                                        giftInfo.XF_VIPGAMEGIFT_EXT = XF_VIPGAMEGIFT_EXT_List;
+                                        typeInfo.VIPGameGift = giftInfo;
                                     }
                                 }
-                                TypeInfo_List.Add(info2);
+                                TypeInfo_List.Add(typeInfo);
                             }
                             info.XF_VIPGAMETYPE_List = TypeInfo_List;
                             VipGameInfo.Add(info);
@@ -206,39 +206,39 @@ namespace VIPCoreLibrary.GiftManage
         /// <returns></returns>
         public static long GetBaseNumber(decimal[] array)
         {
-            long Id = 0;
+            long baseNumber = 0;
             try
             {
                 if (array == null || array.Length == 0)
                 {
-                    return Id;
+                    return baseNumber;
                 }
-                string str = string.Empty;
+                string longestDecimals = string.Empty;
 
                 foreach (decimal value in array)
                 {
-                    string str1 = value.ToString();
-                    if (!str1.Contains('.'))
+                    string decimals = value.ToString();
+                    if (!decimals.Contains('.'))
                     {
                         continue;
                     }
-                    str1 = str1.Substring(str1.IndexOf('.')).Replace(".", "");
-                    if (str.Length < str1.Length)
+                    decimals = decimals.Substring(decimals.IndexOf('.')).Replace(".", "");
+                    if (longestDecimals.Length < decimals.Length)
                     {
-                        str = str1;
+                        longestDecimals = decimals;
                     }
                 }
-                if (!string.IsNullOrEmpty(str))
+                if (!string.IsNullOrEmpty(longestDecimals))
                 {
-                    var i = str.Length;
-                    Id = (long)(Math.Pow(10, i));
+                    var i = longestDecimals.Length;
+                    baseNumber = (long)(Math.Pow(10, i));
                 }
             }
             catch
             {
 
             }
-            return Id;
+            return baseNumber;
         }
         /// <summary>
         /// 在min与max之间取得一个64位的随机数，高32位与低32位分别取随机值后组合
