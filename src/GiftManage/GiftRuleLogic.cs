@@ -422,9 +422,8 @@ namespace VIPCoreLibrary.GiftManage
                                 // makes Substring or Convert throw.
                                 string[] Timerange_ss = Entity.XF_SHIPPINGTIME.Split(',');
                                 bool match_Timerange = false;
-                                foreach (string s1 in Timerange_ss)
+                                foreach (string Timerange in Timerange_ss)
                                 {
-                                    string Timerange = s1;
                                     if (!string.IsNullOrEmpty(Timerange))
                                     {
                                         TimeSpan Timerange_begin = new TimeSpan(Convert.ToInt32(Timerange.Substring(0, 2)), Convert.ToInt32(Timerange.Substring(3, 2)), Convert.ToInt32(Timerange.Substring(6, 2)));
@@ -515,9 +514,8 @@ namespace VIPCoreLibrary.GiftManage
                             {
                                 string[] Timerange_ss = Entity.XF_SHIPPINGTIME.Split(',');
                                 bool match_Timerange = false;
-                                foreach (string s1 in Timerange_ss)
+                                foreach (string Timerange in Timerange_ss)
                                 {
-                                    string Timerange = s1;
                                     if (!string.IsNullOrEmpty(Timerange))
                                     {
                                         TimeSpan Timerange_begin = new TimeSpan(Convert.ToInt32(Timerange.Substring(0, 2)), Convert.ToInt32(Timerange.Substring(3, 2)), Convert.ToInt32(Timerange.Substring(6, 2)));

@@ -110,7 +110,7 @@ namespace VIPCoreLibrary.GiftManage
 
                     Validation.CheckExp(salesdata.Amount <= 0, String.Format("退单：{0} 不能参与满赠活动", salesdata.DocNo), "14008", null);
 
-                    totalamount += (Decimal)bonusledger.XF_AMOUNT;
+                    totalamount += bonusledger.XF_AMOUNT;
                 }
 
                 // After this point salesdata_list holds only the receipts that were added into
