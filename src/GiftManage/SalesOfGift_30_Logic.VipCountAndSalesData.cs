@@ -115,7 +115,7 @@ where XF_VIPCODE=? and XF_SALESOFGIFTTYPEID=? group by xf_vipcode) b1 on b1.xf_v
         }
 
         /// <summary>
-        /// Not used by either method shown here.
+        /// Not used.
         /// </summary>
         private static object sales_locker = new object();
         /// <summary>
