@@ -162,21 +162,20 @@ namespace VIPCoreLibrary.GiftManage
             List<EB_MALL> list_All_Mall = SysbaseModel<EB_MALL>.GetList();
             List<XF_VIPLARGESS> list_All_VIPLargess = SysbaseModel<XF_VIPLARGESS>.GetList();
 
-            var data_Role = dbObj.GetTable("select * from eb_userinfo where STR_USER_CODE=?", new List<dsParams>() { new dsParams() { ColName = "STR_USER_CODE", Value = user } }).ToList<EB_USERINFO>().FirstOrDefault();
+            var user_Info = dbObj.GetTable("select * from eb_userinfo where STR_USER_CODE=?", new List<dsParams>() { new dsParams() { ColName = "STR_USER_CODE", Value = user } }).ToList<EB_USERINFO>().FirstOrDefault();
             // Users at level 1 see every campaign without any role lookup.
-            if (data_Role.INT_LEVEL == 1) return list_All_VIPLargess;
-            List<EB_DATA_ROLE_DETAIL> list_DataRoleDetail = dbObj.GetTable("select * from EB_DATA_ROLE_DETAIL where EB_ROLE_CODE=?", new List<dsParams>() { new dsParams() { ColName = "EB_ROLE_CODE", Value = data_Role.EB_DATAPERMIT } }).ToList<EB_DATA_ROLE_DETAIL>();
+            if (user_Info.INT_LEVEL == 1) return list_All_VIPLargess;
+            List<EB_DATA_ROLE_DETAIL> list_DataRoleDetail = dbObj.GetTable("select * from EB_DATA_ROLE_DETAIL where EB_ROLE_CODE=?", new List<dsParams>() { new dsParams() { ColName = "EB_ROLE_CODE", Value = user_Info.EB_DATAPERMIT } }).ToList<EB_DATA_ROLE_DETAIL>();
             // A role detail row with circle "*" grants every circle, so the full list is returned.
             if (list_DataRoleDetail.Where(s => s.EB_CIRCLEID == "*").Count() > 0)
             {
                 return list_All_VIPLargess;
             }
-            // list1 holds the malls granted by ID. list2 holds the malls in any circle whose role
-            // row uses mall "*".
-            List<EB_MALL> list1 = list_All_Mall.Where(s => list_DataRoleDetail.Any(a => a.EB_MALLID == s.EB_MALLID)).ToList();
-            List<EB_MALL> list2 = list_All_Mall.Where(s => list_DataRoleDetail.Where(q => q.EB_MALLID == "*").Any(a => a.EB_CIRCLEID == s.EB_CIRCLEID)).ToList();
+            // The malls granted by ID, and the malls in any circle whose role row uses mall "*".
+            List<EB_MALL> list_Mall_ById = list_All_Mall.Where(s => list_DataRoleDetail.Any(a => a.EB_MALLID == s.EB_MALLID)).ToList();
+            List<EB_MALL> list_Mall_ByCircle = list_All_Mall.Where(s => list_DataRoleDetail.Where(q => q.EB_MALLID == "*").Any(a => a.EB_CIRCLEID == s.EB_CIRCLEID)).ToList();
 
-            list_All_Mall = list1.Union(list2).ToList();
+            list_All_Mall = list_Mall_ById.Union(list_Mall_ByCircle).ToList();
 
             return list_All_VIPLargess.Where(s => list_All_Mall.Any(a => a.EB_CIRCLEID == s.EB_CIRCLEID)).ToList();
         }

@@ -224,41 +224,41 @@ namespace VIPCoreLibrary.GiftManage
                     var lifetime = GetVip_SalesOfGift_CountData(vipcode, salesofgiftid);
                     if (SalesOfGiftLedgerlist != null && SalesOfGiftLedgerlist.Count() > 0)
                     {
-                        var SalesOfGiftTypelist = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTTYPEID == m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID).Sum(b => b.EB_COUNT);
-                        var SalesOfGiftlist = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid).Sum(b => b.EB_COUNT);
+                        var SalesOfGiftTypecount = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTTYPEID == m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID).Sum(b => b.EB_COUNT);
+                        var SalesOfGiftcount = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid).Sum(b => b.EB_COUNT);
 
                         // Each limit tier is only checked when the member already has redemptions
                         // in the wider period. Without any, only the daily caps are compared
                         // against the requested count. The promotion type limits are checked only
                         // while the member has used this type before.
-                        if (SalesOfGiftTypelist > 0)
+                        if (SalesOfGiftTypecount > 0)
                         {
                             // Each cap compares the past total plus the requested count against
                             // the configured maximum. The message reports the remaining daily
                             // allowance, shown as 0 when that figure is negative.
-                            Validation.CheckExp((SalesOfGiftTypelist + wantcount) > salesofgifttype.XF_COUNT_MAX, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠类别的每人可兑换的总数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14017", null);
-                            Validation.CheckExp((SalesOfGiftlist + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_MAX, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人可兑换的总数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14018", null);
-                            var SalesOfGiftTypelist_year = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTTYPEID == m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year).Sum(b => b.EB_COUNT);
-                            var SalesOfGiftlist_year = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year).Sum(b => b.EB_COUNT);
+                            Validation.CheckExp((SalesOfGiftTypecount + wantcount) > salesofgifttype.XF_COUNT_MAX, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠类别的每人可兑换的总数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14017", null);
+                            Validation.CheckExp((SalesOfGiftcount + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_MAX, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人可兑换的总数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14018", null);
+                            var SalesOfGiftTypecount_year = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTTYPEID == m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year).Sum(b => b.EB_COUNT);
+                            var SalesOfGiftcount_year = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year).Sum(b => b.EB_COUNT);
 
-                            if (SalesOfGiftTypelist_year > 0)
+                            if (SalesOfGiftTypecount_year > 0)
                             {
-                                Validation.CheckExp((SalesOfGiftTypelist_year + wantcount) > salesofgifttype.XF_COUNT_YEAR, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠类别的每人每年可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14019", null);
-                                Validation.CheckExp((SalesOfGiftlist_year + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_YEAR, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每年可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14020", null);
-                                var SalesOfGiftTypelist_month = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTTYPEID == m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year && b.XF_EXCHANGE_DATETIME.Month == exdatetime.Month).Sum(b => b.EB_COUNT);
-                                var SalesOfGiftlist_month = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year && b.XF_EXCHANGE_DATETIME.Month == exdatetime.Month).Sum(b => b.EB_COUNT);
+                                Validation.CheckExp((SalesOfGiftTypecount_year + wantcount) > salesofgifttype.XF_COUNT_YEAR, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠类别的每人每年可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14019", null);
+                                Validation.CheckExp((SalesOfGiftcount_year + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_YEAR, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每年可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14020", null);
+                                var SalesOfGiftTypecount_month = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTTYPEID == m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year && b.XF_EXCHANGE_DATETIME.Month == exdatetime.Month).Sum(b => b.EB_COUNT);
+                                var SalesOfGiftcount_month = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year && b.XF_EXCHANGE_DATETIME.Month == exdatetime.Month).Sum(b => b.EB_COUNT);
 
-                                if (SalesOfGiftTypelist_month > 0)
+                                if (SalesOfGiftTypecount_month > 0)
                                 {
-                                    Validation.CheckExp((SalesOfGiftTypelist_month + wantcount) > salesofgifttype.XF_COUNT_MONTH, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠类别的每人每月可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14021", null);
-                                    Validation.CheckExp((SalesOfGiftlist_month + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_MONTH, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每月可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14022", null);
-                                    var SalesOfGiftTypelist_day = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTTYPEID == m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID && b.XF_EXCHANGE_DATETIME.Date == exdatetime.Date).Sum(b => b.EB_COUNT);
-                                    var SalesOfGiftlist_day = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Date == exdatetime.Date).Sum(b => b.EB_COUNT);
+                                    Validation.CheckExp((SalesOfGiftTypecount_month + wantcount) > salesofgifttype.XF_COUNT_MONTH, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠类别的每人每月可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14021", null);
+                                    Validation.CheckExp((SalesOfGiftcount_month + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_MONTH, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每月可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14022", null);
+                                    var SalesOfGiftTypecount_day = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTTYPEID == m.XF_SALESOFGIFT.XF_SALESOFGIFTTYPEID && b.XF_EXCHANGE_DATETIME.Date == exdatetime.Date).Sum(b => b.EB_COUNT);
+                                    var SalesOfGiftcount_day = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Date == exdatetime.Date).Sum(b => b.EB_COUNT);
 
-                                    if (SalesOfGiftTypelist_day > 0)
+                                    if (SalesOfGiftTypecount_day > 0)
                                     {
-                                        Validation.CheckExp((SalesOfGiftTypelist_day + wantcount) > salesofgifttype.XF_COUNT_DAY, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠类别的每人每日可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14021", null);
-                                        Validation.CheckExp((SalesOfGiftlist_day + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_DAY, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每日可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14022", null);
+                                        Validation.CheckExp((SalesOfGiftTypecount_day + wantcount) > salesofgifttype.XF_COUNT_DAY, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠类别的每人每日可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14021", null);
+                                        Validation.CheckExp((SalesOfGiftcount_day + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_DAY, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每日可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14022", null);
                                     }
                                 }
                                 else
@@ -267,22 +267,22 @@ namespace VIPCoreLibrary.GiftManage
                             else
                                 Validation.CheckExp(wantcount > m.XF_SALESOFGIFT.XF_COUNT_DAY, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每日可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14022", null);
                         }//该类型的满赠活动未兑换过
-                        else if (SalesOfGiftlist > 0)
+                        else if (SalesOfGiftcount > 0)
                         {
-                            Validation.CheckExp((SalesOfGiftlist + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_MAX, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人可兑换的总数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14018", null);
-                            var SalesOfGiftlist_year = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year).Sum(b => b.EB_COUNT);
+                            Validation.CheckExp((SalesOfGiftcount + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_MAX, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人可兑换的总数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14018", null);
+                            var SalesOfGiftcount_year = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year).Sum(b => b.EB_COUNT);
 
-                            if (SalesOfGiftlist_year > 0)
+                            if (SalesOfGiftcount_year > 0)
                             {
-                                Validation.CheckExp((SalesOfGiftlist_year + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_YEAR, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每年可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14018", null);
-                                var SalesOfGiftlist_month = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year && b.XF_EXCHANGE_DATETIME.Month == exdatetime.Month).Sum(b => b.EB_COUNT);
+                                Validation.CheckExp((SalesOfGiftcount_year + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_YEAR, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每年可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14018", null);
+                                var SalesOfGiftcount_month = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Year == exdatetime.Year && b.XF_EXCHANGE_DATETIME.Month == exdatetime.Month).Sum(b => b.EB_COUNT);
 
-                                if (SalesOfGiftlist_month > 0)
+                                if (SalesOfGiftcount_month > 0)
                                 {
-                                    Validation.CheckExp((SalesOfGiftlist_month + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_MONTH, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每月可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14022", null);
-                                    var SalesOfGiftlist_day = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Date == exdatetime.Date).Sum(b => b.EB_COUNT);
-                                    if (SalesOfGiftlist_day > 0)
-                                        Validation.CheckExp((SalesOfGiftlist_day + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_DAY, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每日可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14022", null);
+                                    Validation.CheckExp((SalesOfGiftcount_month + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_MONTH, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每月可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14022", null);
+                                    var SalesOfGiftcount_day = SalesOfGiftLedgerlist.Where(b => b.XF_SALESOFGIFTID == salesofgiftid && b.XF_EXCHANGE_DATETIME.Date == exdatetime.Date).Sum(b => b.EB_COUNT);
+                                    if (SalesOfGiftcount_day > 0)
+                                        Validation.CheckExp((SalesOfGiftcount_day + wantcount) > m.XF_SALESOFGIFT.XF_COUNT_DAY, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每日可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14022", null);
                                 }
                                 else
                                     Validation.CheckExp(wantcount > m.XF_SALESOFGIFT.XF_COUNT_DAY, String.Format("该会员的所选择的满赠活动兑换数量已超过该满赠活动的每人每日可兑换的数量，今天还可以兑换{0}份", lifetime.Vip_Day_Over_Count < 0 ? 0 : lifetime.Vip_Day_Over_Count), "14022", null);
