@@ -246,7 +246,7 @@ namespace VIPCoreLibrary.FactoryManage
                                     }
                                 }
                                 #endregion
-                                GetSalesGiftData _GetSalesGiftData = SceneFactory.GetSalesGiftRuleTrans(_ParamData, SourceId, _Transparams);
+                                SceneFactory.GetSalesGiftRuleTrans(_ParamData, SourceId, _Transparams);
                             }
                             catch (Exception ex)
                             {
@@ -290,7 +290,7 @@ namespace VIPCoreLibrary.FactoryManage
                             DocNo = _ParamData.SalesData.Parent_DocNo,
                             StoreId = _ParamData.SalesData.Parent_StoreId,
                             TillId = _ParamData.SalesData.Parent_TillId,
-                            TxDateTime = Convert.ToDateTime(_ParamData.SalesData.Parent_TxDateTime)
+                            TxDateTime = _ParamData.SalesData.Parent_TxDateTime
                         };
                         HaveSalesOfGiftResult = SalesOfGift_30_Logic.CheckReturnSalesOfGift(SalesOfGiftData);
                     }

@@ -449,9 +449,8 @@ namespace VIPCoreLibrary.IntegralManage
             }
 
             // This balance includes only the rows the query above returned.
-            var _BonusAmt = bs.Sum(a => a.XF_BONUS).ToString();
             //会员剩余积分
-            decimal _Bonus = string.IsNullOrEmpty(_BonusAmt) ? 0 : Convert.ToDecimal(_BonusAmt);
+            decimal _Bonus = bs.Sum(a => a.XF_BONUS);
 
             //判断是否会员是否允许负积分及其他规则 
             var _rr = Public.Query_SysparamBySql(new List<MemoryCondition> {new MemoryCondition{Field="STR_KEY",Operator=MOperator.StrEqual,value="LessBonus"} }, null).FirstOrDefault();

@@ -455,9 +455,8 @@ namespace VIPCoreLibrary.IntegralManage
                     {
                         string[] Times = Rule.XF_SHIPPINGTIME.Split(',');
                         bool Boolean = false;
-                        foreach (string Time in Times)
+                        foreach (string time in Times)
                         {
-                            string time = Time;
                             if (!string.IsNullOrEmpty(time))
                             {
                                 TimeSpan BonusRuleTimeSpan_Start = new TimeSpan(Convert.ToInt32(time.Substring(0, 2)), Convert.ToInt32(time.Substring(3, 2)), Convert.ToInt32(time.Substring(6, 2)));
@@ -568,9 +567,8 @@ namespace VIPCoreLibrary.IntegralManage
                 {
                     string[] Times = Rule.XF_SHIPPINGTIME.Split(',');
                     bool Boolean = false;
-                    foreach (string Time in Times)
+                    foreach (string time in Times)
                     {
-                        string time = Time;
                         if (!string.IsNullOrEmpty(time))
                         {
                             TimeSpan BonusRuleTimeSpan_Start = new TimeSpan(Convert.ToInt32(time.Substring(0, 2)), Convert.ToInt32(time.Substring(3, 2)), Convert.ToInt32(time.Substring(6, 2)));
@@ -702,7 +700,7 @@ namespace VIPCoreLibrary.IntegralManage
                     XF_TXDATETIME = Date,
                     XF_DOCNO = "*",
                     XF_ACTION = "M",
-                    XF_BONUS = Convert.ToDecimal(PurchasePointValue.ToString()) * (Convert.ToDecimal(Basics_Bonus.ToString()) / Convert.ToDecimal(Basics_Amount.ToString())),//积分 = 购买加值数 * （购买积分 / 购买金额）
+                    XF_BONUS = Convert.ToDecimal(PurchasePointValue) * (Convert.ToDecimal(Basics_Bonus) / Convert.ToDecimal(Basics_Amount)),//积分 = 购买加值数 * （购买积分 / 购买金额）
                     XF_AMOUNT = Convert.ToDecimal(PurchasePointValue),
                     EB_MALLID = Mallid,
                     EB_CREATEBY = User,

@@ -225,7 +225,7 @@ namespace VIPCoreLibrary.SalesManage
                             // unit keeps its old share of the item. For example, units 10 and 20
                             // of an item cut from 30 to 24 become 8.00 and 24 - 8.00 = 16.00.
                             // A free item (total 0) has no shares: its last unit takes the whole new total.
-                            var mult = curPrice == 0 ? 0 : Math.Round((decimal)unitArray[y]["CurUnitPrice"] / (decimal)curPrice * (decimal)itemArray[i]["ItemTotalAmount"], 2);
+                            var mult = curPrice == 0 ? 0 : Math.Round((decimal)unitArray[y]["CurUnitPrice"] / curPrice * (decimal)itemArray[i]["ItemTotalAmount"], 2);
                             unitArray[y]["CurUnitPrice"] = mult;
                             curActual += mult;
                         }
@@ -375,9 +375,7 @@ namespace VIPCoreLibrary.SalesManage
                     }
                     else
                     {
-                        var itemUnitMount = unitArray[y]["CurUnitPrice"];
-                        var itemTotal = itemArray[i]["ItemTotalAmount"];
-                        var mult = curPrice == 0 ? 0 : Math.Round((decimal)unitArray[y]["CurUnitPrice"] / (decimal)curPrice * (decimal)itemArray[i]["ItemTotalAmount"], 2);
+                        var mult = curPrice == 0 ? 0 : Math.Round((decimal)unitArray[y]["CurUnitPrice"] / curPrice * (decimal)itemArray[i]["ItemTotalAmount"], 2);
                         unitArray[y]["CurUnitPrice"] = mult;
                         curActual2 += mult;
                     }
