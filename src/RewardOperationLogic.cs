@@ -61,20 +61,20 @@ namespace VIPCoreLibrary.FactoryManage
             // The id is either supplied, and proven unused above, or generated. Every ledger and
             // transaction row written below shares it.
             SalesData.TransactionId = string.IsNullOrEmpty(SalesData.TransactionId) ? Helper.GetSingleUniqueKey(false) : SalesData.TransactionId;
-                Vip_BaseData VipData2 = null;
+                Vip_BaseData VipData = null;
             // The member check only applies to plain sales. Returns skip it, so a frozen or
             // expired member's return is still processed against their account.
             if (!string.IsNullOrEmpty(SalesData.VipCode) && string.IsNullOrEmpty(SalesData.Parent_DocNo) && string.IsNullOrEmpty(SalesData.Parent_StoreId))
             {
-                VipData2 = TriggerDataCtl.GetVipBasicData(SalesData.VipCode, SalesData.MallId,IsQRCode);
+                VipData = TriggerDataCtl.GetVipBasicData(SalesData.VipCode, SalesData.MallId,IsQRCode);
                 // An inactive, frozen or expired member makes a networked (QR) call fail with a
                 // specific code. Any other source continues as a non-member sale by clearing
                 // VipCode.
-                if (VipData2.XF_VIP.XF_ACTIVE == "0" || VipData2.XF_VIPCARD.EB_ISFREEZE=="1"|| VipData2.XF_VIPCARD.XF_EXPIRYDATE < DateTime.Now.Date)
+                if (VipData.XF_VIP.XF_ACTIVE == "0" || VipData.XF_VIPCARD.EB_ISFREEZE=="1"|| VipData.XF_VIPCARD.XF_EXPIRYDATE < DateTime.Now.Date)
                 {
-                    Validation.CheckExp(IsQRCode && VipData2.XF_VIP.XF_ACTIVE == "0", "该会员是黑名单", "2002");
-                    Validation.CheckExp(IsQRCode && VipData2.XF_VIPCARD.EB_ISFREEZE == "1", "该会员卡已经被冻结了", "2034");
-                    Validation.CheckExp(IsQRCode && VipData2.XF_VIPCARD.XF_EXPIRYDATE < DateTime.Now.Date, "该会员等级已过期", "2032");
+                    Validation.CheckExp(IsQRCode && VipData.XF_VIP.XF_ACTIVE == "0", "该会员是黑名单", "2002");
+                    Validation.CheckExp(IsQRCode && VipData.XF_VIPCARD.EB_ISFREEZE == "1", "该会员卡已经被冻结了", "2034");
+                    Validation.CheckExp(IsQRCode && VipData.XF_VIPCARD.XF_EXPIRYDATE < DateTime.Now.Date, "该会员等级已过期", "2032");
                     SalesData.VipCode = "";
                 }
             }
@@ -108,10 +108,10 @@ namespace VIPCoreLibrary.FactoryManage
             }
             if (!string.IsNullOrEmpty(SalesData.VipCode))
             {
-                if (VipData2 == null)
+                if (VipData == null)
                 {
                     // 会员基本资料
-                    VipData2 = TriggerDataCtl.GetVipBasicData(SalesData.VipCode, SalesData.MallId, true);
+                    VipData = TriggerDataCtl.GetVipBasicData(SalesData.VipCode, SalesData.MallId, true);
                 }
                 // 这一步是为了防止重复提交的，若积分流水表已经存在该销售记录（根据 DocNo、TillId、StoreId 、TxDate），则丢出错误信息
                 Validation.CheckExp(new XF_BONUSLEDGER { XF_DOCNO = SalesData.DocNo, XF_TILLID = SalesData.TillId, EB_STOREID = SalesData.StoreId, XF_TXDATE = SalesData.TxDateTime.Date }.Exist(), "该积分流水记录已存在", "3002");
@@ -173,7 +173,7 @@ namespace VIPCoreLibrary.FactoryManage
                 {
                     RangeAmount = SalesData.TotalAmount,
                     RangeDate = SalesData.TxDateTime,
-                    Vip = VipData2,
+                    Vip = VipData,
                     Catalog = _Rule_MCS.Catalog,
                     Category = _Rule_MCS.Category == null ? new EB_CATEGORY() : _Rule_MCS.Category,
                     Mall = _Rule_MCS.Mall,
@@ -201,21 +201,21 @@ namespace VIPCoreLibrary.FactoryManage
                         // 使用卡专员，判断是否是会员等级升级
                         if (SalesData.TotalAmount > 0)
                         {
-                            Vip_UpgradeConfig _Vip_UpgradeConfig = RuleCtl.GetUpgradeConfig(VipData2, _ParamData.SalesData);
+                            Vip_UpgradeConfig _Vip_UpgradeConfig = RuleCtl.GetUpgradeConfig(VipData, _ParamData.SalesData);
                             // The upgrade is only evaluated when the member has any upgrade path
                             // configured. The resulting id is applied later, inside the same
                             // transaction.
                             if (_Vip_UpgradeConfig.VipUpGradeDataList.Count > 0)
                             {
                                 // 会员升级
-                                upvipid = AlgorithmCtl.GetUpGrade(VipData2, _ParamData.SalesData, Result.BonusEarn, ref ChangeGradeStatus);
+                                upvipid = AlgorithmCtl.GetUpGrade(VipData, _ParamData.SalesData, Result.BonusEarn, ref ChangeGradeStatus);
                             }
                             // C 会员活动执行
                             try
                             {
                                 #region 已获得满赠礼品的信息
                                 // 会员已销售的满赠
-                                List<XF_SALESGIFTLEDGER> _XF_SALESGIFTLEDGER_List = XF_SALESGIFTLEDGER.GetList("XF_VIPCODE=? and XF_ACTION='1'", NH.getParam(new object[] { VipData2.XF_VIP.XF_VIPCODE }), XF_SALESGIFTLEDGER.PropertiesEnum.EB_LINENUM | XF_SALESGIFTLEDGER.PropertiesEnum.XF_SALESGIFTID | XF_SALESGIFTLEDGER.PropertiesEnum.XF_EXCHANGEDATE);
+                                List<XF_SALESGIFTLEDGER> _XF_SALESGIFTLEDGER_List = XF_SALESGIFTLEDGER.GetList("XF_VIPCODE=? and XF_ACTION='1'", NH.getParam(new object[] { VipData.XF_VIP.XF_VIPCODE }), XF_SALESGIFTLEDGER.PropertiesEnum.EB_LINENUM | XF_SALESGIFTLEDGER.PropertiesEnum.XF_SALESGIFTID | XF_SALESGIFTLEDGER.PropertiesEnum.XF_EXCHANGEDATE);
                                 _ParamData.Count_Day = new Dictionary<string, decimal>();
                                 _ParamData.Count_Month = new Dictionary<string, decimal>();
                                 _ParamData.Count_Year = new Dictionary<string, decimal>();
@@ -311,18 +311,18 @@ namespace VIPCoreLibrary.FactoryManage
             {
                 // 直接补录销售
                     Validation.CheckExp((SourceId == "S1" && !Public.IsOpenFunction(IsOpenFunctionEnum.Function_VIPConusme_NoHaveSalesData)), "暂不开放进行会员没有任何该销售的数据的情况下的销售补录功能", "4011");
-                    _Transparams.AddRange(OfferTransCtl.GetSalesTrans(SalesData, VipData2, Result.BonusEarn, SourceId, PhotoPath));
+                    _Transparams.AddRange(OfferTransCtl.GetSalesTrans(SalesData, VipData, Result.BonusEarn, SourceId, PhotoPath));
             }
             else
             {
                 // 会员补录销售
-                _Transparams.AddRange(OfferTransCtl.UpdateSalesTrans(SalesData, VipData2, Result.BonusEarn, SourceId, PhotoPath));
+                _Transparams.AddRange(OfferTransCtl.UpdateSalesTrans(SalesData, VipData, Result.BonusEarn, SourceId, PhotoPath));
             }
 
                 // 若该次销售使会员升级了，那么就要在事务里面加上这个会员升级的数据
                 if (!string.IsNullOrEmpty(upvipid))
                 {
-                    _Transparams.AddRange(OfferTransCtl.UpGradeTrans(VipData2, ChangeGradeStatus, upvipid, SalesData));
+                    _Transparams.AddRange(OfferTransCtl.UpGradeTrans(VipData, ChangeGradeStatus, upvipid, SalesData));
                 }
             }
             else
@@ -599,10 +599,10 @@ namespace VIPCoreLibrary.FactoryManage
             if (!string.IsNullOrEmpty(SalesData.VipCode))
             {
                 // 会员基本资料
-                Vip_BaseData VipData2 = TriggerDataCtl.GetVipBasicData(SalesData.VipCode, SalesData.MallId, false);
+                Vip_BaseData VipData = TriggerDataCtl.GetVipBasicData(SalesData.VipCode, SalesData.MallId, false);
                 // The preview only computes a bonus for an active, unfrozen, unexpired member.
                 // Anyone else previews zero.
-                if (VipData2.XF_VIP.XF_ACTIVE == "1" && VipData2.XF_VIPCARD.EB_ISFREEZE == "0" && VipData2.XF_VIPCARD.XF_EXPIRYDATE >= DateTime.Now.Date)
+                if (VipData.XF_VIP.XF_ACTIVE == "1" && VipData.XF_VIPCARD.EB_ISFREEZE == "0" && VipData.XF_VIPCARD.XF_EXPIRYDATE >= DateTime.Now.Date)
                 {
                     // 获取等级专区、专柜
                     Rule_MCS _Rule_MCS = Public.GetRule_MCS(string.IsNullOrEmpty(SalesData.BscontractStorecode) ? SalesData.StoreId : SalesData.BscontractStorecode);
@@ -611,7 +611,7 @@ namespace VIPCoreLibrary.FactoryManage
                     {
                         RangeAmount = SalesData.TotalAmount,
                         RangeDate = SalesData.TxDateTime,
-                        Vip = VipData2,
+                        Vip = VipData,
                         Catalog = _Rule_MCS.Catalog,
                         Mall = _Rule_MCS.Mall,
                         Store = _Rule_MCS.Store,
@@ -619,10 +619,10 @@ namespace VIPCoreLibrary.FactoryManage
                     };
                     // Null transaction parameters and an empty parent id: the rules are evaluated
                     // without queuing writes or reversals.
-                    IntegralManage.BonusData BonusData1 = SceneFactory.GetBonusRuleTrans(_ParamData, "A1", null, "", null);
-                    result.FinalBonus = BonusData1.XF_BONUS;
+                    IntegralManage.BonusData Bonus = SceneFactory.GetBonusRuleTrans(_ParamData, "A1", null, "", null);
+                    result.FinalBonus = Bonus.XF_BONUS;
                     // 若有命中积分规则，则要查询出使用的积分活动规则名称
-                    result.BonusRuleDesci = !string.IsNullOrEmpty(BonusData1.XF_RULEID) && (string.IsNullOrEmpty(SalesData.Parent_DocNo) || string.IsNullOrEmpty(SalesData.Parent_StoreId) || string.IsNullOrEmpty(SalesData.Parent_TillId) || SalesData.Parent_TxDateTime == DateTime.MinValue || SalesData.TotalAmount >= 0) ? Validation.ObjCheckNull(XF_RULEMAIN.GetByPK(BonusData1.XF_RULEID), string.Format("系统异常：{0}", "促销积分规则ID查不到对应的规则名称")).XF_RULEDESCI : null;
+                    result.BonusRuleDesci = !string.IsNullOrEmpty(Bonus.XF_RULEID) && (string.IsNullOrEmpty(SalesData.Parent_DocNo) || string.IsNullOrEmpty(SalesData.Parent_StoreId) || string.IsNullOrEmpty(SalesData.Parent_TillId) || SalesData.Parent_TxDateTime == DateTime.MinValue || SalesData.TotalAmount >= 0) ? Validation.ObjCheckNull(XF_RULEMAIN.GetByPK(Bonus.XF_RULEID), string.Format("系统异常：{0}", "促销积分规则ID查不到对应的规则名称")).XF_RULEDESCI : null;
                 }
                 else
                 {
@@ -689,9 +689,9 @@ namespace VIPCoreLibrary.FactoryManage
             Consume_Params.Parent_DocNo = _old_XF_TRANSSALESTOTAL.XF_PARENT_DOCNO;
 
 
-            ConsumeResult ConsumeResult1 = new ConsumeResult();
-            string PhotoPath = "";
-            return Consume(Consume_Params, ref ConsumeResult1, ref PhotoPath,"", "2");
+            ConsumeResult Result = new ConsumeResult();
+            string QRCode = "";
+            return Consume(Consume_Params, ref Result, ref QRCode,"", "2");
         }
         #endregion 
 

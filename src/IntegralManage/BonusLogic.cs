@@ -32,8 +32,8 @@ namespace VIPCoreLibrary.IntegralManage
         {
             // Overload for callers that do not need the final points figure. The ref value is
             // computed and then dropped.
-            Decimal TTT = 0;
-            return BonusPool_Manage(BonusLedger, ref TTT, Vip, Ds, Start, End, BonusRule_ExpiryDate, Parent_BonueRuleExDateTime);
+            Decimal Bonus = 0;
+            return BonusPool_Manage(BonusLedger, ref Bonus, Vip, Ds, Start, End, BonusRule_ExpiryDate, Parent_BonueRuleExDateTime);
         }
 
 
@@ -453,13 +453,13 @@ namespace VIPCoreLibrary.IntegralManage
             decimal _Bonus = bs.Sum(a => a.XF_BONUS);
 
             //判断是否会员是否允许负积分及其他规则 
-            var _rr = Public.Query_SysparamBySql(new List<MemoryCondition> {new MemoryCondition{Field="STR_KEY",Operator=MOperator.StrEqual,value="LessBonus"} }, null).FirstOrDefault();
+            var _LessBonusParam = Public.Query_SysparamBySql(new List<MemoryCondition> {new MemoryCondition{Field="STR_KEY",Operator=MOperator.StrEqual,value="LessBonus"} }, null).FirstOrDefault();
             // LessBonus controls negative balances. "0" blocks them, "1" allows them, and any
             // other value throws. When the parameter row is missing, "0" is used.
             string _en = "0";
-            if (_rr != null)
+            if (_LessBonusParam != null)
             {
-                _en = _rr.STR_VALUE;
+                _en = _LessBonusParam.STR_VALUE;
             }
             if (Ledger.XF_BONUS < 0)
             {
@@ -637,7 +637,7 @@ namespace VIPCoreLibrary.IntegralManage
             // circle, the only pools the deduction draws from. Nothing to clear throws 3009.
             decimal _Bonus = Public.GetRangeBonus(Request.vipcode, Request.start, Request.end, Vip.XF_VIPCARD.EB_CIRCLEID);
             Validation.CheckExp(_Bonus <= 0, "这个时间段内没有有效的积分", "3009");
-            XF_BONUSLEDGER tenderLedger = new XF_BONUSLEDGER
+            XF_BONUSLEDGER BonusLedger = new XF_BONUSLEDGER
             {
                 XF_VIPCODE = Request.vipcode,
                 XF_TXDATE = DateTime.Now.Date,
@@ -657,7 +657,7 @@ namespace VIPCoreLibrary.IntegralManage
                 EB_STOREID = "00"
             };
 
-            _Transparams = BonusPool_Manage(tenderLedger, Vip, null, Request.start, Request.end);
+            _Transparams = BonusPool_Manage(BonusLedger, Vip, null, Request.start, Request.end);
 
 
             // All rows are written in one transaction and the result is returned.
@@ -688,15 +688,15 @@ namespace VIPCoreLibrary.IntegralManage
                 foreach (var _t in PD.SalesData.TenderList.OrderBy(a => a.TenderId))
                 {
                     //代金券是销售时是可以参与计算积分,只要计算积分开关开就可以
-                    var _TenderIsBonus = trans.Where(a => a.XF_TENDERID == _t.TenderId).ToList().FirstOrDefault();
+                    var _TenderSetting = trans.Where(a => a.XF_TENDERID == _t.TenderId).ToList().FirstOrDefault();
                     // A tender with no configuration row counts toward points and is flagged as a
                     // sales-gift tender.
-                    if (_TenderIsBonus == null || _TenderIsBonus.EB_ISBONUS == "1")
+                    if (_TenderSetting == null || _TenderSetting.EB_ISBONUS == "1")
                     {
                         SalesAmount += _t.TenderAmount;
                     }
                     //是否计算赠包不看的积分参数
-                    if (_TenderIsBonus == null || _TenderIsBonus.XF_ISSALESGIFT_TICKET == "1")
+                    if (_TenderSetting == null || _TenderSetting.XF_ISSALESGIFT_TICKET == "1")
                     {
                         _t.IsSalesGift_Ticket = true;
                     }
@@ -710,7 +710,7 @@ namespace VIPCoreLibrary.IntegralManage
                 // points per step gives (250-50)/100*5 = 10.
                 GradeBonus = Math.Round((SalesAmount - SalesAmount % GradeBonusConfig.GradeAmount) / GradeBonusConfig.GradeAmount * GradeBonusConfig.GradeBonus, 2);
 
-                bool Validate = false;
+                bool RuleBonusOnly = false;
                 if (RL != null && RD != null) // 有积分规则
                 {
                     Bonus.XF_RULEID = RL.XF_RULEID;
@@ -724,8 +724,8 @@ namespace VIPCoreLibrary.IntegralManage
                         case "B1"://固定积分
                             Bonus.XF_RULEBONUS = Math.Round((SalesAmount - SalesAmount % RL.XF_AMOUNT) / RL.XF_AMOUNT * RL.XF_BONUS, 2);
                             // A fixed B1 rule replaces the grade points instead of adding to them.
-                            // See the use of Validate below.
-                            Validate = true;
+                            // See the use of RuleBonusOnly below.
+                            RuleBonusOnly = true;
                             break;
                         case "B2":
                             Bonus.XF_RULEBONUS = SalesAmount != 0 ? Math.Round(RL.EB_ADDBONUS, 2) : 0;
@@ -740,7 +740,7 @@ namespace VIPCoreLibrary.IntegralManage
                     Bonus.EB_EXPIRYDATE = RD.EB_EXPIRYDATE;
                 }
 
-                if (Validate)
+                if (RuleBonusOnly)
                 {
                     TransValue = Bonus.XF_RULEBONUS;  //只取规则积分
                 }

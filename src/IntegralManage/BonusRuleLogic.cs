@@ -132,11 +132,11 @@ namespace VIPCoreLibrary.IntegralManage
             }
             #endregion
 
-            bool Bool = dataAccess.TransRunQuery(transParams);
+            bool Result = dataAccess.TransRunQuery(transParams);
 
             Public.ClearRuleData(RuleMain.XF_RULEID);
 
-            return Bool;
+            return Result;
         }
 
         /// <summary>
@@ -454,7 +454,7 @@ namespace VIPCoreLibrary.IntegralManage
                     if (!string.IsNullOrEmpty(Rule.XF_SHIPPINGTIME))
                     {
                         string[] Times = Rule.XF_SHIPPINGTIME.Split(',');
-                        bool Boolean = false;
+                        bool InShippingTime = false;
                         foreach (string time in Times)
                         {
                             if (!string.IsNullOrEmpty(time))
@@ -463,13 +463,13 @@ namespace VIPCoreLibrary.IntegralManage
                                 TimeSpan BonusRuleTimeSpan_End = new TimeSpan(Convert.ToInt32(time.Substring(time.IndexOf("~") + 1, 2)), Convert.ToInt32(time.Substring(time.IndexOf("~") + 4, 2)), Convert.ToInt32(time.Substring(time.IndexOf("~") + 7, 2)));
                                 if (BonusRuleTimeSpan_Start <= SalesData.TxDateTime.TimeOfDay && BonusRuleTimeSpan_End >= SalesData.TxDateTime.TimeOfDay)
                                 {
-                                    Boolean = true;
+                                    InShippingTime = true;
                                     break;
                                 }
                             }
                         }
 
-                        if (!Boolean)
+                        if (!InShippingTime)
                         {
                             continue;
                         }
@@ -566,7 +566,7 @@ namespace VIPCoreLibrary.IntegralManage
                 if (!string.IsNullOrEmpty(Rule.XF_SHIPPINGTIME))
                 {
                     string[] Times = Rule.XF_SHIPPINGTIME.Split(',');
-                    bool Boolean = false;
+                    bool InShippingTime = false;
                     foreach (string time in Times)
                     {
                         if (!string.IsNullOrEmpty(time))
@@ -575,13 +575,13 @@ namespace VIPCoreLibrary.IntegralManage
                             TimeSpan BonusRuleTimeSpan_End = new TimeSpan(Convert.ToInt32(time.Substring(time.IndexOf("~") + 1, 2)), Convert.ToInt32(time.Substring(time.IndexOf("~") + 4, 2)), Convert.ToInt32(time.Substring(time.IndexOf("~") + 7, 2)));
                             if (BonusRuleTimeSpan_Start <= SalesData.TxDateTime.TimeOfDay && BonusRuleTimeSpan_End >= SalesData.TxDateTime.TimeOfDay)
                             {
-                                Boolean = true;
+                                InShippingTime = true;
                                 break;
                             }
                         }
                     }
 
-                    if (Boolean)
+                    if (InShippingTime)
                     {
                         BonusRuleInfo = BonusRule;
                         break;
