@@ -433,7 +433,7 @@ namespace VIPCoreLibrary.FactoryManage
                 // Only a networked (QR code) full-order call with no existing sales record fails
                 // here. Offline calls, and calls with IsT_T false, fall through with a null
                 // result, which the caller treats as a first-time entry.
-                Validation.CheckExp(IsT_T && _XF_TRANSSALESTOTAL == null ? IsQRCode : false, "找不到对应该单销售的记录", "4002");
+                Validation.CheckExp(IsT_T && _XF_TRANSSALESTOTAL == null && IsQRCode, "找不到对应该单销售的记录", "4002");
             }
             // 检查是否是已经整单退货了
             Validation.CheckExp(XF_TRANSSALESTOTAL.Get("XF_PARENT_TXDATE=? and XF_PARENT_STOREID=? and XF_PARENT_TILLID=? and XF_PARENT_DOCNO=?", NH.getParam(new object[] { SalesData.TxDateTime.Date, string.IsNullOrEmpty(SalesData.BscontractStorecode) ? SalesData.StoreId : SalesData.BscontractStorecode, SalesData.TillId, SalesData.DocNo })) != null
