@@ -401,17 +401,17 @@ namespace VIPCoreLibrary.IntegralManage
                     // The placeholder list starts with the member's own code and adds one "?" per
                     // merged code. Parameters must be appended in the same order as the
                     // placeholders in the SQL.
-                    string _ViPCode = "?";
+                    string _VipCodeMarks = "?";
                     List<dsParams> _Params = new List<dsParams> { new dsParams("", Start.Value.Date), new dsParams("", End.Value.Date.AddDays(1)), new dsParams("", Vip.XF_VIP.XF_VIPCODE) };
                     foreach (XF_VIPMERGELIST _li in Vip.XF_VIPMERGE_LIST)
                     {
-                        _ViPCode += ",?";
+                        _VipCodeMarks += ",?";
                         _Params.Add(new dsParams("", _li.XF_BEMERGEVIPCODE));
                     }
                     _Params.Add(new dsParams("", DateTime.Now));
                     _Params.Add(new dsParams("", DateTime.Now));
                     _Params.Add(new dsParams("EB_CIRCLEID", Ledger.EB_CIRCLEID));
-                    bs = Ds.GetTable(string.Format(@"select * from XF_bonuspool where EB_CREATE_DATETIME >=?  and EB_CREATE_DATETIME <? and xf_vipcode in ({0}) and  eb_expirydate>=? and EB_EFFECTDATE<=? and xf_bonus>0 and EB_CIRCLEID=?", _ViPCode), _Params).ToList<XF_BONUSPOOL>().OrderBy(a => a.EB_EXPIRYDATE).ThenBy(a => a.EB_CREATE_DATETIME).ToList();
+                    bs = Ds.GetTable(string.Format(@"select * from XF_bonuspool where EB_CREATE_DATETIME >=?  and EB_CREATE_DATETIME <? and xf_vipcode in ({0}) and  eb_expirydate>=? and EB_EFFECTDATE<=? and xf_bonus>0 and EB_CIRCLEID=?", _VipCodeMarks), _Params).ToList<XF_BONUSPOOL>().OrderBy(a => a.EB_EXPIRYDATE).ThenBy(a => a.EB_CREATE_DATETIME).ToList();
                 }
                 //中途没有修改资料生成的默认用法
                 else
@@ -426,17 +426,17 @@ namespace VIPCoreLibrary.IntegralManage
                 //中途修改资料生成的 
                 if (Vip.XF_VIPMERGE_LIST.Count > 0)
                 {
-                    string _ViPCode = "?";
+                    string _VipCodeMarks = "?";
                     // A parent rule expiry date, when given, replaces now as the lower bound on
                     // expiry. Only pools that outlast that date are used.
                     List<dsParams> _Params = new List<dsParams> { new dsParams("eb_expirydate", Parent_BonueRuleExDateTime.HasValue ? Parent_BonueRuleExDateTime : DateTime.Now), new dsParams("", DateTime.Now), new dsParams("", Vip.XF_VIP.XF_VIPCODE) };
                     foreach (XF_VIPMERGELIST _li in Vip.XF_VIPMERGE_LIST)
                     {
-                        _ViPCode += ",?";
+                        _VipCodeMarks += ",?";
                         _Params.Add(new dsParams("", _li.XF_BEMERGEVIPCODE));
                     }
                     _Params.Add(new dsParams("EB_CIRCLEID", Ledger.EB_CIRCLEID));
-                    bs = Ds.GetTable(string.Format(@"select * from XF_BONUSPOOL where eb_expirydate > ?  and EB_EFFECTDATE<=?  and xf_vipcode in ({0}) and xf_bonus>0 and EB_CIRCLEID=?", _ViPCode), _Params).ToList<XF_BONUSPOOL>().OrderBy(a=>a.EB_EXPIRYDATE).ThenBy(a => a.EB_CREATE_DATETIME).ToList();
+                    bs = Ds.GetTable(string.Format(@"select * from XF_BONUSPOOL where eb_expirydate > ?  and EB_EFFECTDATE<=?  and xf_vipcode in ({0}) and xf_bonus>0 and EB_CIRCLEID=?", _VipCodeMarks), _Params).ToList<XF_BONUSPOOL>().OrderBy(a=>a.EB_EXPIRYDATE).ThenBy(a => a.EB_CREATE_DATETIME).ToList();
                 }
                 //中途没有修改资料生成的默认用法
                 else
@@ -511,7 +511,7 @@ namespace VIPCoreLibrary.IntegralManage
                 }
             }
             _NeedTransBonus = Math.Abs(_NeedTransBonus);
-            bool validata = false;
+            bool _Covered = false;
             // Pools are used earliest-expiry first, because bs was sorted that way. Each pool a
             // deduction touches gets its own detail row so a later return can give the points back
             // to the same pool.
@@ -568,8 +568,8 @@ namespace VIPCoreLibrary.IntegralManage
                         b.XF_BONUS -= _NeedTransBonus;
                         _Transparams.Add(new TransParams("update XF_BONUSPOOL set XF_BONUS=XF_BONUS+?,EB_LASTMODIFY_DATETIME=? where EB_ID=?", NH.getParam(BL.XF_BONUS, DateTime.Now, b.EB_ID)));
                         _NeedTransBonus = 0;
-                        // validata is set only when the pools covered the whole amount.
-                        validata = true;
+                        // _Covered is set only when the pools covered the whole amount.
+                        _Covered = true;
                         break;
                     }
 
@@ -580,7 +580,7 @@ namespace VIPCoreLibrary.IntegralManage
             // shortfall is written as a detail with MaxValue expiry and no pool id, which is the
             // shape ReturnBonus looks for at its "no pool id" branch. A negative pool row is also
             // created, and GetBonus pays that row off on the next sale.
-            if (_NeedTransBonusNeg < 0 && !validata)
+            if (_NeedTransBonusNeg < 0 && !_Covered)
             {
                 XF_BONUSPOOL_DETAIL BL = new XF_BONUSPOOL_DETAIL
                     {
