@@ -132,11 +132,11 @@ namespace VIPCoreLibrary.IntegralManage
             }
             #endregion
 
-            bool Bool = dataAccess.TransRunQuery(transParams);
+            bool Result = dataAccess.TransRunQuery(transParams);
 
             Public.ClearRuleData(RuleMain.XF_RULEID);
 
-            return Bool;
+            return Result;
         }
 
         /// <summary>
@@ -454,23 +454,22 @@ namespace VIPCoreLibrary.IntegralManage
                     if (!string.IsNullOrEmpty(Rule.XF_SHIPPINGTIME))
                     {
                         string[] Times = Rule.XF_SHIPPINGTIME.Split(',');
-                        bool Boolean = false;
-                        foreach (string Time in Times)
+                        bool InShippingTime = false;
+                        foreach (string time in Times)
                         {
-                            string time = Time;
                             if (!string.IsNullOrEmpty(time))
                             {
                                 TimeSpan BonusRuleTimeSpan_Start = new TimeSpan(Convert.ToInt32(time.Substring(0, 2)), Convert.ToInt32(time.Substring(3, 2)), Convert.ToInt32(time.Substring(6, 2)));
                                 TimeSpan BonusRuleTimeSpan_End = new TimeSpan(Convert.ToInt32(time.Substring(time.IndexOf("~") + 1, 2)), Convert.ToInt32(time.Substring(time.IndexOf("~") + 4, 2)), Convert.ToInt32(time.Substring(time.IndexOf("~") + 7, 2)));
                                 if (BonusRuleTimeSpan_Start <= SalesData.TxDateTime.TimeOfDay && BonusRuleTimeSpan_End >= SalesData.TxDateTime.TimeOfDay)
                                 {
-                                    Boolean = true;
+                                    InShippingTime = true;
                                     break;
                                 }
                             }
                         }
 
-                        if (!Boolean)
+                        if (!InShippingTime)
                         {
                             continue;
                         }
@@ -567,23 +566,22 @@ namespace VIPCoreLibrary.IntegralManage
                 if (!string.IsNullOrEmpty(Rule.XF_SHIPPINGTIME))
                 {
                     string[] Times = Rule.XF_SHIPPINGTIME.Split(',');
-                    bool Boolean = false;
-                    foreach (string Time in Times)
+                    bool InShippingTime = false;
+                    foreach (string time in Times)
                     {
-                        string time = Time;
                         if (!string.IsNullOrEmpty(time))
                         {
                             TimeSpan BonusRuleTimeSpan_Start = new TimeSpan(Convert.ToInt32(time.Substring(0, 2)), Convert.ToInt32(time.Substring(3, 2)), Convert.ToInt32(time.Substring(6, 2)));
                             TimeSpan BonusRuleTimeSpan_End = new TimeSpan(Convert.ToInt32(time.Substring(time.IndexOf("~") + 1, 2)), Convert.ToInt32(time.Substring(time.IndexOf("~") + 4, 2)), Convert.ToInt32(time.Substring(time.IndexOf("~") + 7, 2)));
                             if (BonusRuleTimeSpan_Start <= SalesData.TxDateTime.TimeOfDay && BonusRuleTimeSpan_End >= SalesData.TxDateTime.TimeOfDay)
                             {
-                                Boolean = true;
+                                InShippingTime = true;
                                 break;
                             }
                         }
                     }
 
-                    if (Boolean)
+                    if (InShippingTime)
                     {
                         BonusRuleInfo = BonusRule;
                         break;
@@ -702,7 +700,7 @@ namespace VIPCoreLibrary.IntegralManage
                     XF_TXDATETIME = Date,
                     XF_DOCNO = "*",
                     XF_ACTION = "M",
-                    XF_BONUS = Convert.ToDecimal(PurchasePointValue.ToString()) * (Convert.ToDecimal(Basics_Bonus.ToString()) / Convert.ToDecimal(Basics_Amount.ToString())),//积分 = 购买加值数 * （购买积分 / 购买金额）
+                    XF_BONUS = Convert.ToDecimal(PurchasePointValue) * (Convert.ToDecimal(Basics_Bonus) / Convert.ToDecimal(Basics_Amount)),//积分 = 购买加值数 * （购买积分 / 购买金额）
                     XF_AMOUNT = Convert.ToDecimal(PurchasePointValue),
                     EB_MALLID = Mallid,
                     EB_CREATEBY = User,
