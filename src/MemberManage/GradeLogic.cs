@@ -161,10 +161,10 @@ namespace VIPCoreLibrary.MemberManage
             var Subject = new List<XF_VIPGRADECATEGORY_Info>();
             var Grade_UpGrade = new List<XF_VIPGRADE_UPGRADE>();
 
-            var circle = dbhelper.GetStringValue("select int_level from eb_userinfo where STR_USER_CODE=?", new List<dsParams>() { new dsParams("STR_USER_CODE", User) }, CommandType.Text);
+            var Int_Level = dbhelper.GetStringValue("select int_level from eb_userinfo where STR_USER_CODE=?", new List<dsParams>() { new dsParams("STR_USER_CODE", User) }, CommandType.Text);
             // A user at level "1.00000" sees every store row with permission "1". Any other user
             // gets rows flagged "1" or "0" through their data-role rules.
-            if (circle == "1.00000")
+            if (Int_Level == "1.00000")
             {
                 Store = dbhelper.GetTable(@"select gs.*,s.EB_NAME xf_storename, '1' XF_HASPERMIT from XF_VIPGRADESTORE gs inner join eb_store s on s.eb_storeid=gs.eb_storeid where gs.xf_grade=?", new List<dsParams>() { new dsParams("xf_grade", GradeId) }, null, CommandType.Text).ToList<XF_VIPGRADESTORE_Info>(a => a);
             }

@@ -1059,8 +1059,8 @@ namespace VIPCoreLibrary.MemberManage
             DataAccess dataaccess=DBHelper.dataaccess;
             var Vipdata = GetVipBaseInfo(VipCode, MallId, CircleId, false);
             //计算有效积分
-            var EB_EFFECTBONUS = "select sum(xf_bonus) from XF_BONUSPOOL where  eb_expirydate >= ? and EB_EFFECTDATE<=? and xf_vipcode=? and EB_CIRCLEID=?";
-            var bonus = dataaccess.GetStringValue(EB_EFFECTBONUS
+            var sqlEB_EFFECTBONUS = "select sum(xf_bonus) from XF_BONUSPOOL where  eb_expirydate >= ? and EB_EFFECTDATE<=? and xf_vipcode=? and EB_CIRCLEID=?";
+            var bonus = dataaccess.GetStringValue(sqlEB_EFFECTBONUS
                                                                 , new List<dsParams> {                                                              
                                                               
                                                               new dsParams("eb_expirydate", DateTime.Now),   
@@ -1144,7 +1144,7 @@ namespace VIPCoreLibrary.MemberManage
             Validation.CheckExp(new XF_VIPCARDLIST { XF_VIPCODE = MergeVipCode, EB_ISFREEZE = "1" }.Exist(), string.Format("合并会员号：{0}是有卡被冻结", MergeVipCode), "2036");
             List<TransParams> TransParams_List = new List<TransParams>();
             DataAccess dataaccess=DBHelper.dataaccess;
-            var vipcardlist = dataaccess.GetStringValue("select xf_grade from XF_VIPCARDLIST where XF_VIPCODE=? and EB_CIRCLEID=?",
+            var mergeVipGrade = dataaccess.GetStringValue("select xf_grade from XF_VIPCARDLIST where XF_VIPCODE=? and EB_CIRCLEID=?",
                                            new List<dsParams> {                                          
                                   new dsParams("XF_VIPCODE", MergeVipCode) ,
                                   new dsParams("EB_CIRCLEID", CheckMall.EB_CIRCLEID) },System.Data.CommandType.Text);
@@ -1172,7 +1172,7 @@ namespace VIPCoreLibrary.MemberManage
                 vipledger.XF_TARGET = MergeVipCode;
                 vipledger.XF_ORIGINAL = vip;
                 vipledger.EB_MALLID = MallId;
-                vipledger.XF_GRADE = vipcardlist;
+                vipledger.XF_GRADE = mergeVipGrade;
                 vipledger.EB_CREATE_DATETIME = DateTime.Now;
                 vipledger.EB_REMARK = Remark;
                 TransParams_List.Add(vipledger.GetAddTransParam());
