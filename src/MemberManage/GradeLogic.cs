@@ -491,53 +491,53 @@ namespace VIPCoreLibrary.MemberManage
                         // each rule's date window is then applied in memory.
                         ledgers = dbhelper.GetTable("select * from xf_bonusledger where xf_action in ('S','T','E') and xf_vipcode = ? and eb_circleid = ?", new List<dsParams>() { new dsParams("", Vip.XF_VIP.XF_VIPCODE), new dsParams("", Vip.XF_VIPCARD.EB_CIRCLEID) }, null, CommandType.Text).ToList<XF_BONUSLEDGER>((s) => s);
                         VipGradeInfo grade = null;
-                        foreach (VipGradeInfo temp in MinGradeList.ToList())
+                        foreach (VipGradeInfo candidate in MinGradeList.ToList())
                         {
 
                             // isJump is true when a lower candidate exists between the current
                             // grade and this one. In that case only rules marked XF_ISJUMPGRADE
                             // "1" may lift the member straight to this grade.
-                            bool isJump = MinGradeList.Where(s => s.XF_VIPGRADE.XF_SEQ < temp.XF_VIPGRADE.XF_SEQ).Count() > 0;
+                            bool isJump = MinGradeList.Where(s => s.XF_VIPGRADE.XF_SEQ < candidate.XF_VIPGRADE.XF_SEQ).Count() > 0;
 
                             //找到这个等级允许升级的标准列表，循环，检查是否达到列表要求的标准
                             var list = from a in UpGradeList
-                                       where a.XF_GRADE == temp.XF_VIPGRADE.XF_GRADE
+                                       where a.XF_GRADE == candidate.XF_VIPGRADE.XF_GRADE
                                            && (a.XF_ISJUMPGRADE == "1" || !isJump)
                                        select a;
-                            foreach (XF_VIPGRADE_UPGRADE ss in list)
+                            foreach (XF_VIPGRADE_UPGRADE upgradeRule in list)
                             {
                                 //明细要排除沉睡卡激活、调整、审核的积分；
                                 DateTime start = SalesData.TxDateTime.Date, end = SalesData.TxDateTime.Date; ;
 
-                                if (ss.XF_UPGRADE_TYPE == "0")
+                                if (upgradeRule.XF_UPGRADE_TYPE == "0")
                                 {
-                                    switch (ss.XF_DATA_FORMAT)
+                                    switch (upgradeRule.XF_DATA_FORMAT)
                                     {
                                         case "M":
                                             // "M" counts whole calendar months, including the
                                             // current one. With XF_QTY 3 and a sale on 15-May, the
                                             // window runs from 1-Mar to 31-May.
-                                            start = DateTime.Parse(SalesData.TxDateTime.AddMonths((int)-ss.XF_QTY + 1).ToString("yyyy-MM-01"));
+                                            start = DateTime.Parse(SalesData.TxDateTime.AddMonths((int)-upgradeRule.XF_QTY + 1).ToString("yyyy-MM-01"));
                                             end = DateTime.Parse(SalesData.TxDateTime.ToString("yyyy-MM-01")).AddMonths(1).AddDays(-1);
                                             break;
                                         // "RM" is a rolling window of months. With XF_QTY 3 and a
                                         // sale on 15-May, it starts on 15-Feb, and the end stays
                                         // at the sale date set above.
                                         case "RM":
-                                            start = DateTime.Parse(SalesData.TxDateTime.AddMonths((int)-ss.XF_QTY).ToString("yyyy-MM-dd"));
+                                            start = DateTime.Parse(SalesData.TxDateTime.AddMonths((int)-upgradeRule.XF_QTY).ToString("yyyy-MM-dd"));
                                             break;
                                         case "Y":
                                             // "Y" counts whole calendar years, including the
                                             // current one. With XF_QTY 2 and a sale in 2-May, the
                                             // window runs from 1-Jan of the previous year to
                                             // 31-Dec of this year.
-                                            start = DateTime.Parse(SalesData.TxDateTime.AddYears((int)-ss.XF_QTY + 1).ToString("yyyy-01-01"));
+                                            start = DateTime.Parse(SalesData.TxDateTime.AddYears((int)-upgradeRule.XF_QTY + 1).ToString("yyyy-01-01"));
                                             end = DateTime.Parse(SalesData.TxDateTime.ToString("yyyy-12-31"));
                                             break;
                                         // "RY" is a rolling window of years back from the sale
                                         // date, and the end stays at the sale date.
                                         case "RY":
-                                            start = DateTime.Parse(SalesData.TxDateTime.AddYears((int)-ss.XF_QTY).ToString("yyyy-MM-dd"));
+                                            start = DateTime.Parse(SalesData.TxDateTime.AddYears((int)-upgradeRule.XF_QTY).ToString("yyyy-MM-dd"));
                                             break;
                                         // Any other format, "D" included, leaves both the start
                                         // and the end at the sale date, so only that one day is
@@ -548,8 +548,8 @@ namespace VIPCoreLibrary.MemberManage
                                 }
                                 else
                                 {
-                                    start = ss.EB_UPGRADE_EFFECTDATE;
-                                    end = ss.EB_UPGRADE_EXPIRATIONDATE;
+                                    start = upgradeRule.EB_UPGRADE_EFFECTDATE;
+                                    end = upgradeRule.EB_UPGRADE_EXPIRATIONDATE;
                                 }
 
                                 decimal amt = ledgers.Where(s => s.XF_TXDATE >= start && s.XF_TXDATE <= end).Sum(s => s.XF_AMOUNT);
@@ -559,12 +559,12 @@ namespace VIPCoreLibrary.MemberManage
                                 // A rule passes when either the amount or the bonus threshold is
                                 // met. Both totals include the current sale, because it is not in
                                 // the ledger yet.
-                                if (amt >= ss.XF_UPGRADEAMT || bonus >= ss.XF_UPGRADEBONUS)
+                                if (amt >= upgradeRule.XF_UPGRADEAMT || bonus >= upgradeRule.XF_UPGRADEBONUS)
                                 {
                                     // On an upgrade, Reason returns the ID of the rule that
                                     // matched. The empty string returned below means no upgrade.
-                                    Reason = ss.XF_UPGRADE_ID;
-                                    grade = temp;
+                                    Reason = upgradeRule.XF_UPGRADE_ID;
+                                    grade = candidate;
                                     break;
                                 }
                             }
