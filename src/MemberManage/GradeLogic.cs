@@ -373,9 +373,8 @@ namespace VIPCoreLibrary.MemberManage
             // list order wins. With JumpGrade, the first qualifying entry is returned at once.
             // Reason codes: 0/1 are day amount/bonus, 2/3 are N-day amount/bonus, and 4/5 are
             // one-year amount/bonus.
-            foreach (VipUpGradeData dr in UpgradeConfig.VipUpGradeDataList)
+            foreach (VipUpGradeData minGrade in UpgradeConfig.VipUpGradeDataList)
             {
-                VipUpGradeData minGrade = dr;
                 if (minGrade.DaystandardAmt <= AmtBonus.Day_Amount + SalesData.TotalAmount)
                 {
                     Reason = "0";
