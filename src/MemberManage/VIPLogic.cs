@@ -835,7 +835,7 @@ namespace VIPCoreLibrary.MemberManage
 
         /// <summary>
         /// 统一修改会员资料
-        /// 修改手机号；有效无效状态都可修改。Modify_MOBILE
+        /// 修改手机号；有效无效状态都可修改。Modify_Mobile
         /// 修改为有效；会员状态是无效时才能修改。Modify_Action_ON
         /// 修改为无效；会员状态是有效时才能修改。Modify_Action_OFF
         /// 修改冻结；会员卡状态是未冻结时才能修改。Modify_FREEZE_ON
