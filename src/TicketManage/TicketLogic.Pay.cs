@@ -111,7 +111,7 @@ namespace VIPCoreLibrary.TicketManage
                     }, ticket, ref TicketValueQty, true), "不能满足该电子券的核销规则", "7064");
                     if (ticket.XF_TYPE == "0" || ticket.XF_TYPE == "1")
                     {
-                        decimal UsedQty = (decimal)XF_TICKETLEDGER.GetCount("XF_TRANSACTIONID=? and XF_TICKETID=?", NH.getParam(TicketLedger.XF_TRANSACTIONID, TicketLedger.XF_TICKETID));
+                        decimal UsedQty = XF_TICKETLEDGER.GetCount("XF_TRANSACTIONID=? and XF_TICKETID=?", NH.getParam(TicketLedger.XF_TRANSACTIONID, TicketLedger.XF_TICKETID));
                         // TicketValueQty is how many of this ticket the rule allows for the sale,
                         // and UsedQty counts the ledger rows already recorded under this
                         // transaction for the same ticket. For example, a limit of 3 with 1 used
@@ -353,7 +353,7 @@ namespace VIPCoreLibrary.TicketManage
                                     // total of 200 at discount 15 gives 30. Any result at or below
                                     // 0.01 is raised to 0.01, so a positive total never yields a
                                     // zero deduction.
-                                    var disample = Convert.ToDecimal(TotalAmount * (CanUseDiscount / Convert.ToDecimal(100)));
+                                    var disample = TotalAmount * (CanUseDiscount / 100);
                                     ActualUseAmount = disample <= 0.01M ? 0.01M : disample;
                                 }
                             }

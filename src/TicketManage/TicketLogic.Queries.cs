@@ -146,7 +146,7 @@ namespace VIPCoreLibrary.TicketManage
 							// Mode "1" counts the transaction day as day one and ends at 23:59:59:
 							// a period of 3 on 2024/05/10 gives 2024/05/10 00:00 to 2024/05/12
 							// 23:59:59.
-							result.EB_USE_EXPIRATIONDATE = Convert.ToDateTime(TxDateTime.Date.AddDays((double)((int)Ticket_Batch.EB_EFFECTPERIOD - 1)).ToString("yyyy/MM/dd") + " 23:59:59");
+							result.EB_USE_EXPIRATIONDATE = Convert.ToDateTime(TxDateTime.Date.AddDays((int)Ticket_Batch.EB_EFFECTPERIOD - 1).ToString("yyyy/MM/dd") + " 23:59:59");
 							break;
 						case "2":
 							// Mode "2" adds whole months with no minus one, so a period of 1 from
