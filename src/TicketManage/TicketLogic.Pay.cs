@@ -353,8 +353,8 @@ namespace VIPCoreLibrary.TicketManage
                                     // total of 200 at discount 15 gives 30. Any result at or below
                                     // 0.01 is raised to 0.01, so a positive total never yields a
                                     // zero deduction.
-                                    var disample = TotalAmount * (CanUseDiscount / 100);
-                                    ActualUseAmount = disample <= 0.01M ? 0.01M : disample;
+                                    var DiscountAmount = TotalAmount * (CanUseDiscount / 100);
+                                    ActualUseAmount = DiscountAmount <= 0.01M ? 0.01M : DiscountAmount;
                                 }
                             }
                         }

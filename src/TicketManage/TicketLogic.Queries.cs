@@ -70,7 +70,7 @@ namespace VIPCoreLibrary.TicketManage
 							new dsParams{ParamName="xf_vipcode",Value=vipinfo}
 						}).ToList<CRMTender>(null),
 								"该会员在此店铺下没有可用的电子券", "7029", null);
-			var catalog = Public.GetRule_MCS(StoreId);
+			var mcs = Public.GetRule_MCS(StoreId);
 			var ticketdata = Validation.ObjCheckNull(Public.GetTicketCompleteData(), "没有有效的券的主档信息", "7001", null);
 			var vipdata = VIPLogic.GetVipBaseInfo(vipinfo, MallId, circleid, true);
 			// Each serial is passed through the use-ticket rule engine at the current time and
@@ -80,16 +80,16 @@ namespace VIPCoreLibrary.TicketManage
 				// If a serial's ticket id is missing from the cached ticket master data, the whole
 				// call fails with code 1003, not just that serial.
 				var ticket_item = Validation.ObjCheckNull(ticketdata.TicketInfo.Where(s => s.XF_TICKET.XF_TICKETID == item.Tender_TicketId).FirstOrDefault(), "传入参数有误", "1003", null).XF_TICKET;
-				// Price is filled by reference by the rule check but is not used in this method.
-				decimal Price = 0M;
+				// Limit_Qty is filled by reference by the rule check but is not used in this method.
+				decimal Limit_Qty = 0M;
 				if (SceneFactory.GetUseTicketRuleTrans(new ParamData() {
 							RangeDate = DateTime.Now,
 							Vip = vipdata,
-							Catalog = catalog.Catalog,
-							Mall = catalog.Mall,
-							Store = catalog.Store,
+							Catalog = mcs.Catalog,
+							Mall = mcs.Mall,
+							Store = mcs.Store,
 							RangeAmount = TotalAmount
-						}, ticket_item, ref Price, false))
+						}, ticket_item, ref Limit_Qty, false))
 				{
 					TenderResult.Add(item);
 				}
@@ -104,18 +104,18 @@ namespace VIPCoreLibrary.TicketManage
 		/// <returns></returns>
 		public static CRMTender CheckTenderID(string TenderId)
 		{
-			CRMTender retList = new CRMTender();
+			CRMTender tender = new CRMTender();
 			Validation.CheckExp(string.IsNullOrEmpty(TenderId), string.Format("【{0}】传入参数：{1} 不能为空", MethodBase.GetCurrentMethod().Name, "TenderId"), "1009", null);
 			DataAccess dataaccess = DBHelper.dataaccess;
 			// The serial must be inside its use period now. An expired, not yet effective or
 			// unknown code fails with code 7013.
-			retList = Validation.ListNullorEmpty(dataaccess.GetTable(@"select t.XF_TICKETID Tender_TicketId,ts.eb_serialid TenderID,t.xf_desci TenderDesci,t.xf_type TenderType,t.xf_amount MinAmt,0 IncreaseAmt,t.xf_amount MaxAmt,t.xf_discount Discount,t.eb_use_expirationdate ExpiryDate from xf_ticket t inner join xf_ticketserial ts on t.xf_ticketid=ts.xf_ticketid 
+			tender = Validation.ListNullorEmpty(dataaccess.GetTable(@"select t.XF_TICKETID Tender_TicketId,ts.eb_serialid TenderID,t.xf_desci TenderDesci,t.xf_type TenderType,t.xf_amount MinAmt,0 IncreaseAmt,t.xf_amount MaxAmt,t.xf_discount Discount,t.eb_use_expirationdate ExpiryDate from xf_ticket t inner join xf_ticketserial ts on t.xf_ticketid=ts.xf_ticketid 
                                         where ts.eb_use_effectdate<=? and ts.eb_use_expirationdate>=? and ts.eb_serialid=? ",
 			new List<dsParams>
 			{
 				new dsParams{ParamName="eb_use_effectdate",Value =DateTime.Now }, new dsParams { ParamName = "eb_use_expirationdate", Value = DateTime.Now }, new dsParams { ParamName = "eb_serialid", Value = TenderId }
 			}).ToList<CRMTender>(null), "兑换码 " + TenderId + " 无效", "7013", null).FirstOrDefault();
-			return retList;
+			return tender;
 		}
 		/// <summary>
 		/// 获取电子券生效和失效期

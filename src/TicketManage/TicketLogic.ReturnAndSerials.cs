@@ -198,7 +198,7 @@ namespace VIPCoreLibrary.TicketManage
                     // The return row copies amount, discount, validity dates and batch from the
                     // use row and points to it through XF_PARENT_DOCNO. That link is what the
                     // filters above use to find uses that are already returned.
-                    XF_TICKETLEDGER table = new XF_TICKETLEDGER()
+                    XF_TICKETLEDGER returnLedger = new XF_TICKETLEDGER()
                     {
                         XF_VIPCODE = item.XF_VIPCODE,
                         XF_TICKETID = item.XF_TICKETID,
@@ -253,7 +253,7 @@ namespace VIPCoreLibrary.TicketManage
                     //退券逻辑
                     Validation.CheckExp(TicketInfo.XF_VIPOWN == "0", "非会员券不能退", "7021");
 
-                    List_TransParams.AddRange(TransFactory.XF_TICKETLEDGER_Create(table));
+                    List_TransParams.AddRange(TransFactory.XF_TICKETLEDGER_Create(returnLedger));
 
                     //更新兑换券主档的状态
                     XF_TICKETSERIAL ser = Validation.ObjCheckNull(XF_TICKETSERIAL.GetByPK(item.EB_SERIALID), "系统参数异常", "1002");

@@ -91,9 +91,9 @@ namespace VIPCoreLibrary.TicketManage
             {
                 // Add always stores the batch as already reviewed, so no separate review call is
                 // needed after creating a batch.
-                string _bol = "1";
-                Batch.XF_ISREVIEW = _bol;
-                if (_bol == "1")
+                string ReviewState = "1";
+                Batch.XF_ISREVIEW = ReviewState;
+                if (ReviewState == "1")
                 {
                     //如果审核状态为已审核   就直接插入 审核人 与审核日期
                     Batch.XF_REVIEWBY = Batch.EB_CREATEBY;
