@@ -85,7 +85,6 @@ namespace VIPCoreLibrary.TicketManage
             }
             Validation.CheckExp(Batch.EB_QTY < 0, "传入参数有误", "1003");
             Validation.CheckExp(Batch.EB_QOH < 0, "传入参数有误", "1003");
-            List<TransParams> TransParams_List2 = new List<TransParams>();
 
             if (Type == OperationEnum.Add)
             {
@@ -107,7 +106,7 @@ namespace VIPCoreLibrary.TicketManage
                 // EB_QOH passed in only has to pass the non-negative check above and is then
                 // replaced.
                 Batch.EB_QOH = Batch.EB_QTY;
-                TransParams_List2.AddRange(CRMCommon.OperationSQLTrans<XF_TICKET_BATCH>(Batch, Type));
+                TransParams_List.AddRange(CRMCommon.OperationSQLTrans<XF_TICKET_BATCH>(Batch, Type));
             }
             else if (Type == OperationEnum.Modify)
             {
@@ -132,7 +131,7 @@ namespace VIPCoreLibrary.TicketManage
                     };
                     // The ledger insert and the batch update go into the same transaction list, so
                     // either both are written or neither is.
-                    TransParams_List2.Add(xbl.GetAddTransParam());//添加台账
+                    TransParams_List.Add(xbl.GetAddTransParam());//添加台账
                 }
 
                 xtb.XF_BATCHNAME = Batch.XF_BATCHNAME;
@@ -149,13 +148,13 @@ namespace VIPCoreLibrary.TicketManage
                 xtb.EB_EFFECTMODE = Batch.EB_EFFECTMODE;
                 xtb.EB_EFFECTPERIOD = Batch.EB_EFFECTPERIOD;
 
-                TransParams_List2.AddRange(CRMCommon.OperationSQLTrans<XF_TICKET_BATCH>(xtb, Type));
+                TransParams_List.AddRange(CRMCommon.OperationSQLTrans<XF_TICKET_BATCH>(xtb, Type));
 
 
             }
             // Every statement built above runs in one transaction. An OperationEnum value other
             // than Add or Modify reaches here with an empty list, and nothing is written.
-            return dataaccess.TransRunQuery(TransParams_List2, System.Data.CommandType.Text);
+            return dataaccess.TransRunQuery(TransParams_List, System.Data.CommandType.Text);
             #endregion
 
 
