@@ -251,7 +251,7 @@ namespace VIPCoreLibrary.TicketManage
             // 7058 before the total is checked.
             List<XF_TICKET_BATCH> xF_TICKET_BATCHs = Validation.ListNullorEmpty(CRM3_0.Model.SysbaseModel<XF_TICKET_BATCH>.GetList(condStr, new[] { TicketData.XF_TICKET.XF_TICKETID }).Where(a => a.EB_CREATE_DATETIME <= XFTimeHelp.NowTime).OrderByDescending(a => a.EB_CREATE_DATETIME).ToList(), "券批次库存不足或不在发放时间段内", "7058");
             // The total stock across all eligible batches must cover Qty up front. Because of
-            // this, the per-iteration pick at 259 always finds a batch with stock left.
+            // this, the per-iteration pick below always finds a batch with stock left.
             Validation.CheckExp(xF_TICKET_BATCHs.Sum(a => a.EB_QOH) < Qty, "券批次库存不足或不在发放时间段内", "7058");
 
             for (int i = 0; i < Qty; i++)
