@@ -55,7 +55,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void RedeemGifts_J31()
+        public void RedeemGifts()
         {
             Member();
             Gifts();
@@ -133,7 +133,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void GiftRules_J32()
+        public void GiftRules()
         {
             Member();
             Gifts();
@@ -205,7 +205,7 @@ namespace VIPCoreLibrary.Tests
         }
     
         [Fact]
-        public void GiftStock_J33()
+        public void GiftStock()
         {
             Member();
             Gifts();
@@ -292,7 +292,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void ItemGroupLimits_J33()
+        public void ItemGroupLimits()
         {
             Gifts();
             Db.Clear("eb_item_group");
@@ -329,7 +329,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void GiftBags_J34()
+        public void GiftBags()
         {
             Member();
             Ticket();
@@ -368,7 +368,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void WelcomeBirthdayGifts_J35()
+        public void WelcomeBirthdayGifts()
         {
             Member();
             Users();
@@ -420,7 +420,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void SpendGifts_J36()
+        public void SpendGifts()
         {
             Member();
             Ticket();
@@ -491,7 +491,7 @@ namespace VIPCoreLibrary.Tests
         }
     
         [Fact]
-        public void ReceiptGifts_J37()
+        public void ReceiptGifts()
         {
             Member();
             Db.Clear("xf_salesofgift", "xf_salesofgiftstore", "xf_salesofgiftlevel", "xf_salesofgifttype", "xf_salesofgift_gifttype", "xf_salesofgiftledger", "xf_salesofgiftledger_salesdata", "xf_transsalestotal");
@@ -556,7 +556,7 @@ namespace VIPCoreLibrary.Tests
         }
     
         [Fact]
-        public void MemberGames_J38()
+        public void MemberGames()
         {
             Member();
             Ticket();

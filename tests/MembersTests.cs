@@ -83,7 +83,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void RegisterMember_WebService_WelcomeGifts_J1()
+        public void RegisterMember_WebService_WelcomeGifts()
         {
             Setup();
             Largess("L0", "0", 100);
@@ -109,7 +109,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void UpdateMember_J2()
+        public void UpdateMember()
         {
             Setup();
             string code = Create("13800000101");
@@ -143,7 +143,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void UpdateMember_Errors_J2()
+        public void UpdateMember_Errors()
         {
             Setup();
             string code = Create("13800000111");
@@ -163,7 +163,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void ChangeStatusOrKeyData_J3()
+        public void ChangeStatusOrKeyData()
         {
             Setup();
             string code = Create("13800000201");
@@ -201,7 +201,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void ChangeStatusOrKeyData_Errors_J3()
+        public void ChangeStatusOrKeyData_Errors()
         {
             Setup();
             string code = Create("13800000211");
@@ -221,7 +221,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void RegisterMember_Checks_J1()
+        public void RegisterMember_Checks()
         {
             Setup();
             Assert.Equal("2011", Code(() => new XF_VIP { EB_CARDTYPE = "0", XF_VIPID = "12345" }.CheckVIPFormat()));
@@ -264,7 +264,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void RegisterMember_WebService_KnownMobileOpensCard_J1()
+        public void RegisterMember_WebService_KnownMobileOpensCard()
         {
             Setup();
             Grade("H1", 1, "C02", 0);
@@ -278,7 +278,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void BindMediaId_J4()
+        public void BindMediaId()
         {
             Setup();
             string code = Create("13800000601");
@@ -298,7 +298,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void LookUpMember_J5()
+        public void LookUpMember()
         {
             Setup();
             string code = Create("13800000701", "Zhou");
@@ -331,7 +331,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void LookUpMember_Errors_J5()
+        public void LookUpMember_Errors()
         {
             Setup();
             string code = Create("13800000801");
@@ -357,7 +357,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void LookUpByMobileAndMac_J5()
+        public void LookUpByMobileAndMac()
         {
             Setup();
             Db.Clear("xf_vipmacaddress");
@@ -394,7 +394,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void MemberPortrait_J6()
+        public void MemberPortrait()
         {
             Setup();
             Db.Clear("eb_store", "eb_catalog", "eb_brand");
@@ -437,7 +437,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void MergeMembers_J7()
+        public void MergeMembers()
         {
             Setup();
             string keep = Create("13800001101");
@@ -458,7 +458,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void MemberBarCode_J8()
+        public void MemberBarCode()
         {
             Setup();
             Db.Clear("eb_weixin_verification");
@@ -476,7 +476,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void WifiVisit_J9()
+        public void WifiVisit()
         {
             Setup();
             Db.Clear("xf_vipmacaddress", "xf_vipmactimes");
@@ -496,7 +496,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void SetUpGrades_J10()
+        public void SetUpGrades()
         {
             Setup();
             Db.Clear("eb_store", "eb_floor", "eb_userinfo", "eb_data_role_detail", "eb_catalog");
@@ -534,7 +534,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void SetUpGrades_Errors_J10()
+        public void SetUpGrades_Errors()
         {
             Setup();
             var none = new List<XF_VIPGRADESTORE>();
@@ -581,7 +581,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void UpgradeMember_Old_J11()
+        public void UpgradeMember_Old()
         {
             Setup();
             Standards();
@@ -615,7 +615,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void UpgradeMember_J11()
+        public void UpgradeMember()
         {
             Setup();
             Standards();
@@ -660,7 +660,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void RenewDowngradeActivate_J12()
+        public void RenewDowngradeActivate()
         {
             Setup();
             Standards();

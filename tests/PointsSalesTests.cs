@@ -53,7 +53,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void ChangePoints_J15()
+        public void ChangePoints()
         {
             Setup();
             Assert.True(BonusLogic.System_AdjustmentBonus("PV000001", "PM1", 50, "u1", "gift", "I"));
@@ -76,7 +76,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("3007", ex.Code);
         }
             [Fact]
-        public void ClearPoints_J16()
+        public void ClearPoints()
         {
             Setup();
             BonusLogic.System_AdjustmentBonus("PV000001", "PM1", 40, "u1");
@@ -100,7 +100,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void BuyPoints_J17()
+        public void BuyPoints()
         {
             Setup();
             Db.Clear("eb_bonuspurchase_mode");
@@ -128,7 +128,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void PointsLedger_J18()
+        public void PointsLedger()
         {
             Setup();
             Db.Clear("xf_bonusaction", "xf_reason");
@@ -169,7 +169,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void SetUpPointRules_J13()
+        public void SetUpPointRules()
         {
             Setup();
             Db.Clear("eb_userinfo", "eb_data_role_detail", "eb_floor");
@@ -260,7 +260,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void PointsForSale_J14()
+        public void PointsForSale()
         {
             Setup();
             AddRule("RG", "B2", 9, "Store", "PS1", 0, 0, 0, 100, "And", "PG9");  // only for grade PG9
@@ -337,7 +337,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void PurchaseAndReturn_J20()
+        public void PurchaseAndReturn()
         {
             Setup();
             AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);
@@ -400,7 +400,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void PurchaseSpendGiftAndTicket_J20()
+        public void PurchaseSpendGiftAndTicket()
         {
             Setup();
             Db.Clear("xf_ticket", "xf_ticket_batch", "xf_ticketledger", "xf_ticketserial", "xf_giftbag", "xf_giftbag_ext", "xf_salesgiftledger",
@@ -469,7 +469,7 @@ namespace VIPCoreLibrary.Tests
             finally { System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("WebUser"); }
         }
             [Fact]
-        public void PurchaseByQRCode_J21()
+        public void PurchaseByQRCode()
         {
             Setup();
             Db.ReloadRules();
@@ -494,7 +494,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("1009", ex.Code);
         }
             [Fact]
-        public void CheckPurchase_J22()
+        public void CheckPurchase()
         {
             Setup();
             AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);
@@ -531,7 +531,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void PointsForPastReceipt_J23()
+        public void PointsForPastReceipt()
         {
             Setup();
             Db.ReloadRules();
@@ -560,7 +560,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("1009", ex.Code);
         }
             [Fact]
-        public void PayWithPoints_J19()
+        public void PayWithPoints()
         {
             Setup();
             Db.Clear("xf_bonusworth", "xf_bonusworthstore");
@@ -648,7 +648,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void Promotions_J24()
+        public void Promotions()
         {
             Db.Clear("eb_promo_detail");
             AddPromo("P1", "1", 3, "ItemNo = 'A'", "ItemTotalAmount * 0.8");

@@ -71,7 +71,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void BuffetBonus_J39()
+        public void BuffetBonus()
         {
             Db.Clear("xf_vipmedialist", "eb_vipbuffetbonus");
             Assert.True(WebServiceLogic.VipBindMediaId_WebService(new VipBindMediaIdData_WebSrevice { VipCode = "V001", MediaId = "OPEN1", MediabusinessId = "APP1", User = "u1" }));
@@ -95,7 +95,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void ActiveApply_J40()
+        public void ActiveApply()
         {
             Members();
             Db.Clear("eb_active", "eb_activeapply");
@@ -128,7 +128,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void Query_J41()
+        public void Query()
         {
             Members();
             Db.Clear("xf_bonusledger", "xf_bonuspool", "eb_store", "xf_reason", "xf_ticket", "xf_ticket_batch", "xf_ticketserial", "xf_ticketledger", "xf_rulemain", "xf_rulemain_ticket", "xf_rulecollection", "eb_item");
@@ -207,7 +207,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void Numbers_J42()
+        public void Numbers()
         {
             string first = Public.GetDocno("", "KI", 18);
             string next = Public.GetDocno("", "KI", 18, true, false);
@@ -253,7 +253,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void Customdate_J44()
+        public void Customdate()
         {
             Db.Clear("eb_customdate");
             Assert.True(CustomdateLogic.CustomdateCreate(new EB_CUSTOMDATE { EB_DATE = "20240101", EB_CALENDARTYPE = "G" }));
@@ -276,7 +276,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void LunarDate_J45()
+        public void LunarDate()
         {
             Assert.Equal("2024-01-01", Public.GetChineseDate(new DateTime(2024, 2, 10)));
             Assert.Equal("甲辰", Public.GetStemBranch(new DateTime(2024, 2, 10)));
@@ -300,7 +300,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void ResponseCsv_J46()
+        public void ResponseCsv()
         {
             var list = new List<CsvRow> { new CsvRow { Code = "A1", Name = "One", Qty = 2 }, new CsvRow { Code = "A2", Name = "Two", Qty = 3.5m } };
             object download = null;
@@ -332,7 +332,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void ToTree_J47()
+        public void ToTree()
         {
             var nodes = new List<Node> { new Node { Id = "1" }, new Node { Id = "2" }, new Node { Id = "11", Parent = "1" }, new Node { Id = "12", Parent = "1" }, new Node { Id = "111", Parent = "11" } };
             var tree = Public.ToTree(nodes, n => n.Id, n => n.Parent, n => "T" + n.Id, n => "/" + n.Id, "R", "All", true, new List<string> { "12", "R" },
@@ -362,7 +362,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void SystemSettings_J43()
+        public void SystemSettings()
         {
             Db.Clear("eb_store", "eb_mall", "eb_catalog", "eb_category", "eb_dmtable_number", "eb_params", "eb_endofmonth", "eb_daylist");
             Db.Exec("insert into eb_store (eb_storeid, eb_mallid, eb_catalogid, eb_categoryid) values (?, ?, ?, ?)", "S01", "M01", "C1", "G1");
@@ -423,7 +423,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void CompleteData_J43()
+        public void CompleteData()
         {
             Db.Clear("eb_store", "eb_mall", "eb_catalog", "eb_category", "xf_vipgrade", "xf_vipgradestore", "xf_vipgrade_upgrade", "xf_ticket", "xf_giftbag", "xf_giftbag_ext");
             Db.InRequest(Public.ClearCompleteData);

@@ -128,7 +128,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void SetUpTickets_J25()
+        public void SetUpTickets()
         {
             Base();
             // A member cash ticket: used at S01 (active) but not S02, or in catalog CAT1; grade G1 pays 5 points; 2 per sale above 100.
@@ -200,7 +200,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void GiveTickets_J26()
+        public void GiveTickets()
         {
             Base();
             AddTicket("T1", "0", 50, bonus: 5);
@@ -241,7 +241,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void FindTickets_J27()
+        public void FindTickets()
         {
             Base();
             Db.Clear("eb_item_library");
@@ -289,7 +289,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void PayWithTickets_J28()
+        public void PayWithTickets()
         {
             Base();
             AddTicket("T1", "0", 50);
@@ -336,7 +336,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void GiveTicketsBack_J29()
+        public void GiveTicketsBack()
         {
             Base();
             AddTicket("T1", "0", 50);
@@ -394,7 +394,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void LookAfterSerials_J30()
+        public void LookAfterSerials()
         {
             Base();
             AddTicket("T1", "0", 50);
@@ -427,7 +427,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void SetUpChecks_J25()
+        public void SetUpChecks()
         {
             Base();
             Db.Clear("eb_item_library");
@@ -488,7 +488,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void IssueTakesOldestBatchFirst_J26()
+        public void IssueTakesOldestBatchFirst()
         {
             Base();
             AddTicket("T1", "0", 50);
@@ -526,7 +526,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void UseRules_J28()
+        public void UseRules()
         {
             Base();
             AddTicket("T1", "0", 50, password: "123");
