@@ -104,7 +104,7 @@ namespace VIPCoreLibrary.Tests
             return new EB_ITEM_GIFTUSEH { XF_VIPCODE = "V000001", XF_MALLID = "M01", XF_STORECODE = "S01", XF_PARENTNO = parent, XF_TXDATE = DateTime.Now, EB_CREATEBY = "u1", EB_LASTMODIFYBY = "u1" }
                 .Item_Exchange(new List<EB_ITEM_GIFTUSEITEM> { new EB_ITEM_GIFTUSEITEM { EB_ID = line, XF_ITEMNO = "G01", XF_QTY = -qty } });
         }
-    
+
         /// <summary>Saves a gift rule of the given type for malls M01 and M02 on gifts G01 and G02, as the back office does.</summary>
         private static bool SaveRule(string id, string type, OperationEnum op, decimal bonus, decimal discount)
         {
@@ -203,7 +203,7 @@ namespace VIPCoreLibrary.Tests
                 VipGiftUsehItem = new List<VipGiftUsehItemData_WebService> { new VipGiftUsehItemData_WebService { ItemNo = item, QTY = qty, Bonus = bonus } }
             });
         }
-    
+
         [Fact]
         public void GiftStock()
         {
@@ -307,7 +307,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("11026", ex.Code);
             Assert.Contains("当日", ex.Message);
         }
-    
+
         /// <summary>Coupon T01 (not member-bound, worth 20, used in S01) with a batch of 10, as the back office sets them up.</summary>
         private static void Ticket()
         {
@@ -357,7 +357,7 @@ namespace VIPCoreLibrary.Tests
             var empty = Assert.ThrowsAny<EX>(() => GiftBagLogic.GiftBagModify(new List<XF_GIFTBAG> { new XF_GIFTBAG { XF_GIFTBAGID = "GB3" } }, OperationEnum.Create, null));
             Assert.Equal("1009", empty.Code);
         }
-    
+
         private static XF_VIPLARGESS Largess(string id, string type, decimal bonus)
         {
             return new XF_VIPLARGESS
@@ -401,7 +401,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("1009", Assert.ThrowsAny<EX>(() => LargessLogic.LargessModify(unset, null, OperationEnum.Create)).Code);
             Assert.Equal("1009", Assert.ThrowsAny<EX>(() => LargessLogic.GetVIPLargess("C01", "")).Code);
         }
-    
+
         private static bool SaveSalesGift(string id, OperationEnum op, decimal countDay = 1)
         {
             bool ok = false;
@@ -489,7 +489,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("1003", Assert.ThrowsAny<EX>(() => SalesGiftLogic.SelectSalesGift("SG9", "admin")).Code);
             Assert.Equal("14001", Assert.ThrowsAny<EX>(() => SaveSalesGift("SG2", OperationEnum.ADD, 6)).Code);
         }
-    
+
         [Fact]
         public void ReceiptGifts()
         {
@@ -554,7 +554,7 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal("14006", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.CheckVipGetSalesOfGift("SO1", "V000001", "M01", "u1", DateTime.Now, ref used, ref levels, ref sum)).Code);
             Assert.Equal("1003", Assert.ThrowsAny<EX>(() => SalesOfGift_30_Logic.GetVip_SalesOfGift_CountData("V000001", "SO9")).Code);
         }
-    
+
         [Fact]
         public void MemberGames()
         {

@@ -75,7 +75,8 @@ namespace VIPCoreLibrary.Tests
             ex = Assert.ThrowsAny<EX>(() => BonusLogic.System_AdjustmentBonus("PV000001", "PM1", -31));
             Assert.Equal("3007", ex.Code);
         }
-            [Fact]
+
+        [Fact]
         public void ClearPoints()
         {
             Setup();
@@ -147,7 +148,8 @@ namespace VIPCoreLibrary.Tests
             var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.SelectBonusLedger_WebService("", "PM1", "", "", ""));
             Assert.Equal("1009", ex.Code);
         }
-            private static XF_VIPBONUSRULE_HASPERMIT BonusRule(string id, decimal seq, string type)
+
+        private static XF_VIPBONUSRULE_HASPERMIT BonusRule(string id, decimal seq, string type)
         {
             return new XF_VIPBONUSRULE_HASPERMIT
             {
@@ -236,7 +238,8 @@ namespace VIPCoreLibrary.Tests
             Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 1, "B0"), OperationEnum.Delete, null, null, null));
             Assert.Equal("1", Db.Value("select eb_isdelete from xf_rulemain where xf_ruleid='BR1'"));
         }
-            // A BR rule of mall PM1 with one store or catalog value row, set up by BonusRuleLogic.BonusRuleModify.
+
+        // A BR rule of mall PM1 with one store or catalog value row, set up by BonusRuleLogic.BonusRuleModify.
         private static void AddRule(string id, string type, decimal seq, string collect, string code, decimal amount, decimal bonus, decimal rate, decimal add, string logic = "No", string grade = null)
         {
             Public.GetMallCompleteData();   // loaded outside the request: under Mono the cache cannot store inside one
@@ -326,7 +329,8 @@ namespace VIPCoreLibrary.Tests
             ex = Assert.ThrowsAny<EX>(() => BonusRuleLogic.GetGradeBonusConfig(vip, Sale("PS2", "D7", 10)));
             Assert.Equal("6010", ex.Code);
         }
-            private static SalesData_WebService WsSale(string vip, string docno, DateTime at, params decimal[] items)
+
+        private static SalesData_WebService WsSale(string vip, string docno, DateTime at, params decimal[] items)
         {
             return new SalesData_WebService
             {
@@ -468,7 +472,8 @@ namespace VIPCoreLibrary.Tests
             }
             finally { System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("WebUser"); }
         }
-            [Fact]
+
+        [Fact]
         public void PurchaseByQRCode()
         {
             Setup();
@@ -493,7 +498,8 @@ namespace VIPCoreLibrary.Tests
             ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("", r.QRCode));
             Assert.Equal("1009", ex.Code);
         }
-            [Fact]
+
+        [Fact]
         public void CheckPurchase()
         {
             Setup();
@@ -559,7 +565,8 @@ namespace VIPCoreLibrary.Tests
             ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.GetNoVipSalesData_InvoiceId(""));
             Assert.Equal("1009", ex.Code);
         }
-            [Fact]
+
+        [Fact]
         public void PayWithPoints()
         {
             Setup();
@@ -628,7 +635,8 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(300, r.CurrentBonus);
             Assert.Equal("200", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='N' and xf_docno='P2' and xf_parent_docno='P1'"));
         }
-            private static Vip_SalesData PromoSale()
+
+        private static Vip_SalesData PromoSale()
         {
             return new Vip_SalesData
             {
