@@ -646,21 +646,18 @@ CREATE TABLE eb_bonuspurchase_mode (
   PRIMARY KEY (eb_id)
 );
 
--- named in the library's SQL
 CREATE TABLE eb_brand (
   eb_brandid varchar(200),
   eb_name varchar(200),
   PRIMARY KEY (eb_brandid)
 );
 
--- named in the library's SQL
 CREATE TABLE eb_daylist (
   eb_datetime datetime,
   eb_month varchar(200),
   eb_year varchar(200)
 );
 
--- named in the library's SQL
 CREATE TABLE eb_dmtable_number (
   eb_desci varchar(200),
   eb_from decimal(18,4),
@@ -669,20 +666,17 @@ CREATE TABLE eb_dmtable_number (
   eb_seq decimal(18,4)
 );
 
--- named in the library's SQL
 CREATE TABLE eb_endofmonth (
   eb_month varchar(200),
   eb_year varchar(200)
 );
 
--- named in the library's SQL
 CREATE TABLE eb_floor (
   eb_buildingid varchar(200),
   eb_floorid varchar(200),
   PRIMARY KEY (eb_floorid)
 );
 
--- named in the library's SQL
 CREATE TABLE eb_promo_detail (
   eb_promo_id varchar(200),
   eb_promo_desci varchar(200),
@@ -695,12 +689,10 @@ CREATE TABLE eb_promo_detail (
   PRIMARY KEY (eb_promo_id)
 );
 
--- named in the library's SQL
 CREATE TABLE eb_promo_param (
   eb_promo_id varchar(200)
 );
 
--- named in the library's SQL
 CREATE TABLE eb_std_option (
   eb_desc varchar(200),
   eb_id varchar(200),
@@ -709,21 +701,18 @@ CREATE TABLE eb_std_option (
   PRIMARY KEY (eb_id)
 );
 
--- named in the library's SQL
 CREATE TABLE eb_weixin_verification (
   eb_code varchar(200),
   eb_expirydate datetime,
   xf_vipcode varchar(200)
 );
 
--- named in the library's SQL
 CREATE TABLE xf_bonusaction (
   xf_action varchar(200),
   xf_action_desci varchar(200),
   PRIMARY KEY (xf_action)
 );
 
--- named in the library's SQL
 CREATE TABLE xf_vipgiftuseitem (
   xf_docno varchar(200),
   xf_itemno varchar(200),
