@@ -53,7 +53,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void ChangePoints_J15()
+        public void ChangePoints()
         {
             Setup();
             Assert.True(BonusLogic.System_AdjustmentBonus("PV000001", "PM1", 50, "u1", "gift", "I"));
@@ -75,8 +75,9 @@ namespace VIPCoreLibrary.Tests
             ex = Assert.ThrowsAny<EX>(() => BonusLogic.System_AdjustmentBonus("PV000001", "PM1", -31));
             Assert.Equal("3007", ex.Code);
         }
-            [Fact]
-        public void ClearPoints_J16()
+
+        [Fact]
+        public void ClearPoints()
         {
             Setup();
             BonusLogic.System_AdjustmentBonus("PV000001", "PM1", 40, "u1");
@@ -100,7 +101,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void BuyPoints_J17()
+        public void BuyPoints()
         {
             Setup();
             Db.Clear("eb_bonuspurchase_mode");
@@ -128,7 +129,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void PointsLedger_J18()
+        public void PointsLedger()
         {
             Setup();
             Db.Clear("xf_bonusaction", "xf_reason");
@@ -147,7 +148,8 @@ namespace VIPCoreLibrary.Tests
             var ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.SelectBonusLedger_WebService("", "PM1", "", "", ""));
             Assert.Equal("1009", ex.Code);
         }
-            private static XF_VIPBONUSRULE_HASPERMIT BonusRule(string id, decimal seq, string type)
+
+        private static XF_VIPBONUSRULE_HASPERMIT BonusRule(string id, decimal seq, string type)
         {
             return new XF_VIPBONUSRULE_HASPERMIT
             {
@@ -169,7 +171,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void SetUpPointRules_J13()
+        public void SetUpPointRules()
         {
             Setup();
             Db.Clear("eb_userinfo", "eb_data_role_detail", "eb_floor");
@@ -236,7 +238,8 @@ namespace VIPCoreLibrary.Tests
             Db.InRequest(() => BonusRuleLogic.BonusRuleModify(BonusRule("BR1", 1, "B0"), OperationEnum.Delete, null, null, null));
             Assert.Equal("1", Db.Value("select eb_isdelete from xf_rulemain where xf_ruleid='BR1'"));
         }
-            // A BR rule of mall PM1 with one store or catalog value row, set up by BonusRuleLogic.BonusRuleModify.
+
+        // A BR rule of mall PM1 with one store or catalog value row, set up by BonusRuleLogic.BonusRuleModify.
         private static void AddRule(string id, string type, decimal seq, string collect, string code, decimal amount, decimal bonus, decimal rate, decimal add, string logic = "No", string grade = null)
         {
             Public.GetMallCompleteData();   // loaded outside the request: under Mono the cache cannot store inside one
@@ -260,7 +263,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void PointsForSale_J14()
+        public void PointsForSale()
         {
             Setup();
             AddRule("RG", "B2", 9, "Store", "PS1", 0, 0, 0, 100, "And", "PG9");  // only for grade PG9
@@ -326,7 +329,8 @@ namespace VIPCoreLibrary.Tests
             ex = Assert.ThrowsAny<EX>(() => BonusRuleLogic.GetGradeBonusConfig(vip, Sale("PS2", "D7", 10)));
             Assert.Equal("6010", ex.Code);
         }
-            private static SalesData_WebService WsSale(string vip, string docno, DateTime at, params decimal[] items)
+
+        private static SalesData_WebService WsSale(string vip, string docno, DateTime at, params decimal[] items)
         {
             return new SalesData_WebService
             {
@@ -337,7 +341,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void PurchaseAndReturn_J20()
+        public void PurchaseAndReturn()
         {
             Setup();
             AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);
@@ -400,7 +404,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void PurchaseSpendGiftAndTicket_J20()
+        public void PurchaseSpendGiftAndTicket()
         {
             Setup();
             Db.Clear("xf_ticket", "xf_ticket_batch", "xf_ticketledger", "xf_ticketserial", "xf_giftbag", "xf_giftbag_ext", "xf_salesgiftledger",
@@ -468,8 +472,9 @@ namespace VIPCoreLibrary.Tests
             }
             finally { System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("WebUser"); }
         }
-            [Fact]
-        public void PurchaseByQRCode_J21()
+
+        [Fact]
+        public void PurchaseByQRCode()
         {
             Setup();
             Db.ReloadRules();
@@ -493,8 +498,9 @@ namespace VIPCoreLibrary.Tests
             ex = Assert.ThrowsAny<EX>(() => WebServiceLogic.Consume_QRCode_WebService("", r.QRCode));
             Assert.Equal("1009", ex.Code);
         }
-            [Fact]
-        public void CheckPurchase_J22()
+
+        [Fact]
+        public void CheckPurchase()
         {
             Setup();
             AddRule("R0", "B0", 5, "Store", "PS1", 0, 0, 2, 0);
@@ -531,7 +537,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void PointsForPastReceipt_J23()
+        public void PointsForPastReceipt()
         {
             Setup();
             Db.ReloadRules();
@@ -559,8 +565,9 @@ namespace VIPCoreLibrary.Tests
             ex = Assert.ThrowsAny<EX>(() => RewardOperationLogic.GetNoVipSalesData_InvoiceId(""));
             Assert.Equal("1009", ex.Code);
         }
-            [Fact]
-        public void PayWithPoints_J19()
+
+        [Fact]
+        public void PayWithPoints()
         {
             Setup();
             Db.Clear("xf_bonusworth", "xf_bonusworthstore");
@@ -628,7 +635,8 @@ namespace VIPCoreLibrary.Tests
             Assert.Equal(300, r.CurrentBonus);
             Assert.Equal("200", Db.Value("select cast(xf_bonus as signed) from xf_bonusledger where xf_action='N' and xf_docno='P2' and xf_parent_docno='P1'"));
         }
-            private static Vip_SalesData PromoSale()
+
+        private static Vip_SalesData PromoSale()
         {
             return new Vip_SalesData
             {
@@ -648,7 +656,7 @@ namespace VIPCoreLibrary.Tests
         }
 
         [Fact]
-        public void Promotions_J24()
+        public void Promotions()
         {
             Db.Clear("eb_promo_detail");
             AddPromo("P1", "1", 3, "ItemNo = 'A'", "ItemTotalAmount * 0.8");
